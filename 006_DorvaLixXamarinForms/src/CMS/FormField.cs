@@ -1,0 +1,11 @@
+using DorvaLix.Core;
+using DorvaLix.Core.ViewModels;
+
+namespace DorvaLix.Xamarin.Forms.CMS;
+
+	/// <summary>
+	/// Contains common form data for all fields
+	/// </summary>
+	public class FormField : BindableBase
+	{
+	}

@@ -1,0 +1,96 @@
+using System.ComponentModel;
+
+using DorvaLix.Core;
+
+namespace Elravan.API.Data
+{
+    /// <summary>
+    /// Defines the well-known DirectoryGroup 2-character codes for Elravan.
+    /// </summary>
+    public enum DirectoryGroupCodes
+    {
+        [Description("")]
+        NotSet = 0,
+
+        /// <summary>
+        /// MasterList and MasterListInternational both use the code "ML". A lookup by code alone
+        /// cannot tell them apart, and only their signs differ (1 and -1).
+        /// </summary>
+        [CodeName("ML")]
+        [Description("USA Funeral Homes")]
+        MasterList = 1,
+
+        [CodeName("ML")]
+        [Description("International Funeral Homes")]
+        MasterListInternational = -1,
+
+        [CodeName("IN")]
+        [Description("Insurance Commissions")]
+        InsuranceCommissions = 3,
+
+        [CodeName("NP")]
+        [Description("Newspapers")]
+        Newspapers = 7,
+
+        /// <summary>
+        /// Airports, Consulates and Crematories carry no Description, so any display that relies on
+        /// a description gets nothing for them.
+        /// </summary>
+        [CodeName("AP")]
+        Airports = 8,
+
+        [CodeName("SA")]
+        [Description("State Associations")]
+        StateAssociations = 10,
+
+        /// <summary>
+        /// The numeric values are not in declaration order, and 4, 9 and 14 are unused, so never
+        /// rely on ordinal position.
+        /// </summary>
+        [CodeName("VA")]
+        [Description("Department of Veterans Affairs")]
+        VeteransAffairs = 6,
+
+        [CodeName("CO")]
+        Consulates = 5,
+
+        [CodeName("BG")]
+        [Description("Buyers Guide")]
+        BuyersGuide = 11,
+
+        [CodeName("CM")]
+        [Description("National & State Veterans Cemeteries")]
+        Cemeteries = 2,
+
+        [CodeName("CH")]
+        [Description("Charitable Organizations")]
+        CharitableOrganizations = 12,
+
+        [CodeName("CR")]
+        Crematories = 13,
+
+        [CodeName("LT")]
+        [Description("Livery Transport Service")]
+        LiveryTransport = 15,
+
+        [CodeName("DC")]
+        [Description("Death Certificates")]
+        DeathCertificates = 16,
+
+        [CodeName("ME")]
+        [Description("Medical Examiners")]
+        MedicalExaminers = 17,
+
+        [CodeName("MC")]
+        [Description("Mortuary Colleges")]
+        MortuaryColleges = 18,
+
+        [CodeName("PA")]
+        [Description("Professional Affiliations")]
+        ProfessionalAffiliations = 19,
+
+        [CodeName("SR")]
+        [Description("International Shipping Reg.")]
+        InternationalShipping = 20
+    }
+}

@@ -1,0 +1,18 @@
+using DorvaLix.Core;
+using DorvaLix.Core.Guards;
+using DorvaLix.MetadataModel.JSON;
+using Newtonsoft.Json;
+
+namespace Elravan.API.Data
+{
+	/// <summary>
+	/// Airport together with its state, its country and a display number.
+	/// </summary>
+	public class NumberedAirport
+	{
+		public IState State { get; set; }
+		public ICountry Country { get; set; }
+		public IAirport Airport { get; set; }
+		public int Number { get; set; }
+	}
+}

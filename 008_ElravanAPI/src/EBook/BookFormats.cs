@@ -1,0 +1,21 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+
+using DorvaLix.Core;
+using DorvaLix.Core.Activity;
+using DorvaLix.Core.Activity.Text;
+using DorvaLix.Core.Net;
+using DorvaLix.Core.Net.Http;
+
+namespace Elravan.API.EBook
+{
+    /// <summary>
+    /// Values step by 10, leaving room to add formats between them.
+    /// </summary>
+    public enum BookFormats : int
+    {
+        [Description("Printed Book")]       Print = 10,
+        [Description("Single Column (beta)")] List = 20
+    }
+}

@@ -1,0 +1,9 @@
+using DorvaLix.CMS.API;
+
+namespace Elravan.API.ServiceLayer
+{
+    public class UserRequest : ApiRequest
+    {
+        public string Token { get; set; }
+    }
+}

@@ -1,0 +1,58 @@
+using Couchbase.Lite;
+using DorvaLix.Couchbase;
+using Newtonsoft.Json;
+using System;
+
+namespace Elravan.Couchbase.Data
+{
+    /// <summary>
+    /// The ad image for one listing, which shares the listing's RowId so that the two are paired by
+    /// id.
+    /// </summary>
+    public class DirectoryAd : CouchbaseDocumentCreateModifyOwned<Directory>
+    {
+        public DirectoryAd(Directory owner)
+            :base(owner, "DirectoryAd")
+        {
+            // Copying the owner's RowId makes Id "DirectoryAd~" plus the listing id, giving each
+            // listing at most one ad document.
+            this.RowId = owner.RowId;
+        }
+
+        public DirectoryAd()
+            :base(default, "DirectoryAd")
+        {
+        }
+
+        public override string Id => $"{nameof(DirectoryAd)}~{RowId}";
+
+        [JsonIgnore]
+        public byte[] Image { get; set; }
+
+
+        public override void FromDocument(IDictionaryObject doc, DatabaseBase database)
+        {
+            base.FromDocument(doc, database);
+            // The image is read back only from the "blob_/Image" entry under "_attachments"; if
+            // that entry is missing, Image keeps its previous value.
+            if (doc.Contains("_attachments"))
+            {
+                var attachments = doc.GetDictionary("_attachments");
+                if(attachments != null)
+                {
+                    this.Image = attachments.GetBlob("blob_/Image")?.Content;
+                }
+            }
+        }
+
+
+        public override MutableDocument ToDocument()
+        {
+            var doc = base.ToDocument();
+            doc.SetImage(nameof(this.Image), this.Image, "image/png");
+            // Ads go to the shared "ads" channel, not the per-listing channel.
+            doc.SetChannels("ads");
+            return doc;
+        }
+    }
+}

@@ -1,0 +1,247 @@
+using Couchbase;
+using Couchbase.KeyValue;
+using Couchbase.Lite;
+using Couchbase.Lite.Query;
+using Couchbase.Query;
+using DorvaLix.Core;
+using DorvaLix.Couchbase;
+using Newtonsoft.Json;
+using Elravan.API.Data;
+using Elravan.API.Data.Accounting;
+using Elravan.API.Search;
+using Elravan.Couchbase.Accounting;
+using Elravan.Couchbase.Data;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.ExceptionServices;
+using System.Threading.Tasks;
+
+namespace Elravan.Couchbase
+{
+    public partial class DatabaseCore : DatabaseBase, IDatabaseCoreBase
+    {
+        /// <summary>
+        /// Retrieves a list of all the volumes included in a directory listing
+        /// </summary>
+        /// <param name="listingId">The unique identifier of a directory listing to retrieve volumes for</param>
+        /// <returns>A collection of IVolumeAndQuantity objects</returns>
+        public async Task<VolumeCollection> FindDirectoryVolumes(Guid listingId)
+        {
+            // Deleted items are tracked on the returned collection so that removals made by the
+            // caller can be seen later.
+            var retVal = new VolumeCollection() { TrackDeletedItems = true };
+            switch (GetQuerySource())
+            {
+                case QuerySources.Server:
+                    // Volume keys have the form DirectoryVolume~{listingId}~{suffix}, so the
+                    // prefix match returns only this listing's volumes. Each id is then loaded as
+                    // a full document one at a time.
+                    var result = await Manager.TheCluster.QueryAsync<object>($"SELECT meta().id AS id FROM `{BucketName}` WHERE meta().id LIKE '{nameof(DirectoryVolume)}~{listingId}~%'").ConfigureAwait(false);
+                    result.CheckQueryResult();
+                    await foreach (dynamic row in result.Rows)
+                    {
+                        DirectoryVolume volume = await GetAsync<DirectoryVolume>((string)row.id).ConfigureAwait(false);
+                        // The listing id is set from the argument on every loaded volume, so each
+                        // returned volume carries the listing it was looked up by.
+                        volume.ListingId = listingId;
+                        retVal.Add(volume);
+                    }
+                    break;
+                case QuerySources.DeviceDatabase:            
+                    using (IWhere query =
+                             QueryBuilder.Select(SelectResult.Expression(Meta.ID)).From(DataSource.Database(Database))
+                            .Where(Meta.ID.Like(Expression.String($"{nameof(DirectoryVolume)}~{listingId}~%"))))
+                    {
+                        var results = await query.ExecuteAsync().ConfigureAwait(false);
+                        foreach (var row in results)
+                        {
+                            var element = Get<DirectoryVolume>(row.GetId());
+                            element.ListingId = listingId;
+                            retVal.Add(element);
+                        }
+                    }
+                    break;
+            }
+            return retVal;
+        }
+
+        /// <summary>
+        /// Retrieves a list of products that match the search options specified by the argument
+        /// </summary>
+        /// <param name="options">The search options</param>
+        /// <returns>A collection of product objects that match the search criteria</returns>
+        public async Task<IEnumerable<IProduct>> FindProducts(ProductOptions options)
+        {
+            var retVal = new List<Accounting.Product>();
+            switch (GetQuerySource())
+            {
+                case QuerySources.Server:
+                    throw new NotImplementedException("FindProducts on server is not yet implemented!");
+                case QuerySources.DeviceDatabase:
+                    // Product keys start with Product~{firmGuid}~, which limits the search to one
+                    // firm's products.
+                    IExpression query = Meta.ID.Like(Expression.String($"{nameof(Accounting.Product)}~{options.FirmGuid}~%"));
+                    if (!string.IsNullOrWhiteSpace(options.ProductName))
+                    {
+                        // The search text is wrapped in '*' wildcards so any token containing the
+                        // text matches; double quotes are removed so user input cannot close or
+                        // break the full-text match string.
+                        query = query.And(FullTextExpression.Index(_productFullTextIndexName).Match($"*{options.ProductName.Replace("\"","")}*"));
+                    }
+                    // The active filter is added only when IsActive holds a value; otherwise both
+                    // active and inactive products are returned.
+                    if (options.IsActive?.Value!= null)
+                    {
+                        query = query.And(Expression.Property("IsActive").EqualTo(Expression.Boolean((bool)options.IsActive.Value)));
+                    }
+                    using (var dbQuery = QueryBuilder.Select(SelectResult.Expression(Meta.ID)).From(DataSource.Database(Database))
+                        .Where(query)
+                            .OrderBy(Ordering.Expression(Function.Lower(Expression.Property("ProductName"))))
+                        )
+                    {
+                        // A PageSize of zero or less means no paging, so every matching product is
+                        // returned. Otherwise the offset is PageIndex * PageSize, so PageIndex is
+                        // zero-based: PageSize 20 and PageIndex 2 skip 40 rows and return rows 41
+                        // to 60.
+                        if (options.PageSize > 0)
+                        {
+                            _ = dbQuery.Limit(Expression.Int(options.PageSize), Expression.Int(options.PageIndex * options.PageSize));
+                        }
+                        var results = await dbQuery.ExecuteAsync().ConfigureAwait(false);
+                        foreach (var row in results)
+                        {
+                            retVal.Add(Get<Accounting.Product>(row.GetId()));
+                        }
+                    }
+                    break;
+            }
+            return retVal;
+        }
+
+        /// <summary>
+        /// Retrieves a list of invoices that match the search options in the options parameter
+        /// </summary>
+        /// <param name="options">The search options specifying the search criteria</param>
+        /// <returns>A collection of invoices that match the search criteria</returns>
+        public async Task<IEnumerable<IHeaderBase>> FindInvoices(InvoiceSearchOptions options)
+        {
+            var retVal = new List<Accounting.Header>();
+            switch (GetQuerySource())
+            {
+                case QuerySources.Server:
+                    throw new NotImplementedException("FindInvoices - Server not yet implemented");
+                case QuerySources.DeviceDatabase:
+                    // Invoices are limited to Header documents owned by the firm; the conditions
+                    // below narrow the search only when each option is set.
+                    var query = CreateDocumentTypeIdFilter("Header").And(Expression.Property("OwnerFirmId").EqualTo(Expression.String(options.FirmGuid.ToString())));
+                    if (options.ListingId != null)
+                    {
+                        query = query.And(Expression.Property("CardGuid").EqualTo(Expression.String(options.ListingId.ToString())));
+                    }
+                    if (!string.IsNullOrWhiteSpace(options.SearchText))
+                    {                        
+                        query = query.And(FullTextExpression.Index(_invoiceFullTextIndexName).Match($"*{options.SearchText.Replace("\"","")}*"));
+                    }
+                    // InvoiceTypes.Invalid means no invoice type filter is applied.
+                    if (options.InvoiceType != InvoiceTypes.Invalid)
+                    {
+                        query = query.And(Expression.Property("InvoiceType").EqualTo(Expression.Int((int)options.InvoiceType)));
+                    }
+                    using (var dbQuery = QueryBuilder.Select(SelectResult.Expression(Meta.ID)).From(DataSource.Database(Database))
+                        .Where(query)
+                        .OrderBy(Ordering.Property("InvoiceDate").Descending())
+                        )
+                    {
+                        if (options.PageSize > 0)
+                        {
+                            _ = dbQuery.Limit(Expression.Int(options.PageSize), Expression.Int(options.PageIndex * options.PageSize));
+                        }
+                        var results = await dbQuery.ExecuteAsync().ConfigureAwait(false);
+                        foreach (var row in results)
+                        {
+                            var item = Get<Accounting.Header>(row.GetId());
+                            // Status is filtered after the database has applied Limit, so a page
+                            // can hold fewer than PageSize invoices even when more matching
+                            // invoices exist on later pages.
+                            switch (options.Status)
+                            {
+                                case InvoiceStatuses.Invalid:
+                                    break;
+                                case InvoiceStatuses.All:
+                                    break;
+                                case InvoiceStatuses.Owed:
+                                    // An invoice is left out of Owed only when it has nothing due
+                                    // and its line items total something other than zero, so an
+                                    // invoice whose line items total zero stays in the Owed list.
+                                    if (item.BalanceDue() == 0 && item.LineItems.TotalAmount() != 0)
+                                    {
+                                        continue;
+                                    }
+                                    break;
+                                case InvoiceStatuses.Paid:
+                                    // Paid keeps only invoices with a zero balance, which includes
+                                    // invoices whose line items total zero.
+                                    if (item.BalanceDue() != 0)
+                                    {
+                                        continue;
+                                    }
+                                    break;
+                            }
+                            // A null or empty FilterUserId turns the user filter off; otherwise an
+                            // invoice is kept when that user either created it or last modified
+                            // it.
+                            if ((options.FilterUserId??Guid.Empty) != Guid.Empty)
+                            {
+                                if (item.CreateUserId != options.FilterUserId && item.ModifyUserId != options.FilterUserId)
+                                {
+                                    continue;
+                                }
+                            }
+                            retVal.Add(item);
+                        }
+                    }
+                    break;
+            }
+            return retVal;
+        }
+
+        /// <summary>
+        /// Retrieves the default settings to use when creating a new invoice
+        /// </summary>
+        /// <param name="firmGuid">The unique identifier of the firm that is viewing it's invoice settings</param>
+        /// <returns>An IInvoiceSettings object</returns>
+        public async Task<IInvoiceSettings> GetInvoiceSettings(Guid firmGuid)
+        {
+            switch (GetQuerySource())
+            {
+                case QuerySources.Server:
+                    // The settings key is exact, InvoiceSettings~{firmGuid}, so at most one row is
+                    // expected and the first row found is returned.
+                    var result = await Manager.TheCluster.QueryAsync<object>($"SELECT meta().id AS id FROM `{BucketName}` WHERE meta().id = '{nameof(InvoiceSettings)}~{firmGuid}'").ConfigureAwait(false);
+                    result.CheckQueryResult();
+                    await foreach (dynamic row in result.Rows)
+                    {
+                        return await GetAsync<InvoiceSettings>((string)row.id).ConfigureAwait(false);
+                    }
+                    // No matching row means the firm has no settings document, which is reported
+                    // as KeyNotFoundException rather than a null result.
+                    throw new System.Collections.Generic.KeyNotFoundException($"The InvoiceSettings document with the key '{nameof(InvoiceSettings)}~{firmGuid}' cound not be found!");
+                case QuerySources.DeviceDatabase:
+                    using (IWhere query =
+                        QueryBuilder.Select(SelectResult.Expression(Meta.ID)).From(DataSource.Database(Database))
+                            .Where(Meta.ID.EqualTo(Expression.String($"{nameof(InvoiceSettings)}~{firmGuid}"))))
+                    {
+                        var results = await query.ExecuteAsync().ConfigureAwait(false);
+                        foreach (var row in results)
+                        {
+                            return Get<InvoiceSettings>(row.GetId());
+                        }
+                    }
+                    throw new System.Collections.Generic.KeyNotFoundException($"The InvoiceSettings document with the key '{nameof(InvoiceSettings)}~{firmGuid}' cound not be found!");
+            }
+            // Reached only when GetQuerySource returns a source not handled above.
+            throw new System.Collections.Generic.KeyNotFoundException($"The InvoiceSettings document with the key '{nameof(InvoiceSettings)}~{firmGuid}' cound not be found!");
+        }
+    }
+}

@@ -1,0 +1,296 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Text;
+using System.Threading.Tasks;
+using Couchbase;
+using Couchbase.KeyValue;
+using Couchbase.Lite.Query;
+using Couchbase.Query;
+using DorvaLix.Couchbase;
+using Elravan.API.Data;
+using Elravan.API.Search;
+using CBLiteQueryExpression = Couchbase.Lite.Query.Expression;
+
+namespace Elravan.Couchbase
+{
+	[Description("Core / User")]
+	public partial class DatabaseCore : DatabaseBase, IDatabaseCoreBase
+	{
+		/// <summary>
+		/// Returns every contact that has this card and is owned by this firm. An empty result is
+		/// an empty list, never null.
+		/// </summary>
+		public async Task<IEnumerable<IContact>> FindContactsAsync(Guid cardGuid, Guid ownerFirmId)
+		{
+			List<Data.Contact> results = new List<Data.Contact>();
+
+			// warn is false, so choosing the source does not raise a warning. A source other than
+			// Server or Local matches no case and yields an empty list.
+			switch (GetQuerySource(warn: false))
+			{
+				case QuerySources.Server:
+					// RequestPlus makes the query wait until the index covers writes made before
+					// the request, so a contact saved just before this call is included.
+					IQueryResult<dynamic> queryResult = await Manager.TheCluster.QueryAsync<dynamic>(
+						  "SELECT meta().id as id FROM " + BucketName + " WHERE " +
+						  CreateDocumentTypeIdFilterForServer("Contact") + 
+						  " AND CardGuid=$cardGuid AND OwnerFirmGuid=$firmGuid",
+						  options => options.Parameter("$cardGuid", cardGuid).Parameter("$firmGuid", ownerFirmId).ScanConsistency(QueryScanConsistency.RequestPlus));
+
+					QueryHelpers.CheckQueryResult(queryResult);
+					var rows = queryResult.Rows;
+
+					await foreach (var row in rows)
+					{
+						// The query returns only ids; each document is then loaded one at a time
+						// in row order.
+						results.Add(await GetAsync<Data.Contact>((string)row.id).ConfigureAwait(false));
+					}
+
+					break;
+
+				case QuerySources.Local:
+					var query = QueryBuilder.Select(
+							SelectResult.Expression(Meta.ID))
+						.From(DataSource.Database(Database))
+						.Where(CreateDocumentTypeIdFilter(DocTypes.Contact)
+							.And(CBLiteQueryExpression.Property(nameof(Data.Contact.CardGuid)).EqualTo(CBLiteQueryExpression.String(cardGuid.ToString())))
+							.And(CBLiteQueryExpression.Property(nameof(DorvaLix.Couchbase.Data.DocType.OwnerFirmGuid)).EqualTo(CBLiteQueryExpression.String(ownerFirmId.ToString()))))
+						.OrderBy(global::Couchbase.Lite.Query.Ordering.Property(nameof(Data.Contact.ContactName)).Ascending());
+
+                    // The query is disposed once its rows have been read into results.
+                    using(query)
+                    {
+                        foreach (var row in await query.ExecuteAsync())
+                        {
+                            results.Add(Get<Data.Contact>(row.GetId()));
+                        }
+                    }
+
+					break;
+			}
+
+			return results;
+		}
+
+		/// <summary>
+		/// Filters by firm, and by card when CardGuid is set. Text search and paging only take
+		/// effect on the local database.
+		/// </summary>
+		public async Task<IEnumerable<IContact>> FindContactsAsync(ContactSearchOptions options)
+		{
+			List<IContact> results = new List<IContact>();
+
+			switch (GetQuerySource(warn: false))
+			{
+				case QuerySources.Server:
+					StringBuilder sb = new StringBuilder();
+					sb.Append("SELECT meta(c).id FROM " + BucketName + " AS c");
+
+					// The firm and card values are put into the statement as quoted literals,
+					// unlike the parameterised overloads above. No scan consistency is set, so the
+					// cluster's default applies.
+					sb.Append(String.Format(" WHERE {0} AND c.{1}='{2}'", CreateDocumentTypeIdFilterForServer(DocTypes.Contact,"c"), nameof(DorvaLix.Couchbase.Data.DocType.OwnerFirmGuid), options.OwnerFirmGuid));
+
+					if(options.CardGuid != null)
+                    {
+						sb.Append(String.Format(" AND c.{0}='{1}'", nameof(Data.Contact.CardGuid), options.CardGuid));
+					}
+
+                    // This check sits after the WHERE clauses are built but before the query runs,
+                    // so a non-blank SearchText fails the whole server call rather than being
+                    // ignored.
+                    if(!String.IsNullOrWhiteSpace(options.SearchText))
+					{
+						throw new NotImplementedException("FindContactsAsync does not support SearchText server-side.");
+					}
+
+					switch (options.Ordering)
+                    {
+						case ContactOrderings.Alphabetical:
+							sb.Append(" ORDER BY c." + nameof(Data.Contact.ContactName));
+							break;
+
+						case ContactOrderings.MostRecentUpdateFirst:
+							// The ordering is named for recent updates but sorts by CreateDate,
+							// descending, here and in the local branch alike.
+							sb.Append(" ORDER BY c." + nameof(Data.Contact.CreateDate) + " DESC");
+							break;
+					}
+
+					IQueryResult<dynamic> queryResult = await Manager.TheCluster.QueryAsync<dynamic>(sb.ToString());
+
+					QueryHelpers.CheckQueryResult(queryResult);
+					var rows = queryResult.Rows;
+
+					await foreach (var row in rows)
+					{
+						results.Add(await GetAsync<Data.Contact>((string)row.id).ConfigureAwait(false));
+					}
+
+					break;
+
+				case QuerySources.Local:
+					global::Couchbase.Lite.Query.IExpression predicate = CreateDocumentTypeIdFilter(DocTypes.Contact)
+						.And(CBLiteQueryExpression.Property(nameof(DorvaLix.Couchbase.Data.DocType.OwnerFirmGuid)).EqualTo(CBLiteQueryExpression.String(options.OwnerFirmGuid.ToString())));
+
+					if(!String.IsNullOrWhiteSpace(options.SearchText))
+					{
+						// The search text is wrapped in asterisks and passed to the full-text
+						// index match. This clause is added only for local queries; the server
+						// branch throws instead.
+						predicate = predicate.And(global::Couchbase.Lite.Query.FullTextExpression.Index(_contactFullTextIndexName).Match("*" + options.SearchText + "*"));
+					}
+
+					if(options.CardGuid != null)
+                    {
+						predicate = predicate.And(CBLiteQueryExpression.Property(nameof(Data.Contact.CardGuid)).EqualTo(CBLiteQueryExpression.String(options.CardGuid.Value.ToString())));
+					}
+
+					// If Ordering matches neither case, orderings stays null and is passed to
+					// OrderBy as is.
+					global::Couchbase.Lite.Query.IOrdering[] orderings = null;
+
+					switch (options.Ordering)
+					{
+						case ContactOrderings.Alphabetical:
+							orderings = new global::Couchbase.Lite.Query.IOrdering[]
+							{ global::Couchbase.Lite.Query.Ordering.Property(nameof(Data.Contact.ContactName)).Ascending() };
+							break;
+
+						case ContactOrderings.MostRecentUpdateFirst:
+							orderings = new global::Couchbase.Lite.Query.IOrdering[]
+							{ global::Couchbase.Lite.Query.Ordering.Property(nameof(Data.Contact.CreateDate)).Descending() };
+							break;
+					}
+
+					var query = QueryBuilder.Select(
+							SelectResult.Expression(Meta.ID))
+						.From(DataSource.Database(Database))
+						.Where(predicate)
+						.OrderBy(orderings);
+
+					using (query)
+					{
+						if (options.PageSize > 0)
+						{
+							// Skip is PageIndex * PageSize, so PageIndex is zero-based: PageSize
+							// 20 and PageIndex 2 skip 40 rows and return rows 41 to 60. A PageSize
+							// of zero or less leaves the query unbounded and PageIndex is ignored.
+							query.Limit(CBLiteQueryExpression.Int(options.PageSize), CBLiteQueryExpression.Int(options.PageIndex*options.PageSize));
+						}
+
+						foreach (var row in await query.ExecuteAsync())
+						{
+							results.Add(Get<Data.Contact>(row.GetId()));
+						}
+					}
+
+					break;
+			}
+
+			return results;
+		}
+
+		/// <summary>
+		/// Same pattern as FindContactsAsync for notes, but the local branch applies no ordering.
+		/// </summary>
+		public async Task<IEnumerable<INote>> FindNotesAsync(Guid cardGuid, Guid ownerFirmId)
+		{
+			List<Data.Note> results = new List<Data.Note>();
+
+			switch (GetQuerySource(warn: false))
+			{
+				case QuerySources.Server:
+					IQueryResult<dynamic> queryResult = await Manager.TheCluster.QueryAsync<dynamic>(
+						"SELECT meta().id as id FROM " + BucketName + " WHERE " +
+						CreateDocumentTypeIdFilterForServer(DocTypes.Note) +
+						" AND CardGuid=$cardGuid AND OwnerFirmGuid=$firmGuid",
+						options => options.Parameter("$cardGuid", cardGuid).Parameter("$firmGuid", ownerFirmId).ScanConsistency(QueryScanConsistency.RequestPlus));
+
+					QueryHelpers.CheckQueryResult(queryResult);
+					var rows = queryResult.Rows;
+
+					await foreach (var row in rows)
+					{
+						results.Add(await GetAsync<Data.Note>((string)row.id).ConfigureAwait(false));
+					}
+
+					break;
+
+				case QuerySources.Local:
+					var query = QueryBuilder.Select(
+							SelectResult.Expression(Meta.ID))
+						.From(DataSource.Database(Database))
+						.Where(CreateDocumentTypeIdFilter(DocTypes.Note)
+							.And(CBLiteQueryExpression.Property(nameof(DorvaLix.Couchbase.Data.DocType.OwnerFirmGuid)).EqualTo(CBLiteQueryExpression.String(ownerFirmId.ToString())))
+							.And(CBLiteQueryExpression.Property(nameof(Data.Note.CardGuid)).EqualTo(CBLiteQueryExpression.String(cardGuid.ToString()))));
+
+					using (query)
+					{
+						foreach (var row in await query.ExecuteAsync())
+						{
+							results.Add(Get<Data.Note>(row.GetId()));
+						}
+					}
+
+					break;
+			}
+
+			return results;
+		}
+
+		/// <summary>
+		/// Only local search is supported. Filters by firm, and by card when one is given, with
+		/// optional paging.
+		/// </summary>
+		public async Task<IEnumerable<INote>> FindNotesAsync(NoteSearchOptions options)
+		{
+			List<INote> results = new List<INote>();
+
+			switch (GetQuerySource(warn: false))
+			{
+				case QuerySources.Server:
+					// Any call that reaches the server source throws here before building a query.
+					throw new NotImplementedException("FindNotesAsync not implemented for server queries (used by Library)");
+
+				case QuerySources.Local:
+					var predicate = CreateDocumentTypeIdFilter(DocTypes.Note)
+						.And(CBLiteQueryExpression.Property(nameof(DorvaLix.Couchbase.Data.DocType.OwnerFirmGuid)).EqualTo(CBLiteQueryExpression.String(options.OwnerFirmGuid.ToString())));
+
+                    if (options.CardGuid != null)
+                    {
+						predicate = predicate.And(CBLiteQueryExpression.Property(nameof(Data.Note.CardGuid)).EqualTo(CBLiteQueryExpression.String(options.CardGuid.Value.ToString())));
+					}
+
+					var query = QueryBuilder.Select(
+							SelectResult.Expression(Meta.ID))
+						.From(DataSource.Database(Database))
+						.Where(predicate);
+
+					using (query)
+					{
+						if(options.PageSize > 0)
+						{
+							// Same zero-based paging as contacts: PageSize 10 and PageIndex 3 skip
+							// 30 rows. No ordering is set here, so the page boundaries follow
+							// whatever order the local engine returns.
+							query.Limit(CBLiteQueryExpression.Int(options.PageSize), CBLiteQueryExpression.Int(options.PageIndex * options.PageSize));
+						}
+
+						foreach (var row in await query.ExecuteAsync())
+						{
+							results.Add(Get<Data.Note>(row.GetId()));
+						}
+					}
+
+					break;
+			}
+
+			return results;
+		}
+	}
+}

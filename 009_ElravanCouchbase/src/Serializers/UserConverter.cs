@@ -1,0 +1,23 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Elravan.API.Data.User;
+using System;
+
+namespace Elravan.Couchbase.Serializers
+{
+    public class UserConverter : JsonConverter<IUserBase>
+    {
+        public override void WriteJson(JsonWriter writer, IUserBase value, JsonSerializer serializer)
+        {
+            serializer.Serialize(writer, value);
+        }
+        /// <summary>
+        /// Always builds the concrete User type, with no null-token check.
+        /// </summary>
+        public override IUserBase ReadJson(JsonReader reader, Type objectType, IUserBase existingValue, bool hasExistingValue, JsonSerializer serializer)
+        {
+            JObject jObject = JObject.Load(reader);
+            return jObject?.ToObject<Elravan.Couchbase.User.User>();
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Elravan.Document
+{
+	public enum HorizontalAlignments
+	{
+		Left,
+		Center,
+		Right,
+		Justified
+	}
+}

@@ -1,0 +1,5 @@
+namespace Elravan.Document
+{
+    public delegate void LayoutProgressEventHandler(object sender, LayoutProgressEventArgs args);
+
+}

@@ -1,0 +1,11 @@
+namespace Elravan.Document
+{
+	/// <summary>
+	/// Output formats a document can be rendered to.
+	/// </summary>
+	public enum RenderFormats
+	{
+		PDF,
+		Html
+	}
+}

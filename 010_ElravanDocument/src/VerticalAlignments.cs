@@ -1,0 +1,9 @@
+namespace Elravan.Document
+{
+	public enum VerticalAlignments
+	{
+		Top,
+		Middle,
+		Bottom
+	}
+}

@@ -1,0 +1,34 @@
+using Elravan.API.Data;
+using Elravan.API.EBook;
+using Elravan.Core;
+using Elravan.Document;
+using Elravan.Document.Drawing;
+using Xamarin.Forms;
+using Elravan.API.Track;
+using DorvaLix.Xamarin.Forms.Controls;
+using Elravan.API.Samples;
+using Xamarin.Forms.Xaml;
+
+namespace Elravan.Mobile.Document
+{
+    public class Group : Elravan.Document.Group
+    {
+        /// <summary>
+        /// The Locations group is hidden and has an empty page header; every other group uses its
+        /// name as the header.
+        /// </summary>
+        public Group(Elravan.Document.Document document, IDirectoryGroup item, GroupLabelTypes labelType = GroupLabelTypes.Header)
+            : base(document, item, labelType)
+        {
+            if (GroupCode == DirectoryGroupCodes.Locations)
+            {
+                Visible = false;
+                PageHeaderText = string.Empty;
+            }
+            else
+                PageHeaderText = item.GroupName;
+
+
+        }
+    }
+}

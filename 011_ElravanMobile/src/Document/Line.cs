@@ -1,0 +1,29 @@
+using Elravan.API.Data;
+using Elravan.API.EBook;
+using Elravan.Core;
+using Elravan.Document;
+using Elravan.Document.Drawing;
+using Xamarin.Forms;
+using Elravan.API.Track;
+using DorvaLix.Xamarin.Forms.Controls;
+using Elravan.API.Samples;
+using Xamarin.Forms.Xaml;
+using DorvaLix.Xamarin.Forms;
+
+namespace Elravan.Mobile.Document
+{
+    public class Line : Elravan.Document.Drawing.Line
+    {
+		public Line(DocumentSetup setup, float thickness) : base(setup, thickness)
+		{
+		}
+
+        /// <summary>
+        /// Draws the line as a filled rectangle Thickness high, moved down by PaddingTop.
+        /// </summary>
+        public void Render(Renderer renderer)
+        {
+            renderer.Canvas.DrawRect(Left, Top + PaddingTop, Width, Thickness, renderer.GetPaint(BorderColor));
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+using Telerik.XamarinForms.DataGrid;
+
+namespace Elravan.Mobile.Styles
+{
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class Grid : ResourceDictionary
+    {
+		/// <summary>
+		/// Compiled XAML style dictionary; its grid style references LightBackgroundColor, which
+		/// must already be loaded.
+		/// </summary>
+		public Grid()
+		{
+			InitializeComponent();
+		}
+    }
+}

@@ -1,0 +1,20 @@
+using Elravan.API;
+using Elravan.Mobile.ViewModel;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Elravan.Mobile.View.Private.Accounting
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class InvoiceEditor : DialogPage
+    {
+        /// <summary>
+        /// Behaviour lives in the XAML bindings; this type only loads the markup.
+        /// </summary>
+        public InvoiceEditor()
+        {
+            // Needed before any named element or binding in the XAML exists.
+            InitializeComponent();
+        }
+    }
+}

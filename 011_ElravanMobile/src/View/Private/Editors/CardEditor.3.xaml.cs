@@ -1,0 +1,78 @@
+using Elravan.API.Core;
+using Elravan.Mobile.Data;
+using Elravan.Mobile.View.Libraries;
+using Elravan.Mobile.ViewModel.Editors;
+using Xamarin.Forms;
+
+using DorvaLix.Xamarin.Forms.Behaviors;
+using Elravan.Mobile.Service;
+using Elravan.Mobile.View.Private.Controls;
+
+namespace Elravan.Mobile.View.Private.Editors
+{
+	public partial class CardEditor : DialogPage
+	{
+		/// <summary>
+		/// Each property read builds a new template, so the two text templates are separate
+		/// instances with the same layout.
+		/// </summary>
+		internal DataTemplate FirstTextTemplate => CreateTextTemplate();
+
+		internal DataTemplate SecondTextTemplate => CreateTextTemplate();
+
+		internal DataTemplate ContactTemplate => new DataTemplate(() => new ContactView());
+
+		internal DataTemplate NoteTaskTemplate => new DataTemplate(() => new NoteTaskView
+		{
+			ShowCardInformation = false
+		});
+
+		internal DataTemplate GroupSelectionTemplate => new DataTemplate(() =>
+		{
+			var checkBox = new CheckBox();
+			checkBox.SetBinding(CheckBox.IsCheckedProperty, "IsSelected", BindingMode.TwoWay);
+
+			var label = new Label
+			{
+				FontSize = (double)FindResource("RegularFont")
+			};
+			label.SetBinding(Label.TextProperty, "Group.GroupName");
+
+			return new StackLayout
+			{
+				Orientation = StackOrientation.Horizontal,
+				Children = { checkBox, label }
+			};
+		});
+
+		private DataTemplate CreateTextTemplate()
+		{
+			return new DataTemplate(() =>
+			{
+				var label = new Label
+				{
+					TextColor = (Color)FindResource("Blue"),
+					LineBreakMode = LineBreakMode.TailTruncation
+				};
+				// The "." path binds the whole item, so list items are expected to be strings or
+				// to render through ToString.
+				label.SetBinding(Label.TextProperty, ".");
+				label.Behaviors.Add(new TapBehavior());
+				return label;
+			});
+		}
+
+		/// <summary>
+		/// Looks the key up in the page's own resources first, then in the application's. The
+		/// application lookup uses the indexer, so a key found in neither place throws instead of
+		/// returning null.
+		/// </summary>
+		private object FindResource(string key)
+		{
+			if (Resources != null && Resources.TryGetValue(key, out var value))
+				return value;
+
+			return Application.Current.Resources[key];
+		}
+	}
+}

@@ -1,0 +1,79 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+using DorvaLix.Core;
+using DorvaLix.Core.Data;
+using DorvaLix.XF.Helper;
+
+using Elravan.API;
+using Elravan.API.Data;
+using Elravan.API.Data.ValueLists;
+using Elravan.Document;
+using Elravan.Document.ENF;
+using Elravan.Mobile.ViewModel.Private.Editors;
+
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Elravan.Mobile.View.Private.Editors
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class CardEditor : DialogPage
+    {
+        private readonly CardEditorModel _model;
+        private readonly IList<ICard> _listToSync;
+
+        public CardEditor(ICard card, IList<ICard> listToSync = null) : base(true)
+        {
+            this.InitializeComponent();
+            _listToSync = listToSync;
+            _model = new CardEditorModel(card);
+            _model.ItemSaved += _model_ItemSaved;
+            this.BindingContext = _model;
+        }
+        /// <summary>
+        /// No list is kept here, so saved cards are not added anywhere.
+        /// </summary>
+        public CardEditor(Guid? cardId, bool isUserCard = false) : base(true)
+        {
+            this.InitializeComponent();
+            _model = new CardEditorModel(cardId, isUserCard);
+            _model.ItemSaved += _model_ItemSaved;
+            this.BindingContext = _model;
+        }
+
+        /// <summary>
+        /// This runs each time the page is shown, so the save button is hidden again and the model
+        /// reloads its data on every return to the page.
+        /// </summary>
+        protected override async void OnAppearing()
+        {
+            base.OnAppearing();
+            this.SaveButton.IsVisible = false;
+            await _model.Activated(null);
+        }
+
+        /// <summary>
+        /// Saves reach a list only when one was passed in, so cards opened through the id
+        /// constructor are never synced. The Contains check skips a card already in the list, so
+        /// saving the same card again does not add a duplicate entry.
+        /// </summary>
+        private void _model_ItemSaved(object sender, ICard card)
+        {
+            if(_listToSync != null && !_listToSync.Contains(card))
+            {
+                _listToSync.Add(card);
+            }
+        }
+
+        protected override bool OnBackButtonPressed()
+        {
+            if (_model?.IsModified ?? false)
+            {
+                return false;
+            }
+            return base.OnBackButtonPressed();
+        }
+    }
+}

@@ -1,0 +1,47 @@
+using System.Collections.Generic;
+using Elravan.API.Data;
+using Elravan.Mobile.ViewModel.Private.Editors;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Elravan.Mobile.View.Private.Editors
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class NoteEditor : DialogPage
+    {
+        /// <summary>
+        /// Null when the caller passed no list; saved notes are then not collected anywhere.
+        /// </summary>
+        private readonly IList<INote> _noteListToSync;
+
+        public NoteEditor(INote note, IList<INote> notesListToSync = null) : base(true)
+        {
+            InitializeComponent();
+
+            _noteListToSync = notesListToSync;
+            
+            var model = new NoteEditorModel(note);
+            // Each save adds the note to the caller's list at most once, so saving the same note
+            // repeatedly never duplicates it.
+            model.ItemSaved += Model_ItemSaved;
+            BindingContext = model;
+
+            // Chains the "Next" return key so focus moves text, note date, follow-up date, then
+            // contact.
+            NoteText.NextView = NoteDate;
+            NoteDate.NextView = FollowUpDate;
+            FollowUpDate.NextView = Contact;
+        }
+
+        private void Model_ItemSaved(object sender, INote note)
+        {
+            if (_noteListToSync == null)
+                return;
+            
+            if (!_noteListToSync.Contains(note))
+            {
+                _noteListToSync.Add(note);
+            }
+        }
+    }
+}

@@ -1,0 +1,156 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations;
+using System.Threading.Tasks;
+using Couchbase.KeyValue;
+using DorvaLix.Core.DataAnnotations;
+using DorvaLix.Xamarin.Forms;
+using Elravan.API.Data;
+using Elravan.API.Exceptions;
+using Elravan.Couchbase;
+using Elravan.Couchbase.Data;
+using Xamarin.Forms;
+
+namespace Elravan.Mobile.ViewModel.Private.Editors
+{
+    /// <summary>
+    /// Editor for a user-defined listing group; a null group means a new one is created on save.
+    /// </summary>
+    public class UserGroupEditorModel : ItemViewModelBase<IUserCardGroup>
+    {
+        #region Fields
+
+        /// <summary>
+        /// Optional caller list; a newly created group is appended so the caller's view shows it
+        /// without reloading.
+        /// </summary>
+        private readonly IList<IUserCardGroup> _listToSync;
+
+        private string _groupName;
+        private Colors _color;
+
+        #endregion Fields
+
+
+        #region Constructors
+
+        public UserGroupEditorModel(IUserCardGroup group, IList<IUserCardGroup> listToSync = null) : base(group)
+        {
+            Title = Properties.Resources.UserGroupEditor_Title;
+
+            Item = group;
+            IsModal = true;
+
+            _listToSync = listToSync;
+
+            //  If we created a new group, we haven't set the data.
+            if (Item == null)
+            {
+                // The base does not load values for a null item, so defaults (empty name, gray)
+                // are set here for a new group.
+                OnItemChanged();
+            }
+        }
+
+        #endregion Constructors
+
+
+        #region Properties
+
+        [Required(ErrorMessage = "Please enter a group name", AllowEmptyStrings = false)]
+        [Display(Name = "Group Name", Prompt = "(enter the group's name)")]
+        [StringLength(100, ErrorMessage = "Group name may be no longer than 100 characters.")]
+        public string GroupName
+        {
+            get { return _groupName; }
+            set
+            {
+                SetProperty(ref _groupName, value);
+            }
+        }
+
+        [Display(Name = "Color", Prompt = "(select a color)")]
+        [EnumList(typeof(Colors), ErrorMessage = "Please select a color.")]
+        public Colors Color
+        {
+            get { return _color; }
+            set
+            {
+                SetProperty(ref _color, value);
+            }
+        }
+
+        #endregion Properties
+
+
+        #region Methods
+
+        protected override void OnItemChanged()
+        {
+            GroupName = Item?.GroupName;
+            Color = Item?.Color ?? Colors.Gray;
+            // Set even for a new group so the form is shown before any group exists.
+            HasItem = true;
+
+            base.OnItemChanged();
+        }
+
+        /// <summary>
+        /// When the group name or color is changed, this method marks the object as modified
+        /// </summary>
+        protected override void OnPropertyChanged(string propertyName = null)
+        {
+            base.OnPropertyChanged(propertyName);
+
+            if (propertyName == nameof(GroupName) ||
+                propertyName == nameof(Color))
+            {
+                IsModified = true;
+            }
+        }
+
+        protected override async Task SaveItem()
+        {
+            // Nothing is written when the user made no change; the base save still runs.
+            if (IsModified)
+            {
+                var isNew = false;
+                var group = Item;
+
+                if (group == null)
+                {
+                    var firmId = Database.Current.User?.FirmGuid;
+                    // A new group must belong to the user's firm; without one it cannot be
+                    // created.
+                    if (!firmId.HasValue)
+                    {
+                        throw new UserFirmNotSetException();
+                    }
+
+                    group = new UserCardGroup() { OwnerFirmGuid = firmId.Value, CreateDate = DateTimeOffset.Now, CreateUserId = Database.Current.UserId };
+                    isNew = true;
+                }
+                else
+                {
+                    group.ModifyDate = DateTimeOffset.Now;
+                    group.ModifyUserId = Database.Current.UserId;
+                }
+
+                group.GroupName = GroupName;
+                group.Color = Color;
+
+                Database.Current.CoreCB.Save((UserCardGroup)group);
+
+                if (isNew)
+                {
+                    // Only new groups are appended; edited ones are already in the list.
+                    _listToSync?.Add(group);
+                }
+            }
+
+            await base.SaveItem();
+        }
+        
+        #endregion Methods
+    }
+}
