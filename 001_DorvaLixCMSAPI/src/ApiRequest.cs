@@ -13,7 +13,7 @@ namespace DorvaLix.CMS.API
 		public ApiRequest()
 		{
 			UserId = Guid.Empty;
-			PlatformCode = PlatformCodes.Unknown;
+			PlatformCode = PlatformCodes.NotSet;
 		}
 
 		public Guid UserId { get; set; }
@@ -33,7 +33,7 @@ namespace DorvaLix.CMS.API
 
 		protected virtual void ToQueryStringInternal(ref StringBuilder sb)
 		{
-			if (PlatformCode != PlatformCodes.Unknown)
+			if (PlatformCode != PlatformCodes.NotSet)
 				sb.AppendToken(string.Format("{0}={1}", nameof(PlatformCode), PlatformCode), '&');
 
 			if (UserId != Guid.Empty)

@@ -19,6 +19,11 @@ namespace DorvaLix.MapQuest
 
         public string ApiKey { get; }
 
+        /// <summary>
+        /// The geocoding service's address; a setting so that runs can point it at another host.
+        /// </summary>
+        public static string ServiceUrl { get; set; } = "https://www.mapquestapi.com";
+
         protected async Task<T> GetAsync<T>(string endpoint) where T : MapQuestResponse
         {
             HttpResponseMessage response = await this.Client.GetAsync(endpoint);
@@ -34,6 +39,6 @@ namespace DorvaLix.MapQuest
         /// A null address leaves the location parameter empty; otherwise it is escaped so spaces
         /// and ampersands stay inside the value.
         /// </summary>
-        public async Task<MapQuestGeoCodeResponse> GeoCodeAddressAsync(string address) => await this.GetAsync<MapQuestGeoCodeResponse>($"https://www.mapquestapi.com/geocoding/v1/address?key={this.ApiKey}&inFormat=kvp&outFormat=json&location={(address is null ? null : Uri.EscapeDataString(address))}&thumbMaps=false");
+        public async Task<MapQuestGeoCodeResponse> GeoCodeAddressAsync(string address) => await this.GetAsync<MapQuestGeoCodeResponse>($"{ServiceUrl}/geocoding/v1/address?key={this.ApiKey}&inFormat=kvp&outFormat=json&location={(address is null ? null : Uri.EscapeDataString(address))}&thumbMaps=false");
     }
 }

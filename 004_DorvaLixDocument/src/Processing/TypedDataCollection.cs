@@ -7,8 +7,8 @@ namespace DorvaLix.Document.Processing
     using System.Reflection;
 
     /// <summary>
-    /// Exists compares property names exactly, with case, and ignores aliases. This differs from
-    /// NamedDataCollection.
+    /// Exists(string) compares item names (the alias, else the property name) exactly, with case;
+    /// Exists(PropertyInfo) compares property names.
     /// </summary>
     public class TypedDataCollection : ObservableCollection<TypedDataItem>, IDataItemCollection<TypedDataItem>
     {
@@ -21,7 +21,7 @@ namespace DorvaLix.Document.Processing
 
         public bool Exists(string name)
         {
-            return this.FirstOrDefault(t => t.Property.Name.Equals(name)) != null;
+            return this.FirstOrDefault(t => t.Name.Equals(name)) != null;
         }
 
         public bool Exists(PropertyInfo info)
