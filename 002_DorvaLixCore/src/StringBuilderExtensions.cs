@@ -24,6 +24,14 @@ namespace DorvaLix.Core
 		}
 
 		/// <summary>
+		/// Appends a string token to a string builder on a new line
+		/// </summary>
+		public static void AppendToken(this StringBuilder sb, string Token)
+		{
+			sb.AppendToken(Token, Environment.NewLine);
+		}
+
+		/// <summary>
 		/// Appends a string token to a string builder with the specified separator
 		/// </summary>
 		/// <param name="sb"></param>

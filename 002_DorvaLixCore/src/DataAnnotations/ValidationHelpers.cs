@@ -14,7 +14,7 @@ namespace DorvaLix.Core.DataAnnotations
         /// ResultsAsString method joins a list of validation results into a string.
         /// </summary>
         /// <param name="results"></param>
-        public static string ResultsAsString( List<ValidationResult> results )
+        public static string ResultsAsString( this List<ValidationResult> results )
         {
             var results_text = new StringBuilder();
 

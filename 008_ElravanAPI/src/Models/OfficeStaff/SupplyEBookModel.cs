@@ -141,9 +141,7 @@ namespace Elravan.API.Models.OfficeStaff
     private IUserBase _selectedUser;
     [Display(Name = "Select a User",
       Prompt = "Select an existing user or choose to add a new one")]
-    [Picker(true,
-      PropertyDisplayName = "Email",
-      PropertyValueName = "RowId",
+    [Picker(true, "Email", "RowId",
       ErrorMessage = "Please select a user")]
     public IUserBase SelectedUser
     {
@@ -195,9 +193,7 @@ namespace Elravan.API.Models.OfficeStaff
     private BookQuantityItem _numberOfBooks;
     [Display(Name = "Number of e-RED BOOKs",
       Prompt = "Select the number of e-RED BOOKS to give this firm.")]
-    [Picker(true,
-      PropertyDisplayName = "Name",
-      PropertyValueName = "Value")]
+    [Picker(true, "Name", "Value")]
     public BookQuantityItem NumberOfBooks
     {
       get { return this._numberOfBooks; }
@@ -208,9 +204,7 @@ namespace Elravan.API.Models.OfficeStaff
     private NameValueItem _isCompanyAdmin;
     [Display(Name = "Company Admin",
       Prompt = "Choose whether this user will be the administrator for the company.")]
-    [Picker(true,
-      PropertyDisplayName = "Name",
-      PropertyValueName = "Value")]
+    [Picker(true, "Name", "Value")]
     public NameValueItem IsCompanyAdmin
     {
       get { return this._isCompanyAdmin; }
@@ -253,10 +247,7 @@ namespace Elravan.API.Models.OfficeStaff
 
     [Display(Name = "Volume(s)",
       Prompt = "Select the volume(s) you want to give this user. UN-check those you want to remove.")]
-    [MultiSelect(true,
-      PropertyDisplayName = "Volume",
-      PropertyValueName = "IsSelected",
-      CollectionDisplayName = "Volume",
+    [MultiSelect(true, "Volume", "IsSelected",
       ErrorMessage = "Please select at least one volume.")]
     public ObservableCollection<DirectoryVolume> Volumes { get; }
     public ObservableCollection<IUserBase> Users { get; } = new ObservableCollection<IUserBase>();

@@ -53,19 +53,19 @@ namespace Elravan.Mobile.ViewModel.Private
       // Add the tabs & tiles
       Tabs = new ObservableCollection<NavigationItem>
       {
-        new NavigationItem("Search", "\uF002", typeof(EBook), NavigationItemOptions.IsTab | NavigationItemOptions.IsTile)
+        new NavigationItem("Search", "\uF002", typeof(EBook), NavigationItemOptions.Tabs | NavigationItemOptions.Tiles)
         {
           Command = HomeCommand
         },
-        new NavigationItem("Contents-TOC", "\uF00B", typeof(EBookContents), NavigationItemOptions.IsTab | NavigationItemOptions.IsTile)
+        new NavigationItem("Contents-TOC", "\uF00B", typeof(EBookContents), NavigationItemOptions.Tabs | NavigationItemOptions.Tiles)
         {
           Command = ItemCommand
         },
-        new NavigationItem("Contacts (New)", "\uF2BB", typeof(Contacts), NavigationItemOptions.IsTab | NavigationItemOptions.IsTile)
+        new NavigationItem("Contacts (New)", "\uF2BB", typeof(Contacts), NavigationItemOptions.Tabs | NavigationItemOptions.Tiles)
         {
           Command = ItemCommand
         },
-        new NavigationItem("Notes / Tasks (New)", "\uF249", typeof(Tasks), NavigationItemOptions.IsTab | NavigationItemOptions.IsTile)
+        new NavigationItem("Notes / Tasks (New)", "\uF249", typeof(Tasks), NavigationItemOptions.Tabs | NavigationItemOptions.Tiles)
         {
           Command = ItemCommand
         }
@@ -73,7 +73,7 @@ namespace Elravan.Mobile.ViewModel.Private
 
       // Add the More tab if we aren't on the desktop
       if (!Settings.IsPC)
-        Tabs.Add(new NavigationItem("More", "\uF0C9", typeof(More), NavigationItemOptions.IsTab)
+        Tabs.Add(new NavigationItem("More", "\uF0C9", typeof(More), NavigationItemOptions.Tabs)
         {
           Command = MoreCommand
         });
