@@ -280,7 +280,7 @@ namespace Elravan.Couchbase
 			// Success returns true, a carried error is rethrown, and any other response code
 			// returns false.
 			CmsMembershipResponse membershipResponse = await memberHttpClient.RecoverPassword(membershipAuthRequest);
-			if (membershipResponse.ResponseCode == DorvaLix.CMS.API.ApiResonseCode.Success)
+			if (membershipResponse.ResponseCode == DorvaLix.CMS.API.ApiResonseCode.OK)
 				return true;
 			if (membershipResponse.Error != null)
 				throw membershipResponse.Error;

@@ -16,6 +16,7 @@ namespace DorvaLix.Core.ViewModels
         public ViewModelItem(T item, ICommandCreator creator)
         {
             _item = item;
+            _hasItem = item != null;
             SaveCommand = creator.CreateCommand(async () => await SaveItem(), () => HasItem);
             CancelCommand = creator.CreateCommand(async () => await DoCancel());
         }
@@ -39,13 +40,18 @@ namespace DorvaLix.Core.ViewModels
         /// </summary>
         protected virtual void OnItemChanged()
         {
-            OnPropertyChanged(nameof(HasItem));
+            HasItem = Item != null;
         }
 
+        private bool _hasItem;
         /// <summary>
-        /// Gets whether there is an item.
+        /// Gets or sets whether there is an item; OnItemChanged sets it from Item.
         /// </summary>
-        public bool HasItem => Item != null;
+        public bool HasItem
+        {
+            get => _hasItem;
+            set => SetProperty(ref _hasItem, value);
+        }
 
         private bool _isModified;
         /// <summary>

@@ -1,6 +1,5 @@
 using DorvaLix.Core;
 using Elravan.API.EBook;
-using Elravan.API.EBook.Contents;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

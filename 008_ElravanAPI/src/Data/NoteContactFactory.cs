@@ -1,5 +1,3 @@
-using DorvaLix.Core.Guards;
-using DorvaLix.MetadataModel.JSON;
 using Newtonsoft.Json;
 using Elravan.API.Data.User;
 using System;

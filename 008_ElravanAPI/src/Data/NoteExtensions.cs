@@ -1,5 +1,4 @@
 using DorvaLix.Core;
-using DorvaLix.MetadataModel.Native;
 using Elravan.API.Data.User;
 using System;
 using System.Text;

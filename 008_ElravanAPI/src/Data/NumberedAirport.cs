@@ -1,6 +1,4 @@
 using DorvaLix.Core;
-using DorvaLix.Core.Guards;
-using DorvaLix.MetadataModel.JSON;
 using Newtonsoft.Json;
 
 namespace Elravan.API.Data

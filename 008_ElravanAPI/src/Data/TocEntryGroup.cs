@@ -1,6 +1,4 @@
 using DorvaLix.Core;
-using DorvaLix.Core.Guards;
-using DorvaLix.MetadataModel.Native;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 

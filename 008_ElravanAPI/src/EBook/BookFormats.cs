@@ -3,10 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 
 using DorvaLix.Core;
-using DorvaLix.Core.Activity;
-using DorvaLix.Core.Activity.Text;
-using DorvaLix.Core.Net;
-using DorvaLix.Core.Net.Http;
 
 namespace Elravan.API.EBook
 {

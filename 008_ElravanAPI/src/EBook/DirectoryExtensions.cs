@@ -93,8 +93,8 @@ namespace Elravan.API.EBook
 
 		public static bool HasAd(this IDirectory directory)
 		{
-			// An ad needs both a width other than NoAd and a positive height.
-			if (directory.AdWidth != DirectoryAdWidths.NoAd && directory.AdHeight > 0)
+			// An ad needs both a width other than Zero and a positive height.
+			if (directory.AdWidth != AdWidths.Zero && directory.AdHeight > 0)
 				return true;
 
 			return false;

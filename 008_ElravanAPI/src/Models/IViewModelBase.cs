@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 
 using DorvaLix.Core;
-using DorvaLix.Core.Validation;
 using DorvaLix.Core.ViewModels;
 
 namespace Elravan.API.Models

@@ -41,7 +41,7 @@ namespace Elravan.API.Search
         /// <summary>
         /// Options for IsActive
         /// </summary>
-        public BooleanCollection IsActiveOptions { get; } = new BooleanCollection("Active","Inactive", "(all)",  includeNullItem:false);
+        public BooleanCollection IsActiveOptions { get; } = new BooleanCollection("Active","Inactive", "(all)");
 
         private NameValueItem _isActive;
         /// <summary>

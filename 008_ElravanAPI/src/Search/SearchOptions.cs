@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Elravan.API.Attributes;
 using Elravan.API.Data;
-using Elravan.API.Data.Search;
 using DorvaLix.Core;
 using System;
 using System.Collections.Generic;

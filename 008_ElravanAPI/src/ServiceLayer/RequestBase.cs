@@ -3,17 +3,6 @@ using Elravan.API.Data;
 
 namespace Elravan.API.ServiceLayer
 {
-    /// <summary>
-    /// Versions are ordered oldest to newest; new values should go at the end to keep existing
-    /// numbers.
-    /// </summary>
-    public enum ApiVersions
-    {
-        Pre2020,
-        March_2020,
-        VolH_2020
-    }
-
     public class RequestBase : ApiRequest, IRequestBase
     {
         public string Volume { get; set; }

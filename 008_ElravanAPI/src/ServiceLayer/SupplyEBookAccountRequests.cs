@@ -63,6 +63,37 @@ namespace Elravan.API.ServiceLayer
         public Guid NewUserId { get; set; }
     }
 
+    public class SupplyEBookSaveRequest : RequestBase
+    {
+        public Guid ListingId { get; set; }
+        public Guid EBookUserId { get; set; }
+        public string Email { get; set; }
+        public bool IsCompanyAdmin { get; set; }
+        public bool CheckFirmId { get; set; }
+        public string FirstName { get; set; }
+        public string LastName { get; set; }
+        public string CompanyName { get; set; }
+        public int NumberOfBooks { get; set; }
+        public List<UserVolume> Volumes { get; } = new List<UserVolume>();
+    }
+
+    /// <summary>
+    /// Provisions the firm of ListingId with the inherited Volume for UsersToInclude.
+    /// </summary>
+    public class AccountDetailsProvisionRequest : RequestBase
+    {
+        public Guid ListingId { get; set; }
+        public string CompanyName { get; set; }
+        public string Address1 { get; set; }
+        public string Address2 { get; set; }
+        public string CityName { get; set; }
+        public string StateName { get; set; }
+        public string PostalCode { get; set; }
+        public string County { get; set; }
+        public string CountryName { get; set; }
+        public List<GenericUser> UsersToInclude { get; } = new List<GenericUser>();
+    }
+
     public class SupplyEBookVerifyRequest : RequestBase
     {
         public Guid NewUserId { get; set; }

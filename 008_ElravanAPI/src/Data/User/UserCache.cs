@@ -1,5 +1,4 @@
 using DorvaLix.Core;
-using DorvaLix.MetadataModel.JSON;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

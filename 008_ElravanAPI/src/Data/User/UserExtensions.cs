@@ -1,6 +1,4 @@
 using DorvaLix.Core;
-using DorvaLix.Core.Guards;
-using DorvaLix.MetadataModel.Native;
 using Elravan.API.Search.Result;
 using System;
 using System.Linq;
@@ -200,7 +198,7 @@ namespace Elravan.API.Data.User
         /// </summary>
         public static void SetDeleted<V>(this IUserWithVolumes<V> user) where V : IUserVolume
         {
-            user.FirmGuid = Consts.GhostedUsersFirmId;
+            user.FirmGuid = Data.Consts.GhostedUsersFirmId;
             user.Volumes?.Clear();
 
             user.MarketSellerOption = MarketSellerOptions.NotSet;

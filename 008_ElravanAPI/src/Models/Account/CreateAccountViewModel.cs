@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using DorvaLix.Core;
 using DorvaLix.Core.DataAnnotations;
-using DorvaLix.Core.Navigation;
 using DorvaLix.Core.ViewModels;
 using Elravan.API.Data;
 using Elravan.API.Data.User;
@@ -284,7 +283,7 @@ namespace Elravan.API.Models.Account
 
                 switch (response.ResponseCode)
                 {
-                    case ApiResonseCode.Success:
+                    case ApiResonseCode.OK:
                         {
                             IsEmailInUse = response.EmailExists;
                             if (IsEmailInUse)
@@ -308,7 +307,7 @@ namespace Elravan.API.Models.Account
                         break;
                     // Response codes other than Success and GenericError are ignored and leave the
                     // state as it was reset above.
-                    case ApiResonseCode.GenericError:
+                    case ApiResonseCode.Error:
                         SetError(response.Error);
                         break;
                 }
@@ -432,7 +431,7 @@ namespace Elravan.API.Models.Account
                 switch (response.ResponseCode)
                 {
                     // Listeners get the created user only after IsBusy is cleared.
-                    case ApiResonseCode.Success:
+                    case ApiResonseCode.OK:
                         {
                             Item = response.User;
                             IsBusy = false;
@@ -442,7 +441,7 @@ namespace Elravan.API.Models.Account
                         break;
                     // For GenericError IsBusy is not cleared here; CanRetry lets the user send the
                     // request again.
-                    case ApiResonseCode.GenericError:
+                    case ApiResonseCode.Error:
                         {
                             ErrorMessage = response.Message;
                             CanRetry = true;

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using DorvaLix.CMS.API;
 using DorvaLix.Core;
-using DorvaLix.Core.ObjectBuilding;
 using DorvaLix.Core.ViewModels;
 using Elravan.API.Generic;
 using Elravan.API.ServiceLayer;
@@ -79,13 +78,13 @@ namespace Elravan.API.Models.Account
                     case ApiResonseCode.Error:
                         SetError(response.Error);
                         break;
-                    case ApiResonseCode.NotAuthorized:
+                    case ApiResonseCode.AuthFailure:
                         ErrorMessage = Resources.StaffApi_AuthFailure;
                         break;
                     default:
                         ErrorMessage = response.Message;
                         break;
-                    case ApiResonseCode.Success:
+                    case ApiResonseCode.OK:
                         // A successful call with no ads is reported through ErrorMessage, so the
                         // screen can show a "no ads" text instead of a blank list.
                         if (response.Items.Count == 0)

@@ -1,11 +1,9 @@
 using System.Runtime.CompilerServices;
 
 using DorvaLix.Core;
-using DorvaLix.Core.Validation;
 
 using Elravan.API.Data;
 using Elravan.API.Data.User;
-using Elravan.API.Accounting;
 
 namespace Elravan.API.Models.Accounting
 {

@@ -3,9 +3,6 @@ using System.Windows.Input;
 using DorvaLix.Core.ViewModels;
 using Elravan.API.Data;
 using Elravan.API.Data.Accounting;
-using Elravan.API.Data.Configuration.Search.Appointment;
-using Elravan.API.Data.Configuration.Search.Appraisals;
-using Elravan.API.Data.Configuration.Types;
 using Elravan.API.Data.User;
 using System;
 

@@ -1,10 +1,8 @@
 using Elravan.API.Data;
 using Elravan.API.Data.Accounting;
 using Elravan.API.Models.Accounting;
-using Elravan.API.Models.Layout;
 using DorvaLix.Core;
 using DorvaLix.Core.ViewModels;
-using DorvaLix.Vendor.IdentityModel;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
@@ -318,13 +316,13 @@ namespace Elravan.API.Models.Accounting
 
             #region Prompt Delete
 
-            // DisplayAlert returns true for the accept button ("Yes"). Any other answer leaves the
+            // DisplayAlert returns true for the yes button ("Yes"). Any other answer leaves the
             // item in place.
             const bool DestructiveValue = true;
             var response = await MessageDisplay.DisplayAlert(
                 message: $"Are you sure you want to delete '{lineItem.Description}'?",
                 title: Resources.InvoiceEditor_DeleteLineItem_Title,
-                acceptText: "Yes", cancelText: "No");
+                yesText: "Yes", noText: "No");
 
             if (response != DestructiveValue)
                 return;
@@ -372,7 +370,7 @@ namespace Elravan.API.Models.Accounting
             var response = await MessageDisplay.DisplayAlert(
                 message: $"Are you sure you want to delete the payment of {payment.Amount:C2} on {payment.PaymentDate:MM/dd/yyyy}?",
                 title: Resources.InvoiceEditor_DeletePayment_Title,
-                acceptText: "Yes", cancelText: "No");
+                yesText: "Yes", noText: "No");
 
             if (response != DestructiveValue)
                 return;

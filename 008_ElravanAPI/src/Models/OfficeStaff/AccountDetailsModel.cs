@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.ComponentModel.DataAnnotations;
 
+using DorvaLix.CMS.API;
 using DorvaLix.Core;
 using DorvaLix.Core.DataAnnotations;
 using DorvaLix.Core.ViewModels;
@@ -96,10 +97,10 @@ namespace Elravan.API.Models.OfficeStaff
                 var response = await this.Client.AccountDetails_Initialize(request);
                 switch (response.ResponseCode)
                 {
-                    case CMS.API.ApiResonseCode.Exception:
+                    case ApiResonseCode.Error:
                         this.SetError(response.Error, false);
                         return;
-                    case CMS.API.ApiResonseCode.AuthenticationFailure:
+                    case ApiResonseCode.AuthFailure:
                         this.ErrorMessage = Resources.StaffApi_AuthFailure;
                         return;
                     default:
@@ -107,7 +108,7 @@ namespace Elravan.API.Models.OfficeStaff
                         return;
                     // Case order has no effect in a C# switch; Success is matched by value even
                     // though it follows default.
-                    case CMS.API.ApiResonseCode.Success:
+                    case ApiResonseCode.OK:
                         this.Item = response.Listing;
                         // Users are appended rather than replaced. The activation guard means this
                         // runs only after the first successful load.
@@ -192,10 +193,10 @@ namespace Elravan.API.Models.OfficeStaff
                 var resp = await this.Client.AccountDetails_Save(request);
                 switch (resp.ResponseCode)
                 {
-                    case CMS.API.ApiResonseCode.Success:
+                    case ApiResonseCode.OK:
                         await this.MessageDisplay.DisplayMessage("Information Saved", "Save", "Ok");
                         break;
-                    case CMS.API.ApiResonseCode.Exception:
+                    case ApiResonseCode.Error:
                         // An Exception response may carry only a message and no Error object, so
                         // fall back to the message.
                         if (resp.Error != null)
@@ -205,7 +206,7 @@ namespace Elravan.API.Models.OfficeStaff
                         }
                         this.ErrorMessage = resp.Message;
                         return;
-                    case CMS.API.ApiResonseCode.AuthenticationFailure:
+                    case ApiResonseCode.AuthFailure:
                         this.ErrorMessage = Resources.StaffApi_AuthFailure;
                         return;
                     default:

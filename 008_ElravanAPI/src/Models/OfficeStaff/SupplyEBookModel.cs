@@ -1,7 +1,6 @@
 using DorvaLix.CMS.API;
 using DorvaLix.Core;
 using DorvaLix.Core.DataAnnotations;
-using DorvaLix.Core.Helpers;
 using DorvaLix.Core.ViewModels;
 using Elravan.API;
 using Elravan.API.Data.User;
@@ -291,13 +290,13 @@ namespace Elravan.API.Models.OfficeStaff
 
         switch (response.ResponseCode)
         {
-          case ApiResonseCode.Exception:
+          case ApiResonseCode.Error:
             this.SetError(response.Error, false);
             break;
-          case ApiResonseCode.InvalidPassword:
+          case ApiResonseCode.AuthFailure:
             this.ErrorMessage = Resources.StaffApi_AuthFailure;
             break;
-          case ApiResonseCode.Success:
+          case ApiResonseCode.OK:
             // Volumes is cleared but Users is not, so only one successful activation keeps the
             // user list free of duplicate entries.
             this.Volumes.Clear();
@@ -438,7 +437,7 @@ namespace Elravan.API.Models.OfficeStaff
         OfficeStaffHttpClient client = new OfficeStaffHttpClient(this.ApiEndpoint.AbsoluteUri, this.Client);
         SupplyEBookVerifyResponse response = await client.SupplyEBook_Verify(request);
 
-        if (response.ResponseCode == ApiResonseCode.Success)
+        if (response.ResponseCode == ApiResonseCode.OK)
         {
           if (this.MessageDisplay != null)
             await this.MessageDisplay.DisplayAlert("Verification Complete",
@@ -613,16 +612,16 @@ namespace Elravan.API.Models.OfficeStaff
       {
         // Success stores the id to verify against and enables VerifyCommand. The detailed outcome
         // is still taken from response.Result.
-        case ApiResonseCode.Success:
+        case ApiResonseCode.OK:
           this.NewUserId = response.NewUserId;
           this.NeedsVerification = true;
           return response.Result;
 
-        case ApiResonseCode.Failure:
+        case ApiResonseCode.NoOp:
           this.ErrorMessage = response.Message;
           return response.Result;
 
-        case ApiResonseCode.Exception:
+        case ApiResonseCode.Error:
           this.ErrorMessage = response.Message;
           return SupplyEBookResults.Error;
 

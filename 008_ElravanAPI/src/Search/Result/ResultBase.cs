@@ -1,7 +1,6 @@
 using DorvaLix.Core;
 using Newtonsoft.Json;
 using Elravan.API.Data;
-using Elravan.API.Data.Search.Result;
 using System;
 
 namespace Elravan.API.Search.Result

@@ -51,7 +51,7 @@ namespace Elravan.Mobile.View.Init
 
 					// Any other response code throws, and the catch below shows code and message
 					// in InfoLabel.
-					if (response.ResponseCode == DorvaLix.CMS.API.ApiResonseCode.Success)
+					if (response.ResponseCode == DorvaLix.CMS.API.ApiResonseCode.OK)
 					{
 						user = response.User;
 						// Kept in local storage so later visits can find the user without the

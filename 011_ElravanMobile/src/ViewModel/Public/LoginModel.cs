@@ -75,10 +75,10 @@ namespace Elravan.Mobile.ViewModel.Public
                 IsBusy = true;
                 BusyMessage = "Authenticating...";
                 var api = new MemberHttpClient(Settings.ApiUrl.OriginalString, App.Client);
-                var request = new MembershipAuthRequest() { Version = ApiVersions.V2021, Email = Email, Password = Password };
+                var request = new MembershipAuthRequest() { Version = ApiVersions.VolI_2021, Email = Email, Password = Password };
                 var r = await api.Authorize<Couchbase.User.User, Couchbase.Data.Directory>(request);
 
-                if (r.ResponseCode == DorvaLix.CMS.API.ApiResonseCode.Ok)
+                if (r.ResponseCode == DorvaLix.CMS.API.ApiResonseCode.OK)
                 {
                     IsBusy = false;
                     BusyMessage = null;

@@ -62,7 +62,7 @@ namespace Elravan.Mobile.ViewModel.Private.Accounting
             var md = new MessageDisplay();
             var response = await client.Print(req);
             // On failure an error object takes precedence over the plain message.
-            if (response.ResponseCode == ApiResonseCode.Success)
+            if (response.ResponseCode == ApiResonseCode.OK)
             {
                 await md.DisplayMessage("Please check your email for a PDF copy.", null, "Ok");
             }
