@@ -20,12 +20,12 @@ namespace Elravan.Document
 		{
 			Parent = parent;
 			this._fudgeFactor = document.Setup.AdFitFudgeFactor;
-			IsInline = dataItem.AdWidth == AdWidths.SingleColumn;
+			IsInline = dataItem.AdWidth == AdWidths.One;
 			this.AdWidth = dataItem.AdWidth;
 			Filename = dataItem.AdFilename;
 			// An ad counts as full page only when it is full width and at least 9.9 inches tall;
 			// height is then capped at 9.9 inches.
-			IsFullPage = AdWidth == AdWidths.FullPage && dataItem.AdHeight >= 9.9f;
+			IsFullPage = AdWidth == AdWidths.Three && dataItem.AdHeight >= 9.9f;
 			var w = (int)dataItem.AdWidth;
 			AdHeight = Math.Min(dataItem.AdHeight, 9.9f);
 			// The cast of AdWidth gives the column count, so a zero width or height is rejected
@@ -134,8 +134,8 @@ namespace Elravan.Document
 			// ReSharper disable once SwitchStatementMissingSomeCases
 			this.AdWidth switch
 			{
-				AdWidths.TwoColumns => true,
-				AdWidths.ThreeColumns => true,
+				AdWidths.Two => true,
+				AdWidths.Three => true,
 				_ => false
 			};
 

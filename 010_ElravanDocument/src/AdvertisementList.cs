@@ -45,7 +45,7 @@ namespace Elravan.Document
 		public new void Remove(Advertisement Item)
 		{
 			// multicolumn items cannot be removed until they've been placeds
-			if (Item.AdWidth == AdWidths.TwoColumns || Item.AdWidth == AdWidths.ThreeColumns)
+			if (Item.AdWidth == AdWidths.Two || Item.AdWidth == AdWidths.Three)
 				if (Item.PlacedBy == null)
 					throw new Exception($"AD HAS NOT BEEN PLACED: {Item}");
 

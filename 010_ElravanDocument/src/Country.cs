@@ -106,7 +106,7 @@ namespace Elravan.Document
 
 		public bool IsDefault
 		{
-			get { return (this.Options & CountryOptions.Default) == CountryOptions.Default; }
+			get { return (this.Options & CountryOptions.IsDefault) == CountryOptions.IsDefault; }
 		}
 
 		public override string PageHeaderText

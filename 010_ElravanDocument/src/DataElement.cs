@@ -345,7 +345,7 @@ namespace Elravan.Document
 			return result;
 		}
 
-		protected Line AddLine(Document document, float thickness)
+		protected Line AddLine(Document document, float thickness = 2f)
 		{
 			Line element = document.ElementFactory.CreateLine(thickness);
 			this.DrawingElements.Add(element);
@@ -425,7 +425,7 @@ namespace Elravan.Document
 					rectSelected.Top = this.Top - offset;
 					rectSelected.Width = this.Width + offset * 2;
 					rectSelected.BorderWidth = 0;
-					rectSelected.BackgroundColor = (this.IsSelected ? Colors.Orange : Colors.AliceBlue);
+					rectSelected.BackgroundColor = (this.IsSelected ? Colors.Selected : Colors.Important);
 
 					renderer.DrawRectangle(rectSelected);
 				}

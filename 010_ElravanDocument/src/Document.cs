@@ -1,8 +1,6 @@
-using DorvaLix.Data;
 using Elravan.API.Data;
 using Elravan.API.Data.User;
 using Elravan.API.EBook;
-using Elravan.API.Extensions;
 using Elravan.Document.Database;
 using Elravan.Document.Logging;
 using System;
@@ -264,7 +262,7 @@ namespace Elravan.Document
             // With IncludeOldAds set, the group is limited to listings with a narrow ad file and
             // zero ad height.
             if (Options.IncludeOldAds)
-                listings = listings.Where((l) => l.AdHeight == 0 && l.AdWidth == AdWidths.Narrow &&
+                listings = listings.Where((l) => l.AdHeight == 0 && l.AdWidth == AdWidths.One &&
                     !string.IsNullOrWhiteSpace(l.AdFilename));
             Guid countryGuid = Guid.Empty;
             Guid stateGuid = Guid.Empty;
@@ -438,7 +436,7 @@ namespace Elravan.Document
             {
                 switch (grp.GroupCode)
                 {
-                    case DirectoryGroupCodes.Consulate_Offices:
+                    case DirectoryGroupCodes.Consulates:
                         {
                             string conCountryName = null;
                             // Listings with a blank consulate country are skipped entirely.
@@ -462,7 +460,7 @@ namespace Elravan.Document
                             }
                             break;
                         }
-                    case DirectoryGroupCodes.International:
+                    case DirectoryGroupCodes.MasterListInternational:
                         Guid? btID = Guid.Empty;
                         foreach (var listing in listings)
                         {

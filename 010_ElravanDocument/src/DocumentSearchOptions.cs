@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Elravan.Document.Database;
-using Elravan.Document.Data;
 using System.Threading.Tasks;
 
 namespace Elravan.Document
@@ -27,7 +26,7 @@ namespace Elravan.Document
             this.ExtraFields = new List<string>();
             this.ExtraJoins = new List<string>();
             this.UserId = userId;
-            this.GroupCode = DirectoryGroupCodes.Funeral;
+            this.GroupCode = DirectoryGroupCodes.MasterList;
         }
 
         public bool IsTOC {
@@ -153,7 +152,7 @@ namespace Elravan.Document
             set { SetProperty(ref _handSetName, value); }
         }
 
-        private BookFormats _format = BookFormats.Elravan32;
+        private BookFormats _format = BookFormats.Print;
 
         public BookFormats Format {
             get { return _format; }
@@ -250,7 +249,7 @@ namespace Elravan.Document
 
             switch( this.GroupCode )
             {
-                case DirectoryGroupCodes.Funeral:
+                case DirectoryGroupCodes.MasterList:
                     if( !isHumanReadable )
                     {
                         where.AppendToken( $"{tc}GroupGuid='{db.Config.MasterListGroupGuid}'", WhereAnd );
@@ -260,7 +259,7 @@ namespace Elravan.Document
                     isFuneralHome = true;
                     break;
 
-                case DirectoryGroupCodes.International:
+                case DirectoryGroupCodes.MasterListInternational:
                     if( !isHumanReadable )
                     {
                         where.AppendToken( $"{tc}GroupGuid='{db.Config.MasterListGroupGuid}'", WhereAnd );
@@ -294,7 +293,7 @@ namespace Elravan.Document
                 // Newspapers search through the state link table, so the default FROM is replaced
                 // and the state filter later targets the joined state row instead of the search
                 // table.
-                case DirectoryGroupCodes.Newspaper:
+                case DirectoryGroupCodes.Newspapers:
                     joins.Clear();
                     // This call adds to ExtraFields, so calling the method twice on one instance
                     // repeats the extra column in the SELECT.
@@ -379,7 +378,7 @@ namespace Elravan.Document
 
                 // A chosen state counts as specific only for a table of contents or a newspaper
                 // search; otherwise it filters without making the search pass the check.
-                if( this.IsTOC || this.GroupCode == DirectoryGroupCodes.Newspaper )
+                if( this.IsTOC || this.GroupCode == DirectoryGroupCodes.Newspapers )
                 {
                     hasSearchCriteria = true;
                 }
@@ -403,7 +402,7 @@ namespace Elravan.Document
                 // filter, except for newspapers. For example, a name matching one state filters on
                 // it, while one matching three is dropped.
                 var states = (await db.GetStatesAsync( isIntl, this.StateName ).ConfigureAwait( false )).ToArray();
-                if( states.Length >= 2 && this.GroupCode != DirectoryGroupCodes.Newspaper )
+                if( states.Length >= 2 && this.GroupCode != DirectoryGroupCodes.Newspapers )
                 {
                     hasSearchCriteria = false;
                 }
@@ -514,7 +513,7 @@ namespace Elravan.Document
                 {
                     // The radius appears only in the readable text; the SQL always does a prefix
                     // match on the postal code.
-                    if (this.PostalCodeRadius == PostalCodeRadiuses.ExactOnly)
+                    if (this.PostalCodeRadius == PostalCodeRadiuses.NotSet)
                     {
                         humanQuery.AppendToken($"Postal code starts with {this.PostalCode}", ReadableAnd);
                     }

@@ -4,7 +4,6 @@ using Elravan.API.Data;
 using Elravan.API.EBook;
 using Elravan.Document.Drawing;
 using System.Collections.Generic;
-using static Elravan.API.Constants;
 
 namespace Elravan.Document
 {
@@ -63,13 +62,13 @@ namespace Elravan.Document
 		public BookFormats Format { get; }
 
 		/// <summary>
-		/// Only WestCoastRetailFamilies lays out in a single column; every other format uses three.
+		/// Only List lays out in a single column; every other format uses three.
 		/// </summary>
 		public virtual int ColumnCount
 		{
 			get
 			{
-				if (Format == BookFormats.WestCoastRetailFamilies)
+				if (Format == BookFormats.List)
 					return 1;
 				else
 					return 3;
@@ -110,7 +109,7 @@ namespace Elravan.Document
 		public virtual float CityBreakMinimumHeight { get { return ContentHeight / 2; } }
 
 		// The default is that page has no size restrictions; an ad may take an entire page. Therefin lies madness.
-		public virtual System.Tuple<AdWidths, float> GetAdSize(IDirectory item) => new(AdWidths.None, 0f);
+		public virtual System.Tuple<AdWidths, float> GetAdSize(IDirectory item) => new(AdWidths.Zero, 0f);
 
 		public abstract float CalculateStringWidth(string text, IFont font);
 

@@ -1,7 +1,6 @@
 using Elravan.API.Data;
 using Elravan.Document.Drawing;
 using System;
-using static Elravan.API.Constants;
 using static Elravan.Document.Consts;
 
 namespace Elravan.Document

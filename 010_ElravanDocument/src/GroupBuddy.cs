@@ -1,7 +1,6 @@
 using Elravan.API.Data;
 using System.Collections.Generic;
 using System.Linq;
-using static Elravan.API.Constants;
 using static Elravan.Document.Consts;
 
 namespace Elravan.Document

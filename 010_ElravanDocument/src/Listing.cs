@@ -88,7 +88,7 @@ namespace Elravan.Document
 			{
 				switch (group.GroupCode)
 				{
-					case DirectoryGroupCodes.ConsulateListing:
+					case DirectoryGroupCodes.Consulates:
 						_pageHeaderSort = string.IsNullOrWhiteSpace(DataItem.SpecialRequirements)
 							? DataItem.ConsulateCountry
 							: DataItem.SpecialRequirements;
@@ -113,7 +113,7 @@ namespace Elravan.Document
 						Populate(document, item, group, font, font65);
 						break;
 
-					case DirectoryGroupCodes.ShippingCompany:
+					case DirectoryGroupCodes.InternationalShipping:
 						_pageHeaderSort = DataItem.SpecialRequirements;
 						if (populate) PopulateShippingReg(document, item, parent, group);
 						break;
@@ -129,7 +129,7 @@ namespace Elravan.Document
 				// A one-column ad shorter than MinInlineAdHeight is drawn directly under this
 				// listing, so the listing's Height includes the ad and PlacedOn is passed on to
 				// it.
-				if (item.AdWidth == AdWidths.OneColumn && item.AdHeight < document.Setup.MinInlineAdHeight)
+				if (item.AdWidth == AdWidths.One && item.AdHeight < document.Setup.MinInlineAdHeight)
 				{
 					Ad.PlacedBy = this; // add ad to bottom of listing
 				}
@@ -175,7 +175,7 @@ namespace Elravan.Document
 				if (Parent is BusinessType type && type.DataItem is IBusinessType bt) alwaysShowCityName = bt.IsOrderStateCity;
 				showCityZipOnSeparateLine = true;
 			}
-			else if (group.GroupCode == DirectoryGroupCodes.ConsulateListing)
+			else if (group.GroupCode == DirectoryGroupCodes.Consulates)
 			{
 				showCityZipOnSeparateLine = true;
 			}
@@ -327,7 +327,7 @@ namespace Elravan.Document
 				if (!Equals(Parent.DataItemId, ((ICard)DataItem).CityGuid) ||
 										(Parent.OwnerGroup?.AlwaysShowCity ?? false))
 				{
-					city.AppendToken(((ICard)DataItem).CityNameStateAbbr);
+					city.AppendToken(((ICard)DataItem).CityNameStateAbbr, @"  ");
 				}
 
 				city.AppendToken(((ICard)DataItem).PostalCode, @"  ");

@@ -813,7 +813,7 @@ namespace Elravan.Document
             // the later steps do not take it off again.
             if (maxFillerHt3Col > Owner.Setup.MinFillerAdHeight)
             {
-                Advertisement fillerAd = Owner.ElementFactory.CreateAdForFiller(AdWidths.FullPage, maxFillerHt3Col);
+                Advertisement fillerAd = Owner.ElementFactory.CreateAdForFiller(AdWidths.Three, maxFillerHt3Col);
                 this.Elements.Add(fillerAd);
                 fillerAd.PlacedOn = this;
                 fillerAd.Left = Owner.Setup.LeftMargin;
@@ -856,7 +856,7 @@ namespace Elravan.Document
                 // With a full-width filler below, the two-column filler is made shorter by
                 // ContinuationGap so the two do not touch.
                 Advertisement fillerAd = Owner.ElementFactory.CreateAdForFiller(
-                    AdWidths.HalfPage, maxFillerHt2Col - (maxFillerHt3Col == 0 ? 0 : Owner.Setup.ContinuationGap));
+                    AdWidths.Two, maxFillerHt2Col - (maxFillerHt3Col == 0 ? 0 : Owner.Setup.ContinuationGap));
 
                 this.Elements.Add(fillerAd);
                 fillerAd.PlacedOn = this;
@@ -892,7 +892,7 @@ namespace Elravan.Document
 
                 if (curMaxHeight > Owner.Setup.MinFillerAdHeight)
                 {
-                    Advertisement fillerAd = Owner.ElementFactory.CreateAdForFiller(AdWidths.QuarterPage,
+                    Advertisement fillerAd = Owner.ElementFactory.CreateAdForFiller(AdWidths.One,
                         curMaxHeight - (maxFillerHt2Col > 0 || maxFillerHt3Col > 0 ? Owner.Setup.ContinuationGap : 0 ));
 
                     // In an empty column the filler fills the whole space with no top padding.
@@ -937,7 +937,7 @@ namespace Elravan.Document
             #region if each column only has a 1/4 page ad, move the page to the right one and flip the left margin
 
             // Columns move only when the page holds no half-page ad, checking page-level ads.
-            if (Elements.OfType<Advertisement>().All(a => a.AdWidth != AdWidths.HalfPage))
+            if (Elements.OfType<Advertisement>().All(a => a.AdWidth != AdWidths.Two))
             {
                 // determine the index of the column with a 1/4 page ad in it, which is
                 // going to need to be on the right side of current formatting
@@ -1092,7 +1092,7 @@ namespace Elravan.Document
 
             switch (ad.AdWidth)
             {
-                case AdWidths.FullPage:
+                case AdWidths.Three:
                     foreach (Column col in Columns)
                     {
                         col.Top += adHeight;
@@ -1102,7 +1102,7 @@ namespace Elravan.Document
                 // A half-page ad covers two neighbouring columns: 0 and 1 on even pages, 1 and 2
                 // on odd ones. Only the ad's Left moves on odd pages, by one column width plus
                 // gap.
-                case AdWidths.HalfPage:
+                case AdWidths.Two:
                     // if on an odd page, change left col index to 1 since we are
                     // making adjustments
                     if ((PageNumber % 2) != 0) {
@@ -1116,7 +1116,7 @@ namespace Elravan.Document
                         Columns[idx + i].Top += adHeight;
                     }
                     break;
-                case AdWidths.QuarterPage:
+                case AdWidths.One:
                     // A quarter-page ad goes in the column holding its parent element, then in the
                     // first column holding its city, then in the outer column.
                     if (isAdding)
@@ -1211,7 +1211,7 @@ namespace Elravan.Document
         /// the <parmref>requestingColumn</parmref> is null when the city is to start
         /// a new page, not a column
         /// </remarks>  
-        public bool WillCityFit(Column requestingColumn, City city, List<IDataElement> buffer)
+        public bool WillCityFit(Column requestingColumn, City city, List<IDataElement> buffer = null)
         {
             // this is needed or WillFit may return a false positive b/c the element
             // list used doesn't include the element trying to be placed which may be
@@ -1287,7 +1287,7 @@ namespace Elravan.Document
 
             switch (Ad.AdWidth)
             {
-                case AdWidths.QuarterPage:
+                case AdWidths.One:
                     // determine the height that will be remaining from just
                     // full page ads on this page
 
@@ -1297,7 +1297,7 @@ namespace Elravan.Document
                     // other ads and column content are ignored.
                     foreach (Advertisement a in Elements.OfType<Advertisement>())
                     {
-                        if (a.AdWidth == AdWidths.FullPage)
+                        if (a.AdWidth == AdWidths.Three)
                         {
                             remainingHeight -= a.Height;
                         }
@@ -1308,11 +1308,11 @@ namespace Elravan.Document
                         ret = true;
                     }
                     break;
-                case AdWidths.HalfPage:
-                case AdWidths.FullPage:
+                case AdWidths.Two:
+                case AdWidths.Three:
                     float height = 0f, sumHeight = 0f;
                     // get the total height of all ads b/c they stack
-                    if (Ad.AdWidth == AdWidths.HalfPage)
+                    if (Ad.AdWidth == AdWidths.Two)
                     {
                         // A half-page ad counts every non-inline page element; a full-page ad
                         // counts the list's own Height.

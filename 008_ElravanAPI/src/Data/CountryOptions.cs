@@ -13,6 +13,8 @@ namespace Elravan.API.Data
         TwoColumnHeader = 2,
         ThreeColumnHeader = 4,
         IsDefault = 16,
-        CanHaveStates = 32
+        CanHaveStates = 32,
+        AllowsCallsFromUs = 64,
+        UsInternational = 128
     }
 }

@@ -91,6 +91,54 @@ namespace Elravan.API.Data
 
         [CodeName("SR")]
         [Description("International Shipping Reg.")]
-        InternationalShipping = 20
+        InternationalShipping = 20,
+
+        // The groups below carry no two-character code; their names are what the layout and the
+        // search options of Elravan.Document switch on.
+        [Description("Businesses")]
+        Business = 21,
+
+        [Description("All Groups")]
+        All = 22,
+
+        [Description("Discount Cards")]
+        Discounts = 23,
+
+        [Description("Lifetime Members")]
+        Lifetime_Member = 24,
+
+        [Description("Counties")]
+        Counties = 25,
+
+        [Description("States")]
+        States = 26,
+
+        FutureCountyCode = 27,
+
+        FutureCountyCode2 = 28,
+
+        [Description("International Cities")]
+        IntlCountryCities = 29,
+
+        [Description("State Cities")]
+        StateCities = 30,
+
+        [Description("USA Cities")]
+        UsaCities = 31,
+
+        [Description("Additional Listings")]
+        AdditionalListings = 32,
+
+        [Description("Item Listings")]
+        ItemListing = 33,
+
+        [Description("Airline Codes")]
+        AirlineCode = 34,
+
+        [Description("Advertisers")]
+        Advertiser = 35,
+
+        [Description("Funeral Service Societies")]
+        FuneralServiceSocieties = 36
     }
 }

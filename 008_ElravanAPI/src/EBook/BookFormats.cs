@@ -16,6 +16,7 @@ namespace Elravan.API.EBook
     public enum BookFormats : int
     {
         [Description("Printed Book")]       Print = 10,
-        [Description("Single Column (beta)")] List = 20
+        [Description("Single Column (beta)")] List = 20,
+        [Description("Large Print")]        LargePrint = 30
     }
 }

@@ -24,7 +24,7 @@ namespace Elravan.Document.Interaction
 			{
 				// Consulates abroad are titled by country and city instead of the card name.
 				items.ElementTitle = 
-					group.GroupCode == DirectoryGroupCodes.ConsulateAbroad
+					group.GroupCode == DirectoryGroupCodes.Consulates
 						? directory.ConsulateCountry + " - " + directory.StateAbbrCityName
 						: directory.CardName;			
 			}
