@@ -327,7 +327,7 @@ namespace Elravan.Document
 				if (!Equals(Parent.DataItemId, ((ICard)DataItem).CityGuid) ||
 										(Parent.OwnerGroup?.AlwaysShowCity ?? false))
 				{
-					city.AppendToken(((ICard)DataItem).CityNameStateAbbr, @"  ");
+					city.AppendToken(((ICard)DataItem).CityNameStateAbbr);
 				}
 
 				city.AppendToken(((ICard)DataItem).PostalCode, @"  ");
