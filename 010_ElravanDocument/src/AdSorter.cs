@@ -10,8 +10,7 @@ namespace Elravan.Document
 			this._useNames = useNames;
 		}
 		/// <summary>
-		/// Widest first; ties are ordered by state, city and card name. The method never returns 0,
-		/// so equal items never compare equal.
+		/// Widest first; ties are ordered by state, city and card name.
 		/// </summary>
 		public int Compare(Advertisement x, Advertisement y)
 		{
@@ -25,7 +24,7 @@ namespace Elravan.Document
 				string s2 = y.Parent.StateAbbrCityName + y.Parent.CardName;
 				n = s1.CompareTo(s2);
 			}
-			return n != 0 ? n : 1;
+			return n;
 		}
 	}
 }

@@ -188,9 +188,8 @@ namespace Elravan.Document
 
 		public override bool DoesFit(float height, List<IDataElement> buffer)
 		{
-			// This test always passes because height minus itself is zero, so the fudge-factor
-			// check below is never reached.
-			if ((height - height) >= -this._fudgeFactor)
+			// Fits with its padding, else without it, allowing the fudge factor either way.
+			if ((height - this.Height) >= -this._fudgeFactor)
 				return true;
 			return (height - this.HeightNoPadding) >= -this._fudgeFactor;
 		}

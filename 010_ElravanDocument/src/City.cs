@@ -686,7 +686,7 @@ namespace Elravan.Document
 
             // start with the height of the heading and the number of children needed
             float h = Height;
-            for( int c = i + 1; c < MinChildCount; c++ ) {
+            for( int c = i + 1; c <= i + MinChildCount && c < buffer.Count; c++ ) {
                 IDataElement t = buffer[c];
 
                 if( t is Advertisement ) continue;
@@ -733,7 +733,7 @@ namespace Elravan.Document
                 }
                 if( needsToMove != null && needsToMove.PlacedOn == null ) {
                     // need to see if this one will fit in this column.
-                    if( needsToMove.Width == 1.0f && needsToMove.TotalHeight > contiguousHeight + _doc.Setup.AdFitFudgeFactor )
+                    if( needsToMove.Columns == 1 && needsToMove.TotalHeight > contiguousHeight + _doc.Setup.AdFitFudgeFactor )
                         return false;
                 }
 

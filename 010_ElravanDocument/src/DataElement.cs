@@ -420,7 +420,7 @@ namespace Elravan.Document
 				if(this.IsSelected || this.IsImportant)
 				{
 					float offset = 0;
-					Rectangle rectSelected = renderer.Document.ElementFactory.CreateRectangle(this.HeightNoPadding - this.Top + offset * 2);
+					Rectangle rectSelected = renderer.Document.ElementFactory.CreateRectangle(this.HeightNoPadding + offset * 2);
 					rectSelected.Left = this.Left - offset;
 					rectSelected.Top = this.Top - offset;
 					rectSelected.Width = this.Width + offset * 2;

@@ -292,8 +292,8 @@ namespace Elravan.Document
                     // next to each other gets a second header.
                     if (btID != x)
                     {
-                        // The ads of the previous business type are inserted when its run ends.
-                        // The last business type's ads are never added in this branch.
+                        // The ads of the previous business type are inserted when its run ends,
+                        // the last one's after the loop.
                         if (bt != null)
                             AddAdvertisements(bt);
                         if (item.GroupCode == DirectoryGroupCodes.Discounts)
@@ -313,6 +313,8 @@ namespace Elravan.Document
                     }
                     await AddListingAsync(listing, bt).ConfigureAwait(false);
                 }
+                if (bt != null)
+                    AddAdvertisements(bt);
             }
             else if (item.UseStateHeaders())
             {
@@ -379,10 +381,8 @@ namespace Elravan.Document
                                             var country = await Cache.Countries.GetAsync(s.CountryGuid).ConfigureAwait(false);
                                             state = ElementFactory.CreateState(s, country, grp);
                                             stateGuid = s.RowId;
+                                            Elements.Add(state);
                                         }
-                                        // When the state name is blank, the previous state element
-                                        // is added again.
-                                        Elements.Add(state);
                                     }
                                 }
                                 else if (countryGuid != numberedAirport.Country.RowId && stateGuid != numberedAirport.Country.RowId)
@@ -554,9 +554,12 @@ namespace Elravan.Document
                 List<Group> groups = Elements.OfType<Group>().ToList();
 
                 OnLayoutProgress($"Processing Data Objects ({Math.Max(groups.Count, 1)} section(s))", 0);
+                // What each section leaves unplaced, since every section replaces Elements.
+                var unplaced = new List<IDataElement>();
                 if (groups.Count == 0)
                 {
                     GenerateSection(false);
+                    unplaced.AddRange(Elements);
                 }
                 else
                 {
@@ -582,6 +585,7 @@ namespace Elravan.Document
                         Elements.AddRange(elements.GetRange(startIndex, endIndex - startIndex));
                         
                         GenerateSection(true);
+                        unplaced.AddRange(Elements);
                     }
                 }
                 // Add Page Numbers to Pages
@@ -594,7 +598,7 @@ namespace Elravan.Document
                 var msg = new StringBuilder("FINISHED.");
                 // Any element whose PlacedOn is not this document never reached a page. Hidden
                 // all-ads cities are marked PlacedOn = this so they are not counted here.
-                var errorElements = Elements.Where((e) => e.PlacedOn != this).ToArray();
+                var errorElements = unplaced.Where((e) => e.PlacedOn != this).ToArray();
                 if (errorElements.Length > 0)
                 {
                     msg.Append($"\nERROR: {errorElements.Length} element(s) could NOT placed!\n\nCheck the log file for details.");

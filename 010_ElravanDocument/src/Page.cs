@@ -847,10 +847,6 @@ namespace Elravan.Document
                     maxFillerHt2Col = Columns[i + leftColIndex].RemainingHeight;
             }
 
-            // The full-width filler's height is taken off again here, although the column heights
-            // were already cut by it above; the full-width height is counted twice.
-            maxFillerHt2Col -= maxFillerHt3Col;
-
             if (maxFillerHt2Col > Owner.Setup.MinFillerAdHeight)
             {
                 // With a full-width filler below, the two-column filler is made shorter by

@@ -74,8 +74,8 @@ namespace Elravan.Document
 				if (i <= 0 || i >= splits.Length - 1)  // number should have stuff before and after it
 					continue;			   
 
-				// An area code right after a word starting with "Fax" is skipped.
-				if (splits[i-1].StartsWith("Fax", System.StringComparison.OrdinalIgnoreCase))
+				// Only an area code right after a word starting with "Fax" is taken.
+				if (!splits[i-1].StartsWith("Fax", System.StringComparison.OrdinalIgnoreCase))
 					continue;				
 
 				// The area code and the following word are joined, e.g. "(555)" and "123-4567"

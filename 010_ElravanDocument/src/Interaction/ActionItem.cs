@@ -18,8 +18,8 @@ namespace Elravan.Document.Interaction
 		public object Data { get; set; }
 
 		/// <summary>
-		/// Throws if the action type has no CodeNameAttribute.
+		/// Null when the action type has no CodeNameAttribute (NotSet).
 		/// </summary>
-		public string Icon => ActionType.GetCustomAttribute<CodeNameAttribute>().CodeName;
+		public string Icon => ActionType.GetCustomAttribute<CodeNameAttribute>()?.CodeName;
 	}
 }

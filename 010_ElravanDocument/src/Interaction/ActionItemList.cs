@@ -32,7 +32,7 @@ namespace Elravan.Document.Interaction
 			// repeated calls do not duplicate entries.
 			foreach (var i in this)
 			{
-				if (i.ActionType == actionType && i.Data.Equals(data))
+				if (i.ActionType == actionType && Equals(i.Data, data))
 				{
 					return i;
 				}
