@@ -1,0 +1,180 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using Elravan.API.Data;
+using Elravan.API.Generic;
+using Elravan.Document;
+using Elravan.Document.Database;
+using Elravan.Document.Interaction;
+using Xunit;
+
+namespace Elravan.Tests.Layout
+{
+    using Document = Elravan.Document.Document;
+
+    public class LayoutTests
+    {
+        private static readonly IDirectoryGroup FuneralHomes = Fake.Of<IDirectoryGroup>(new { RowId = Guid.NewGuid(), GroupCode = DirectoryGroupCodes.MasterList, BookName = "Funeral Homes" });
+
+        // A document over a cache holding one state and one city, with no database behind it.
+        private static (Document doc, IState state, ICity city) NewDocument(IDocumentDatabase db = null)
+        {
+            var country = Fake.Of<ICountry>(new { RowId = Guid.NewGuid(), CountryName = "USA", IsDefault = true, CanHaveStates = true });
+            var state = Fake.Of<IState>(new { RowId = Guid.NewGuid(), CountryGuid = country.RowId, StateName = "Texas", StateAbbr = "TX" });
+            var city = Fake.Of<ICity>(new { RowId = Guid.NewGuid(), Name = "Austin", SortName = "Austin", StateGuid = (Guid?)state.RowId, CountryGuid = country.RowId, State = state, Country = country, AreaCode = "512" });
+            var doc = new Document(db, new TestSetup(), null, new Cache(null));
+            doc.Cache.Countries[country.RowId] = country;
+            doc.Cache.States[state.RowId] = state;
+            doc.Cache.Cities[city.RowId] = city;
+            doc.Cache.Groups[FuneralHomes.RowId] = FuneralHomes;
+            return (doc, state, city);
+        }
+
+        private static Directory NewListing(ICity city, string name, AdWidths adWidth = AdWidths.Zero, float adHeight = 0) =>
+            new Directory(FuneralHomes)
+            {
+                RowId = Guid.NewGuid(), GroupGuid = FuneralHomes.RowId, Group = FuneralHomes, CardName = name, Address1 = "1 Main St",
+                CityGuid = city.RowId, CityName = city.Name, StateGuid = city.StateGuid, CountryGuid = city.CountryGuid,
+                PostalCode = "78701", Phone = "555-1234", AdWidth = adWidth, AdHeight = adHeight,
+            };
+
+        private static Listing[] PlacedListings(Document doc) =>
+            doc.Pages.SelectMany(p => p.Columns).SelectMany(c => c.Elements).OfType<Listing>().ToArray();
+
+        [Fact]
+        public async Task StateCityListingsAndAdsAreGeneratedIntoPages()
+        {
+            var (doc, state, city) = NewDocument();
+            var listings = Enumerable.Range(1, 40).Select(i => NewListing(city, $"Home {i:00}")).ToArray();
+            listings[1].AdWidth = listings[2].AdWidth = AdWidths.Two;
+            listings[1].AdHeight = listings[2].AdHeight = 9f;
+            await doc.AddStateAsync(state, null, listings);
+
+            Assert.True(await doc.Generate());
+
+            Assert.Equal(2, doc.Pages.Count);
+            Assert.Empty(doc.Elements);
+            Assert.Equal(listings.Select(l => l.CardName), PlacedListings(doc).Select(l => l.DataItem.CardName).OrderBy(n => n));
+            Assert.IsType<State>(doc.Pages[0].Columns[0].Elements[0]);
+            // Two 9-inch ads cannot share a page: the second moves on to the next one.
+            Assert.Equal("Home 02", doc.Pages[0].Elements.OfType<Advertisement>().Single().Parent.DataItem.CardName);
+            Assert.Equal("Home 03", doc.Pages[1].Elements.OfType<Advertisement>().Single().Parent.DataItem.CardName);
+        }
+
+        [Fact]
+        public async Task BusinessTypesAsCitiesKeepTheLastTypesAds()
+        {
+            var (doc, _, city) = NewDocument();
+            var group = Fake.Of<IDirectoryGroup>(new { RowId = FuneralHomes.RowId, GroupCode = DirectoryGroupCodes.BuyersGuide, Options = DirectoryGroupOptions.BusinessTypeAsCity });
+            var types = new[] { "Caskets", "Vaults" }.Select(n => new FakeBusinessType { RowId = Guid.NewGuid(), Name = n }).ToArray();
+            foreach (var t in types) doc.Cache.BusinessTypes[t.RowId] = t;
+            var listings = new[] { NewListing(city, "A Caskets"), NewListing(city, "B Vaults", AdWidths.One, 2f) };
+            listings[0].BusinessTypeGuid = types[0].RowId;
+            listings[1].BusinessTypeGuid = types[1].RowId;
+
+            await doc.AddGroupAsync(group, listings);
+
+            Assert.Equal(new[] { "Caskets", "Vaults" }, doc.Elements.OfType<BusinessType>().Select(b => ((IBusinessType)b.DataItem).Name));
+            Assert.Equal("B Vaults", doc.Elements.OfType<Advertisement>().Single().Parent.DataItem.CardName);
+        }
+
+        [Fact]
+        public async Task AirportsUnderABlankStateAddNoStateHeading()
+        {
+            var (doc, texas, _) = NewDocument();
+            var blank = Fake.Of<IState>(new { RowId = Guid.NewGuid(), CountryGuid = texas.CountryGuid, StateName = "" });
+            doc.Cache.States[blank.RowId] = blank;
+            var airports = new[] { texas, blank }.Select((st, i) => new NumberedAirport
+            {
+                State = st, Number = i + 1,
+                Airport = Fake.Of<IAirport>(new { RowId = Guid.NewGuid(), StateGuid = st.RowId, AirportName = $"Field {i}" }),
+            }).ToArray();
+            doc = new Document(Fake.Of<IDocumentDatabase>(null, (name, args) => name == "GetAirportsAsync" ? airports : null), doc.Setup, null, doc.Cache);
+            var group = Fake.Of<IDirectoryGroup>(new { RowId = FuneralHomes.RowId, GroupCode = DirectoryGroupCodes.Airports, Options = DirectoryGroupOptions.UseStateHeaders });
+
+            await doc.AddGroupAsync(group, new IDirectory[0]);
+
+            Assert.Single(doc.Elements.OfType<State>());
+            Assert.Equal(2, doc.Elements.OfType<Airport>().Count());
+        }
+
+        [Fact]
+        public async Task ListingAndStateActions()
+        {
+            var (doc, state, city) = NewDocument();
+            var item = NewListing(city, "Oak Chapel");
+            item.Website = "www.oak.com";
+            var listing = await doc.AddListingAsync(item, doc.ElementFactory.CreateCity(city));
+
+            var actions = await listing.GetActionsAsync(doc);
+
+            Assert.Equal("Oak Chapel", actions.ElementTitle);
+            Assert.Equal("512-555-1234", actions.Single(a => a.ActionType == ActionTypes.Phone).Data);
+            Assert.Equal("www.oak.com", actions.First(a => a.ActionType == ActionTypes.Website).Data);
+            Assert.StartsWith("1 Main St", (string)actions.Single(a => a.ActionType == ActionTypes.Map).Data);
+
+            state.StateAssn = "Call (512) 555-0100 Fax (512) 555-0199 www.tfda.org";
+            var stateActions = await doc.ElementFactory.CreateState(state, doc.Cache.Countries.Values.Single()).GetActionsAsync(doc);
+            Assert.Equal("Send Fax to 512-555-0199", stateActions.Single(a => a.ActionType == ActionTypes.Phone).ActionName);
+        }
+
+        [Fact]
+        public async Task SearchOptionsFilters()
+        {
+            var (doc, _, city) = NewDocument();
+            var db = Fake.Of<IDocumentDatabase>(new { Config = new Config() }, (name, args) => name == "GetCitiesAsync" ? new[] { city } : null);
+            doc = new Document(db, doc.Setup, null, doc.Cache);
+            var options = new DocumentSearchOptions(Guid.Empty) { CityName = "Aus", CardName = "O'Neil Funeral Home", PostalCode = "78701" };
+
+            var sql = await options.GetQueryStringAsync(doc);
+            var config = new Config();
+            Assert.StartsWith("SELECT s.*  FROM Search AS s WHERE ", sql);
+            Assert.Contains($"s.GroupGuid='{config.MasterListGroupGuid}' AND s.CountryGuid='{config.DefaultCountryGuid}'", sql);
+            Assert.Contains($"s.CityGuid IN ('{city.RowId}')", sql);
+            Assert.Contains("s.CardName LIKE 'o''neil%'", sql);
+            Assert.Equal("USA Funeral Homes and City contains Aus (or similar) and Card Name contains O'Neil Funeral Home (or similar) and Postal code starts with 78701",
+                await options.GetQueryStringAsync(doc, true));
+
+            options.PostalCodeRadius = PostalCodeRadiuses.Ten;
+            Assert.EndsWith("Within 10 miles of 78701", await options.GetQueryStringAsync(doc, true));
+            await Assert.ThrowsAsync<SearchOptionsException>(() => new DocumentSearchOptions(Guid.Empty) { CityName = "A" }.GetQueryStringAsync(doc));
+        }
+
+        [Fact]
+        public async Task FitRules()
+        {
+            var (doc, _, city) = NewDocument();
+            var listings = new[] { NewListing(city, "A", AdWidths.One, 2f), NewListing(city, "B"), NewListing(city, "C"), NewListing(city, "D") };
+            await doc.AddCityAsync(city, null, listings);
+            var c = doc.Elements.OfType<City>().Single();
+            var ad = doc.Elements.OfType<Advertisement>().Single();
+
+            // An ad fits in its height less padding, within the fudge factor, and not in less.
+            Assert.True(ad.DoesFit(ad.HeightNoPadding - 1, null));
+            Assert.False(ad.DoesFit(ad.HeightNoPadding - 3, null));
+
+            // The city needs its heading and its first MinChildCount elements after it, ads left out.
+            var buffer = doc.Elements.ToList();
+            var expected = c.Height + buffer.Skip(1).Take(c.MinChildCount).Where(e => !(e is Advertisement)).Sum(e => e.Height);
+            Assert.Equal(expected, c.HeightNeededToFit(buffer));
+            buffer.InsertRange(0, listings.Select(l => doc.ElementFactory.CreateListing(l, null, FuneralHomes)));
+            Assert.Equal(expected, c.HeightNeededToFit(buffer));
+        }
+
+        [Fact]
+        public void SorterAndActionListEdges()
+        {
+            var (doc, _, city) = NewDocument();
+            var ads = new[] { AdWidths.One, AdWidths.Three }.Select(w => doc.ElementFactory.CreateAdvertisement(NewListing(city, "X", w, 1f), null)).ToList();
+            var sorter = new AdSorter(false);
+            Assert.Equal(0, sorter.Compare(ads[0], ads[0]));
+            ads.Sort(sorter);
+            Assert.Equal(AdWidths.Three, ads[0].AdWidth);
+
+            var list = new ActionItemList();
+            var first = list.AddAction(ActionTypes.NotSet, ActionPriorities.Primary, null);
+            Assert.Same(first, list.AddAction(ActionTypes.NotSet, ActionPriorities.Primary, null));
+            Assert.Null(first.Icon);
+        }
+    }
+}
