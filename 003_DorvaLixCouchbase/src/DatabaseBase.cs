@@ -17,7 +17,6 @@ using System.Net.Http.Headers;
 using System.Reflection;
 using System.Threading.Tasks;
 using Task = System.Threading.Tasks.Task;
-using Couchbase.Core.Compatibility;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Net;
@@ -197,7 +196,6 @@ namespace DorvaLix.Couchbase
 		public virtual async Task OpenForServerAsync()
 		{
 			Bucket = await Manager.TheCluster.BucketAsync(BucketName).ConfigureAwait(false);
-			Bucket.ConfigureAwait(false);
 			Collection = await Bucket.DefaultCollectionAsync().ConfigureAwait(false);
 		}
 

@@ -8,7 +8,6 @@ using Couchbase;
 using Couchbase.Core.Version;
 using Couchbase.Diagnostics;
 using Couchbase.Lite;
-using Couchbase.Lite.Logging;
 using DorvaLix.Core;
 
 namespace DorvaLix.Couchbase
@@ -167,8 +166,6 @@ namespace DorvaLix.Couchbase
 					serverOptions.ConnectionString = "couchbase://" + ServerUri.Host;
 
 				TheCluster = await Cluster.ConnectAsync(serverOptions).ConfigureAwait(false);
-
-				TheCluster.ConfigureAwait(false);
 
 				// GetVersionAsync() only works with Couchbase 6.5 or higher.  Failures to get
 				// the version should be considered an older version.
