@@ -32,6 +32,9 @@ namespace DorvaLix.CMS.API
 		[UserSelectable, Description("Email address")]
 		Email = (byte)'E',
 
+		[UserSelectable, Description("Phone number")]
+		PhoneNumber = (byte)'F',
+
 		[UserSelectable, Description("Multi-Choice List")]
 		CheckBoxList = (byte)'B',
 

@@ -9,10 +9,10 @@ namespace DorvaLix.Xamarin.Forms
     {
         public object Convert(object value, System.Type targetType, object parameter, CultureInfo culture)
         {
-            CalendarTimePeriods matchPeriods = CalendarTimePeriods.None;
+            CalendarTimePeriods matchPeriods = CalendarTimePeriods.NotSet;
             CalendarTimePeriods cp;
-            // A missing, non-string or unparsable parameter leaves the match at None, so only a
-            // None value shows the element.
+            // A missing, non-string or unparsable parameter leaves the match at NotSet, so only a
+            // NotSet value shows the element.
             if ((parameter is string s) && Enum.TryParse(s, out cp))
             {
                 matchPeriods = cp;

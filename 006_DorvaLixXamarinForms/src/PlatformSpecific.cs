@@ -20,14 +20,14 @@ namespace DorvaLix.Xamarin.Forms
         {
             get
             {
-                // Any platform not listed here, such as a newer Forms target, maps to Unknown.
+                // Any platform not listed here, such as a newer Forms target, maps to NotSet.
                 switch (Device.RuntimePlatform)
                 {
                     case Device.Android: return PlatformCodes.Android;
                     case Device.iOS: return PlatformCodes.iOS;
-                    case Device.macOS: return PlatformCodes.macOS;
+                    case Device.macOS: return PlatformCodes.Mac;
                     case Device.UWP: return PlatformCodes.UWP;
-                    default: return PlatformCodes.Unknown;
+                    default: return PlatformCodes.NotSet;
                 }
             }
         }

@@ -31,12 +31,20 @@ namespace DorvaLix.Xamarin.Forms.Behaviors
             set { SetValue(ScaleAmountProperty, value); }
         }
 
+        /// <summary>
+        /// Also an attached property: set on a view, it gives the view a TapBehavior running the
+        /// command.
+        /// </summary>
         public static readonly BindableProperty CommandProperty =
             BindableProperty.Create(
                 nameof(Command),
                 typeof(ICommand),
                 typeof(TapBehavior),
-                null);
+                null,
+                propertyChanged: (b, o, n) => { if (b is View view) ForView(view).Command = (ICommand)n; });
+
+        public static ICommand GetCommand(BindableObject view) => (ICommand)view.GetValue(CommandProperty);
+        public static void SetCommand(BindableObject view, ICommand value) => view.SetValue(CommandProperty, value);
 
         public ICommand Command
         {
@@ -49,7 +57,27 @@ namespace DorvaLix.Xamarin.Forms.Behaviors
                 nameof(CommandParameter), 
                 typeof(object), 
                 typeof(TapBehavior),
-                null);
+                null,
+                propertyChanged: (b, o, n) => { if (b is View view) ForView(view).CommandParameter = n; });
+
+        public static object GetCommandParameter(BindableObject view) => view.GetValue(CommandParameterProperty);
+        public static void SetCommandParameter(BindableObject view, object value) => view.SetValue(CommandParameterProperty, value);
+
+        /// <summary>
+        /// The TapBehavior a view carries for the attached Command and CommandParameter, added on
+        /// first use.
+        /// </summary>
+        private static TapBehavior ForView(View view)
+        {
+            foreach (var behavior in view.Behaviors)
+            {
+                if (behavior is TapBehavior tap)
+                    return tap;
+            }
+            var added = new TapBehavior();
+            view.Behaviors.Add(added);
+            return added;
+        }
 
         public object CommandParameter
         {
@@ -62,12 +90,9 @@ namespace DorvaLix.Xamarin.Forms.Behaviors
                 nameof(NumberOfTapsRequired), 
                 typeof(int), 
                 typeof(TapBehavior),
-                1);
+                1,
+                propertyChanged: (b, o, n) => { if (((TapBehavior)b)._tap != null) ((TapBehavior)b)._tap.NumberOfTapsRequired = (int)n; });
 
-        /// <summary>
-        /// Bindable, but its value is never handed to the gesture recognizer, so any single tap
-        /// fires.
-        /// </summary>
         public int NumberOfTapsRequired
         {
             get { return (int)GetValue(NumberOfTapsRequiredProperty); }
@@ -100,7 +125,7 @@ namespace DorvaLix.Xamarin.Forms.Behaviors
         {
             _attachedView = bindable;
 
-            _tap = new TapGestureRecognizer();
+            _tap = new TapGestureRecognizer { NumberOfTapsRequired = NumberOfTapsRequired };
             _tap.Tapped += Tap_Tapped;
             _attachedView.GestureRecognizers.Add(_tap);
 

@@ -65,7 +65,7 @@ namespace DorvaLix.Xamarin.Forms.Model;
 
 			if (pg == null) return;
 
-			var st = includeStackTrace ? "" : Environment.NewLine + error.StackTrace;
+			var st = includeStackTrace ? Environment.NewLine + error.StackTrace : "";
 
 			// An AggregateException gets its ToStringAll text; any other exception shows only its
 			// Message.
@@ -95,7 +95,8 @@ namespace DorvaLix.Xamarin.Forms.Model;
 		}
 
 		/// <summary>
-		/// Returns null when there is no page, otherwise true for yes and false for no.
+		/// Returns null when there is no page or the user cancels, otherwise true for yes and false
+		/// for no. With a cancelText the three choices are offered as an action sheet.
 		/// </summary>
 		public async Task<bool?> DisplayAlert(
 			string message,
@@ -107,6 +108,13 @@ namespace DorvaLix.Xamarin.Forms.Model;
 			var pg = GetCurrentPage();
 
 			if (pg == null) return null;
+
+			if (cancelText != null)
+			{
+				var choice = await global::Xamarin.Essentials.MainThread.InvokeOnMainThreadAsync(async () =>
+					await pg.DisplayActionSheet((title ?? ApplicationName) + Environment.NewLine + message, cancelText, null, yesText, noText));
+				return choice == yesText ? true : choice == noText ? false : (bool?)null;
+			}
 
 			return await global::Xamarin.Essentials.MainThread.InvokeOnMainThreadAsync(async () =>
 				await pg.DisplayAlert(title ?? ApplicationName, message, yesText, noText));

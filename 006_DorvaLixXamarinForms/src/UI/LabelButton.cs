@@ -12,7 +12,7 @@ namespace DorvaLix.Xamarin.Forms.UI
     /// </summary>
     public class LabelButton : Label
 	{
-		public static readonly BindableProperty CommandProperty = BindableProperty.Create( "Command", typeof( ICommand ), typeof( LabelButton ), null, propertyChanged: ( b, o, n ) => ( (LabelButton) b ).UpdateCommand() );
+		public static readonly BindableProperty CommandProperty = BindableProperty.Create( "Command", typeof( ICommand ), typeof( LabelButton ), null, propertyChanged: ( b, o, n ) => ( (LabelButton) b ).UpdateCommand( (ICommand) o ) );
 		private readonly TapBehavior _tap;
 		/// <summary>
 		/// True after the first UpdateCommand, marking that a handler may already be attached.
@@ -37,15 +37,14 @@ namespace DorvaLix.Xamarin.Forms.UI
 			IsEnabled = Command?.CanExecute( _tap.CommandParameter ) ?? false;
 		}
 
-		private void UpdateCommand()
+		private void UpdateCommand( ICommand oldCommand )
 		{
 			_tap.Command = Command;
 
-			// Detaches from the current command, not the replaced one, so a prior command keeps
-			// its handler; the -= then += avoids a double subscription.
-			if( Command != null && _commandSet )
+			// Detaches from the replaced command, so it no longer drives IsEnabled.
+			if( oldCommand != null && _commandSet )
 			{
-				Command.CanExecuteChanged -= Command_CanExecuteChanged;
+				oldCommand.CanExecuteChanged -= Command_CanExecuteChanged;
 			}
 
 			if( Command != null )

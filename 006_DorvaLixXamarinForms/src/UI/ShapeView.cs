@@ -132,7 +132,7 @@ namespace DorvaLix.Xamarin.Forms.UI
 		{
 			// When nothing would be drawn the paint returns before Clear, so the surface keeps
 			// whatever it last showed.
-			if (ShapeType == ShapeViewTypes.None) return;
+			if (ShapeType == ShapeViewTypes.NotSet) return;
 			if (BorderThickness.IsEmpty() && (FillColor == Color.Transparent)) return;
 
 			var canvas = e.Surface.Canvas;

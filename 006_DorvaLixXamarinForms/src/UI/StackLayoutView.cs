@@ -191,21 +191,43 @@ namespace DorvaLix.Xamarin.Forms.UI
 			switch (e.Action)
 			{
 				case NotifyCollectionChangedAction.Add:
-					// New views are appended at the end whatever e.NewStartingIndex is, so an
-					// insert in the middle puts children out of order.
+					// An Add without a start index (ObservableCollectionExtended.AddRange raises one
+					// whose single new item is the whole sequence) is rebuilt from ItemsSource.
+					if (e.NewStartingIndex < 0)
+					{
+						Populate();
+						break;
+					}
+					var index = e.NewStartingIndex;
 					foreach (var item in e.NewItems)
 					{
-						Children.Add(CreateItem(item));
+						Children.Insert(index++, CreateItem(item));
 					}
 					break;
 				case NotifyCollectionChangedAction.Remove:
-					// Only the first old item is removed, so a removal of several items leaves the
-					// rest on screen.
-					if (SelectedItem == Children[e.OldStartingIndex].BindingContext)
+					for (var i = 0; i < e.OldItems.Count; i++)
 					{
-						SelectedItem = null;
+						if (SelectedItem == Children[e.OldStartingIndex].BindingContext)
+						{
+							SelectedItem = null;
+						}
+						Children.RemoveAt(e.OldStartingIndex);
 					}
+					break;
+				case NotifyCollectionChangedAction.Move:
+					var moved = Children[e.OldStartingIndex];
 					Children.RemoveAt(e.OldStartingIndex);
+					Children.Insert(e.NewStartingIndex, moved);
+					break;
+				case NotifyCollectionChangedAction.Replace:
+					for (var i = 0; i < e.NewItems.Count; i++)
+					{
+						if (SelectedItem == Children[e.NewStartingIndex + i].BindingContext)
+						{
+							SelectedItem = null;
+						}
+						Children[e.NewStartingIndex + i] = CreateItem(e.NewItems[i]);
+					}
 					break;
 				case NotifyCollectionChangedAction.Reset:
 					Children.Clear();

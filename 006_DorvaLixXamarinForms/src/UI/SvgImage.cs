@@ -1,6 +1,6 @@
 using System.Reflection;
 using System.IO;
-using SkiaSharp.Extended.Svg;
+using Svg.Skia;
 using SkiaSharp.Views.Forms;
 using Xamarin.Forms;
 using SkiaSharp;
@@ -50,8 +50,7 @@ namespace DorvaLix.Xamarin.Forms.UI
 				if (assembly == null)
 					return;
 
-				// Width and Height are the view size at the first paint.
-				_svg = new SKSvg(new SKSize((float)Width, (float)Height));
+				_svg = new SKSvg();
 				using (var stream = assembly.GetManifestResourceStream(Source))
 				{
 					if (stream == null)

@@ -43,8 +43,8 @@ namespace DorvaLix.Xamarin.Forms.UI.CMS
 
 				switch (field.FieldType)
 				{
-					case EditorGroupControlTypes.Checkbox:
-					case EditorGroupControlTypes.CheckboxList:
+					case EditorGroupControlTypes.CheckBox:
+					case EditorGroupControlTypes.CheckBoxList:
 						var checkCheckList = new Grid
 						{
 							ColumnSpacing = 3,
@@ -57,7 +57,7 @@ namespace DorvaLix.Xamarin.Forms.UI.CMS
 						checkCheckList.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
 						checkCheckList.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
 
-						if (field.FieldType == EditorGroupControlTypes.Checkbox)
+						if (field.FieldType == EditorGroupControlTypes.CheckBox)
 						{
 							var check = new Switch() { BindingContext = field };
 							check.Toggled += Switch_Toggled;
@@ -109,7 +109,7 @@ namespace DorvaLix.Xamarin.Forms.UI.CMS
 
 						Children.Add(dateTimeStack);
 						break;
-					case EditorGroupControlTypes.DropdownList:
+					case EditorGroupControlTypes.DropDownList:
 						var drop = new global::Xamarin.Forms.Picker { BindingContext = field };
 						drop.SetBinding(global::Xamarin.Forms.Picker.SelectedItemProperty, new Binding("Value", BindingMode.TwoWay));
 						drop.SelectedIndexChanged += Picker_SelectedIndexChanged;
@@ -134,10 +134,10 @@ namespace DorvaLix.Xamarin.Forms.UI.CMS
 						Children.Add(mailEntry);
 						break;
 					// Group and Static fields get no input control, only a restyled caption.
-					case EditorGroupControlTypes.Group:
+					case EditorGroupControlTypes.GroupHeading:
 						fieldLabel.StyleClass = new[] { "FieldGroup" };
 						break;
-					case EditorGroupControlTypes.Stepper:
+					case EditorGroupControlTypes.Integer:
 						// No BindingContext is set here, so the binding uses the context inherited
 						// from this layout, which is the field.
 						var stepper = new global::Xamarin.Forms.Stepper { Increment = 1 };
@@ -146,7 +146,7 @@ namespace DorvaLix.Xamarin.Forms.UI.CMS
 
 						Children.Add(stepper);
 						break;
-					case EditorGroupControlTypes.MoneyField:
+					case EditorGroupControlTypes.Money:
 					case EditorGroupControlTypes.PhoneNumber:
 						var number = new global::Xamarin.Forms.Entry { Keyboard = Keyboard.Numeric, Placeholder = field.BlankText };
 						number.SetBinding(Entry.TextProperty, "Value", BindingMode.TwoWay);
@@ -154,7 +154,7 @@ namespace DorvaLix.Xamarin.Forms.UI.CMS
 
 						Children.Add(number);
 						break;
-					case EditorGroupControlTypes.MultiLine:
+					case EditorGroupControlTypes.TextBoxMultiLine:
 						var entry = new global::Xamarin.Forms.Editor { StyleClass = new[] { "FieldEditor" }, BindingContext = field };
 						entry.SetBinding(global::Xamarin.Forms.Editor.TextProperty, "Value", BindingMode.TwoWay);
 						entry.TextChanged += Entry_TextChanged;

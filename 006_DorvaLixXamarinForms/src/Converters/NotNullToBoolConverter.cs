@@ -1,0 +1,21 @@
+using System;
+using System.Globalization;
+using Xamarin.Forms;
+
+namespace DorvaLix.Xamarin.Forms.Converters;
+
+/// <summary>
+/// True when the value is not null.
+/// </summary>
+public class NotNullToBoolConverter : IValueConverter
+{
+	public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+	{
+		return value != null;
+	}
+
+	public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+	{
+		throw new NotSupportedException();
+	}
+}
