@@ -1,5 +1,4 @@
 using DorvaLix.Core;
-using DorvaLix.Core.ViewModels;
 
 namespace DorvaLix.Xamarin.Forms.CMS;
 

@@ -1,4 +1,3 @@
-using DorvaLix.Core;
 using System;
 using System.Globalization;
 using Xamarin.Forms;

@@ -1,7 +1,5 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
-using System.Globalization;
 using Xamarin.Forms;
 
 namespace DorvaLix.Xamarin.Forms.Converters;

@@ -1,6 +1,5 @@
 using DorvaLix.Core;
 using System;
-using System.Globalization;
 using Xamarin.Forms;
 
 namespace DorvaLix.Xamarin.Forms.Converters;

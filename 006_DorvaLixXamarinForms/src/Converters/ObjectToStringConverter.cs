@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using Xamarin.Forms;
 
 namespace DorvaLix.Xamarin.Forms.Converters;

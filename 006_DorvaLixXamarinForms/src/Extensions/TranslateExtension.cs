@@ -1,5 +1,4 @@
 using System;
-using System.Text;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,5 +1,4 @@
 using DorvaLix.Core.ViewModels;
-using System;
 using System.ComponentModel;
 using System.Reflection;
 using System.Threading.Tasks;

@@ -1,6 +1,5 @@
 using DorvaLix.Core.ViewModels;
 using System;
-using System.Collections.Generic;
 using Telerik.XamarinForms.Primitives;
 using Xamarin.Forms;
 

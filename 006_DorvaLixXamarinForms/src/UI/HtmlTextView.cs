@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Text;
 using DorvaLix.Document.Html;
 using Xamarin.Essentials;

@@ -1,5 +1,4 @@
 using System.Reflection;
-using System.IO;
 using Svg.Skia;
 using SkiaSharp.Views.Forms;
 using Xamarin.Forms;
