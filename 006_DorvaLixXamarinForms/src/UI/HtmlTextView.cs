@@ -490,7 +490,10 @@ namespace DorvaLix.Xamarin.Forms.UI
 				uri.Append( url );
 			}
 
-			uri.Replace( "//", "/" );
+			// Doubled slashes are collapsed after the scheme's "://" only.
+			int start = uri.ToString().IndexOf( "://" );
+			start = start < 0 ? 0 : start + 3;
+			uri.Replace( "//", "/", start, uri.Length - start );
 
 			return new Uri( uri.ToString() );
 		}
