@@ -161,9 +161,9 @@ namespace DorvaLix.Core
 
                 OnPropertyChanged(new PropertyChangedEventArgs("Count"));
                 OnPropertyChanged(new PropertyChangedEventArgs("Item[]"));
-                // A single Add event carries the whole source sequence with no start index, so the
-                // sequence gets enumerated a second time.
-                OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, items));
+                // A single Add event carries the added items and where they start.
+                var added = items.ToList();
+                OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, added, Count - added.Count));
             }
             finally
             {
