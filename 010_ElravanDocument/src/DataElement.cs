@@ -420,7 +420,10 @@ namespace Elravan.Document
 				if(this.IsSelected || this.IsImportant)
 				{
 					float offset = 0;
-					Rectangle rectSelected = renderer.Document.ElementFactory.CreateRectangle(this.HeightNoPadding + offset * 2);
+					// The box runs from Top to the bottom of the content. Once rendered, the drawing
+					// elements hold page positions, so HeightNoPadding then counts from the page top.
+					float height = this.HasBeenRenderedOnce ? this.HeightNoPadding - this.Top : this.HeightNoPadding + this.PaddingTop;
+					Rectangle rectSelected = renderer.Document.ElementFactory.CreateRectangle(height + offset * 2);
 					rectSelected.Left = this.Left - offset;
 					rectSelected.Top = this.Top - offset;
 					rectSelected.Width = this.Width + offset * 2;

@@ -105,4 +105,16 @@ namespace Elravan.Tests.Layout
             return lines;
         }
     }
+
+    public class TestRenderer : DocumentRenderer
+    {
+        public TestRenderer(Elravan.Document.Document document) : base(document) { }
+        public List<string> Texts { get; } = new List<string>();
+        public List<Rectangle> Rectangles { get; } = new List<Rectangle>();
+        public override void DrawText(TextBox textbox) => Texts.Add(textbox.Text);
+        public override void DrawRectangle(Rectangle rect) => Rectangles.Add(rect);
+        public override void DrawLine(Line line) { }
+        public override bool DrawAdContent(Advertisement advertisement) => true;
+        public override void InitializeFillers() { }
+    }
 }

@@ -49,8 +49,11 @@ namespace Elravan.Tests.Layout
             listings[1].AdWidth = listings[2].AdWidth = AdWidths.Two;
             listings[1].AdHeight = listings[2].AdHeight = 9f;
             await doc.AddStateAsync(state, null, listings);
+            var selected = doc.Elements.OfType<Listing>().Single(l => l.DataItem.CardName == "Home 05");
+            selected.IsSelected = true;
+            var renderer = new TestRenderer(doc);
 
-            Assert.True(await doc.Generate());
+            Assert.True(await doc.Generate(renderer));
 
             Assert.Equal(2, doc.Pages.Count);
             Assert.Empty(doc.Elements);
@@ -59,6 +62,12 @@ namespace Elravan.Tests.Layout
             // Two 9-inch ads cannot share a page: the second moves on to the next one.
             Assert.Equal("Home 02", doc.Pages[0].Elements.OfType<Advertisement>().Single().Parent.DataItem.CardName);
             Assert.Equal("Home 03", doc.Pages[1].Elements.OfType<Advertisement>().Single().Parent.DataItem.CardName);
+            Assert.Contains(renderer.Texts, t => t?.IndexOf("Home 40", StringComparison.OrdinalIgnoreCase) >= 0);
+            // The selection box is as tall on the first render as on later ones.
+            doc.Render(renderer);
+            var boxes = renderer.Rectangles.Where(r => r.BackgroundColor == Elravan.Document.Colors.Selected).ToArray();
+            Assert.Equal(2, boxes.Length);
+            Assert.All(boxes, b => Assert.Equal(selected.HeightNoPadding - selected.Top, b.Height, 3));
         }
 
         [Fact]
