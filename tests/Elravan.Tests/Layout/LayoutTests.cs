@@ -71,6 +71,28 @@ namespace Elravan.Tests.Layout
         }
 
         [Fact]
+        public async Task ElementsLeftUnplacedInAnySectionAreReported()
+        {
+            var (doc, _, city) = NewDocument();
+            var other = Fake.Of<IDirectoryGroup>(new { RowId = Guid.NewGuid(), GroupCode = DirectoryGroupCodes.StateAssociations, BookName = "State Associations" });
+            doc.Cache.Groups[other.RowId] = other;
+            var tooTall = NewListing(city, "Tall");
+            tooTall.Address1 = string.Join(" ", Enumerable.Repeat("Street", 300));
+            var plain = NewListing(city, "Plain");
+            plain.GroupGuid = other.RowId;
+            await doc.AddGroupAsync(FuneralHomes, new[] { tooTall });
+            await doc.AddGroupAsync(other, new[] { plain });
+            string last = null;
+            doc.LayoutProgress += (sender, e) => last = e.Message;
+
+            Assert.True(await doc.Generate());
+
+            // The too tall listing of the first section stays unplaced and is reported.
+            Assert.Equal(new[] { "Plain" }, PlacedListings(doc).Select(l => l.DataItem.CardName));
+            Assert.Contains("element(s) could NOT placed!", last);
+        }
+
+        [Fact]
         public async Task BusinessTypesAsCitiesKeepTheLastTypesAds()
         {
             var (doc, _, city) = NewDocument();
