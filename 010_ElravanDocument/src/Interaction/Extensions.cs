@@ -22,7 +22,7 @@ namespace Elravan.Document.Interaction
 			var group = directory.Group as IDirectoryGroup;
 			if (group != null)
 			{
-				// Consulates abroad are titled by country and city instead of the card name.
+				// Consulates are titled by country and city instead of the card name.
 				items.ElementTitle = 
 					group.GroupCode == DirectoryGroupCodes.Consulates
 						? directory.ConsulateCountry + " - " + directory.StateAbbrCityName
