@@ -1,7 +1,6 @@
 using DorvaLix.CMS.API;
 using DorvaLix.Core;
 using DorvaLix.Core.DataAnnotations;
-using DorvaLix.Core.Helpers;
 using DorvaLix.Core.ViewModels;
 using Elravan.API;
 using Elravan.API.Data.User;
@@ -141,9 +140,7 @@ namespace Elravan.API.Models.OfficeStaff
     private IUserBase _selectedUser;
     [Display(Name = "Select a User",
       Prompt = "Select an existing user or choose to add a new one")]
-    [Picker(true,
-      PropertyDisplayName = "Email",
-      PropertyValueName = "RowId",
+    [Picker(true, "Email", "RowId",
       ErrorMessage = "Please select a user")]
     public IUserBase SelectedUser
     {
@@ -195,9 +192,7 @@ namespace Elravan.API.Models.OfficeStaff
     private BookQuantityItem _numberOfBooks;
     [Display(Name = "Number of e-RED BOOKs",
       Prompt = "Select the number of e-RED BOOKS to give this firm.")]
-    [Picker(true,
-      PropertyDisplayName = "Name",
-      PropertyValueName = "Value")]
+    [Picker(true, "Name", "Value")]
     public BookQuantityItem NumberOfBooks
     {
       get { return this._numberOfBooks; }
@@ -208,9 +203,7 @@ namespace Elravan.API.Models.OfficeStaff
     private NameValueItem _isCompanyAdmin;
     [Display(Name = "Company Admin",
       Prompt = "Choose whether this user will be the administrator for the company.")]
-    [Picker(true,
-      PropertyDisplayName = "Name",
-      PropertyValueName = "Value")]
+    [Picker(true, "Name", "Value")]
     public NameValueItem IsCompanyAdmin
     {
       get { return this._isCompanyAdmin; }
@@ -253,10 +246,7 @@ namespace Elravan.API.Models.OfficeStaff
 
     [Display(Name = "Volume(s)",
       Prompt = "Select the volume(s) you want to give this user. UN-check those you want to remove.")]
-    [MultiSelect(true,
-      PropertyDisplayName = "Volume",
-      PropertyValueName = "IsSelected",
-      CollectionDisplayName = "Volume",
+    [MultiSelect(true, "Volume", "IsSelected",
       ErrorMessage = "Please select at least one volume.")]
     public ObservableCollection<DirectoryVolume> Volumes { get; }
     public ObservableCollection<IUserBase> Users { get; } = new ObservableCollection<IUserBase>();
@@ -300,13 +290,13 @@ namespace Elravan.API.Models.OfficeStaff
 
         switch (response.ResponseCode)
         {
-          case ApiResonseCode.Exception:
+          case ApiResonseCode.Error:
             this.SetError(response.Error, false);
             break;
-          case ApiResonseCode.InvalidPassword:
+          case ApiResonseCode.AuthFailure:
             this.ErrorMessage = Resources.StaffApi_AuthFailure;
             break;
-          case ApiResonseCode.Success:
+          case ApiResonseCode.OK:
             // Volumes is cleared but Users is not, so only one successful activation keeps the
             // user list free of duplicate entries.
             this.Volumes.Clear();
@@ -447,7 +437,7 @@ namespace Elravan.API.Models.OfficeStaff
         OfficeStaffHttpClient client = new OfficeStaffHttpClient(this.ApiEndpoint.AbsoluteUri, this.Client);
         SupplyEBookVerifyResponse response = await client.SupplyEBook_Verify(request);
 
-        if (response.ResponseCode == ApiResonseCode.Success)
+        if (response.ResponseCode == ApiResonseCode.OK)
         {
           if (this.MessageDisplay != null)
             await this.MessageDisplay.DisplayAlert("Verification Complete",
@@ -622,16 +612,16 @@ namespace Elravan.API.Models.OfficeStaff
       {
         // Success stores the id to verify against and enables VerifyCommand. The detailed outcome
         // is still taken from response.Result.
-        case ApiResonseCode.Success:
+        case ApiResonseCode.OK:
           this.NewUserId = response.NewUserId;
           this.NeedsVerification = true;
           return response.Result;
 
-        case ApiResonseCode.Failure:
+        case ApiResonseCode.NoOp:
           this.ErrorMessage = response.Message;
           return response.Result;
 
-        case ApiResonseCode.Exception:
+        case ApiResonseCode.Error:
           this.ErrorMessage = response.Message;
           return SupplyEBookResults.Error;
 
