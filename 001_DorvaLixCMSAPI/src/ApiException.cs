@@ -25,23 +25,26 @@ namespace DorvaLix.CMS.API
 		{
 			// Copies the caught exception's text so it survives serialization, which the base
 			// Exception state would not.
-			Message = error.Message;
-			StackTrace = error.StackTrace;
+			_message = error.Message;
+			_stackTrace = error.StackTrace;
 			// Flattens the inner exception chain into one string, one entry per line.
 			MessageFull = error.ToStringAll(Environment.NewLine);
 		}
 
+		// The overrides cannot take setters, so Json.NET reads and writes their fields.
 		[JsonProperty("Message")]
 		[DataMember(Name = "Message")]
-		public override string Message { get; }
+		private string _message;
+		public override string Message => _message;
 
 		[JsonProperty("StackTrace")]
 		[DataMember(Name = "StackTrace")]
-		public override string StackTrace { get; }
+		private string _stackTrace;
+		public override string StackTrace => _stackTrace;
 
 		[JsonProperty("MessageFull")]
 		[DataMember(Name = "MessageFull")]
-		public string MessageFull { get; }
+		public string MessageFull { get; set; }
 
 		public static ApiException FromException(Exception error)
 		{

@@ -136,7 +136,8 @@ namespace DorvaLix.CMS.API
 			{
 				var content = new StringContent(JsonConvert.SerializeObject(request), Encoding.UTF8, "application/json");
 				InitializeRequest(request, content);
-				var response = await Client.DeleteAsync(EndpointUrl + "/" + methodName + "?" + request.ToQueryString(), CancellationToken);
+				var message = new HttpRequestMessage(HttpMethod.Delete, EndpointUrl + "/" + methodName + "?" + request.ToQueryString()) { Content = content };
+				var response = await Client.SendAsync(message, CancellationToken);
 				response.EnsureSuccessStatusCode();
 				var result = await response.Content.ReadAsStringAsync();
 				return await Task.Run(() => JsonConvert.DeserializeObject<T>(result), CancellationToken);

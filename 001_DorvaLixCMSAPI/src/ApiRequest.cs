@@ -22,7 +22,7 @@ namespace DorvaLix.CMS.API
 		public PlatformCodes PlatformCode { get; set; }
 
 		/// <summary>
-		/// Produces "Name=value" pairs joined by '&amp;', with no leading '?' and no URL encoding.
+		/// Produces "Name=value" pairs joined by '&amp;', with no leading '?'; values are URL-encoded.
 		/// </summary>
 		public string ToQueryString()
 		{
@@ -55,7 +55,7 @@ namespace DorvaLix.CMS.API
 			if (string.IsNullOrWhiteSpace(value))
 				return;
 
-			sb.AppendToken(name + "=" + value, '&');
+			sb.AppendToken(name + "=" + Uri.EscapeDataString(value), '&');
 		}
 	}
 

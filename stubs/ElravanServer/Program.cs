@@ -91,12 +91,11 @@ namespace ElravanServer
 			}
 			catch (Exception ex)
 			{
-				answer = new JObject
-				{
-					["ResponseCode"] = (ex as ApiFault)?.Code ?? Codes.Error,
-					["Message"] = ex.Message,
-					["Error"] = new JObject { ["Message"] = ex.Message, ["MessageFull"] = ex.ToString() }
-				};
+				// Only a failure carries an Error; a refusal (sign-in, no-op) carries its message.
+				var code = (ex as ApiFault)?.Code ?? Codes.Error;
+				answer = new JObject { ["ResponseCode"] = code, ["Message"] = ex.Message };
+				if (code == Codes.Error)
+					answer["Error"] = new JObject { ["Message"] = ex.Message, ["MessageFull"] = ex.ToString() };
 			}
 			return Json(answer);
 		}

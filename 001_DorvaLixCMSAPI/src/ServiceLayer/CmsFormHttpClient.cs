@@ -41,13 +41,7 @@ namespace DorvaLix.CMS.API.ServiceLayer
 			if (FormGuid.HasValue)
 				sb.AppendToken(string.Format("{0}={1}", nameof(FormGuid), FormGuid), '&');
 
-			if (!string.IsNullOrWhiteSpace(FormTag))
-				sb.AppendToken("FormTag=" + FormTag, '&');
-
-			// The base class has already appended NewerThan as UTC ticks, so this adds a second
-			// NewerThan pair using unconverted ticks.
-			if (NewerThan.HasValue)
-				sb.AppendToken(string.Format("{0}={1}", nameof(NewerThan), NewerThan.Value.Ticks), '&');
+			AppendQueryStringValue(ref sb, nameof(FormTag), FormTag);
 
 		}
 	}

@@ -72,14 +72,9 @@ namespace DorvaLix.CMS.API.ServiceLayer
 			if (TemplateGuid.HasValue)
 				sb.AppendToken($"TemplateGuid={TemplateGuid}", '&');
 
-			if (!string.IsNullOrWhiteSpace(TemplateTag))
-				sb.AppendToken("TemplateTag=" + TemplateTag, '&');
-
-			if (!string.IsNullOrWhiteSpace(EmailFrom))
-				sb.AppendToken("EmailFrom=" + EmailFrom, '&');
-
-			if (!string.IsNullOrWhiteSpace(EmailTo))
-				sb.AppendToken("EmailTo=" + EmailTo, '&');
+			AppendQueryStringValue(ref sb, nameof(TemplateTag), TemplateTag);
+			AppendQueryStringValue(ref sb, nameof(EmailFrom), EmailFrom);
+			AppendQueryStringValue(ref sb, nameof(EmailTo), EmailTo);
 
 		}
 

@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using DorvaLix.CMS.API.Data;
-using DorvaLix.Core;
 using System.Threading.Tasks;
 
 namespace DorvaLix.CMS.API.ServiceLayer
@@ -31,8 +30,7 @@ namespace DorvaLix.CMS.API.ServiceLayer
 			base.ToQueryStringInternal(ref sb);
 
 			// A blank tag is left out and not sent empty.
-			if (!string.IsNullOrWhiteSpace(TextTag))
-				sb.AppendToken("TextTag=" + TextTag, '&');
+			AppendQueryStringValue(ref sb, nameof(TextTag), TextTag);
 
 		}
 	}
