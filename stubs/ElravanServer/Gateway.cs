@@ -40,17 +40,17 @@ namespace ElravanServer
 			{
 				var body = JObject.Parse(await Program.ReadBody(ctx));
 				return Authorized(ctx, store, () =>
-			{
-				var d = store.Db(db);
-				var saved = new JArray();
-				foreach (JObject doc in body["docs"] ?? new JArray())
 				{
-					var stored = d.Put((string)doc["_id"], doc, (bool?)doc["_deleted"] ?? false);
-					saved.Add(new JObject { ["id"] = stored.Id, ["rev"] = stored.Rev });
-				}
-				Console.WriteLine($"sync: {saved.Count} document(s) pushed to {db}");
-				return Program.Json(saved, 201);
-			});
+					var d = store.Db(db);
+					var saved = new JArray();
+					foreach (JObject doc in body["docs"] ?? new JArray())
+					{
+						var stored = d.Put((string)doc["_id"], doc, (bool?)doc["_deleted"] ?? false);
+						saved.Add(new JObject { ["id"] = stored.Id, ["rev"] = stored.Rev });
+					}
+					Console.WriteLine($"sync: {saved.Count} document(s) pushed to {db}");
+					return Program.Json(saved, 201);
+				});
 			});
 
 			app.MapGet("/{db}/{docid}", (HttpContext ctx, string db, string docid) => Authorized(ctx, store, () =>
@@ -62,9 +62,10 @@ namespace ElravanServer
 			app.MapGet("/{db}/{docid}/{attachment}", (HttpContext ctx, string db, string docid, string attachment) => Authorized(ctx, store, () =>
 			{
 				var doc = store.Db(db).Get(docid);
-				if (doc == null || !doc.Blobs.TryGetValue(Uri.UnescapeDataString(attachment), out var blob))
+				var blob = doc?.Body["_attachments"]?[Uri.UnescapeDataString(attachment)];
+				if (blob?["data"] == null)
 					return Results.NotFound();
-				return Results.Bytes(blob.Data, blob.ContentType ?? "application/octet-stream");
+				return Results.Bytes(Convert.FromBase64String((string)blob["data"]), (string)blob["content_type"] ?? "application/octet-stream");
 			}));
 
 			// An attachment is accepted only on the document's current revision, as the gateway does.
@@ -80,7 +81,8 @@ namespace ElravanServer
 						return Results.NotFound();
 					if (ctx.Request.Query["rev"] != doc.Rev)
 						return Results.Conflict();
-					doc.Blobs[Uri.UnescapeDataString(attachment)] = (ctx.Request.ContentType, ms.ToArray());
+					var attachments = (JObject)(doc.Body["_attachments"] ??= new JObject());
+					attachments[Uri.UnescapeDataString(attachment)] = new JObject { ["content_type"] = ctx.Request.ContentType, ["data"] = Convert.ToBase64String(ms.ToArray()) };
 					d.Touch(doc);
 					return Program.Json(new JObject { ["id"] = doc.Id, ["rev"] = doc.Rev, ["ok"] = true }, 201);
 				});

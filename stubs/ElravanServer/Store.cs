@@ -9,7 +9,8 @@ using Newtonsoft.Json.Linq;
 namespace ElravanServer
 {
 	/// <summary>
-	/// One stored document: its properties (no "_" keys), revision, sequence and attachments.
+	/// One stored document: its properties (of the "_" keys only "_attachments", each attachment
+	/// inline as { content_type, data (base64) }), revision and sequence.
 	/// </summary>
 	public class StoredDoc
 	{
@@ -18,7 +19,6 @@ namespace ElravanServer
 		public int Generation;
 		public long Seq;
 		public bool Deleted;
-		public Dictionary<string, (string ContentType, byte[] Data)> Blobs = new Dictionary<string, (string, byte[])>();
 		public string Rev => $"{Generation}-{Seq:x}";
 
 		public string[] Channels => (Body["channels"] as JArray)?.Select(c => (string)c).ToArray() ?? Array.Empty<string>();
@@ -51,7 +51,7 @@ namespace ElravanServer
 		public IEnumerable<StoredDoc> OfType(string type) => Docs.Values.Where(d => !d.Deleted && (string)d.Body["Type"] == type);
 
 		/// <summary>
-		/// Saves the properties of a document (keys starting with "_" are gateway metadata and dropped)
+		/// Saves the properties of a document (other keys starting with "_" are gateway metadata and dropped)
 		/// as its next revision; a deletion keeps the last channels so pulls in them see it.
 		/// </summary>
 		public StoredDoc Put(string id, JObject body, bool deleted = false)
@@ -59,13 +59,12 @@ namespace ElravanServer
 			if (!Docs.TryGetValue(id, out var d))
 				Docs[id] = d = new StoredDoc { Id = id, Body = new JObject() };
 			var props = new JObject();
-			foreach (var p in body.Properties().Where(p => !p.Name.StartsWith("_")))
+			foreach (var p in body.Properties().Where(p => !p.Name.StartsWith("_") || p.Name == "_attachments"))
 				props[p.Name] = p.Value.DeepClone();
 			if (deleted)
 			{
 				if (props["channels"] == null && d.Body["channels"] != null)
 					props["channels"] = d.Body["channels"].DeepClone();
-				d.Blobs.Clear();
 			}
 			d.Body = props;
 			d.Deleted = deleted;
