@@ -43,6 +43,14 @@ namespace ElravanServer
 				Console.WriteLine(DorvaLix.Core.Encrypt.EncryptString(args[1]));
 				return;
 			}
+			Build(args).Run();
+		}
+
+		/// <summary>
+		/// The server on the store of the data file named by --data (else data.json beside it).
+		/// </summary>
+		public static WebApplication Build(string[] args)
+		{
 			var i = Array.IndexOf(args, "--data");
 			var dataFile = i >= 0 && i + 1 < args.Length ? args[i + 1] : Path.Combine(AppContext.BaseDirectory, "data.json");
 			var store = Store.Load(dataFile);
@@ -62,7 +70,7 @@ namespace ElravanServer
 			Gateway.Map(app, store);
 
 			app.Lifetime.ApplicationStarted.Register(() => Console.WriteLine("ElravanServer listening on " + string.Join(", ", app.Urls)));
-			app.Run();
+			return app;
 		}
 
 		static void MapApi(WebApplication app, Store store, string controller, Func<Store, string, JObject, JObject> handler)
