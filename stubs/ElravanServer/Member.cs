@@ -96,7 +96,7 @@ namespace ElravanServer
 			};
 			answer["UserCB"] = store.Core.Get(user.Id).Copy();
 			if (r.Bool("IncludeListing"))
-				answer["Listing"] = Staff.FindListing(store, r.Guid("FirmGuid") == Guid.Empty ? Guid.Parse((string)u["FirmGuid"] ?? Guid.Empty.ToString()) : r.Guid("FirmGuid"))?.Copy();
+				answer["Listing"] = Staff.FindListing(store, Guid.TryParse((string)u["FirmGuid"], out var firm) ? firm : Guid.Empty)?.Copy();
 			return answer;
 		}
 
