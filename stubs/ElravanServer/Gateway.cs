@@ -60,7 +60,9 @@ namespace ElravanServer
 			app.MapGet("/{db}/{docid}/{attachment}", (HttpContext ctx, string db, string docid, string attachment) => Authorized(ctx, store, () =>
 			{
 				var doc = store.Db(db).Get(docid);
-				var blob = doc?.Body["_attachments"]?[Uri.UnescapeDataString(attachment)];
+				// "blob_/Prop" is the attachment of that name, else the blob the app keeps in property Prop.
+				var name = Uri.UnescapeDataString(attachment);
+				var blob = doc?.Body["_attachments"]?[name] ?? (name.StartsWith("blob_/") ? doc?.Body[name.Substring(6)] : null);
 				if (blob?["data"] == null)
 					return Results.NotFound();
 				return Results.Bytes(Convert.FromBase64String((string)blob["data"]), (string)blob["content_type"] ?? "application/octet-stream");
@@ -80,7 +82,7 @@ namespace ElravanServer
 					if (ctx.Request.Query["rev"] != doc.Rev)
 						return Results.Conflict();
 					var attachments = (JObject)(doc.Body["_attachments"] ??= new JObject());
-					attachments[Uri.UnescapeDataString(attachment)] = new JObject { ["content_type"] = ctx.Request.ContentType, ["data"] = Convert.ToBase64String(ms.ToArray()) };
+					attachments[Uri.UnescapeDataString(attachment)] = new JObject { ["@type"] = "blob", ["content_type"] = ctx.Request.ContentType, ["data"] = Convert.ToBase64String(ms.ToArray()) };
 					d.Touch(doc);
 					return Program.Json(new JObject { ["id"] = doc.Id, ["rev"] = doc.Rev, ["ok"] = true }, 201);
 				});

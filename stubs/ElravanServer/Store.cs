@@ -10,7 +10,8 @@ namespace ElravanServer
 {
 	/// <summary>
 	/// One stored document: its properties (of the "_" keys only "_attachments", each attachment
-	/// inline as { content_type, data (base64) }), revision and sequence.
+	/// inline as the replicator carries blobs: { "@type": "blob", content_type, data (base64) }),
+	/// revision and sequence.
 	/// </summary>
 	public class StoredDoc
 	{
