@@ -2,16 +2,21 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using DorvaLix.CMS.API;
 using DorvaLix.CMS.API.ServiceLayer;
+using Couchbase.Lite;
+using Couchbase.Lite.Sync;
 using DorvaLix.MapQuest;
 using Elravan.API.Generic;
 using Elravan.API.Generic.Accounting;
 using Elravan.API.Security;
 using Elravan.API.ServiceLayer;
 using Microsoft.AspNetCore.Builder;
+using Newtonsoft.Json.Linq;
 using Xunit;
 using Directory = Elravan.API.Generic.Directory;
 using User = Elravan.API.Generic.User;
@@ -158,6 +163,38 @@ namespace Elravan.Tests.Server
 			var found = await client.GeoCodeAddressAsync("1 Main St, Springfield, IL 62701");
 			Assert.Equal(39.7817, found.Results[0].Locations.Single().Location.Latitude);
 			Assert.Empty((await client.GeoCodeAddressAsync("Nowhere")).Results[0].Locations);
+		}
+
+		[Fact]
+		public async Task ReplicatorPullsItsChannelsAndPushesLocalChanges()
+		{
+			const string city = "City~60000000-0000-0000-0000-000000000001";
+			using var db = new Database("ebook", new DatabaseConfiguration { Directory = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N")) });
+			async Task<ReplicatorStatus> Run(ReplicatorType type, string password = "<SYNC_GATEWAY_PASSWORD>")
+			{
+				var config = new ReplicatorConfiguration(db, new URLEndpoint(new Uri(_url.Replace("http:", "ws:") + "ebookj")))
+				{
+					ReplicatorType = type, Channels = new[] { "data" }, Authenticator = new BasicAuthenticator("elravan-sync", password)
+				};
+				var stopped = new TaskCompletionSource<ReplicatorStatus>();
+				var replicator = new Replicator(config);
+				replicator.AddChangeListener((s, e) => { if (e.Status.Activity == ReplicatorActivityLevel.Stopped) stopped.TrySetResult(e.Status); });
+				replicator.Start();
+				return await stopped.Task.WaitAsync(TimeSpan.FromSeconds(20));
+			}
+
+			Assert.NotNull((await Run(ReplicatorType.Pull, "wrong")).Error);
+			Assert.Null((await Run(ReplicatorType.Pull)).Error);
+			Assert.Equal("Springfield", db.GetDocument(city).GetString("Name"));
+			Assert.Null(db.GetDocument("DirectoryAd~30000000-0000-0000-0000-000000000001"));
+
+			var changed = db.GetDocument(city).ToMutable();
+			changed.SetInt("Population", 115000);
+			db.Save(changed);
+			Assert.Null((await Run(ReplicatorType.Push)).Error);
+			using var http = new HttpClient();
+			http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes("elravan-sync:<SYNC_GATEWAY_PASSWORD>")));
+			Assert.Equal(115000, (int)JObject.Parse(await http.GetStringAsync(_url + "ebookj/" + city))["Population"]);
 		}
 
 		/// <summary>
