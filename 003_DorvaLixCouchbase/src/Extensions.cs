@@ -262,7 +262,7 @@ namespace DorvaLix.Couchbase
 		}
 
 
-		public static void SetChannels(this MutableDocument doc, string[] channels)
+		public static void SetChannels(this MutableDocument doc, params string[] channels)
 		{
 			if (channels != null)
 				doc.SetArray("channels", new MutableArrayObject(channels));

@@ -167,7 +167,7 @@ namespace Couchbase.Lite.Sync
 			cancel.Cancel();
 			if (_dbToken != null)
 				Config.Database.RemoveChangeListener(_dbToken);
-			SetStatus(ReplicatorActivityLevel.Stopped, Status.Error, Status.Progress);
+			SetStatus(ReplicatorActivityLevel.Stopped, null, Status.Progress);
 		}
 
 		public void Dispose() => Stop();
