@@ -182,18 +182,18 @@ namespace Elravan.Tests.Couchbase
         public async Task UnreachableSyncEndpointGoesOfflineThenReachesTheErrorHandler()
         {
             var manager = new DatabaseManager("http://localhost:1/");
-            var offline = new TaskCompletionSource<bool>();
+            var offline = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
             var db = new TestDb(manager) { Endpoint = manager.GetDatabaseUri("test") };
             db.PropertyChanged += (s, e) =>
             {
-                if (e.PropertyName == nameof(DatabaseBase.ActivityLevel) && db.ActivityLevel == ReplicatorActivityLevel.Offline)
+                if (e.PropertyName == nameof(DatabaseBase.BusyMessage) && db.BusyMessage == "Offline")
                     offline.TrySetResult(true);
             };
             await db.OpenAsync(_dir);
             await offline.Task.WaitAsync(TimeSpan.FromSeconds(30));
-            Assert.Equal("Offline", db.BusyMessage);
+            Assert.Equal(ReplicatorActivityLevel.Offline, db.ActivityLevel);
 
-            var error = new TaskCompletionSource<Exception>();
+            var error = new TaskCompletionSource<Exception>(TaskCreationOptions.RunContinuationsAsynchronously);
             manager.DatabaseError += (s, e) => error.TrySetResult(e.Exception);
             Assert.NotNull(await error.Task.WaitAsync(TimeSpan.FromSeconds(30)));
             db.StopReplicator();
