@@ -198,15 +198,6 @@ namespace Couchbase.Lite
 
 		internal Store Store => _store ?? throw new CouchbaseLiteException(CouchbaseLiteError.NotOpen, "The database is closed.");
 
-		public ulong Count
-		{
-			get
-			{
-				lock (Store)
-					return (ulong)Store.Docs.Values.Count(d => !d.Deleted);
-			}
-		}
-
 		public Document GetDocument(string id)
 		{
 			lock (Store)

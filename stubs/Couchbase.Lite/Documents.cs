@@ -15,7 +15,6 @@ namespace Couchbase.Lite
 		object GetValue(string key);
 		string GetString(string key);
 		int GetInt(string key);
-		long GetLong(string key);
 		bool GetBoolean(string key);
 		double GetDouble(string key);
 		float GetFloat(string key);
@@ -25,7 +24,7 @@ namespace Couchbase.Lite
 		DictionaryObject GetDictionary(string key);
 	}
 
-	public class DictionaryObject : IDictionaryObject, IEnumerable<KeyValuePair<string, object>>
+	public class DictionaryObject : IDictionaryObject
 	{
 		internal Dictionary<string, object> Data;
 
@@ -44,7 +43,6 @@ namespace Couchbase.Lite
 		public object GetValue(string key) => Values.Wrap(Raw(key), IsMutable);
 		public string GetString(string key) => Values.ToStr(Raw(key));
 		public int GetInt(string key) => (int)Values.ToLong(Raw(key));
-		public long GetLong(string key) => Values.ToLong(Raw(key));
 		public bool GetBoolean(string key) => Values.ToBool(Raw(key));
 		public double GetDouble(string key) => Values.ToDouble(Raw(key));
 		public float GetFloat(string key) => (float)Values.ToDouble(Raw(key));
@@ -52,11 +50,6 @@ namespace Couchbase.Lite
 		public Blob GetBlob(string key) => Raw(key) as Blob;
 		public ArrayObject GetArray(string key) => Values.Wrap(Raw(key) as List<object>, IsMutable) as ArrayObject;
 		public DictionaryObject GetDictionary(string key) => Values.Wrap(Raw(key) as Dictionary<string, object>, IsMutable) as DictionaryObject;
-
-		public IEnumerator<KeyValuePair<string, object>> GetEnumerator() =>
-			Data.Select(kv => new KeyValuePair<string, object>(kv.Key, Values.Wrap(kv.Value, IsMutable))).ToList().GetEnumerator();
-
-		IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 	}
 
 	public class MutableDictionaryObject : DictionaryObject
@@ -120,7 +113,6 @@ namespace Couchbase.Lite
 
 		public MutableDocument SetString(string key, string value) => SetValue(key, value);
 		public MutableDocument SetInt(string key, int value) => SetValue(key, value);
-		public MutableDocument SetLong(string key, long value) => SetValue(key, value);
 		public MutableDocument SetBoolean(string key, bool value) => SetValue(key, value);
 		public MutableDocument SetDouble(string key, double value) => SetValue(key, value);
 		public MutableDocument SetFloat(string key, float value) => SetValue(key, value);
@@ -147,13 +139,10 @@ namespace Couchbase.Lite
 		protected virtual bool IsMutable => false;
 
 		public int Count => Data.Count;
-		public object GetValue(int index) => Values.Wrap(Data[index], IsMutable);
 		public string GetString(int index) => Values.ToStr(Data[index]);
-		public int GetInt(int index) => (int)Values.ToLong(Data[index]);
 		public DictionaryObject GetDictionary(int index) => Values.Wrap(Data[index] as Dictionary<string, object>, IsMutable) as DictionaryObject;
-		public List<object> ToList() => Data.Select(v => Values.Wrap(v, false)).ToList();
 
-		public IEnumerator<object> GetEnumerator() => ToList().GetEnumerator();
+		public IEnumerator<object> GetEnumerator() => Data.Select(v => Values.Wrap(v, IsMutable)).ToList().GetEnumerator();
 		IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 	}
 
@@ -173,14 +162,17 @@ namespace Couchbase.Lite
 
 		protected override bool IsMutable => true;
 
-		public MutableArrayObject AddValue(object value)
+		public MutableArrayObject AddString(string value)
+		{
+			Data.Add(value);
+			return this;
+		}
+
+		public MutableArrayObject AddDictionary(DictionaryObject value)
 		{
 			Data.Add(Values.Normalize(value));
 			return this;
 		}
-
-		public MutableArrayObject AddString(string value) => AddValue(value);
-		public MutableArrayObject AddDictionary(DictionaryObject value) => AddValue(value);
 	}
 
 	public sealed class Blob
@@ -193,6 +185,5 @@ namespace Couchbase.Lite
 
 		public string ContentType { get; }
 		public byte[] Content { get; }
-		public int Length => Content?.Length ?? 0;
 	}
 }

@@ -271,7 +271,6 @@ namespace Couchbase.Lite.Query
 	public static class ValueIndexItem
 	{
 		public static IValueIndexItem Expression(IExpression expression) => new Item();
-		public static IValueIndexItem Property(string property) => new Item();
 
 		private sealed class Item : IValueIndexItem
 		{
@@ -328,12 +327,7 @@ namespace Couchbase.Lite.Query
 		ISelectResult As(string alias);
 	}
 
-	public interface ISelectResultFrom : ISelectResult
-	{
-		ISelectResult From(string alias);
-	}
-
-	internal sealed class Column : ISelectResultAs, ISelectResultFrom
+	internal sealed class Column : ISelectResultAs
 	{
 		public Column(Expr expression, string name, bool all = false)
 		{
@@ -347,14 +341,13 @@ namespace Couchbase.Lite.Query
 		public bool IsAll { get; }
 
 		public ISelectResult As(string alias) => new Column(Expression, alias, IsAll);
-		public ISelectResult From(string alias) => new Column(Expr.Of(Expression.From(alias)), alias, true);
 	}
 
 	public static class SelectResult
 	{
 		public static ISelectResultAs Expression(IExpression expression) => new Column(Expr.Of(expression), Expr.Of(expression).ColumnName);
 		public static ISelectResultAs Property(string property) => Expression(Query.Expression.Property(property));
-		public static ISelectResultFrom All() => new Column(Expr.Of(Query.Expression.All()), null, true);
+		public static ISelectResult All() => new Column(Expr.Of(Query.Expression.All()), null, true);
 	}
 
 	public interface IDataSource
@@ -620,15 +613,9 @@ namespace Couchbase.Lite.Query
 
 		public object Value => Values.Wrap(Raw, false);
 		public string String => Values.ToStr(Raw);
-		public int Int => (int)Values.ToLong(Raw);
-		public long Long => Values.ToLong(Raw);
-		public double Double => Values.ToDouble(Raw);
-		public bool Boolean => Values.ToBool(Raw);
-		public DateTimeOffset Date => Values.ToDate(Raw);
-		public bool Exists => Raw != null;
 	}
 
-	public sealed class Result : IEnumerable<object>
+	public sealed class Result : IDictionaryObject, IEnumerable<object>
 	{
 		private readonly List<string> _names;
 		internal readonly List<object> Data;
@@ -655,22 +642,17 @@ namespace Couchbase.Lite.Query
 		public Fragment this[int index] => new Fragment(Raw(index));
 
 		public object GetValue(string key) => Values.Wrap(Raw(key), false);
-		public object GetValue(int index) => Values.Wrap(Raw(index), false);
 		public string GetString(string key) => Values.ToStr(Raw(key));
 		public string GetString(int index) => Values.ToStr(Raw(index));
 		public int GetInt(string key) => (int)Values.ToLong(Raw(key));
 		public int GetInt(int index) => (int)Values.ToLong(Raw(index));
-		public long GetLong(string key) => Values.ToLong(Raw(key));
-		public long GetLong(int index) => Values.ToLong(Raw(index));
 		public double GetDouble(string key) => Values.ToDouble(Raw(key));
-		public double GetDouble(int index) => Values.ToDouble(Raw(index));
 		public float GetFloat(string key) => (float)Values.ToDouble(Raw(key));
 		public bool GetBoolean(string key) => Values.ToBool(Raw(key));
 		public bool GetBoolean(int index) => Values.ToBool(Raw(index));
 		public DateTimeOffset GetDate(string key) => Values.ToDate(Raw(key));
 		public Blob GetBlob(string key) => Raw(key) as Blob;
 		public DictionaryObject GetDictionary(string key) => Values.Wrap(Raw(key) as Dictionary<string, object>, false) as DictionaryObject;
-		public DictionaryObject GetDictionary(int index) => Values.Wrap(Raw(index) as Dictionary<string, object>, false) as DictionaryObject;
 		public ArrayObject GetArray(string key) => Values.Wrap(Raw(key) as List<object>, false) as ArrayObject;
 
 		public IEnumerator<object> GetEnumerator() => Data.Select(v => Values.Wrap(v, false)).GetEnumerator();
