@@ -8,16 +8,18 @@ namespace Elravan.Couchbase
 {
     /// <summary>
     /// Base class for stored documents that carry no owner. The typeName is handed to the base,
-    /// while the Type property declared here is read-only and set to null in the constructor, so it
-    /// never reflects typeName.
+    /// and the Type property declared here reads it from there.
     /// </summary>
     public class CouchbaseDocument : DocumentBase, IDataObject
     {
+        /// <summary>
+        /// Maximum lengths for the string-length attributes of the documents.
+        /// </summary>
+        protected const int Length5 = 5, Length20 = 20, Length30 = 30, Length50 = 50, Length100 = 100,
+            Length125 = 125, Length150 = 150, Length255 = 255, Length750 = 750;
+
         protected CouchbaseDocument(string typeName) : base(typeName)
         {
-            // Assigns the Type property declared on this class. It has no setter, so this
-            // constructor is the only place it is set, and it stays null for every instance.
-            Type = null;
         }
 
         #region Mobile Data
@@ -104,7 +106,7 @@ namespace Elravan.Couchbase
         /// </summary>
         /// <value>The type of the ctype.</value>
         [JsonIgnore]
-        public string Type { get; }
+        public new string Type => base.Type;
     }
 
     /// <summary>
@@ -227,7 +229,7 @@ namespace Elravan.Couchbase
         /// </summary>
         /// <value>The type of the ctype.</value>
         [JsonIgnore]
-        public string Type { get; }
+        public new string Type => base.Type;
     }
 
     /// <summary>

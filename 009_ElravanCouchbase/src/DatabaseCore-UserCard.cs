@@ -27,7 +27,7 @@ namespace Elravan.Couchbase
         /// Returns the cards of one grouping for the current user's firm, in card name order, or an
         /// empty list when the query source is neither remote nor synced.
         /// </summary>
-        public async Task<IEnumerable<ICard>> FindUserCardsByGroupingAsync(UserCardGroupingSearchOptions options)
+        public async Task<IEnumerable<ICard>> FindCardsInGroupAsync(UserCardGroupingSearchOptions options)
         {
             var results = new List<ICard>();
 
@@ -40,7 +40,7 @@ namespace Elravan.Couchbase
 
             switch (GetQuerySource(false))
             {
-                case QuerySources.RemoteServer:
+                case QuerySources.Server:
 
                     // The two left joins only supply a name to sort by: a user card's name from
                     // "UserCard~" and a directory card's name from the ebook bucket, with
@@ -75,7 +75,7 @@ namespace Elravan.Couchbase
 
                 // Unlike the server query, the synced path orders only by the "card" join's name,
                 // so cards found only through the "ebook" join have no sort key here.
-                case QuerySources.Synced:
+                case QuerySources.Mobile:
                     var selection = Select(
                         SelectResult.Expression(Expression.Property(Data.Keys.CardGuid).From("group")),
                         SelectResult.Expression(Expression.Property(Data.Keys.IsUserCard).From("group"))

@@ -26,7 +26,7 @@ namespace Elravan.Couchbase
         /// </summary>
         /// <param name="listingId">The unique identifier of a directory listing to retrieve volumes for</param>
         /// <returns>A collection of IVolumeAndQuantity objects</returns>
-        public async Task<VolumeCollection> FindDirectoryVolumes(Guid listingId)
+        public async Task<VolumeCollection> GetVolumesForDirectoryAsync(Guid listingId)
         {
             // Deleted items are tracked on the returned collection so that removals made by the
             // caller can be seen later.
@@ -48,7 +48,7 @@ namespace Elravan.Couchbase
                         retVal.Add(volume);
                     }
                     break;
-                case QuerySources.DeviceDatabase:            
+                case QuerySources.Mobile:            
                     using (IWhere query =
                              QueryBuilder.Select(SelectResult.Expression(Meta.ID)).From(DataSource.Database(Database))
                             .Where(Meta.ID.Like(Expression.String($"{nameof(DirectoryVolume)}~{listingId}~%"))))
@@ -71,14 +71,14 @@ namespace Elravan.Couchbase
         /// </summary>
         /// <param name="options">The search options</param>
         /// <returns>A collection of product objects that match the search criteria</returns>
-        public async Task<IEnumerable<IProduct>> FindProducts(ProductOptions options)
+        public async Task<IEnumerable<IProduct>> FindProductsAsync(ProductOptions options)
         {
             var retVal = new List<Accounting.Product>();
             switch (GetQuerySource())
             {
                 case QuerySources.Server:
-                    throw new NotImplementedException("FindProducts on server is not yet implemented!");
-                case QuerySources.DeviceDatabase:
+                    throw new NotImplementedException("FindProductsAsync on server is not yet implemented!");
+                case QuerySources.Mobile:
                     // Product keys start with Product~{firmGuid}~, which limits the search to one
                     // firm's products.
                     IExpression query = Meta.ID.Like(Expression.String($"{nameof(Accounting.Product)}~{options.FirmGuid}~%"));
@@ -124,14 +124,14 @@ namespace Elravan.Couchbase
         /// </summary>
         /// <param name="options">The search options specifying the search criteria</param>
         /// <returns>A collection of invoices that match the search criteria</returns>
-        public async Task<IEnumerable<IHeaderBase>> FindInvoices(InvoiceSearchOptions options)
+        public async Task<IEnumerable<IHeaderBase>> FindInvoicesAsync(InvoiceSearchOptions options)
         {
             var retVal = new List<Accounting.Header>();
             switch (GetQuerySource())
             {
                 case QuerySources.Server:
-                    throw new NotImplementedException("FindInvoices - Server not yet implemented");
-                case QuerySources.DeviceDatabase:
+                    throw new NotImplementedException("FindInvoicesAsync - Server not yet implemented");
+                case QuerySources.Mobile:
                     // Invoices are limited to Header documents owned by the firm; the conditions
                     // below narrow the search only when each option is set.
                     var query = CreateDocumentTypeIdFilter("Header").And(Expression.Property("OwnerFirmId").EqualTo(Expression.String(options.FirmGuid.ToString())));
@@ -143,8 +143,8 @@ namespace Elravan.Couchbase
                     {                        
                         query = query.And(FullTextExpression.Index(_invoiceFullTextIndexName).Match($"*{options.SearchText.Replace("\"","")}*"));
                     }
-                    // InvoiceTypes.Invalid means no invoice type filter is applied.
-                    if (options.InvoiceType != InvoiceTypes.Invalid)
+                    // InvoiceTypes.NotSet means no invoice type filter is applied.
+                    if (options.InvoiceType != InvoiceTypes.NotSet)
                     {
                         query = query.And(Expression.Property("InvoiceType").EqualTo(Expression.Int((int)options.InvoiceType)));
                     }
@@ -166,11 +166,9 @@ namespace Elravan.Couchbase
                             // invoices exist on later pages.
                             switch (options.Status)
                             {
-                                case InvoiceStatuses.Invalid:
+                                case InvoiceStatuses.NotSet:
                                     break;
-                                case InvoiceStatuses.All:
-                                    break;
-                                case InvoiceStatuses.Owed:
+                                case InvoiceStatuses.Open:
                                     // An invoice is left out of Owed only when it has nothing due
                                     // and its line items total something other than zero, so an
                                     // invoice whose line items total zero stays in the Owed list.
@@ -211,7 +209,7 @@ namespace Elravan.Couchbase
         /// </summary>
         /// <param name="firmGuid">The unique identifier of the firm that is viewing it's invoice settings</param>
         /// <returns>An IInvoiceSettings object</returns>
-        public async Task<IInvoiceSettings> GetInvoiceSettings(Guid firmGuid)
+        public async Task<IInvoiceSettings> GetInvoiceSettingsAsync(Guid firmGuid)
         {
             switch (GetQuerySource())
             {
@@ -227,7 +225,7 @@ namespace Elravan.Couchbase
                     // No matching row means the firm has no settings document, which is reported
                     // as KeyNotFoundException rather than a null result.
                     throw new System.Collections.Generic.KeyNotFoundException($"The InvoiceSettings document with the key '{nameof(InvoiceSettings)}~{firmGuid}' cound not be found!");
-                case QuerySources.DeviceDatabase:
+                case QuerySources.Mobile:
                     using (IWhere query =
                         QueryBuilder.Select(SelectResult.Expression(Meta.ID)).From(DataSource.Database(Database))
                             .Where(Meta.ID.EqualTo(Expression.String($"{nameof(InvoiceSettings)}~{firmGuid}"))))

@@ -29,7 +29,7 @@ namespace Elravan.Couchbase
 
 			switch( GetQuerySource() )
 			{
-				case QuerySources.USE_INDEX:
+				case QuerySources.Server:
 					{
 						var rows = await Manager.TheCluster.QueryAsync<dynamic>(
 							$@"SELECT meta().id FROM `{BucketName}` 
@@ -48,7 +48,7 @@ namespace Elravan.Couchbase
 						}
 					}
 					break;
-				case QuerySources.INDEX:
+				case QuerySources.Mobile:
 					{
 						// Same filter as the server query: document type, card and owning firm,
 						// all compared as Guid strings.
@@ -81,7 +81,7 @@ namespace Elravan.Couchbase
 		{
 			switch( GetQuerySource() )
 			{
-				case QuerySources.USE_INDEX:
+				case QuerySources.Server:
 					{
 						var rows = await Manager.TheCluster.QueryAsync<dynamic>
 									(
@@ -95,7 +95,7 @@ namespace Elravan.Couchbase
 
 						return row != null && row.count > 0;
 					}
-				case QuerySources.INDEX:
+				case QuerySources.Mobile:
 					{
 						using( var qry = global::Couchbase.Lite.Query.QueryBuilder.Select( global::Couchbase.Lite.Query.SelectResult.Expression( global::Couchbase.Lite.Query.Function.Count( global::Couchbase.Lite.Query.Expression.Property( "RowId" ) ) ).As( "count" ) )
 								.From( global::Couchbase.Lite.Query.DataSource.Database( Database ) )
@@ -125,7 +125,7 @@ namespace Elravan.Couchbase
 		{
 			switch( GetQuerySource() )
 			{
-				case QuerySources.USE_INDEX:
+				case QuerySources.Server:
 					{
 						var noteCount = 0;
 						// The server query is asynchronous, so it runs on a pool thread and this
@@ -152,7 +152,7 @@ namespace Elravan.Couchbase
 
 						return ( noteCount > 0 );
 					}
-				case QuerySources.INDEX:
+				case QuerySources.Mobile:
 					{
 						using( var qry = global::Couchbase.Lite.Query.QueryBuilder.Select( global::Couchbase.Lite.Query.SelectResult.Expression( global::Couchbase.Lite.Query.Function.Count( global::Couchbase.Lite.Query.Expression.All() ) ).As( "NoteCount" ) )
 								.From( global::Couchbase.Lite.Query.DataSource.Database( Database ) )
@@ -191,7 +191,7 @@ namespace Elravan.Couchbase
 
 			switch( GetQuerySource() )
 			{
-				case QuerySources.USE_INDEX:
+				case QuerySources.Server:
 					{
 						var rows = await Manager.TheCluster.QueryAsync<dynamic>(
 							"SELECT meta().id AS id FROM " + BucketName + " WHERE " + CreateDocumentTypeIdFilterForServer( nameof( BookVolume ) ) + " ORDER BY StartDate DESC"
@@ -211,7 +211,7 @@ namespace Elravan.Couchbase
 						}
 						break;
 					}
-				case QuerySources.INDEX:
+				case QuerySources.Mobile:
 					throw new NotImplementedException( $"{nameof( ListVolumesAsync )} is not yet implemented for mobile!" );
 			}
 
@@ -230,7 +230,7 @@ namespace Elravan.Couchbase
 
 			switch( GetQuerySource() )
 			{
-				case QuerySources.USE_INDEX:
+				case QuerySources.Server:
 					{
 						var rows = await Manager.TheCluster.QueryAsync<dynamic>( "SELECT meta().id AS id FROM " + BucketName + " WHERE " + CreateDocumentTypeIdFilterForServer( nameof( UserType ) ) + " ORDER BY Description" );
 						QueryHelpers.CheckQueryResult( rows );
@@ -242,7 +242,7 @@ namespace Elravan.Couchbase
 						}
 						break;
 					}
-				case QuerySources.INDEX:
+				case QuerySources.Mobile:
 					{
 						using( var qry = global::Couchbase.Lite.Query.QueryBuilder.Select( global::Couchbase.Lite.Query.SelectResult.Expression( global::Couchbase.Lite.Query.Meta.ID ) )
 										.From( global::Couchbase.Lite.Query.DataSource.Database( Database ) )

@@ -7,13 +7,10 @@ using Couchbase.Query;
 using DorvaLix.Core;
 using DorvaLix.Couchbase;
 using Elravan.API.Data;
-using Elravan.API.Data.Buyer;
-using Elravan.API.Data.Requirements;
 using Elravan.API.Data.User;
 using Elravan.API.Search;
 using Elravan.API.Search.Result;
 using static DorvaLix.Couchbase.DatabaseBase;
-using ExpressionArg = System.Linq.Expressions.Expression<System.Func<Couchbase.Lite.Query.IExpressionOf<string>>>;
 
 namespace Elravan.Couchbase {
 	/// <exclude/>
@@ -67,7 +64,7 @@ namespace Elravan.Couchbase {
 					query.AppendToken($"u.{nameof(IUserBase.IsApproved)}={options.IsApproved}", " AND ");
 				if (options.UserType != null && options.UserType.RowId != Guid.Empty)
 					query.AppendToken($"u.{nameof(MemberUser.UserTypeId)}='{options.UserType.RowId}'", " AND ");
-				if (options.VerificationType != VerificationTypes.None)
+				if (options.VerificationType != VerificationTypes.NotSet)
 					query.AppendToken($"u.{nameof(IUserBase.VerificationType)}={(ushort)options.VerificationType}", " AND ");
 				// Bit 1 of Options holds the company-admin flag; the select maps a missing Options
 				// to 0, but this test reads the raw field.

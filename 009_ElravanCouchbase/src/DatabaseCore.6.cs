@@ -16,14 +16,13 @@ using CBLiteQueryExpression = Couchbase.Lite.Query.Expression;
 
 namespace Elravan.Couchbase
 {
-	[Description("Core / User")]
 	public partial class DatabaseCore : DatabaseBase, IDatabaseCoreBase
 	{
 		/// <summary>
 		/// Returns every contact that has this card and is owned by this firm. An empty result is
 		/// an empty list, never null.
 		/// </summary>
-		public async Task<IEnumerable<IContact>> FindContactsAsync(Guid cardGuid, Guid ownerFirmId)
+		public async Task<IEnumerable<IContact>> GetContactsForListingAsync(Guid cardGuid, Guid ownerFirmId)
 		{
 			List<Data.Contact> results = new List<Data.Contact>();
 
@@ -52,7 +51,7 @@ namespace Elravan.Couchbase
 
 					break;
 
-				case QuerySources.Local:
+				case QuerySources.Mobile:
 					var query = QueryBuilder.Select(
 							SelectResult.Expression(Meta.ID))
 						.From(DataSource.Database(Database))
@@ -110,11 +109,11 @@ namespace Elravan.Couchbase
 
 					switch (options.Ordering)
                     {
-						case ContactOrderings.Alphabetical:
+						case ContactOrderings.ByName:
 							sb.Append(" ORDER BY c." + nameof(Data.Contact.ContactName));
 							break;
 
-						case ContactOrderings.MostRecentUpdateFirst:
+						case ContactOrderings.NewestFirst:
 							// The ordering is named for recent updates but sorts by CreateDate,
 							// descending, here and in the local branch alike.
 							sb.Append(" ORDER BY c." + nameof(Data.Contact.CreateDate) + " DESC");
@@ -133,7 +132,7 @@ namespace Elravan.Couchbase
 
 					break;
 
-				case QuerySources.Local:
+				case QuerySources.Mobile:
 					global::Couchbase.Lite.Query.IExpression predicate = CreateDocumentTypeIdFilter(DocTypes.Contact)
 						.And(CBLiteQueryExpression.Property(nameof(DorvaLix.Couchbase.Data.DocType.OwnerFirmGuid)).EqualTo(CBLiteQueryExpression.String(options.OwnerFirmGuid.ToString())));
 
@@ -156,12 +155,12 @@ namespace Elravan.Couchbase
 
 					switch (options.Ordering)
 					{
-						case ContactOrderings.Alphabetical:
+						case ContactOrderings.ByName:
 							orderings = new global::Couchbase.Lite.Query.IOrdering[]
 							{ global::Couchbase.Lite.Query.Ordering.Property(nameof(Data.Contact.ContactName)).Ascending() };
 							break;
 
-						case ContactOrderings.MostRecentUpdateFirst:
+						case ContactOrderings.NewestFirst:
 							orderings = new global::Couchbase.Lite.Query.IOrdering[]
 							{ global::Couchbase.Lite.Query.Ordering.Property(nameof(Data.Contact.CreateDate)).Descending() };
 							break;
@@ -198,7 +197,7 @@ namespace Elravan.Couchbase
 		/// <summary>
 		/// Same pattern as FindContactsAsync for notes, but the local branch applies no ordering.
 		/// </summary>
-		public async Task<IEnumerable<INote>> FindNotesAsync(Guid cardGuid, Guid ownerFirmId)
+		public async Task<IEnumerable<INote>> GetNotesForCardAsync(Guid cardGuid, Guid ownerFirmId)
 		{
 			List<Data.Note> results = new List<Data.Note>();
 
@@ -221,7 +220,7 @@ namespace Elravan.Couchbase
 
 					break;
 
-				case QuerySources.Local:
+				case QuerySources.Mobile:
 					var query = QueryBuilder.Select(
 							SelectResult.Expression(Meta.ID))
 						.From(DataSource.Database(Database))
@@ -257,7 +256,7 @@ namespace Elravan.Couchbase
 					// Any call that reaches the server source throws here before building a query.
 					throw new NotImplementedException("FindNotesAsync not implemented for server queries (used by Library)");
 
-				case QuerySources.Local:
+				case QuerySources.Mobile:
 					var predicate = CreateDocumentTypeIdFilter(DocTypes.Note)
 						.And(CBLiteQueryExpression.Property(nameof(DorvaLix.Couchbase.Data.DocType.OwnerFirmGuid)).EqualTo(CBLiteQueryExpression.String(options.OwnerFirmGuid.ToString())));
 

@@ -57,7 +57,7 @@ namespace Elravan.Couchbase
         /// Returns null when userId is null. Returns an empty string when no document is found or
         /// both names are blank.
         /// </summary>
-        public async Task<string> GetUsersName(Guid? userId, bool lastFirst)
+        public async Task<string> GetUserFullNameAsync(Guid? userId, bool lastFirst)
         {
             if (!userId.HasValue)
                 return null;
@@ -86,7 +86,7 @@ namespace Elravan.Couchbase
 
                     break;
 
-                case QuerySources.Lite:
+                case QuerySources.Mobile:
                     using (var WhereInTemp = QueryBuilder.Select(SelectResult.Property("FirstName"), SelectResult.Property("LastName"))
                                 .From(DataSource.Database(Database)).Where(Meta.ID.EqualTo(Expression.String(User.Id))))
                     {

@@ -311,7 +311,7 @@ public partial class DatabaseCore : DatabaseBase, IDatabaseCoreBase
 				var serverResults = await this.Manager.TheCluster!.QueryAsync<dynamic>($"SELECT * FROM {BucketName} AS Favorite WHERE {where} ORDER BY CreateDate DESC{options.LimitString}");
 				await favs.AddQueryResults(serverResults);
 				break;
-			case QuerySources.Local:
+			case QuerySources.Mobile:
 				var localWhere = Meta.ID.Like(Expression.String($"Favorite~{options.UserId ?? Manager.UserId}~%"));
 				if (options.CardGuid != null)
 				{
@@ -439,7 +439,7 @@ public partial class DatabaseCore : DatabaseBase, IDatabaseCoreBase
 					listingCount = rows[0].Count;
 				}
 				break;
-			case QuerySources.Local:
+			case QuerySources.Mobile:
 				// The count query gives a single row, so the last value read is the count.
 				foreach (var row in QueryBuilder.Select(
 							SelectResult.Expression(Function.Count(Expression.Property("CardGuid"))).As("Count"))
@@ -464,7 +464,7 @@ public partial class DatabaseCore : DatabaseBase, IDatabaseCoreBase
 		cardGroup.ModifyUserId = Manager.UserId;
 		cardGroup.ModifyDate = DateTimeOffset.Now;
 		await SaveAsync(cardGroup).ConfigureAwait(false);
-		return DeleteResults.IsActiveFalse;
+		return DeleteResults.SetInactive;
 	}
 
 	public async Task<IEnumerable<IUserCardGroup>> FindUserCardGroupsAsync(UserCardGroupSearchOptions options)
@@ -494,7 +494,7 @@ public partial class DatabaseCore : DatabaseBase, IDatabaseCoreBase
 					groups.Add(Get<UserCardGroup>((string)result.id));
 				}
 				break;
-			case QuerySources.Local:  // we are going to our couchbase lite
+			case QuerySources.Mobile:  // we are going to our couchbase lite
 				IExpression? localFilter = CreateDocumentTypeIdFilter("UserCardGroup", null);
 				localFilter = localFilter.And(Expression.Property(nameof(UserCardGroup.OwnerFirmGuid)).EqualTo(Expression.String(options.FirmGuid.ToString())));
 				if (options.IsActive != null)

@@ -187,7 +187,7 @@ namespace Elravan.Couchbase
 			DirectoryGroupCodes origGroupCode = groupCode;
 			// Invalid is not stored as a group code. The lookup uses the None group, and the
 			// result is relabelled as Invalid afterwards.
-			if (groupCode == DirectoryGroupCodes.Invalid) { groupCode = DirectoryGroupCodes.None; }
+			if (groupCode == DirectoryGroupCodes.Invalid) { groupCode = DirectoryGroupCodes.NotSet; }
 
 			switch (GetQuerySource())
 			{
@@ -205,7 +205,7 @@ namespace Elravan.Couchbase
 					{ dg = await GetAsync<DirectoryGroup>((string)((dynamic)docIds[0]).id).ConfigureAwait(false); }
 					break;
 
-				case QuerySources.Local:
+				case QuerySources.Mobile:
 					using (IWhere query = QueryBuilder
 						.Select(SelectResult.Expression(Meta.ID))
 						.From(DataSource.Database(Database))
@@ -305,7 +305,7 @@ namespace Elravan.Couchbase
 					await Task.CompletedTask;
 					throw new NotImplementedException("Need to implement GetCountriesAsync for server.");
 
-				case QuerySources.Local:
+				case QuerySources.Mobile:
 					using (IOrderBy query = QueryBuilder
 						.Select(SelectResult.Expression(Meta.ID))
 						.From(DataSource.Database(Database))
@@ -370,11 +370,11 @@ namespace Elravan.Couchbase
 					await Task.CompletedTask;
 					throw new NotImplementedException("Need to implement GetStatesAsync");
 
-				case QuerySources.Local:
+				case QuerySources.Mobile:
 					IExpression expression = CreateDocumentTypeIdFilter(typeof(State).Name);
 					switch (flag)
 					{
-						case InternationalFlag.US:
+						case InternationalFlag.Domestic:
 							expression = expression.And(Expression.Property("CountryGuid").EqualTo(Expression.String(Config.DefaultCountryGuid.ToString())));
 							break;
 
@@ -430,7 +430,7 @@ namespace Elravan.Couchbase
 					await Task.CompletedTask;
 					throw new NotImplementedException("Need to implement GetStatesAsync for server");
 
-				case QuerySources.Local:
+				case QuerySources.Mobile:
 					using (IOrderBy query = QueryBuilder
 						.Select(SelectResult.Expression(Meta.ID), SelectResult.Property("RowId"))
 						.From(DataSource.Database(Database))
@@ -894,10 +894,10 @@ namespace Elravan.Couchbase
 
 			// Newspaper ads are listings in the Newspaper group with a positive AdHeight. If that
 			// group is missing, group is null and the query throws.
-			IDirectoryGroup group = await GetGroupAsync(DirectoryGroupCodes.Newspaper).ConfigureAwait(false);
+			IDirectoryGroup group = await GetGroupAsync(DirectoryGroupCodes.Newspapers).ConfigureAwait(false);
 			switch (GetQuerySource())
 			{
-				case QuerySources.Local:
+				case QuerySources.Mobile:
 					using (IWhere query = QueryBuilder
 						.Select(SelectResult.Expression(Meta.ID))
 						.From(DataSource.Database(Database))
@@ -1254,7 +1254,7 @@ namespace Elravan.Couchbase
 
 			switch (options.GroupCode)
 			{
-				case DirectoryGroupCodes.Newspaper:
+				case DirectoryGroupCodes.Newspapers:
 					listings = await PopulateNewspapersFromSearchAsync(options, document).ConfigureAwait(false);
 					break;
 

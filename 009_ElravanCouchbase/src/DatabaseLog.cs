@@ -61,14 +61,14 @@ namespace Elravan.Couchbase
 
 		#region Log Entries
 
-		public Guid LogSuccess(LogAreas area, string data, LogSubAreas subArea = LogSubAreas.None, Guid? relatedLogId = null, Guid? dataObjectRowId = null, Type detailsType = null, object details = null, Guid? userId = null, string volume = null)
+		public Guid LogSuccess(LogAreas area, string data, LogSubAreas subArea = LogSubAreas.NotSet, Guid? relatedLogId = null, Guid? dataObjectRowId = null, Type detailsType = null, object details = null, Guid? userId = null, string volume = null)
 		{
 			return LogSuccessOrFailure(area: area, data: data, subArea: subArea,
 				relatedLogId: relatedLogId, dataObjectRowId: dataObjectRowId,
 				detailsType: detailsType, details: details, userId: userId, volume: volume);
 		}
 
-		public Guid LogFailure(LogAreas area, string data, Exception error = null, LogSubAreas subArea = LogSubAreas.None, Guid? relatedLogId = null, Guid? dataObjectRowId = null, Type detailsType = null, object details = null, Guid? userId = null, string volume = null)
+		public Guid LogFailure(LogAreas area, string data, Exception error = null, LogSubAreas subArea = LogSubAreas.NotSet, Guid? relatedLogId = null, Guid? dataObjectRowId = null, Type detailsType = null, object details = null, Guid? userId = null, string volume = null)
 		{
 			return LogSuccessOrFailure(area: area, data: data, subArea: subArea,
 				relatedLogId: relatedLogId, dataObjectRowId: dataObjectRowId,
@@ -112,10 +112,10 @@ namespace Elravan.Couchbase
 		#endregion
 
 		/// <summary>
-		/// Null isSuccess and LogAreas.None each mean "no filter" on that field, so the defaults
+		/// Null isSuccess and LogAreas.NotSet each mean "no filter" on that field, so the defaults
 		/// return every log entry.
 		/// </summary>
-		public IEnumerable<ILogEntry> GetLogEntries(bool? isSuccess = null, LogAreas logArea = LogAreas.None)
+		public IEnumerable<ILogEntry> GetLogEntries(bool? isSuccess = null, LogAreas logArea = LogAreas.NotSet)
 		{
 			List<LogEntry> result;
 			IExpression expression;
@@ -125,7 +125,7 @@ namespace Elravan.Couchbase
 
 			if (isSuccess != null)
 				expression = expression.And(Expression.Property("IsSuccess").EqualTo(Expression.Boolean((bool)isSuccess)));
-			if (logArea != LogAreas.None)
+			if (logArea != LogAreas.NotSet)
 				expression = expression.And(Expression.Property("LogArea").EqualTo(Expression.Int((int)logArea)));
 
 			// The query selects ids only, and each document is loaded again and rebuilt into a

@@ -139,6 +139,22 @@ namespace Elravan.API.Data
         Advertiser = 35,
 
         [Description("Funeral Service Societies")]
-        FuneralServiceSocieties = 36
+        FuneralServiceSocieties = 36,
+
+        // Codes the data layer (Elravan.Couchbase) names: Invalid is the stand-in entry of the
+        // searchable groups, Dynamic a group added whole, and the web groups are never searched.
+        Invalid = -2,
+
+        Dynamic = 37,
+
+        [Description("US Chambers of Commerce")]
+        USChambers = 38,
+
+        WebhostCa = 39,
+
+        WebhostPa = 40,
+
+        [Description("Web Site Designers")]
+        WebSiteDesigner = 41
     }
 }

@@ -13,6 +13,7 @@ namespace Elravan.API.Data
         Black = 2,
         Transparent = 16,
         Filler = 32,
-        Suppressed = 64
+        Suppressed = 64,
+        ClosedAd = 128
     }
 }

@@ -106,6 +106,14 @@ namespace Elravan.API.Data
         /// <summary>
         /// A redirected entry
         /// </summary>
-        Redirect
+        Redirect,
+        /// <summary>
+        /// The cover page; its contents are a stored image
+        /// </summary>
+        Cover,
+        /// <summary>
+        /// A law page; its contents are a stored document
+        /// </summary>
+        Law
     }
 }

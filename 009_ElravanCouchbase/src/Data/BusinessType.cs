@@ -52,16 +52,16 @@ namespace Elravan.Couchbase.Data
 		public IBusinessType SeeAlso { get; private set; }
 
 		[System.ComponentModel.DataAnnotations.Schema.NotMapped]
-		public bool IsDefault => (Options & BusinessTypeOptions.IsDefaultCalHeader) == BusinessTypeOptions.IsDefaultCalHeader;
+		public bool IsDefault => (Options & BusinessTypeOptions.IsDefault) == BusinessTypeOptions.IsDefault;
 
 		[System.ComponentModel.DataAnnotations.Schema.NotMapped]
 		public bool IsBuyersGuide => (Options & BusinessTypeOptions.BuyersGuide) == BusinessTypeOptions.BuyersGuide;
 
 		[System.ComponentModel.DataAnnotations.Schema.NotMapped]
-		public bool IsSeeAlso => (Options & BusinessTypeOptions.IsSeeAlso) == BusinessTypeOptions.IsSeeAlso;
+		public bool IsSeeAlso => (Options & BusinessTypeOptions.SeeAlso) == BusinessTypeOptions.SeeAlso;
 
 		[System.ComponentModel.DataAnnotations.Schema.NotMapped]
-		public bool IsOrderStateCity => (Options & BusinessTypeOptions.OrderCity) == BusinessTypeOptions.OrderCity;
+		public bool IsOrderStateCity => (Options & BusinessTypeOptions.OrderStateCity) == BusinessTypeOptions.OrderStateCity;
 
 		public override void FromDocument(IDictionaryObject doc, DatabaseBase database)
 		{

@@ -26,11 +26,11 @@ namespace Elravan.Couchbase.Data
 
 		[System.ComponentModel.DataAnnotations.Schema.NotMapped]
 		[JsonIgnore]
-		public bool IsDefault => (Options & CountryOptions.IsDefaultCalHeader) == CountryOptions.IsDefaultCalHeader;	
+		public bool IsDefault => (Options & CountryOptions.IsDefault) == CountryOptions.IsDefault;	
 		
 		[System.ComponentModel.DataAnnotations.Schema.NotMapped]
 		[JsonIgnore]
-		public bool CanHaveStates => (Options & CountryOptions.HasStates) == CountryOptions.HasStates;
+		public bool CanHaveStates => (Options & CountryOptions.CanHaveStates) == CountryOptions.CanHaveStates;
 
 		[System.ComponentModel.DataAnnotations.Schema.NotMapped]
 		[JsonIgnore]
@@ -40,13 +40,13 @@ namespace Elravan.Couchbase.Data
             {
                 // When several column flags are set, the lowest count checked first wins; with
                 // none set the result is 0.
-                if ((Options & CountryOptions.ColumnType1) == CountryOptions.ColumnType1)
+                if ((Options & CountryOptions.OneColumnHeader) == CountryOptions.OneColumnHeader)
                     return 1;
 
-                if ((Options & CountryOptions.ColumnType2) == CountryOptions.ColumnType2)
+                if ((Options & CountryOptions.TwoColumnHeader) == CountryOptions.TwoColumnHeader)
                     return 2;
 
-                if ((Options & CountryOptions.ColumnType3) == CountryOptions.ColumnType3)
+                if ((Options & CountryOptions.ThreeColumnHeader) == CountryOptions.ThreeColumnHeader)
                     return 3;
 
                 return 0;

@@ -196,9 +196,9 @@ namespace Elravan.Couchbase.Data
         [JsonIgnore]
         public INumberedObject Numbering { get; set; }
 
-        public User.MarketSellerOptions MarketSellerOption { get; set; }
+        public API.Data.User.MarketSellerOptions MarketSellerOption { get; set; }
 
-        public User.MarketBuyerOptions MarketBuyerOption { get; set; }
+        public API.Data.User.MarketBuyerOptions MarketBuyerOption { get; set; }
 
         public DirectoryOptions Options { get; set; }
 

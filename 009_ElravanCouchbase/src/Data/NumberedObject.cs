@@ -1,7 +1,6 @@
 using Couchbase.Lite;
 using DorvaLix.Core;
 using DorvaLix.Couchbase;
-using DorvaLix.Couchbase.API;
 using Elravan.API.Data;
 using System;
 using System.ComponentModel.DataAnnotations;

@@ -1,6 +1,5 @@
 using Couchbase.Lite;
 using DorvaLix.Couchbase;
-using DorvaLix.Couchbase.API;
 using Newtonsoft.Json;
 using Elravan.API.Data;
 using Elravan.Document;

@@ -38,7 +38,7 @@ namespace Elravan.Couchbase.EBook
             // Every path starts from the Directory document type, and each criterion below is
             // ANDed onto it, so each one narrows the result.
             var where = DatabaseBase.CreateDocumentTypeIdFilter("Directory", null);
-            var internationalFlag = InternationalFlag.None;
+            var internationalFlag = InternationalFlag.All;
             var useMasterList = false;
 
             switch (GroupCode)
@@ -54,7 +54,7 @@ namespace Elravan.Couchbase.EBook
                     where = where.And(Expression.Property("GroupGuid").EqualTo(Expression.String(database.Config.MasterListGroupGuid.ToString())));
                     where = where.And(Expression.Property("CountryGuid").NotEqualTo(Expression.String(database.Config.DefaultCountryGuid.ToString())));
                     useMasterList = true;
-                    internationalFlag = InternationalFlag.IntlOnly;
+                    internationalFlag = InternationalFlag.International;
 
                     // The international master list uses a three-character minimum for the country
                     // name. The country block below also applies CountryName at two or more
@@ -66,12 +66,12 @@ namespace Elravan.Couchbase.EBook
                     }
                     break;
                 // No group filter, so every Directory document is a candidate.
-                case DirectoryGroupCodes.ElravanOnline:
+                case DirectoryGroupCodes.All:
                     break;
                 case DirectoryGroupCodes.Newspapers:
                     var dgNewspapers = await database.GetGroupAsync(DirectoryGroupCodes.Newspapers).ConfigureAwait(false);
                     where = where.And(Expression.Property("GroupGuid").EqualTo(Expression.String(dgNewspapers.RowId.ToString())));
-                    internationalFlag = InternationalFlag.NatlOnly;
+                    internationalFlag = InternationalFlag.Domestic;
                     break;
                 case DirectoryGroupCodes.Consulates:
                     var dgConsulates = await database.GetGroupAsync(DirectoryGroupCodes.Consulates).ConfigureAwait(false);
@@ -104,7 +104,7 @@ namespace Elravan.Couchbase.EBook
             else if (!string.IsNullOrWhiteSpace(CountryName) && CountryName.Length >= 2)
             {
                 // Embassies match on the text of ConsulateCountry, not on CountryGuid.
-                if (GroupCode == DirectoryGroupCodes.Embassies)
+                if (GroupCode == DirectoryGroupCodes.Consulates)
                 {
                     var countries = Function.Lower(Expression.Property("ConsulateCountry")).Like(Expression.String("%" + CountryName.ToLower() + "%"));
                     where = where.And(countries);
@@ -284,7 +284,7 @@ namespace Elravan.Couchbase.EBook
                         ((Data.Directory)listing).Options |= DirectoryOptions.ClosedAd;
 
                         listing.AdHeight = 0;
-                        listing.AdWidth = AdWidths.None;
+                        listing.AdWidth = AdWidths.Zero;
                     }
                 }
             }

@@ -12,7 +12,7 @@ namespace Elravan.Couchbase.User
 
 		public Territory() : base("Territory")
 		{
-			TerritoryType = TerritoryTypes.None;
+			TerritoryType = TerritoryTypes.NotSet;
 		}
 
 		#endregion

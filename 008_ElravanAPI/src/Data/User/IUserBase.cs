@@ -23,6 +23,8 @@ namespace Elravan.API.Data.User
         /// rights.
         /// </summary>
         Default                 = AllowPasswordChange | CanUpdateAccount,
+        EMailNoticesEnabled     = 16,
+        SellerProfileModeFull   = 32,
     }
 
     /// <summary>
@@ -46,6 +48,9 @@ namespace Elravan.API.Data.User
 
         [Description("Updated by Agent")]
         UpdatedByAgent = 4,
+
+        [Description("Auto Verified")]
+        AutoVerified = 5,
     }
 
     /// <summary>

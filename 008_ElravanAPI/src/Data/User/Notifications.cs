@@ -30,7 +30,8 @@ namespace Elravan.API.Data.User
         [Description("Never Notify Me")]        Never       = 0,
         [Description("Remind Me Immediately")]  Immediate   = -1,
         [Description("Remind Me Daily")]        Daily       = 24,
-        [Description("Remind Me Weekly")]       Weekly      = 168
+        [Description("Remind Me Weekly")]       Weekly      = 168,
+        [Description("Remind Me Hourly")]       Hourly      = 1
     }
 
     /// <summary>
