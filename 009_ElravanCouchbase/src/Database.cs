@@ -304,7 +304,7 @@ namespace Elravan.Couchbase
                     BusyMessage = (sender as BindableBase)?.BusyMessage;
                     break;
 
-                case nameof(IsDatabaseOpen):
+                case nameof(DatabaseBase.IsDatabaseOpen):
                     // IsReady is cleared only when the e-book, core and working copy are all
                     // closed. The log and previous-volume databases are not considered.
                     if (!EBookCB.IsDatabaseOpen && !CoreCB.IsDatabaseOpen && !(WorkingCopyCB?.IsDatabaseOpen).GetValueOrDefault(false))

@@ -8,6 +8,7 @@ using DorvaLix.Couchbase;
 using Newtonsoft.Json;
 using Elravan.API.Data;
 using Elravan.API.Data.Accounting;
+using Elravan.API.Data.User;
 using Elravan.API.Search;
 using Elravan.Couchbase.Accounting;
 using Elravan.Couchbase.Data;
@@ -64,6 +65,54 @@ namespace Elravan.Couchbase
                     break;
             }
             return retVal;
+        }
+
+        /// <summary>
+        /// Saves a directory volume and gives that volume to the given users of the listing's firm;
+        /// the firm's other users lose it.
+        /// </summary>
+        public async Task UpdateDirectoryVolumeAsync(IDirectoryVolume volume, List<IUserBase> users)
+        {
+            await SaveAsync((DirectoryVolume)volume).ConfigureAwait(false);
+            foreach (User.User user in await GetUsersInCompanyAsync(volume.ListingId).ConfigureAwait(false))
+            {
+                var userVolume = user.Volumes.FirstOrDefault(v => v.Volume == volume.Volume);
+                if (users.Any(u => u.RowId == user.RowId))
+                {
+                    if (userVolume != null)
+                        continue;
+                    user.AddUpdateVolume(volume.Volume, 1, Manager.UserId);
+                }
+                else if (userVolume == null || !user.Volumes.Remove(userVolume))
+                {
+                    continue;
+                }
+                await SaveUserAsync(user, true).ConfigureAwait(false);
+            }
+        }
+
+        /// <summary>
+        /// A product is in use when a line item of one of its firm's invoices carries its name.
+        /// </summary>
+        public bool IsProductInUse(IProduct product)
+        {
+            switch (GetQuerySource())
+            {
+                case QuerySources.Server:
+                    throw new NotImplementedException("IsProductInUse on server is not yet implemented!");
+                case QuerySources.Mobile:
+                    using (var dbQuery = QueryBuilder.Select(SelectResult.Expression(Meta.ID)).From(DataSource.Database(Database))
+                        .Where(CreateDocumentTypeIdFilter("Header").And(Expression.Property("OwnerFirmId").EqualTo(Expression.String(product.OwnerFirmId.ToString())))))
+                    {
+                        foreach (var row in dbQuery.Execute())
+                        {
+                            if (Get<Accounting.Header>(row.GetId()).LineItems.Any(li => li.Description == product.ProductName))
+                                return true;
+                        }
+                    }
+                    break;
+            }
+            return false;
         }
 
         /// <summary>
@@ -240,6 +289,14 @@ namespace Elravan.Couchbase
             }
             // Reached only when GetQuerySource returns a source not handled above.
             throw new System.Collections.Generic.KeyNotFoundException($"The InvoiceSettings document with the key '{nameof(InvoiceSettings)}~{firmGuid}' cound not be found!");
+        }
+
+        /// <summary>
+        /// Returns false for any implementation other than InvoiceSettings, or when the save fails.
+        /// </summary>
+        public async Task<bool> SaveInvoiceSettingsAsync(IInvoiceSettings settings)
+        {
+            return settings is InvoiceSettings settingsIn && await SaveAsync(settingsIn).ConfigureAwait(false);
         }
     }
 }

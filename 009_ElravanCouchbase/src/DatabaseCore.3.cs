@@ -10,7 +10,9 @@ using Elravan.API.ServiceLayer;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
+using System.Security;
 using System.Threading.Tasks;
 using static Couchbase.Query.QueryOptions;
 
@@ -100,8 +102,7 @@ namespace Elravan.Couchbase
 				return user;
 			}
 
-			// The mobile query matches only on lowercased UserName, so unlike the server branch an
-			// e-mail address finds no user here.
+			// Like the server branch, the mobile query matches lowercased UserName or Email.
 			using (IQuery query = QueryBuilder.Select(SelectResult.Expression(Meta.ID),
 					   SelectResult.Expression(Expression.Property("RowId")))
 										  .From(DataSource.Database(this.Database))
@@ -109,6 +110,7 @@ namespace Elravan.Couchbase
 													 Function.Lower(
 															Expression.Property("UserName"))
 															.EqualTo(Expression.String(usernameOrEmail.ToLower()))
+													 .Or(Function.Lower(Expression.Property("Email")).EqualTo(Expression.String(usernameOrEmail.ToLower())))
 								  )))
 			{
 				foreach (var row in query.Execute())
@@ -118,6 +120,63 @@ namespace Elravan.Couchbase
 			}
 
 			return null;
+		}
+
+		/// <summary>
+		/// Returns the user only when the password matches the stored one; a match can stamp the
+		/// login date.
+		/// </summary>
+		public async Task<IUserBase> GetUserAsync(string usernameOrEmail, SecureString password, bool UpdateLastLoginDate = true)
+		{
+			if (!(await this.GetUserAsync(usernameOrEmail).ConfigureAwait(false) is Elravan.Couchbase.User.User user))
+				return null;
+			if (new NetworkCredential(string.Empty, user.GetPassword()).Password != new NetworkCredential(string.Empty, password).Password)
+				return null;
+			if (UpdateLastLoginDate)
+			{
+				user.LastLoginDate = DateTimeOffset.Now;
+				await this.SaveUserAsync(user).ConfigureAwait(false);
+			}
+			return user;
+		}
+
+		/// <summary>
+		/// True when a user other than userRowId has this e-mail address.
+		/// </summary>
+		public async Task<bool> EmailExistsAsync(string email, Guid? userRowId = null)
+		{
+			var user = await this.GetUserAsync(email).ConfigureAwait(false);
+			return user != null && string.Equals(user.Email, email, StringComparison.OrdinalIgnoreCase) && user.RowId != userRowId;
+		}
+
+		/// <summary>
+		/// A user is in use while another document names them as its creator, note writer or
+		/// follow-up user.
+		/// </summary>
+		public async Task<bool> IsUserInUseAsync(Guid? userId)
+		{
+			if (!userId.HasValue)
+				return false;
+			if (Manager.UseServer)
+			{
+				var result = await this.Manager.TheCluster.QueryAsync<dynamic>($@"SELECT COUNT(*) AS count FROM {BucketName}
+																WHERE meta().id NOT LIKE 'User~%'
+																AND (CreateUserId=$userId OR NoteUserId=$userId OR FollowUpMemberId=$userId)",
+					new QueryOptions().Parameter("$userId", userId.Value.ToString())).ConfigureAwait(false);
+				QueryHelpers.CheckQueryResult(result);
+				var row = await result.FirstOrDefaultAsync().ConfigureAwait(false);
+				return row != null && row.count > 0;
+			}
+
+			var id = Expression.String(userId.Value.ToString());
+			using (IQuery query = QueryBuilder.Select(SelectResult.Expression(Meta.ID))
+										  .From(DataSource.Database(this.Database))
+										  .Where(Expression.Property("CreateUserId").EqualTo(id)
+													 .Or(Expression.Property("NoteUserId").EqualTo(id))
+													 .Or(Expression.Property("FollowUpMemberId").EqualTo(id))))
+			{
+				return query.Execute().Any(row => !row.GetId().StartsWith("User~"));
+			}
 		}
 
 		public async Task<IUserBase> GetUserAsync(Guid rowId)
@@ -263,8 +322,8 @@ namespace Elravan.Couchbase
 					}
 					break;
 			}
-			// Sorting dereferences SecurityPart, so a user without one makes this throw.
-			return results.OrderBy(u => u.SecurityPart.FirstName).ThenBy(u => u.SecurityPart.LastName);
+			// Sorted by first name, then last name.
+			return results.OrderBy(u => u.FirstName).ThenBy(u => u.LastName);
 		}
 
 		/// <summary>

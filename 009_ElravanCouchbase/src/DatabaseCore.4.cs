@@ -28,12 +28,12 @@ namespace Elravan.Couchbase {
 													  u.{nameof(IUserBase.CompanyName)}, u.{nameof(IUserBase.Email)}, u.{nameof(IUserBase.WorkPhone)},
 													  u.{nameof(IUserBase.IsApproved)}, u.{nameof(IUserBase.VerificationType)}, 
 													  u.{nameof(IUserBase.LastActivityDate)}, u.{nameof(IUserBase.CreateDate)}, 
-													  u.{nameof(IUserBase.FirmGuid)}, IFMISSINGORNULL(u.`{nameof(MemberUser.Options)}`,{(ushort)0}) AS `{nameof(MemberUser.Options)}`,
-													  IFMISSINGORNULL(ut.{nameof(IUserTypeBase.Description)}, '*NONE*') AS UserType,
+													  u.{nameof(IUserBase.FirmGuid)}, IFMISSINGORNULL(u.`{nameof(User.User.Options)}`,{(ushort)0}) AS `{nameof(User.User.Options)}`,
+													  IFMISSINGORNULL(ut.{nameof(IUserType.Description)}, '*NONE*') AS UserType,
 													  ARRAY {{""Volume"":v.Volume, ""Quantity"":v.Quantity}} FOR v IN u.Volumes END AS VQ
 													FROM `{BucketName}` AS u
-													LEFT JOIN `{BucketName}` AS ut ON meta(ut).id = ('UserType~' || u.{nameof(MemberUser.UserTypeId)})
-													WHERE {CreateDocumentTypeIdFilterForServer(nameof(Type.DocType.User), "u")}");
+													LEFT JOIN `{BucketName}` AS ut ON meta(ut).id = ('UserType~' || u.{nameof(User.User.UserTypeId)})
+													WHERE {CreateDocumentTypeIdFilterForServer(nameof(User.User), "u")}");
 
 				// Text filters go through named parameters, while the typed filters below are
 				// written straight into the query text from enums, GUIDs and booleans.
@@ -63,15 +63,15 @@ namespace Elravan.Couchbase {
 				if (options.IsApproved.HasValue)
 					query.AppendToken($"u.{nameof(IUserBase.IsApproved)}={options.IsApproved}", " AND ");
 				if (options.UserType != null && options.UserType.RowId != Guid.Empty)
-					query.AppendToken($"u.{nameof(MemberUser.UserTypeId)}='{options.UserType.RowId}'", " AND ");
+					query.AppendToken($"u.{nameof(User.User.UserTypeId)}='{options.UserType.RowId}'", " AND ");
 				if (options.VerificationType != VerificationTypes.NotSet)
 					query.AppendToken($"u.{nameof(IUserBase.VerificationType)}={(ushort)options.VerificationType}", " AND ");
 				// Bit 1 of Options holds the company-admin flag; the select maps a missing Options
 				// to 0, but this test reads the raw field.
 				if (options.IsCompanyAdmin.HasValue)
-					query.AppendToken($"BITAND(u.{nameof(MemberUser.Options)}, 1) = {(options.IsCompanyAdmin.Value ? 1 : 0)}", " AND ");
+					query.AppendToken($"BITAND(u.{nameof(User.User.Options)}, 1) = {(options.IsCompanyAdmin.Value ? 1 : 0)}", " AND ");
 				if (options.FirmGuid.HasValue)
-					query.AppendToken($"u.{nameof(MemberUser.FirmGuid)}='{options.FirmGuid}'", " AND ");
+					query.AppendToken($"u.{nameof(User.User.FirmGuid)}='{options.FirmGuid}'", " AND ");
 
 				IQueryResult<dynamic> queryResult = await Manager.TheCluster.QueryAsync<dynamic>(query.ToString(), queryOptions).ConfigureAwait(false);
 				QueryHelpers.CheckQueryResult(queryResult);

@@ -26,9 +26,9 @@ namespace Elravan.Couchbase
 		{
 			List<Data.Contact> results = new List<Data.Contact>();
 
-			// warn is false, so choosing the source does not raise a warning. A source other than
-			// Server or Local matches no case and yields an empty list.
-			switch (GetQuerySource(warn: false))
+			// The server is not pinged to choose the source. A source other than
+			// Server or Mobile matches no case and yields an empty list.
+			switch (GetQuerySource(false))
 			{
 				case QuerySources.Server:
 					// RequestPlus makes the query wait until the index covers writes made before
@@ -55,9 +55,9 @@ namespace Elravan.Couchbase
 					var query = QueryBuilder.Select(
 							SelectResult.Expression(Meta.ID))
 						.From(DataSource.Database(Database))
-						.Where(CreateDocumentTypeIdFilter(DocTypes.Contact)
+						.Where(CreateDocumentTypeIdFilter(nameof(Data.Contact))
 							.And(CBLiteQueryExpression.Property(nameof(Data.Contact.CardGuid)).EqualTo(CBLiteQueryExpression.String(cardGuid.ToString())))
-							.And(CBLiteQueryExpression.Property(nameof(DorvaLix.Couchbase.Data.DocType.OwnerFirmGuid)).EqualTo(CBLiteQueryExpression.String(ownerFirmId.ToString()))))
+							.And(CBLiteQueryExpression.Property(nameof(IContact.OwnerFirmGuid)).EqualTo(CBLiteQueryExpression.String(ownerFirmId.ToString()))))
 						.OrderBy(global::Couchbase.Lite.Query.Ordering.Property(nameof(Data.Contact.ContactName)).Ascending());
 
                     // The query is disposed once its rows have been read into results.
@@ -83,7 +83,7 @@ namespace Elravan.Couchbase
 		{
 			List<IContact> results = new List<IContact>();
 
-			switch (GetQuerySource(warn: false))
+			switch (GetQuerySource(false))
 			{
 				case QuerySources.Server:
 					StringBuilder sb = new StringBuilder();
@@ -92,7 +92,7 @@ namespace Elravan.Couchbase
 					// The firm and card values are put into the statement as quoted literals,
 					// unlike the parameterised overloads above. No scan consistency is set, so the
 					// cluster's default applies.
-					sb.Append(String.Format(" WHERE {0} AND c.{1}='{2}'", CreateDocumentTypeIdFilterForServer(DocTypes.Contact,"c"), nameof(DorvaLix.Couchbase.Data.DocType.OwnerFirmGuid), options.OwnerFirmGuid));
+					sb.Append(String.Format(" WHERE {0} AND c.{1}='{2}'", CreateDocumentTypeIdFilterForServer(nameof(Data.Contact),"c"), nameof(IContact.OwnerFirmGuid), options.OwnerFirmGuid));
 
 					if(options.CardGuid != null)
                     {
@@ -133,8 +133,8 @@ namespace Elravan.Couchbase
 					break;
 
 				case QuerySources.Mobile:
-					global::Couchbase.Lite.Query.IExpression predicate = CreateDocumentTypeIdFilter(DocTypes.Contact)
-						.And(CBLiteQueryExpression.Property(nameof(DorvaLix.Couchbase.Data.DocType.OwnerFirmGuid)).EqualTo(CBLiteQueryExpression.String(options.OwnerFirmGuid.ToString())));
+					global::Couchbase.Lite.Query.IExpression predicate = CreateDocumentTypeIdFilter(nameof(Data.Contact))
+						.And(CBLiteQueryExpression.Property(nameof(IContact.OwnerFirmGuid)).EqualTo(CBLiteQueryExpression.String(options.OwnerFirmGuid.ToString())));
 
 					if(!String.IsNullOrWhiteSpace(options.SearchText))
 					{
@@ -201,12 +201,12 @@ namespace Elravan.Couchbase
 		{
 			List<Data.Note> results = new List<Data.Note>();
 
-			switch (GetQuerySource(warn: false))
+			switch (GetQuerySource(false))
 			{
 				case QuerySources.Server:
 					IQueryResult<dynamic> queryResult = await Manager.TheCluster.QueryAsync<dynamic>(
 						"SELECT meta().id as id FROM " + BucketName + " WHERE " +
-						CreateDocumentTypeIdFilterForServer(DocTypes.Note) +
+						CreateDocumentTypeIdFilterForServer(nameof(Data.Note)) +
 						" AND CardGuid=$cardGuid AND OwnerFirmGuid=$firmGuid",
 						options => options.Parameter("$cardGuid", cardGuid).Parameter("$firmGuid", ownerFirmId).ScanConsistency(QueryScanConsistency.RequestPlus));
 
@@ -224,8 +224,8 @@ namespace Elravan.Couchbase
 					var query = QueryBuilder.Select(
 							SelectResult.Expression(Meta.ID))
 						.From(DataSource.Database(Database))
-						.Where(CreateDocumentTypeIdFilter(DocTypes.Note)
-							.And(CBLiteQueryExpression.Property(nameof(DorvaLix.Couchbase.Data.DocType.OwnerFirmGuid)).EqualTo(CBLiteQueryExpression.String(ownerFirmId.ToString())))
+						.Where(CreateDocumentTypeIdFilter(nameof(Data.Note))
+							.And(CBLiteQueryExpression.Property(nameof(IContact.OwnerFirmGuid)).EqualTo(CBLiteQueryExpression.String(ownerFirmId.ToString())))
 							.And(CBLiteQueryExpression.Property(nameof(Data.Note.CardGuid)).EqualTo(CBLiteQueryExpression.String(cardGuid.ToString()))));
 
 					using (query)
@@ -250,15 +250,15 @@ namespace Elravan.Couchbase
 		{
 			List<INote> results = new List<INote>();
 
-			switch (GetQuerySource(warn: false))
+			switch (GetQuerySource(false))
 			{
 				case QuerySources.Server:
 					// Any call that reaches the server source throws here before building a query.
 					throw new NotImplementedException("FindNotesAsync not implemented for server queries (used by Library)");
 
 				case QuerySources.Mobile:
-					var predicate = CreateDocumentTypeIdFilter(DocTypes.Note)
-						.And(CBLiteQueryExpression.Property(nameof(DorvaLix.Couchbase.Data.DocType.OwnerFirmGuid)).EqualTo(CBLiteQueryExpression.String(options.OwnerFirmGuid.ToString())));
+					var predicate = CreateDocumentTypeIdFilter(nameof(Data.Note))
+						.And(CBLiteQueryExpression.Property(nameof(IContact.OwnerFirmGuid)).EqualTo(CBLiteQueryExpression.String(options.OwnerFirmGuid.ToString())));
 
                     if (options.CardGuid != null)
                     {

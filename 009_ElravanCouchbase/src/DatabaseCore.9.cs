@@ -127,9 +127,9 @@ namespace Elravan.Couchbase
         }
         
         /// <summary>
-        /// Both paths sort by title in ascending order. The server path maps each row straight to a
-        /// DirectoryVolume from three fields. The local path loads each volume in full by its
-        /// RowId.
+        /// The server path sorts by title and maps each row straight to a DirectoryVolume from
+        /// three fields. The local path sorts by volume letter and loads each volume in full by its
+        /// document id.
         /// </summary>
         public async Task<Elravan.API.Data.VolumeCollection> GetCollectionVolumesAsync(Guid listingId)
         {
@@ -149,16 +149,16 @@ namespace Elravan.Couchbase
             }
             else
             {
-                using (var Query = QueryBuilder.Select(SelectResult.Expression(Expression.Property(nameof(DorvaLix.Couchbase.Data.IComplex.RowId))))
+                using (var Query = QueryBuilder.Select(SelectResult.Expression(Meta.ID))
                                     .From(DataSource.Database(Database))
                                     .Where(
-                                        Meta.ID.Like(Expression.String($"{DocumentType.DirectoryVolume}~%"))
+                                        Meta.ID.Like(Expression.String($"{nameof(DirectoryVolume)}~%"))
                                         .And(Expression.Property(nameof(DirectoryVolume.ListingId)).EqualTo(Expression.String(listingId.ToString())))
                                     ))
                 {
-                    foreach (var row in (await Query.OrderBy(Ordering.Expression(Expression.Property(nameof(DirectoryVolume.Title))).Ascending()).ExecuteAsync().ConfigureAwait(false)))
+                    foreach (var row in (await Query.OrderBy(Ordering.Expression(Expression.Property(nameof(DirectoryVolume.Volume))).Ascending()).ExecuteAsync().ConfigureAwait(false)))
                     {
-                        ReturnList.Add(await GetCollectionVolumeAsync(row.GetGuidRequired(nameof(DirectoryVolume.RowId))).ConfigureAwait(false));
+                        ReturnList.Add(Get<DirectoryVolume>(row.GetId()));
                     }
                 }
             }

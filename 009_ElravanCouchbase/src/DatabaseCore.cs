@@ -51,6 +51,11 @@ public partial class DatabaseCore : DatabaseBase, IDatabaseCoreBase
 
 	#region Properties
 
+	/// <summary>
+	/// The app's manager, which holds the signed-in user and the other databases.
+	/// </summary>
+	private new Database Manager => (Database)base.Manager;
+
 	public override string DatabaseName => "ElravanCore";
 
 	public override string BucketName => "ElravanCore";

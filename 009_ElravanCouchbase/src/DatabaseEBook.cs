@@ -18,6 +18,12 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
+using Airport = Elravan.Couchbase.Data.Airport;
+using BusinessType = Elravan.Couchbase.Data.BusinessType;
+using City = Elravan.Couchbase.Data.City;
+using Country = Elravan.Couchbase.Data.Country;
+using NumberedObject = Elravan.Couchbase.Data.NumberedObject;
+using State = Elravan.Couchbase.Data.State;
 
 namespace Elravan.Couchbase
 {
@@ -274,7 +280,7 @@ namespace Elravan.Couchbase
 			// When a local database exists it is always read, even if the server is in use. The
 			// GetAsync fallback replaces the object entirely.
 			if (Database != null)
-			{ await bt.FromDocumentAsync(Database.GetDocument(bt.Id), this).ConfigureAwait(false); }
+			{ await bt.FromDocumentAsync(Database.GetDocument(bt.Id), this, null).ConfigureAwait(false); }
 			else
 			{ bt = await GetAsync<BusinessType>(bt.Id).ConfigureAwait(false); }
 
@@ -1125,7 +1131,7 @@ namespace Elravan.Couchbase
 				using (IWhere countQuery = QueryBuilder
 					.Select(SelectResult.Expression(Function.Count(Expression.Property("RowId"))))
 					.From(DataSource.Database(Database))
-					.Where(CreateDocumentTypeIdFilter(typeof(Directory).Name).And(Expression.Property("GroupGuid").EqualTo(Expression.String(Consts.DefaultGroupGuid.ToString())))))
+					.Where(CreateDocumentTypeIdFilter(typeof(Directory).Name).And(Expression.Property("GroupGuid").EqualTo(Expression.String(API.Data.Consts.DefaultGroupGuid.ToString())))))
 				{
 					IResultSet rs = await countQuery.ExecuteAsync().ConfigureAwait(false);
 					listingCount = rs.FirstOrDefault()?.GetInt(0) ?? 0;

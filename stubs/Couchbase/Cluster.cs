@@ -35,7 +35,7 @@ namespace Couchbase
 		IServiceProvider ClusterServices { get; }
 		ValueTask<IBucket> BucketAsync(string name);
 		Task<IQueryResult<T>> QueryAsync<T>(string statement, QueryOptions options = null);
-		Task<IQueryResult<T>> QueryAsync<T>(string statement, Action<QueryOptions> configureOptions);
+		Task<IQueryResult<T>> QueryAsync<T>(string statement, Action<QueryOptions> options);
 		Task WaitUntilReadyAsync(TimeSpan timeout);
 	}
 
@@ -201,7 +201,7 @@ namespace Couchbase.Query
 		public QueryStatus Status { get; set; }
 	}
 
-	public interface IQueryResult<T> : IDisposable
+	public interface IQueryResult<T> : IDisposable, IAsyncEnumerable<T>
 	{
 		IAsyncEnumerable<T> Rows { get; }
 		QueryMetaData MetaData { get; }
@@ -213,6 +213,13 @@ namespace Couchbase.Query
 	{
 		public Dictionary<string, object> NamedParameters { get; } = new Dictionary<string, object>();
 		public QueryScanConsistency Consistency { get; private set; }
+
+		public bool IsAdHoc { get; private set; } = true;
+		public bool IsMetricsEnabled { get; private set; }
+
+		public QueryOptions AdHoc(bool adHoc) { IsAdHoc = adHoc; return this; }
+
+		public QueryOptions Metrics(bool metrics) { IsMetricsEnabled = metrics; return this; }
 
 		public QueryOptions Parameter(string name, object value)
 		{

@@ -65,9 +65,9 @@ namespace Elravan.Couchbase.Data
 
 		public override void FromDocument(IDictionaryObject doc, DatabaseBase database)
 		{
-			// The plain overload cannot resolve SeeAlso, which needs the cache or database, so
-			// every load must go through FromDocumentAsync.
-			throw new NotSupportedException("Call FormDocumentAsync instead");
+			// The plain overload (used by Get/GetAsync) loads through FromDocumentAsync without a
+			// cache, so SeeAlso resolves through the database.
+			FromDocumentAsync(doc, database, null).GetAwaiter().GetResult();
 		}
 
 		public async Task FromDocumentAsync(IDictionaryObject doc, DatabaseBase database, Cache cache)

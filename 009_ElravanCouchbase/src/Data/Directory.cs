@@ -252,8 +252,8 @@ namespace Elravan.Couchbase.Data
             this.Latitude = doc.GetDouble(nameof(this.Latitude));
             this.Longitude = doc.GetDouble(nameof(this.Longitude));
             this.Options = (DirectoryOptions)doc.GetInt(nameof(this.Options));
-            this.MarketSellerOption = (User.MarketSellerOptions)doc.GetInt(nameof(this.MarketSellerOption));
-            this.MarketBuyerOption = (User.MarketBuyerOptions)doc.GetInt(nameof(this.MarketBuyerOption));
+            this.MarketSellerOption = (API.Data.User.MarketSellerOptions)doc.GetInt(nameof(this.MarketSellerOption));
+            this.MarketBuyerOption = (API.Data.User.MarketBuyerOptions)doc.GetInt(nameof(this.MarketBuyerOption));
         }
 
         /// <summary>
