@@ -101,7 +101,7 @@ namespace Elravan.Couchbase
         /// </summary>
         public string PreviousVolumeLetter => EBookPrevious == null ? string.Empty : ((char)(CurrentVolumeLetter[0] - 1)).ToString();
 
-        public static Database Current { get; set; }
+        public static new Database Current { get => (Database)DatabaseManager.Current; set => DatabaseManager.Current = value; }
         public IUserBase User => _user;
         public IUserType UserType { get; protected set; }
         public async Task SetUserAsync(IUserBase user, bool fireChanged)

@@ -103,14 +103,13 @@ namespace Elravan.Couchbase
                     
                     // A PageSize of zero or less means no paging. For example, PageSize 20 and
                     // PageIndex 2 skip 40 rows and return up to 20.
+                    IQuery paged = orderBy;
                     if (options.PageSize > 0)
                     {
-                        // The value Limit returns is not assigned, so the query run below is
-                        // orderBy itself.
-                        orderBy.Limit(Expression.Int(options.PageSize), Expression.Int(options.PageIndex * options.PageSize));
+                        paged = orderBy.Limit(Expression.Int(options.PageSize), Expression.Int(options.PageIndex * options.PageSize));
                     }
 
-                    var rs = await orderBy.ExecuteAsync();
+                    var rs = await paged.ExecuteAsync();
 
                     // Each row leads to a separate card load, so the cost grows with the size of
                     // the grouping.

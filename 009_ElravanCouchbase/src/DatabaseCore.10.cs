@@ -153,11 +153,12 @@ namespace Elravan.Couchbase
                         // returned. Otherwise the offset is PageIndex * PageSize, so PageIndex is
                         // zero-based: PageSize 20 and PageIndex 2 skip 40 rows and return rows 41
                         // to 60.
+                        IQuery paged = dbQuery;
                         if (options.PageSize > 0)
                         {
-                            _ = dbQuery.Limit(Expression.Int(options.PageSize), Expression.Int(options.PageIndex * options.PageSize));
+                            paged = dbQuery.Limit(Expression.Int(options.PageSize), Expression.Int(options.PageIndex * options.PageSize));
                         }
-                        var results = await dbQuery.ExecuteAsync().ConfigureAwait(false);
+                        var results = await paged.ExecuteAsync().ConfigureAwait(false);
                         foreach (var row in results)
                         {
                             retVal.Add(Get<Accounting.Product>(row.GetId()));
@@ -202,11 +203,12 @@ namespace Elravan.Couchbase
                         .OrderBy(Ordering.Property("InvoiceDate").Descending())
                         )
                     {
+                        IQuery paged = dbQuery;
                         if (options.PageSize > 0)
                         {
-                            _ = dbQuery.Limit(Expression.Int(options.PageSize), Expression.Int(options.PageIndex * options.PageSize));
+                            paged = dbQuery.Limit(Expression.Int(options.PageSize), Expression.Int(options.PageIndex * options.PageSize));
                         }
-                        var results = await dbQuery.ExecuteAsync().ConfigureAwait(false);
+                        var results = await paged.ExecuteAsync().ConfigureAwait(false);
                         foreach (var row in results)
                         {
                             var item = Get<Accounting.Header>(row.GetId());

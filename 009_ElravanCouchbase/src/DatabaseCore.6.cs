@@ -174,15 +174,16 @@ namespace Elravan.Couchbase
 
 					using (query)
 					{
+						IQuery paged = query;
 						if (options.PageSize > 0)
 						{
 							// Skip is PageIndex * PageSize, so PageIndex is zero-based: PageSize
 							// 20 and PageIndex 2 skip 40 rows and return rows 41 to 60. A PageSize
 							// of zero or less leaves the query unbounded and PageIndex is ignored.
-							query.Limit(CBLiteQueryExpression.Int(options.PageSize), CBLiteQueryExpression.Int(options.PageIndex*options.PageSize));
+							paged = query.Limit(CBLiteQueryExpression.Int(options.PageSize), CBLiteQueryExpression.Int(options.PageIndex*options.PageSize));
 						}
 
-						foreach (var row in await query.ExecuteAsync())
+						foreach (var row in await paged.ExecuteAsync())
 						{
 							results.Add(Get<Data.Contact>(row.GetId()));
 						}
@@ -272,15 +273,16 @@ namespace Elravan.Couchbase
 
 					using (query)
 					{
+						IQuery paged = query;
 						if(options.PageSize > 0)
 						{
 							// Same zero-based paging as contacts: PageSize 10 and PageIndex 3 skip
 							// 30 rows. No ordering is set here, so the page boundaries follow
 							// whatever order the local engine returns.
-							query.Limit(CBLiteQueryExpression.Int(options.PageSize), CBLiteQueryExpression.Int(options.PageIndex * options.PageSize));
+							paged = query.Limit(CBLiteQueryExpression.Int(options.PageSize), CBLiteQueryExpression.Int(options.PageIndex * options.PageSize));
 						}
 
-						foreach (var row in await query.ExecuteAsync())
+						foreach (var row in await paged.ExecuteAsync())
 						{
 							results.Add(Get<Data.Note>(row.GetId()));
 						}

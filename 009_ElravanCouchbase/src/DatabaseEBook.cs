@@ -294,7 +294,11 @@ namespace Elravan.Couchbase
 			Country country = new Country() { RowId = countryGuid.Value };
 
 			if (Database != null)
-			{ country.FromDocument(Database.GetDocument(country.Id), this); }
+			{
+				var doc = Database.GetDocument(country.Id);
+				if (doc == null) { return null; }
+				country.FromDocument(doc, this);
+			}
 			else
 			{ country = await GetAsync<Country>(country.Id).ConfigureAwait(false); }
 
@@ -360,7 +364,11 @@ namespace Elravan.Couchbase
 
 			State state = new State() { RowId = stateId.Value };
 			if (Database != null)
-			{ state.FromDocument(Database.GetDocument(state.Id), this); }
+			{
+				var doc = Database.GetDocument(state.Id);
+				if (doc == null) { return null; }
+				state.FromDocument(doc, this);
+			}
 			else
 			{ state = await GetAsync<State>(state.Id).ConfigureAwait(false); }
 
@@ -638,13 +646,15 @@ namespace Elravan.Couchbase
 			else
 			{
 				Directory listing = new Directory() { RowId = rowId.Value };
-				listing.FromDocument(Database.GetDocument(listing.Id), this);
+				global::Couchbase.Lite.Document listingDoc = Database.GetDocument(listing.Id);
+				// A missing listing gives null, so callers can look elsewhere.
+				if (listingDoc == null) { return null; }
+				listing.FromDocument(listingDoc, this);
 				if (listing.HasAd())
 				{
 					DirectoryAd ad = new DirectoryAd(listing);
 					global::Couchbase.Lite.Document doc = Database.GetDocument(ad.Id);
-					// With no local ad document, AdImage still ends up as an ad object carrying
-					// only the keys taken from the listing.
+					// With no local ad document, AdImage is left null.
 					if (doc == null)
 					{
 						listing.AdImage = null;
@@ -652,8 +662,8 @@ namespace Elravan.Couchbase
 					else
 					{
 						ad.FromDocument(doc, this);
+						listing.AdImage = ad;
 					}
-					listing.AdImage = ad;
 				}
 				return listing;
 			}
@@ -817,7 +827,9 @@ namespace Elravan.Couchbase
 			Airport airport = new Airport() { RowId = rowId.Value };
 			if (Database != null)
 			{
-				airport.FromDocument(Database.GetDocument(airport.Id), this);
+				var doc = Database.GetDocument(airport.Id);
+				if (doc == null) { return null; }
+				airport.FromDocument(doc, this);
 			}
 			else
 			{ airport = await GetAsync<Airport>(airport.Id).ConfigureAwait(false); }

@@ -21,9 +21,9 @@ namespace Elravan.Couchbase
 
 		#endregion
 
-		#region IWhere
+		#region IWhere (and any other query)
 
-		public static async Task<IResultSet> ExecuteAsync(this IWhere where)
+		public static async Task<IResultSet> ExecuteAsync(this IQuery where)
 		{
 			return await Task.Run(() =>
 			{

@@ -33,8 +33,8 @@ namespace Elravan.Couchbase.Data
         public override void FromDocument(IDictionaryObject doc, DatabaseBase database)
         {
             base.FromDocument(doc, database);
-            // The image is read back only from the "blob_/Image" entry under "_attachments"; if
-            // that entry is missing, Image keeps its previous value.
+            // The image is read from the "blob_/Image" entry under "_attachments" when there is
+            // one, else from the Image blob that ToDocument writes.
             if (doc.Contains("_attachments"))
             {
                 var attachments = doc.GetDictionary("_attachments");
@@ -43,6 +43,8 @@ namespace Elravan.Couchbase.Data
                     this.Image = attachments.GetBlob("blob_/Image")?.Content;
                 }
             }
+            else
+                this.Image = doc.GetBlob(nameof(this.Image))?.Content;
         }
 
 

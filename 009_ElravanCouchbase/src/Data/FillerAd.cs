@@ -63,6 +63,8 @@ namespace Elravan.Couchbase.Data
                 if(attachments != null)
                     this.Image = attachments.GetBlob("blob_/Image")?.Content;
             }
+            else
+                this.Image = doc.GetBlob(nameof(this.Image))?.Content;
         }
 
         public override MutableDocument ToDocument()

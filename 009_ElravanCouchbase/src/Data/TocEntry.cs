@@ -54,8 +54,8 @@ namespace Elravan.Couchbase.Data
 			SubName = doc.GetString("SubName");
 			DisplayOrder = doc.GetInt("DisplayOrder");
 
-			// Contents is set only when the attachment is present; otherwise it keeps its previous
-			// value.
+			// Contents comes from the attachment when there is one, else from the Contents blob
+			// that ToDocument writes.
 			if (doc.Contains("_attachments"))
             {
                 var attachments = doc.GetDictionary("_attachments");
@@ -65,6 +65,8 @@ namespace Elravan.Couchbase.Data
                     Contents = attachments.GetBlob("blob_/Contents")?.Content;
                 }
             }
+            else
+                Contents = doc.GetBlob("Contents")?.Content;
         }
 
         public override MutableDocument ToDocument()
@@ -77,7 +79,6 @@ namespace Elravan.Couchbase.Data
 			doc.SetString("SubName", SubName);
 			doc.SetInt("DisplayOrder", DisplayOrder);
 			
-			// Saved under "Contents" while loading reads the "blob_/Contents" attachment key.
 			doc.SetPDF("Contents", Contents);
 
             return doc;

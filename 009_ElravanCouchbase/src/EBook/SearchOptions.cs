@@ -338,7 +338,7 @@ namespace Elravan.Couchbase.EBook
 
                 foreach (Directory ad in ads)
                 {
-                    newspaperIds.Add(Expression.String(ad.Id));
+                    newspaperIds.Add(Expression.String(ad.RowId.ToString()));
                 }
             }
 
@@ -374,7 +374,7 @@ namespace Elravan.Couchbase.EBook
 
                 foreach (Directory ad in ads)
                 {
-                    newspaperIds.Add(Expression.String(ad.Id));
+                    newspaperIds.Add(Expression.String(ad.RowId.ToString()));
                 }
             }
 
