@@ -6,7 +6,7 @@
 // "Authorization: Basic base64(user:password)".
 //   push: POST {base}/_bulk_docs  body {"docs":[{"_id":id, "_deleted":true (deletions only), ...properties}]}
 //         -> any 2xx. Sent: the documents changed locally and not pushed yet (deletions included).
-//   pull: GET  {base}/_changes?since=N[&channels=a,b]
+//   pull: GET  {base}/_changes?since=N[&channels=a,b]  (query values URL-encoded: a%2Cb)
 //         -> {"results":[{"_id":id, "_deleted":true?, ...properties}], "last_seq":M}
 //         N is the last_seq of the previous pull (0 the first time; kept in the database folder,
 //         file "_checkpoint.<hash of base>"). The server returns the documents changed after N,
