@@ -345,7 +345,7 @@ namespace Elravan.Document
 			return result;
 		}
 
-		protected Line AddLine(Document document, float thickness)
+		protected Line AddLine(Document document, float thickness = 2f)
 		{
 			Line element = document.ElementFactory.CreateLine(thickness);
 			this.DrawingElements.Add(element);
@@ -420,12 +420,15 @@ namespace Elravan.Document
 				if(this.IsSelected || this.IsImportant)
 				{
 					float offset = 0;
-					Rectangle rectSelected = renderer.Document.ElementFactory.CreateRectangle(this.HeightNoPadding - this.Top + offset * 2);
+					// The box runs from Top to the bottom of the content. Once rendered, the drawing
+					// elements hold page positions, so HeightNoPadding then counts from the page top.
+					float height = this.HasBeenRenderedOnce ? this.HeightNoPadding - this.Top : this.HeightNoPadding + this.PaddingTop;
+					Rectangle rectSelected = renderer.Document.ElementFactory.CreateRectangle(height + offset * 2);
 					rectSelected.Left = this.Left - offset;
 					rectSelected.Top = this.Top - offset;
 					rectSelected.Width = this.Width + offset * 2;
 					rectSelected.BorderWidth = 0;
-					rectSelected.BackgroundColor = (this.IsSelected ? Colors.Orange : Colors.AliceBlue);
+					rectSelected.BackgroundColor = (this.IsSelected ? Colors.Selected : Colors.Important);
 
 					renderer.DrawRectangle(rectSelected);
 				}

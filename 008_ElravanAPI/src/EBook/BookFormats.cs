@@ -3,10 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 
 using DorvaLix.Core;
-using DorvaLix.Core.Activity;
-using DorvaLix.Core.Activity.Text;
-using DorvaLix.Core.Net;
-using DorvaLix.Core.Net.Http;
 
 namespace Elravan.API.EBook
 {
@@ -16,6 +12,7 @@ namespace Elravan.API.EBook
     public enum BookFormats : int
     {
         [Description("Printed Book")]       Print = 10,
-        [Description("Single Column (beta)")] List = 20
+        [Description("Single Column (beta)")] List = 20,
+        [Description("Large Print")]        LargePrint = 30
     }
 }
