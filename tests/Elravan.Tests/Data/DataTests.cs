@@ -11,6 +11,8 @@ using Elravan.Couchbase.Accounting;
 using Elravan.Couchbase.Data;
 using Xunit;
 using User = Elravan.Couchbase.User.User;
+using Directory = Elravan.Couchbase.Data.Directory;
+using SearchOptions = Elravan.Couchbase.EBook.SearchOptions;
 
 namespace Elravan.Tests.Data
 {
@@ -135,6 +137,36 @@ namespace Elravan.Tests.Data
             Assert.Equal(paid.RowId, Assert.Single(await db.Core.FindInvoicesAsync(new InvoiceSearchOptions { FirmGuid = _firm, Status = InvoiceStatuses.Paid, InvoiceType = InvoiceTypes.NotSet })).RowId);
             Assert.Single(await db.Core.FindInvoicesAsync(new InvoiceSearchOptions { FirmGuid = _firm, Status = InvoiceStatuses.NotSet, InvoiceType = InvoiceTypes.Quote }));
             Assert.Single(await db.Core.FindInvoicesAsync(new InvoiceSearchOptions { FirmGuid = _firm, Status = InvoiceStatuses.NotSet, InvoiceType = InvoiceTypes.NotSet, PageSize = 1, PageIndex = 1 }));
+        }
+
+        [Fact]
+        public async Task EBookSearchFillsTheDocumentWithTheGroupsVisibleListingsInTheState()
+        {
+            var db = await OpenAsync();
+            var eb = db.EBookCB;
+            var country = new Country { RowId = Guid.NewGuid(), CountryName = "USA", Options = CountryOptions.IsDefault | CountryOptions.CanHaveStates };
+            var state = new State { RowId = Guid.NewGuid(), CountryGuid = country.RowId, StateName = "Texas", StateAbbr = "TX" };
+            var city = new City { RowId = Guid.NewGuid(), Name = "Austin", StateGuid = state.RowId, CountryGuid = country.RowId };
+            var cemeteries = new DirectoryGroup { RowId = Guid.NewGuid(), GroupCode = DirectoryGroupCodes.Cemeteries, GroupName = "Cemeteries", BookName = "Cemeteries", IsActive = true };
+            var crematories = new DirectoryGroup { RowId = Guid.NewGuid(), GroupCode = DirectoryGroupCodes.Crematories, GroupName = "Crematories", BookName = "Crematories", IsActive = true };
+            foreach (DorvaLix.Couchbase.DocumentBase d in new DorvaLix.Couchbase.DocumentBase[] { country, state, city, cemeteries, crematories })
+                eb.Save(d);
+            Directory Listing(DirectoryGroup g, string name, Guid? stateGuid, DirectoryOptions options = DirectoryOptions.None) => new Directory
+            {
+                RowId = Guid.NewGuid(), GroupGuid = g.RowId, CardName = name, CityGuid = city.RowId, CityName = city.Name, StateGuid = stateGuid, StateName = "Texas", CountryName = "USA",
+                CountryGuid = country.RowId, Phone = "512-555-0100", Options = options,
+            };
+            foreach (var l in new[] { Listing(cemeteries, "Oak Hill", state.RowId), Listing(cemeteries, "Pine Rest", state.RowId),
+                Listing(cemeteries, "Elsewhere", Guid.NewGuid()), Listing(crematories, "Ember", state.RowId), Listing(cemeteries, "Hidden", state.RowId, DirectoryOptions.Transparent) })
+                eb.Save(l);
+
+            var doc = new Elravan.Document.Document(eb, new Layout.TestSetup(), null, new Cache(eb));
+            var options = new SearchOptions(db.UserId) { GroupCode = DirectoryGroupCodes.Cemeteries, StateGuid = state.RowId };
+            Assert.True(await eb.PopulateDocumentFromSearchAsync(options, doc));
+            Assert.Equal(new[] { "Oak Hill", "Pine Rest" }, doc.Elements.OfType<Elravan.Document.Listing>().Select(l => l.DataItem.CardName).OrderBy(n => n));
+
+            options = new SearchOptions(db.UserId) { GroupCode = DirectoryGroupCodes.Crematories, StateGuid = Guid.NewGuid() };
+            Assert.False(await eb.PopulateDocumentFromSearchAsync(options, new Elravan.Document.Document(eb, new Layout.TestSetup(), null, new Cache(eb))));
         }
 
         [Fact]
