@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Elravan.API.Data;
 using Elravan.API.Data.Accounting;
+using Elravan.API.Data.Communication;
 using Elravan.API.Data.Tracking;
 using Elravan.API.Search;
 using Elravan.Couchbase;
@@ -167,6 +168,72 @@ namespace Elravan.Tests.Data
 
             options = new SearchOptions(db.UserId) { GroupCode = DirectoryGroupCodes.Crematories, StateGuid = Guid.NewGuid() };
             Assert.False(await eb.PopulateDocumentFromSearchAsync(options, new Elravan.Document.Document(eb, new Layout.TestSetup(), null, new Cache(eb))));
+        }
+
+        [Fact]
+        public async Task UsersAreFoundByNameOrEmailCheckedByPasswordAndKeptWhileInUse()
+        {
+            var db = await OpenAsync();
+            var bob = new User { RowId = Guid.NewGuid(), UserName = "bob", Email = "bob@firm.test", FirmGuid = _firm };
+            bob.SetPassword(new System.Net.NetworkCredential("", "s3cret").SecurePassword);
+            await db.Core.SaveUserAsync(bob);
+
+            Assert.Equal(bob.RowId, (await db.Core.GetUserAsync("BOB@firm.test")).RowId);
+            Assert.Null(await db.Core.GetUserAsync("bob", new System.Net.NetworkCredential("", "wrong").SecurePassword));
+            var signedIn = await db.Core.GetUserAsync("bob", new System.Net.NetworkCredential("", "s3cret").SecurePassword);
+            Assert.NotNull(((User)await db.Core.GetUserAsync(signedIn.RowId)).LastLoginDate);
+            Assert.True(await db.Core.EmailExistsAsync("bob@firm.test"));
+            Assert.False(await db.Core.EmailExistsAsync("bob@firm.test", bob.RowId));
+            Assert.Equal(2, (await db.Core.GetUsersInCompanyAsync(_firm)).Count());
+
+            Assert.False(await db.Core.IsUserInUseAsync(bob.RowId));
+            db.CoreCB.Save(new Note { RowId = Guid.NewGuid(), OwnerFirmGuid = _firm, CardGuid = Guid.NewGuid(), NoteUserId = bob.RowId });
+            Assert.True(await db.Core.IsUserInUseAsync(bob.RowId));
+            Assert.True(await db.CoreCB.DeleteUserAsync(bob.RowId));
+            Assert.True(((User)await db.Core.GetUserAsync(bob.RowId)).IsLockedOut);
+        }
+
+        [Fact]
+        public async Task MessagesAreFoundByAreaDateAndVersionUntilTheUserClearsThem()
+        {
+            var db = await OpenAsync();
+            var now = DateTimeOffset.Now;
+            Elravan.Couchbase.Communication.Message Msg(MessageAreas area, int fromDays, int toDays, string version = null) =>
+                new() { RowId = Guid.NewGuid(), Area = area, StartDate = now.AddDays(fromDays), EndDate = now.AddDays(toDays), Version = version, Markdown = "hi" };
+            var current = Msg(MessageAreas.AppStart, -1, 1);
+            foreach (var m in new[] { current, Msg(MessageAreas.AppStart, -3, -2), Msg(MessageAreas.AppStart, -1, 1, "0.9"), Msg(MessageAreas.EBookSearch, -1, 1) })
+                db.CoreCB.Save(m);
+            var search = new MessageSearchOptions { UserId = db.UserId, Area = MessageAreas.AppStart, StartDate = now, EndDate = now, Version = "1.0" };
+
+            Assert.Equal(current.RowId, Assert.Single(await db.Core.FindMessagesAsync(search)).RowId);
+            db.Core.LogMessage(current, false);
+            Assert.Single(await db.Core.FindMessagesAsync(search));
+            db.Core.LogMessage(current, true);
+            Assert.Empty(await db.Core.FindMessagesAsync(search));
+        }
+
+        [Fact]
+        public async Task VolumesAdImagesAndInvoiceSettingsReadBackWhatWasSaved()
+        {
+            var db = await OpenAsync();
+            var listingId = db.User.FirmGuid.Value;
+            await db.Core.UpdateDirectoryVolumeAsync(new DirectoryVolume(listingId) { Volume = "J", Quantity = 2 }, new() { db.User });
+            var volume = (await db.Core.GetVolumesForDirectoryAsync(listingId)).Single();
+            Assert.Equal(("J", 2), (volume.Volume, volume.Quantity));
+            Assert.True(db.HasCurrentVolume);
+            await db.Core.UpdateDirectoryVolumeAsync((IDirectoryVolume)volume, new());
+            Assert.Empty(((User)await db.Core.GetUserAsync(db.UserId)).Volumes);
+
+            var listing = new Directory { RowId = Guid.NewGuid(), GroupGuid = Guid.NewGuid(), CardName = "Ad Co", AdWidth = AdWidths.Two, AdHeight = 3 };
+            db.EBookCB.Save(listing);
+            Assert.Null(((Directory)await db.EBook.GetListingAsync(listing.RowId)).AdImage);
+            db.EBookCB.Save(new DirectoryAd(listing) { Image = new byte[] { 1, 2, 3 } });
+            Assert.Equal(new byte[] { 1, 2, 3 }, ((Directory)await db.EBook.GetListingAsync(listing.RowId)).AdImage.Image);
+            Assert.Null(await db.EBook.GetListingAsync(Guid.NewGuid()));
+
+            await Assert.ThrowsAsync<System.Collections.Generic.KeyNotFoundException>(() => db.Core.GetInvoiceSettingsAsync(_firm));
+            Assert.True(await db.Core.SaveInvoiceSettingsAsync(new InvoiceSettings { RowId = _firm, FirmGuid = _firm, Logo = new byte[] { 9, 8 } }));
+            Assert.Equal(new byte[] { 9, 8 }, (await db.Core.GetInvoiceSettingsAsync(_firm)).Logo);
         }
 
         [Fact]
