@@ -1,12 +1,10 @@
 using Elravan.API.Data;
 using Elravan.API.Data.User;
-using Elravan.Couchbase.User;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Couchbase;
 using Couchbase.Core.IO.Serializers;
-using Couchbase.Lite;
 using DorvaLix.Core;
 using DorvaLix.Couchbase;
 using Newtonsoft.Json;

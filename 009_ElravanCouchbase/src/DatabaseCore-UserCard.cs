@@ -1,18 +1,14 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 
-using Couchbase.KeyValue;
 using Couchbase.Lite;
 using Couchbase.Lite.Query;
-using Couchbase.Query;
 
 using DorvaLix.CMS.API.Data;
 
 using DorvaLix.Couchbase;
-using Data = Elravan.Couchbase.Data;
 using Elravan.API.Search;
 using Elravan.API.Exceptions;
 using Elravan.API.Data;

@@ -1,11 +1,8 @@
-using Couchbase;
 using Couchbase.KeyValue;
 using Couchbase.Lite;
 using Couchbase.Lite.Query;
-using Couchbase.Query;
 using DorvaLix.Core;
 using DorvaLix.Couchbase;
-using Newtonsoft.Json;
 using Elravan.API.Data;
 using Elravan.API.Data.Accounting;
 using Elravan.API.Data.User;
@@ -15,7 +12,6 @@ using Elravan.Couchbase.Data;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.ExceptionServices;
 using System.Threading.Tasks;
 
 namespace Elravan.Couchbase

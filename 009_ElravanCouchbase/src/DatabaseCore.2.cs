@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Couchbase.Query;
 using DorvaLix.Couchbase;
 using Elravan.API.Data;
 using Elravan.API.Data.User;

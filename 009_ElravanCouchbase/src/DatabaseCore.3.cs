@@ -1,4 +1,3 @@
-using Couchbase.KeyValue;
 using Couchbase.Lite;
 using Couchbase.Lite.Query;
 using Couchbase.Query;
@@ -11,10 +10,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
-using System.Net.Http;
 using System.Security;
 using System.Threading.Tasks;
-using static Couchbase.Query.QueryOptions;
 
 namespace Elravan.Couchbase
 {

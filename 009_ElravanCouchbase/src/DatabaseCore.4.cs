@@ -2,15 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Threading.Tasks;
-using Couchbase.Lite.Query;
 using Couchbase.Query;
 using DorvaLix.Core;
 using DorvaLix.Couchbase;
-using Elravan.API.Data;
 using Elravan.API.Data.User;
 using Elravan.API.Search;
 using Elravan.API.Search.Result;
-using static DorvaLix.Couchbase.DatabaseBase;
 
 namespace Elravan.Couchbase {
 	/// <exclude/>

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
-using Couchbase.KeyValue;
 using Couchbase.Lite;
 using Couchbase.Lite.Query;
 

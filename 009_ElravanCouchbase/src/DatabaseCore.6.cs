@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading.Tasks;
-using Couchbase;
 using Couchbase.KeyValue;
 using Couchbase.Lite.Query;
 using Couchbase.Query;

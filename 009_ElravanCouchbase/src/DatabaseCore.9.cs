@@ -1,11 +1,9 @@
-using Couchbase.Lite;
 using Couchbase.Lite.Query;
 using DorvaLix.Core;
 using DorvaLix.Couchbase;
 using Elravan.API.Data;
 using Elravan.API.Data.User;
 using Elravan.Couchbase.Data;
-using Elravan.Couchbase.User;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -7,17 +7,14 @@ using System.Threading.Tasks;
 using System.Text;
 
 using Elravan.API.Data;
-using Elravan.API.Data.User;
 using Elravan.API.Exceptions;
 using Elravan.API.Search;
 using DorvaLix.Couchbase;
 using Couchbase.Lite;
 using Couchbase.Lite.Query;
-using DorvaLix.Core;
 using Elravan.Couchbase.Data;
 using System.ComponentModel;
 using Couchbase.Lite.Sync;
-using Elravan.Couchbase.User;
 using Elravan.Couchbase.EBook;
 
 namespace Elravan.Couchbase;

@@ -1,4 +1,3 @@
-using Couchbase;
 using Couchbase.KeyValue;
 using Couchbase.Lite;
 using Couchbase.Lite.Query;
@@ -10,7 +9,6 @@ using Elravan.API.Data;
 using Elravan.API.EBook;
 using Elravan.API.Search;
 using Elravan.Couchbase.Data;
-using Elravan.Couchbase.EBook;
 using Elravan.Document;
 using Elravan.Document.Database;
 using System;

@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Linq;
 using DorvaLix.Couchbase;
 using Couchbase.Lite.Sync;
 using Elravan.API.Data;
-using System.Diagnostics;
 using Couchbase.Lite;
 using Elravan.API.Data.Tracking;
 using Newtonsoft.Json;

@@ -2,7 +2,6 @@ using System.ComponentModel;
 using DorvaLix.Couchbase;
 using Elravan.API.Data;
 using Couchbase.Lite.Sync;
-using Elravan.API.Converters;
 using Newtonsoft.Json;
 using Couchbase.Lite;
 

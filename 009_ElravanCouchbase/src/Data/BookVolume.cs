@@ -1,5 +1,4 @@
 using System;
-using System.Text;
 using System.ComponentModel.DataAnnotations;
 using DorvaLix.Couchbase;
 using Couchbase.Lite;

@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.Data;
-using System.Text;
 using System.Threading.Tasks;
 
 namespace Elravan.Couchbase.Data

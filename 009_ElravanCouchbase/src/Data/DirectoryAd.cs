@@ -1,7 +1,6 @@
 using Couchbase.Lite;
 using DorvaLix.Couchbase;
 using Newtonsoft.Json;
-using System;
 
 namespace Elravan.Couchbase.Data
 {

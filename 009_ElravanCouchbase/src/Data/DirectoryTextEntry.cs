@@ -2,7 +2,6 @@ using Couchbase.Lite;
 using DorvaLix.Couchbase;
 using Elravan.API.Data;
 using System;
-using System.Text;
 
 namespace Elravan.Couchbase.Data
 {

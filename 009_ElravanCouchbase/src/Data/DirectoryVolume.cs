@@ -3,7 +3,6 @@ using DorvaLix.Couchbase;
 using Newtonsoft.Json;
 using Elravan.API.Data;
 using System;
-using System.ComponentModel.DataAnnotations;
 
 namespace Elravan.Couchbase.Data
 {

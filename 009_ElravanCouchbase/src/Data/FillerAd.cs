@@ -2,7 +2,6 @@ using Couchbase.Lite;
 using DorvaLix.Couchbase;
 using Newtonsoft.Json;
 using Elravan.API.Data;
-using System;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 

@@ -1,9 +1,7 @@
 using Couchbase.Lite;
-using DorvaLix.Core;
 using DorvaLix.Couchbase;
 using Elravan.API.Data;
 using System;
-using System.ComponentModel.DataAnnotations;
 
 namespace Elravan.Couchbase.Data
 {

@@ -2,11 +2,9 @@ using Couchbase.Lite;
 using DorvaLix.Couchbase;
 using Newtonsoft.Json;
 using Elravan.API.Data;
-using Elravan.Document;
 using System;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
-using System.Linq;
 
 namespace Elravan.Couchbase.Data
 {

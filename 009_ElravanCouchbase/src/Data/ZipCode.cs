@@ -1,4 +1,3 @@
-using System.Text;
 using DorvaLix.Couchbase;
 using Couchbase.Lite;
 using Elravan.API.Data;

@@ -1,7 +1,6 @@
 using Couchbase.Lite;
 using DorvaLix.Couchbase;
 using Newtonsoft.Json;
-using Elravan.API;
 using Elravan.API.Data;
 using System;
 using static DorvaLix.Couchbase.Extensions;

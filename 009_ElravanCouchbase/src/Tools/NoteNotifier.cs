@@ -3,7 +3,6 @@ using DorvaLix.Couchbase;
 using Elravan.API.Data;
 using Elravan.API.Data.User;
 using Elravan.API.Search;
-using Elravan.Couchbase.User;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

@@ -1,9 +1,7 @@
 using System;
-using System.Text;
 
 using Couchbase.Lite;
 using DorvaLix.Couchbase;
-using Newtonsoft.Json;
 using Elravan.API.Data;
 using Elravan.API.Data.User;
 

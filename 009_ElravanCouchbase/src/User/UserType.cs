@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Threading.Tasks;
 
 using Couchbase.Lite;
 using DorvaLix.Couchbase;
 using Newtonsoft.Json;
-using Elravan.API.Data;
 using Elravan.API.Data.User;
 using Elravan.API.Search;
 using Elravan.Couchbase.Communication;

@@ -1,7 +1,6 @@
 using System;
 using Couchbase.Lite;
 using DorvaLix.Couchbase;
-using Newtonsoft.Json;
 using Elravan.API.Data;
 using Elravan.API.Data.User;
 
