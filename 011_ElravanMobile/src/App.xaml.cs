@@ -27,7 +27,7 @@ namespace Elravan.Mobile
 
             var database = new Database (Settings.DatabaseServerAddress, false, true, false, false, '\0', true, true)
             {
-                PlatformCode = PlatformSpecific.PlatformCode
+                PlatformCode = DorvaLix.Xamarin.Forms.PlatformSpecific.PlatformCode
             };
 
             Database.Current = database;

@@ -4,6 +4,7 @@ using Elravan.API.EBook;
 using Elravan.Core;
 using Elravan.Document;
 using Elravan.Document.Drawing;
+using Colors = Elravan.Document.Colors;
 using Xamarin.Forms;
 using Elravan.Document.Interaction;
 using Elravan.API.Track;
@@ -272,7 +273,7 @@ namespace Elravan.Mobile.Document
 
         public FontIcon() : base()
         {
-            TypeFace = SKTypeface.FromStream(PlatformSpecific.FontAwesomeAsStream("FontAwesome Solid"));
+            TypeFace = SKTypeface.FromStream(DorvaLix.Xamarin.Forms.PlatformSpecific.FontAwesomeAsStream("FontAwesome Solid"));
         }
     }
 }

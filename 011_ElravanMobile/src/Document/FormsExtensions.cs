@@ -1,6 +1,7 @@
 using Elravan.API.Data;
 using Elravan.Document;
 using Elravan.Document.Drawing;
+using Colors = Elravan.Document.Colors;
 using Xamarin.Forms;
 
 namespace Elravan.Mobile.Document

@@ -3,6 +3,7 @@ using Elravan.API.EBook;
 using Elravan.Core;
 using Elravan.Document;
 using Elravan.Document.Drawing;
+using Colors = Elravan.Document.Colors;
 using Xamarin.Forms;
 using Elravan.Document.Interaction;
 using Elravan.API.Track;

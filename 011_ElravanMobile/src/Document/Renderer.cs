@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using SkiaSharp;
 using System.Runtime.InteropServices;
 using Elravan.Document.Drawing;
+using Colors = Elravan.Document.Colors;
 using System.Linq;
 using System.Threading.Tasks;
 using Elravan.API.Data.Tracking;

@@ -8,8 +8,45 @@ namespace Elravan.Mobile.View.Account
 {
 	public partial class MyFirm
 	{
+		/// <summary>
+		/// The firm's users, each row built by the template below, over the access message and
+		/// the add-user action.
+		/// </summary>
+		private void InitializeComponent()
+		{
+			Title = "My Firm";
+
+			var message = new Label { TextColor = (Color)Application.Current.Resources["DarkRed"] };
+			message.SetBinding(Label.TextProperty, "GrantAccessToVolumeMessage");
+			message.SetBinding(VisualElement.IsVisibleProperty, "HasAccessToCurrentVolume", converter: (IValueConverter)Application.Current.Resources["NotBoolConverter"]);
+
+			var users = new StackLayout { Spacing = 0 };
+			users.SetBinding(BindableLayout.ItemsSourceProperty, "VolumeModel.Items");
+			BindableLayout.SetItemTemplate(users, new DataTemplate(() =>
+				new @__Xamarin_Forms_Xaml_DataTemplate { root = this, parentValues = new object[] { this } }.LoadDataTemplate()));
+
+			var addUser = new Button { Text = "Add User", Style = (Style)Application.Current.Resources["ButtonGreenOutline"] };
+			addUser.SetBinding(Button.CommandProperty, "AddUserCommand");
+			addUser.SetBinding(VisualElement.IsVisibleProperty, "CanEdit");
+
+			Content = new ScrollView
+			{
+				Content = new StackLayout
+				{
+					Padding = (Thickness)Application.Current.Resources["PagePadding"],
+					Children = { message, users, addUser }
+				}
+			};
+		}
+
 		private sealed partial class @__Xamarin_Forms_Xaml_DataTemplate
 		{
+			/// <summary>The page whose handlers and binding context the row uses.</summary>
+			internal MyFirm root;
+
+			/// <summary>The elements whose resources are searched before the application's.</summary>
+			internal object[] parentValues;
+
 			/// <summary>
 			/// Builds one user row: a 60-wide selection column, a star-width details column and a
 			/// 40-wide action column, over four rows where row 2 holds a 1-unit separator between

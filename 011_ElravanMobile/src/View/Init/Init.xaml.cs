@@ -18,8 +18,8 @@ namespace Elravan.Mobile.View.Init
         {
             InitializeComponent();
 
-            HelpText.Html = Resources.Init_HelpText;
-            OfflineLabel.Text = Resources.Offline;
+            HelpText.Html = Properties.Resources.Init_HelpText;
+            OfflineLabel.Text = Properties.Resources.Offline;
 
             NavigationPage.SetHasNavigationBar(this, true);
             NavigationPage.SetHasBackButton(this, false);

@@ -20,7 +20,7 @@ namespace Elravan.Mobile.View.Init
 			NavigationPage.SetHasNavigationBar(this, true);
 			NavigationPage.SetHasBackButton(this, false);
 
-			VolumeTitle.Text = Document.Document.BookTitle(Database.CurrentVolume);
+			VolumeTitle.Text = Elravan.Document.Document.BookTitle(Database.CurrentVolume);
 			VolumeMessage.Html = Properties.Resources.NeedVolume_Message;
 
 			// Copied from settings so the local user lookup in OnAppearing reads the signed-in

@@ -16,7 +16,7 @@ namespace Elravan.Mobile.ViewModel.OfficeStaff
     public class AccountDetailsModel : Elravan.API.Models.OfficeStaff.AccountDetailsModel
     {
         public AccountDetailsModel(Guid listingId) 
-            : base(listingId, Elravan.Couchbase.Database.Current.UserId, PlatformSpecific.PlatformCode, new CommandCreator(), new MessageDisplay(), Settings.ApiUrl, App.Client)
+            : base(listingId, Elravan.Couchbase.Database.Current.UserId, DorvaLix.Xamarin.Forms.PlatformSpecific.PlatformCode, new CommandCreator(), new MessageDisplay(), Settings.ApiUrl, App.Client)
         {
             // Tracks network changes so IsConnected follows the device while the page is alive.
             Connectivity.ConnectivityChanged += Connectivity_ConnectivityChanged;

@@ -18,7 +18,7 @@ namespace Elravan.Mobile.ViewModel.OfficeStaff
     public class SupplyEBookModel : Elravan.API.Models.OfficeStaff.SupplyEBookModel
     {
         public SupplyEBookModel(Guid listingId)
-            : base(listingId, Elravan.Couchbase.Database.Current.UserId, PlatformSpecific.PlatformCode, Settings.ApiUrl, new CommandCreator(), new MessageDisplay())
+            : base(listingId, Elravan.Couchbase.Database.Current.UserId, DorvaLix.Xamarin.Forms.PlatformSpecific.PlatformCode, Settings.ApiUrl, new CommandCreator(), new MessageDisplay())
         {
             // Keeps IsConnected in step with the device network state.
             Connectivity.ConnectivityChanged += Connectivity_ConnectivityChanged;

@@ -12,6 +12,9 @@ namespace Elravan.Mobile.View.Private.Accounting
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class InvoiceEditor : DialogPage
 	{
+		/// <summary>The page under its XAML name, which the row templates bind through.</summary>
+		private InvoiceEditor InvoiceEditorPage;
+
 		/// <summary>
 		/// The named scope entry and the field must be set before the bindings below resolve
 		/// references to this page by name.
@@ -88,6 +91,12 @@ namespace Elravan.Mobile.View.Private.Accounting
 
 			SetValue(DialogPage.DialogContentProperty, tableView);
 		}
+
+		/// <summary>The line-item row template (InvoiceEditor.xaml.generated.cs).</summary>
+		private object LoadLineItemTemplate() => new cy { root = this }.LoadDataTemplate();
+
+		/// <summary>The payment row template (InvoiceEditorPayment.xaml).</summary>
+		private object LoadPaymentTemplate() => new InvoiceEditorPayment();
 
 		private static EntryCellDataAnnotation CreateEntryCell(string dataPropertyName)
 		{

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Elravan.Mobile.View.Private.Accounting
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class InvoiceEditor : DialogPage
     {
         /// <summary>

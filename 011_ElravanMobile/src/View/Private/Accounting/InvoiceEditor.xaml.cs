@@ -11,7 +11,6 @@ using Header = Elravan.Couchbase.Accounting.Header;
 
 namespace Elravan.Mobile.View.Private.Accounting
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class InvoiceEditor : DialogPage
 	{
 		/// <summary>

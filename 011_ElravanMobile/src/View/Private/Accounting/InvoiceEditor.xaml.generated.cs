@@ -5,6 +5,9 @@ using DorvaLix.Xamarin.Forms.UI;
 namespace Elravan.Mobile.View.Private.Accounting {
 	public partial class InvoiceEditor : DialogPage {
 		private sealed partial class cy {
+			/// <summary>The page whose handlers and named scope the row uses.</summary>
+			internal InvoiceEditor root;
+
 			//DataTemplate
 			internal object LoadDataTemplate () {
 				var layout = new StackLayout { Spacing = 0d };

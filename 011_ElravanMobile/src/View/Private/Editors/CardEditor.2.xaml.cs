@@ -138,7 +138,7 @@ namespace Elravan.Mobile.View.Private.Editors
 			emails.SetBinding(StackLayoutView.ItemsSourceProperty, "Emails");
 			emails.SetBinding(StackLayoutView.ItemTappedCommandProperty, "EmailCommand");
 			emails.SetBinding(VisualElement.IsVisibleProperty, "HasEmail");
-			emails.SetValue(StackLayoutView.ItemTemplateProperty, new DataTemplate(LoadEmailTemplate));
+			emails.SetValue(StackLayoutView.ItemTemplateProperty, FirstTextTemplate);
 			contactGrid.Children.Add(emails);
 
 			var websiteIcon = CreateIcon("\uF0C1", 4);
@@ -152,7 +152,7 @@ namespace Elravan.Mobile.View.Private.Editors
 			websites.SetBinding(StackLayoutView.ItemsSourceProperty, "Websites");
 			websites.SetBinding(StackLayoutView.ItemTappedCommandProperty, "WebsiteCommand");
 			websites.SetBinding(VisualElement.IsVisibleProperty, "HasWebsite");
-			websites.SetValue(StackLayoutView.ItemTemplateProperty, new DataTemplate(LoadWebsiteTemplate));
+			websites.SetValue(StackLayoutView.ItemTemplateProperty, SecondTextTemplate);
 			contactGrid.Children.Add(websites);
 
 			var notesIcon = CreateIcon("\uF249", 5);
@@ -194,7 +194,7 @@ namespace Elravan.Mobile.View.Private.Editors
 				BackgroundColor = (Color)FindResource("LightBackgroundColor")
 			};
 			contacts.SetBinding(BindableLayout.ItemsSourceProperty, "Contacts");
-			BindableLayout.SetItemTemplate(contacts, new DataTemplate(LoadContactTemplate));
+			BindableLayout.SetItemTemplate(contacts, ContactTemplate);
 			content.Children.Add(contacts);
 
 			content.Children.Add(CreateDivider());
@@ -210,7 +210,7 @@ namespace Elravan.Mobile.View.Private.Editors
 				BackgroundColor = (Color)FindResource("LightBackgroundColor")
 			};
 			notes.SetBinding(BindableLayout.ItemsSourceProperty, "Notes");
-			BindableLayout.SetItemTemplate(notes, new DataTemplate(LoadNoteTemplate));
+			BindableLayout.SetItemTemplate(notes, NoteTaskTemplate);
 			content.Children.Add(notes);
 
 			content.Children.Add(CreateDivider());
@@ -224,7 +224,7 @@ namespace Elravan.Mobile.View.Private.Editors
 			groupsPanel.SetBinding(VisualElement.IsVisibleProperty, "UserIsAgentOrHigher");
 			var groups = new StackLayout { Spacing = 0 };
 			groups.SetBinding(BindableLayout.ItemsSourceProperty, "Groups");
-			BindableLayout.SetItemTemplate(groups, new DataTemplate(LoadGroupTemplate));
+			BindableLayout.SetItemTemplate(groups, GroupSelectionTemplate);
 			groupsPanel.Children.Add(groups);
 			content.Children.Add(groupsPanel);
 

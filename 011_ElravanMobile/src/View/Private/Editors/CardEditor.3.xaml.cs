@@ -1,11 +1,6 @@
-using Elravan.API.Core;
-using Elravan.Mobile.Data;
-using Elravan.Mobile.View.Libraries;
-using Elravan.Mobile.ViewModel.Editors;
 using Xamarin.Forms;
 
 using DorvaLix.Xamarin.Forms.Behaviors;
-using Elravan.Mobile.Service;
 using Elravan.Mobile.View.Private.Controls;
 
 namespace Elravan.Mobile.View.Private.Editors
@@ -60,19 +55,6 @@ namespace Elravan.Mobile.View.Private.Editors
 				label.Behaviors.Add(new TapBehavior());
 				return label;
 			});
-		}
-
-		/// <summary>
-		/// Looks the key up in the page's own resources first, then in the application's. The
-		/// application lookup uses the indexer, so a key found in neither place throws instead of
-		/// returning null.
-		/// </summary>
-		private object FindResource(string key)
-		{
-			if (Resources != null && Resources.TryGetValue(key, out var value))
-				return value;
-
-			return Application.Current.Resources[key];
 		}
 	}
 }

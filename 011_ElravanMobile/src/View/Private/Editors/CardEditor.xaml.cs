@@ -18,7 +18,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Elravan.Mobile.View.Private.Editors
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CardEditor : DialogPage
     {
         private readonly CardEditorModel _model;

@@ -246,7 +246,7 @@ namespace Elravan.Mobile.ViewModel.Private.Accounting
         {
             try
             {
-                 var p = new Settings();
+                 var p = new View.Private.Accounting.Settings();
 
 
                 await FrameModel.Current.Navigation.PushModalAsync(p);

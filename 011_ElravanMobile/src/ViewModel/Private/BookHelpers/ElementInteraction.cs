@@ -24,7 +24,7 @@ namespace Elravan.Mobile.ViewModel.Private.BookHelpers
     /// </summary>
     public static class ElementInteraction
     {
-        public static async Task<ActionItem> DisplayActions(IDataElement element, Guid logEntryId, Document.Document document)
+        public static async Task<ActionItem> DisplayActions(IDataElement element, Guid logEntryId, Elravan.Document.Document document)
         {
             if (element == null)
                 return null;
