@@ -13,5 +13,13 @@ namespace Elravan.Document
 		/// State Or Country
 		/// </summary>
 		CountryOrState = 1,
+		/// <summary>
+		/// Group name as a header
+		/// </summary>
+		Header = 2,
+		/// <summary>
+		/// Label on the group's first item only
+		/// </summary>
+		FirstItemOnly = 3,
 	}
 }

@@ -8,7 +8,6 @@ using Xamarin.Essentials;
 
 using DorvaLix.Core;
 using Elravan.API.Data;
-using Elravan.API.Extensions;
 using Elravan.Document;
 using Elravan.Document.Interaction;
 

@@ -1,17 +1,12 @@
 using System;
 using Elravan.API.Data;
 using Elravan.API.EBook;
-using Elravan.Core;
 using Elravan.Document;
 using Elravan.Document.Drawing;
 using Colors = Elravan.Document.Colors;
 using Xamarin.Forms;
 using Elravan.Document.Interaction;
-using Elravan.API.Track;
-using DorvaLix.Xamarin.Forms.Controls;
-using Elravan.API.Samples;
 using Xamarin.Forms.Xaml;
-using Elravan.Document.Html;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using System.Runtime.CompilerServices;

@@ -1,12 +1,8 @@
 using Elravan.API.Data;
 using Elravan.API.EBook;
-using Elravan.Core;
 using Elravan.Document;
 using Elravan.Document.Drawing;
 using Xamarin.Forms;
-using Elravan.API.Track;
-using DorvaLix.Xamarin.Forms.Controls;
-using Elravan.API.Samples;
 using Xamarin.Forms.Xaml;
 
 namespace Elravan.Mobile.Document

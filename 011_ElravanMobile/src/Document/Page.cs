@@ -1,17 +1,12 @@
 using System;
 using Elravan.API.Data;
 using Elravan.API.EBook;
-using Elravan.Core;
 using Elravan.Document;
 using Elravan.Document.Drawing;
 using Xamarin.Forms;
-using Elravan.API.Track;
-using DorvaLix.Xamarin.Forms.Controls;
-using Elravan.API.Samples;
 using Xamarin.Forms.Xaml;
 using System.IO;
 using System.Linq;
-using Elravan.Document.Html;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 
-using Elravan.API.Utilities;
 
 using Xamarin.Forms;
 

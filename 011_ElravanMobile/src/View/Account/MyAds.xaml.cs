@@ -4,7 +4,6 @@ using Elravan.Mobile.ViewModel.Account;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using CMS = DorvaLix.CMS.API.Models;
 
 namespace Elravan.Mobile.View.Account
 {

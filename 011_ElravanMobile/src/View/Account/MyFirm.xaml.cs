@@ -1,11 +1,6 @@
 using System;
-using Elravan.API.CMS.Internal.Response.User.Matter;
-using Elravan.API.Data.Matter;
 using Elravan.API.Data.User;
 using Elravan.Couchbase;
-using Elravan.Core;
-using Elravan.Mobile.View.Modal;
-using Elravan.Mobile.View.NewMatter;
 using Elravan.Mobile.View.Private.Controls;
 using Elravan.Mobile.ViewModel.Account;
 using Xamarin.Forms;

@@ -1,6 +1,4 @@
 using Elravan.API.Data.Communication;
-using Elravan.Mobile.Model;
-using Elravan.Mobile.Repository;
 using Elravan.Mobile.Styles;
 using Elravan.Mobile.ViewModel.Private;
 using Telerik.XamarinForms.DataControls.ListView.Commands;

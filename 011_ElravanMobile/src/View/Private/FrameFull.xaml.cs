@@ -2,8 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using Elravan.Mobile.View;
-using Elravan.Mobile.Utility;
-using Elravan.Mobile.Controls;
 using Elravan.Mobile.ViewModel.Private;
 
 namespace Elravan.Mobile.View.Private

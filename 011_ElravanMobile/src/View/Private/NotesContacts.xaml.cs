@@ -1,13 +1,10 @@
 using DorvaLix.Core;
-using DorvaLix.Core.Utilities;
 using DorvaLix.Core.ViewModels;
-using DorvaLix.Xamarin.Forms.Commands;
 using Elravan.API.Data.Communication;
 using Elravan.Mobile.View.Private.Controls;
 using Elravan.Mobile.ViewModel.Private;
 using Elravan.Mobile.ViewModel.Private.BookHelpers;
 using System;
-using Telerik.XamarinForms.Common;
 using Telerik.XamarinForms.DataControls.ListView;
 using Telerik.XamarinForms.Primitives;
 using Xamarin.Forms;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Threading.Tasks;
 using DorvaLix.Xamarin.Forms.Model;
-using Elravan.Api;
 using Elravan.API.Security;
 using Elravan.Couchbase;
 using Elravan.API.Models.Account;

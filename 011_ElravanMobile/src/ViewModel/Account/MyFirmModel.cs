@@ -5,7 +5,6 @@ using DorvaLix.Xamarin.Forms.Model;
 using Elravan.API;
 using Elravan.API.Data;
 using Elravan.API.Data.User;
-using Elravan.API.Enums.System;
 using Elravan.API.Models.Account;
 using Elravan.API.Models.OfficeStaff;
 using Elravan.API.Security;

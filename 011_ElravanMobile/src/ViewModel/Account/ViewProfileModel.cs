@@ -2,7 +2,6 @@ using System.Threading.Tasks;
 using DorvaLix.Xamarin.Forms.Model;
 using Elravan.Mobile.View.Account;
 using Elravan.Mobile.ViewModel.Private;
-using Elravan.Api;
 using Elravan.Couchbase;
 using Elravan.API.Data.User;
 using Elravan.API.Security;

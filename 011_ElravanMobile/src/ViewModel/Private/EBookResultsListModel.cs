@@ -7,7 +7,6 @@ using Elravan.Couchbase;
 using Elravan.Document;
 using Elravan.Document.Database;
 using Elravan.Mobile.Document;
-using Elravan.Mobile.Document.Element;
 using Elravan.Mobile.ViewModel.Private.BookHelpers;
 using System;
 using System.Collections.Generic;

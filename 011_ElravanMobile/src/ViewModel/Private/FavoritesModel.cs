@@ -19,7 +19,7 @@ namespace Elravan.Mobile.ViewModel.Private
 	/// </summary>
 	public class FavoritesModel : CollectionViewModelBase<Favorite>
 	{
-		public FavoritesModel() : base(Database.Current.CoreCB, nameof(Favorite))
+		public FavoritesModel() : base(Database.Current.CoreCB, new[] { nameof(Favorite) })
 		{
 			Title = "My Favorites";
 			Icon = "\uF164";

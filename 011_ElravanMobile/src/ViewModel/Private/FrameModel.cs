@@ -310,7 +310,7 @@ namespace Elravan.Mobile.ViewModel.Private
     {
       // Clears the user first, then the stored id, then closes the databases and stops sync, and
       // only then replaces the main page.
-      await Database.Current.SetUserAsync(null);
+      await Database.Current.SetUserAsync(null, true);
 
       // Clear out the UserId
       Settings.UserId = Guid.Empty;

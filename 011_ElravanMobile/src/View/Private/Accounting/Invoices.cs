@@ -1,7 +1,5 @@
-using Elravan.Mobile.View.Controls;
 using Elravan.Mobile.Styles;
 using Xamarin.Forms;
-using DorvaLix.CMS.API.Portable.API.Accounting;
 using Elravan.Mobile.ViewModel.Private.Accounting;
 using Elravan.Mobile.View.Private.Controls;
 using Xamarin.Forms.Xaml;

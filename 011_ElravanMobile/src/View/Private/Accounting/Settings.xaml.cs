@@ -1,10 +1,7 @@
 using System.Collections.Generic;
-using DorvaLix.Extensions;
-using DorvaLix.Xamarin.Forms.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System;
-using DorvaLix.Media;
 using Plugin.Media;
 using Elravan.Mobile.ViewModel.Private.Accounting;
 using Elravan.API.Data.Accounting;

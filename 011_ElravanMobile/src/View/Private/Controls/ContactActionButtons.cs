@@ -1,9 +1,7 @@
 using System;
 using Xamarin.Forms;
-using DorvaLix.Xamarin.Forms.Controls;
 using DorvaLix.Xamarin.Forms.Behaviors;
 using Elravan.API.Data;
-using Elravan.Mobile.View.Private.Behaviors;
 using Elravan.Mobile.ViewModel.Private;
 using Elravan.Couchbase;
 

@@ -1,4 +1,3 @@
-using Elravan.API.Data.Misc;
 using Elravan.API.Data.User;
 using Elravan.Couchbase.Misc;
 using Elravan.Couchbase.User;

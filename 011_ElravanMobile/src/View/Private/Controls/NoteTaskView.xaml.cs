@@ -2,7 +2,6 @@ using System;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Elravan.Mobile.View.Controls;
 using Elravan.Mobile.ViewModel.Private.Controls;
 using Elravan.API.Models;
 using Elravan.Document;

@@ -3,14 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 
 using DorvaLix.Core;
-using DorvaLix.Core.Data;
-using DorvaLix.XF.Helper;
 
 using Elravan.API;
 using Elravan.API.Data;
-using Elravan.API.Data.ValueLists;
 using Elravan.Document;
-using Elravan.Document.ENF;
 using Elravan.Mobile.ViewModel.Private.Editors;
 
 using Xamarin.Forms;

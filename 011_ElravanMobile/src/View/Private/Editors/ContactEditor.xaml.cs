@@ -1,5 +1,4 @@
 using Elravan.API.Data;
-using Elravan.API.Services;
 using Elravan.Mobile.ViewModel.Private.Editors;
 using System.Collections.Generic;
 using Xamarin.Forms;

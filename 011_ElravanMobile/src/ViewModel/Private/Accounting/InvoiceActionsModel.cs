@@ -11,7 +11,6 @@ using DorvaLix.CMS.API;
 using DorvaLix.Core;
 using DorvaLix.Xamarin.Forms.Model;
 using Xamarin.Essentials;
-using Elravan.API.Data.Search;
 using Elravan.Couchbase.Accounting;
 
 using Elravan.API.Data.User;

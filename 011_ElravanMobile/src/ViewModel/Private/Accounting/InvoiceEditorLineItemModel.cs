@@ -1,7 +1,6 @@
 using Elravan.API.Data;
 using Elravan.API.Data.Accounting;
 using Elravan.API.Models.Accounting;
-using Elravan.API.Models.Search;
 using DorvaLix.Core.ViewModels;
 using System;
 using System.Threading.Tasks;

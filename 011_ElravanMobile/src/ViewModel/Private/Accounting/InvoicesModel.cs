@@ -24,7 +24,7 @@ namespace Elravan.Mobile.ViewModel.Private.Accounting
     public class InvoicesModel : CollectionViewModelBase<IHeaderBase>
     {
 
-        public InvoicesModel() : base(Database.Current.CoreCB, "Header" )
+        public InvoicesModel() : base(Database.Current.CoreCB, new[] { "Header" })
         {
             Title = Properties.Resources.Invoices_Title;
             Items = new ObservableCollectionExtended<IHeaderBase>();

@@ -12,7 +12,6 @@ using Xamarin.Essentials;
 using Elravan.API.Data.User;
 using DorvaLix.CMS.API.Data;
 using Elravan.Mobile.View;
-using DorvaLix.Xamarin.Forms.Validation;
 using DorvaLix.Xamarin.Forms;
 
 

@@ -1,5 +1,4 @@
 using DorvaLix.Core;
-using DorvaLix.Data;
 using Elravan.API.Data.Accounting;
 using Elravan.API.Search;
 using Elravan.Couchbase;
@@ -9,7 +8,6 @@ using System;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using DorvaLix.Extensions;
 using Elravan.API.Data;
 
 namespace Elravan.Mobile.ViewModel.Private.Accounting

@@ -25,7 +25,7 @@ namespace Elravan.Mobile.ViewModel.Private.BookHelpers
         /// Passing a city makes the row not selectable; that option then never changes, because
         /// ChangeOption ignores requests once it is NotSelectable.
         /// </summary>
-        public ListingWrapper(IDirectory listing, bool isAdOnly, Document.Document document, ICity city = null)
+        public ListingWrapper(IDirectory listing, bool isAdOnly, Elravan.Document.Document document, ICity city = null)
         {
             Listing = listing;
             IsAdOnly = isAdOnly;
@@ -43,7 +43,7 @@ namespace Elravan.Mobile.ViewModel.Private.BookHelpers
         }
         public IDirectory Listing { get; }
         public ICity City { get; }
-        public Document.Document Document { get; }
+        public Elravan.Document.Document Document { get; }
         public bool IsAdOnly { get; }
         public ListingWrapperOptions Option
         {

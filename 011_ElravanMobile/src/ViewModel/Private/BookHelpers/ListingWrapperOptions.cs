@@ -1,7 +1,6 @@
 using Elravan.API;
 using Elravan.API.Data;
 using Elravan.API.EBook;
-using Elravan.API.Utilities;
 using Elravan.Couchbase.EBook;
 
 namespace Elravan.Mobile.ViewModel.Private.BookHelpers

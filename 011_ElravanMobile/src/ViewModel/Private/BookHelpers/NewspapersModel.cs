@@ -1,5 +1,4 @@
 using Elravan.API.Data;
-using Elravan.API.ViewModel.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Linq;

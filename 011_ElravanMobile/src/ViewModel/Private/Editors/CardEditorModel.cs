@@ -8,7 +8,6 @@ using Elravan.API.Data.User;
 using Elravan.API.Search;
 using Elravan.Couchbase;
 using Elravan.Couchbase.Data;
-using Elravan.Mobile.Model.Renderers;
 using Elravan.Mobile.Properties;
 using Xamarin.Essentials;
 using Xamarin.Forms;

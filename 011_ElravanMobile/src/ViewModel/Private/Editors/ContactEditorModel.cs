@@ -1,7 +1,6 @@
 using System.Threading.Tasks;
 using DorvaLix.Core.DataAnnotations;
 using Elravan.API.Data;
-using Elravan.Mobile.Model.Renderers;
 using Elravan.Mobile.Properties;
 using System;
 using System.ComponentModel.DataAnnotations;
