@@ -75,5 +75,19 @@ namespace Elravan.Document.Interaction
 		/// </summary>
 		[CodeName("\uf3e5"), Description("Provision Account"), Display(Name = "Provision Account")]
 		SupplyEBook		= 500,
+		[CodeName("\uf1ac"), Description("Fax {0}"), Display(Name = "Fax")]
+		Fax				= 4,
+		/// <summary>
+		/// Spending on a listing: logged only
+		/// </summary>
+		[Description("{0}")]
+		Spending		= 600,
+		/// <summary>
+		/// Link out of the book and into it: the page is not redrawn after them
+		/// </summary>
+		[Description("{0}")]
+		External		= 700,
+		[Description("{0}")]
+		Internal		= 701,
 	}
 }

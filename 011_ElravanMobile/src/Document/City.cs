@@ -124,22 +124,22 @@ namespace Elravan.Mobile.Document
                 location.AppendToken(city?.State?.StateName, ", ");
                 location.AppendToken(city?.Country?.CountryName, ", ");
 
-                // Navigate is offered only when at least part of the location is known.
+                // The map action is offered only when at least part of the location is known.
                 if (location.Length > 0)
                 {
-                    actions.AddAction(ActionTypes.Navigate, ActionPriorities.Highest, city?.SortName, location.ToString());
+                    actions.AddAction(ActionTypes.Map, ActionPriorities.Primary, city?.SortName, location.ToString());
                 }
 
                 if (!string.IsNullOrWhiteSpace(city?.AirportNumbers))
                 {
                     // "s" is passed when a comma appears after the first character, so more than
                     // one number is listed, e.g. "555-1,555-2" gives "s" and "555-1" gives "".
-                    actions.AddAction(ActionTypes.Dial, ActionPriorities.Normal, city, city.AirportNumbers.IndexOf(',') > 0 ? "s" : "");
+                    actions.AddAction(ActionTypes.Airports, ActionPriorities.Primary, city, city.AirportNumbers.IndexOf(',') > 0 ? "s" : "");
                 }
 
                 if (!string.IsNullOrWhiteSpace(city?.NewspaperNumbers))
                 {
-                    actions.AddAction(ActionTypes.DialNewspaper, ActionPriorities.Normal, city, city.NewspaperNumbers.IndexOf(',') > 0 ? "s" : "");
+                    actions.AddAction(ActionTypes.Newspapers, ActionPriorities.Primary, city, city.NewspaperNumbers.IndexOf(',') > 0 ? "s" : "");
                 }
 
                 return actions;

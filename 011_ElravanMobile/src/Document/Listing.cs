@@ -23,13 +23,13 @@ namespace Elravan.Mobile.Document
         }
 
         /// <summary>
-        /// App builds show the number unchanged. Other formats drop the first 4 characters when a
+        /// Single-column (list) builds show the number unchanged. Other formats drop the first 4 characters when a
         /// number longer than 8 starts with the parent city's area code. A null area code counts as
         /// empty, so it matches any number and the first 4 characters are dropped too.
         /// </summary>
         protected override string GetPhone(Elravan.Document.Document doc, string phone)
         {
-            if (doc.Setup.Format == BookFormats.App)
+            if (doc.Setup.Format == BookFormats.List)
                 return phone;
 
             if (!String.IsNullOrWhiteSpace(phone) && phone.Length > 8)

@@ -147,7 +147,17 @@ namespace Elravan.API.Data.Communication
         /// The "About" page.
         /// </summary>
         [Description("About")]
-        About = 1002
+        About = 1002,
+        /// <summary>
+        /// Downloading the e-book
+        /// </summary>
+        [Description("e-RED BOOK Download")]
+        Download = 14,
+        /// <summary>
+        /// Every area
+        /// </summary>
+        [Description("General")]
+        General = 2
     }
 
     /// <summary>

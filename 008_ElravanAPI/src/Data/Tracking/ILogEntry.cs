@@ -114,6 +114,16 @@ namespace Elravan.API.Data.Tracking
         /// Account management.
         /// </summary>
         [Description("Account Management")]
-        AccountManagement = 5
+        AccountManagement = 5,
+        /// <summary>
+        /// What the user does in the e-book
+        /// </summary>
+        [Description("User Activity")]
+        UserActivity = 6,
+        /// <summary>
+        /// Choosing and drawing the advertisements
+        /// </summary>
+        [Description("Advertisements")]
+        AdLogic = 7
     }
 }

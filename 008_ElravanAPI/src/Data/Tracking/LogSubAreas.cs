@@ -42,5 +42,9 @@ namespace Elravan.API.Data.Tracking
 
         [Description("Signup")]
         Account_Signup = 301,
+        [Description("Cover")]
+        Cover = 102,
+        [Description("Drawing")]
+        Drawing = 103,
     }
 }

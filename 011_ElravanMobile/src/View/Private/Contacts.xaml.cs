@@ -42,7 +42,7 @@ namespace Elravan.Mobile.View.Private
 
             if (displayMessages)
             {
-                Messages.DisplayMessages(MessageAreas.ContactScreen);              
+                Messages.DisplayMessages(MessageAreas.Contacts);              
             } 
         }
     }

@@ -115,6 +115,6 @@ namespace Elravan.Mobile.View.Private
 		/// </summary>
 		/// <param name="sender">Caller.</param>
 		/// <param name="e">Event arguments.</param>
-		void _model_DatabaseIsOpen(object sender, EventArgs e) => Messages.DisplayMessages(Elravan.API.Data.Communication.MessageAreas.ASearch);
+		void _model_DatabaseIsOpen(object sender, EventArgs e) => Messages.DisplayMessages(Elravan.API.Data.Communication.MessageAreas.EBookSearch);
 	}
 }

@@ -38,7 +38,7 @@ namespace Elravan.Mobile.View.Private
 
         private void _model_DatabaseIsOpen(object sender, EventArgs e)
         {
-            Messages.DisplayMessages(MessageAreas.EBookContents);
+            Messages.DisplayMessages(MessageAreas.EBookTOC);
         }
 
         protected override void OnSizeAllocated(double width, double height)

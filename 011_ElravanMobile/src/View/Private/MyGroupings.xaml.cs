@@ -58,7 +58,7 @@ namespace Elravan.Mobile.View.Private
       // Messages are shown only after activation completes.
       if (displayMessages)
       {
-        Messages.DisplayMessages(MessageAreas.MyGroupings);
+        Messages.DisplayMessages(MessageAreas.Groupings);
       }
     }
 

@@ -44,7 +44,7 @@ namespace Elravan.Mobile.View.Private
 
             if (displayMessages)
             {
-                Messages.DisplayMessages(MessageAreas.NOTES_CONTACTS);
+                Messages.DisplayMessages(MessageAreas.NotesContacts);
             }
 
         }

@@ -49,7 +49,7 @@ namespace Elravan.Mobile.View.Private
 
             if (displayMessages)
             {
-                Messages.DisplayMessages(MessageAreas.Tasks | MessageAreas.Login | MessageAreas.General);
+                Messages.DisplayMessages(MessageAreas.Tasks | MessageAreas.AppStart | MessageAreas.General);
             }
         }
 

@@ -107,7 +107,7 @@ namespace Elravan.Mobile.ViewModel.Private
                     _doc.Options.UseLongHeaderTitles = !Settings.IsPhone;
                     _doc.Options.NoNumbering = true;
                     _doc.Options.AdFilePath = Settings.EBookPath;
-                    _doc.SearchLogEntryId = Database.Current.Log.LogSuccess(LogAreas.Book, q, LogSubAreas.Book_Search, null, null, typeof(DocumentSearchOptions), Options);
+                    _doc.SearchLogEntryId = Database.Current.Log.LogSuccess(LogAreas.eBook, q, LogSubAreas.Search_Find, null, null, typeof(DocumentSearchOptions), Options);
                 }
                 else
                     _doc.Reset();
@@ -116,7 +116,7 @@ namespace Elravan.Mobile.ViewModel.Private
 
                 if (possibles.Count == 0)
                 {
-                    Database.Current.Log.LogFailure(Elravan.API.Data.Tracking.LogAreas.Book, "Nothing found.", null, LogSubAreas.None, _doc.SearchLogEntryId);
+                    Database.Current.Log.LogFailure(Elravan.API.Data.Tracking.LogAreas.eBook, "Nothing found.", null, LogSubAreas.NotSet, _doc.SearchLogEntryId);
                     this.BusyMessage = "Nothing found.";
                     CanSearchAgain = true;
                     return;
@@ -144,13 +144,13 @@ namespace Elravan.Mobile.ViewModel.Private
             }
             catch (SearchOptionsException exO)
             {
-                Database.Current.Log.LogFailure(LogAreas.Book, "Options Error", exO, LogSubAreas.Book_Search, _doc?.SearchLogEntryId);
+                Database.Current.Log.LogFailure(LogAreas.eBook, "Options Error", exO, LogSubAreas.Search_Find, _doc?.SearchLogEntryId);
                 CanSearchAgain = true;
                 base.SetError(exO, false);
             }
             catch (Exception exD)
             {
-                Database.Current.Log.LogFailure(LogAreas.Book, "Data error", exD, LogSubAreas.Book_Search, _doc?.SearchLogEntryId);
+                Database.Current.Log.LogFailure(LogAreas.eBook, "Data error", exD, LogSubAreas.Search_Find, _doc?.SearchLogEntryId);
                 CanSearchAgain = true;
                 base.SetError(exD, false);
             }

@@ -339,7 +339,7 @@ namespace Elravan.Mobile.ViewModel.Private
                     if (_doc == null)
                     {
                         _doc = new Elravan.Document.Document(Database.Current.EBookCB,
-                                                     new Mobile.Document.Setup(_options?.Format ?? BookFormats.Zombie),
+                                                     new Mobile.Document.Setup(_options?.Format ?? BookFormats.Print),
                                                      new Mobile.Document.ElementFactory(), null)
                         {
                             DatabaseUser = Database.Current.Core,
@@ -388,8 +388,8 @@ namespace Elravan.Mobile.ViewModel.Private
 
                         // The log entry id is stored so later "Nothing found." and error entries
                         // attach to this search.
-                        _doc.SearchLogEntryId = Database.Current.Log.LogSuccess(LogAreas.Document, searchQuery,
-                            LogSubAreas.Search, null, null, typeof(DocumentSearchOptions), _options);
+                        _doc.SearchLogEntryId = Database.Current.Log.LogSuccess(LogAreas.eBook, searchQuery,
+                            LogSubAreas.Search_Find, null, null, typeof(DocumentSearchOptions), _options);
                     }
                     else
                     {
@@ -411,7 +411,7 @@ namespace Elravan.Mobile.ViewModel.Private
                     if (!anythingFound)
                     {
                         // first just log this so we don't get it confused with an actual search error
-                        Database.Current.Log.LogFailure(LogAreas.Document, "Nothing found.", null,
+                        Database.Current.Log.LogFailure(LogAreas.eBook, "Nothing found.", null,
                             default(LogSubAreas), _doc.SearchLogEntryId);
 
                         // NOTE: I used to not allow an additional search here, but figured with
@@ -448,13 +448,13 @@ namespace Elravan.Mobile.ViewModel.Private
                 }
                 catch (SearchOptionsException err)
                 {
-                    Database.Current.Log.LogFailure(LogAreas.Document, "Options Error", err, LogSubAreas.Search, _doc?.SearchLogEntryId);
+                    Database.Current.Log.LogFailure(LogAreas.eBook, "Options Error", err, LogSubAreas.Search_Find, _doc?.SearchLogEntryId);
                     MainThread.BeginInvokeOnMainThread(() => CanSearchAgain = true);
                     SetError(err);
                 }
                 catch (Exception err)
                 {
-                    Database.Current.Log.LogFailure(LogAreas.Document, "Data error", err, LogSubAreas.Search, _doc?.SearchLogEntryId);
+                    Database.Current.Log.LogFailure(LogAreas.eBook, "Data error", err, LogSubAreas.Search_Find, _doc?.SearchLogEntryId);
                     MainThread.BeginInvokeOnMainThread(() => CanSearchAgain = true);
                     SetError(err);
                 }

@@ -30,7 +30,7 @@ namespace Elravan.Mobile.ViewModel.Private
             if (Entry != null)
             {
                 await Database.Current.UpdateLastActivityDate();
-                Database.Current.Log.LogSuccess(LogAreas.Document, Entry.DisplayName, LogSubAreas.Cover,
+                Database.Current.Log.LogSuccess(LogAreas.eBook, Entry.DisplayName, LogSubAreas.Cover,
                     null, null, typeof(ITocEntry), Entry.EntryType);
             }
         }

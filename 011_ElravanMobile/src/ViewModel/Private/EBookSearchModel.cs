@@ -286,9 +286,9 @@ namespace Elravan.Mobile.ViewModel.Private
 					SelectedTocEntry = null;
 					// The chosen format is saved so the next search form starts with it.
 					Settings.BookFormat = SelectedFormat;
-					if (SelectedFormat == BookFormats.Pdf)
+					if (SelectedFormat == BookFormats.List)
 					{
-						options.Format = BookFormats.Pdf;
+						options.Format = BookFormats.List;
 						await FrameModel.Current.Navigation.PushAsync(new View.Private.EBookResultsList(options));
 					}
 					else

@@ -37,7 +37,7 @@ namespace Elravan.Mobile.View.Private.Accounting
         void _model_DatabaseIsOpen(object sender, System.EventArgs e)
         {
             // Messages is the control named in the XAML, sharing row 1 with the filter bar.
-            Messages.DisplayMessages(API.Data.Communication.MessageAreas.Core);
+            Messages.DisplayMessages(API.Data.Communication.MessageAreas.Invoices);
             // Unsubscribing keeps the Settings button from being added again if the event fires on
             // a later activation.
             _model.DatabaseIsOpen -= _model_DatabaseIsOpen;

@@ -410,7 +410,7 @@ namespace Elravan.Mobile.View.Private.BookHelpers
 
             // The tap is logged before the actions are shown, and the log entry is passed on to
             // the action display.
-            var tapLogEntry = Elravan.Couchbase.Database.Current.Log.LogSuccess(LogAreas.UserActivity, element.ToString(), LogSubAreas.EBookTap, pg.Owner.SearchLogEntryId, element.DataItemId);
+            var tapLogEntry = Elravan.Couchbase.Database.Current.Log.LogSuccess(LogAreas.UserActivity, element.ToString(), LogSubAreas.Search_ItemTapped, pg.Owner.SearchLogEntryId, element.DataItemId);
 
             Device.BeginInvokeOnMainThread(async () =>
            {

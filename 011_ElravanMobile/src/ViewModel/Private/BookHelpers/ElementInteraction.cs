@@ -92,10 +92,10 @@ namespace Elravan.Mobile.ViewModel.Private.BookHelpers
                 dataItemId = guid;
             // Logged before the action runs, so an action that later fails is still logged as a
             // success.
-            Database.Current.Log.LogSuccess(LogAreas.Search, item.ActionName, LogSubAreas.Map, parentLogEntryId, dataItemId);
+            Database.Current.Log.LogSuccess(LogAreas.Search, item.ActionName, LogSubAreas.Search_ItemTapped, parentLogEntryId, dataItemId);
             switch (item.ActionType)
             {
-                case ActionTypes.WebPage:
+                case ActionTypes.Website:
                     try
                     {
                         var url = item.Data as string ?? string.Empty;
@@ -113,7 +113,7 @@ namespace Elravan.Mobile.ViewModel.Private.BookHelpers
                             $"The link you requested ({item.Data}) could not be opened.{Environment.NewLine}{ex.Message}", "Close");
                     }
                     break;
-                case ActionTypes.PhoneCall:
+                case ActionTypes.Phone:
                     // The casts here throw when Data is not a string, and the exception reaches
                     // the caller.
                     PhoneDialer.Open((string)item.Data);
@@ -121,18 +121,18 @@ namespace Elravan.Mobile.ViewModel.Private.BookHelpers
                 case ActionTypes.Email:
                     await Email.ComposeAsync("", "", (string)item.Data);
                     break;
-                case ActionTypes.DisplayOnMap:
+                case ActionTypes.Map:
                     await DisplayOnMap(item.Data as string);
                     break;
-                case ActionTypes.DisplayAirportInformation:
+                case ActionTypes.Airports:
                     var airports = new Airports(item.Data as ICity);
                     airports.ShowAsPopup();
                     break;
-                case ActionTypes.NewspapersForState:
+                case ActionTypes.Newspapers:
                     await FrameModel.Current.Navigation
                         .PushAsync(new NewspapersForState(item.Data as ICity));
                     break;
-                case ActionTypes.NoteContacts:
+                case ActionTypes.Notes:
                     var page = new NotesContacts(wrapper);
                     await FrameModel.Current.Navigation.PushAsync(page);
                     break;
@@ -148,14 +148,14 @@ namespace Elravan.Mobile.ViewModel.Private.BookHelpers
                         await App.CurrentPage.DisplayAlert("Message", "Your favorite was NOT added.", "Close");
                     }
                     break;
-                case ActionTypes.EditCard:
+                case ActionTypes.CardDetails:
                     await FrameModel.Current.Navigation
                         .PushModalAsync(new CardEditor(dataItemId, false));
                     break;
-                case ActionTypes.ModifyAccount:
+                case ActionTypes.SupplyEBook:
                     await FrameModel.Current.Navigation.PushAsync(new MyFirm(Database.Current.User as Couchbase.User.User, dataItemId));
                     break;
-                case ActionTypes.MarkInvoicePaid:
+                case ActionTypes.CreateInvoice:
                     await FrameModel.Current.Navigation.PushModalAsync(new InvoiceEditor(dataItemId));
                     break;
                 // Spending and any type not listed are only logged.

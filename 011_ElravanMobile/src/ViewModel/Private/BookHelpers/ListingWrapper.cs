@@ -78,7 +78,7 @@ namespace Elravan.Mobile.ViewModel.Private.BookHelpers
                 {
                     // This path dereferences Listing directly, unlike GetActionLogId, so it relies
                     // on a listing row.
-                    _actionLogEntryId = Database.Current.Log.LogSuccess(LogAreas.Search, Listing.ToString(), LogSubAreas.Map, Document.SearchLogEntryId, Listing.RowId);
+                    _actionLogEntryId = Database.Current.Log.LogSuccess(LogAreas.Search, Listing.ToString(), LogSubAreas.Search_ItemTapped, Document.SearchLogEntryId, Listing.RowId);
                 }
                 await ElementInteraction.DisplayActions(Listing, _actionLogEntryId.Value);
             }
@@ -117,7 +117,7 @@ namespace Elravan.Mobile.ViewModel.Private.BookHelpers
         {
             if (!_actionLogEntryId.HasValue)
             {
-                _actionLogEntryId = Database.Current.Log.LogSuccess(LogAreas.Search, ItemName, LogSubAreas.Map, Document.SearchLogEntryId, DataItemId);
+                _actionLogEntryId = Database.Current.Log.LogSuccess(LogAreas.Search, ItemName, LogSubAreas.Search_ItemTapped, Document.SearchLogEntryId, DataItemId);
             }
             return _actionLogEntryId.Value;
         }
