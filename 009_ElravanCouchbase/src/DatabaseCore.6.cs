@@ -16,20 +16,19 @@ using CBLiteQueryExpression = Couchbase.Lite.Query.Expression;
 
 namespace Elravan.Couchbase
 {
-	[Description("Core / User")]
 	public partial class DatabaseCore : DatabaseBase, IDatabaseCoreBase
 	{
 		/// <summary>
 		/// Returns every contact that has this card and is owned by this firm. An empty result is
 		/// an empty list, never null.
 		/// </summary>
-		public async Task<IEnumerable<IContact>> FindContactsAsync(Guid cardGuid, Guid ownerFirmId)
+		public async Task<IEnumerable<IContact>> GetContactsForListingAsync(Guid cardGuid, Guid ownerFirmId)
 		{
 			List<Data.Contact> results = new List<Data.Contact>();
 
-			// warn is false, so choosing the source does not raise a warning. A source other than
-			// Server or Local matches no case and yields an empty list.
-			switch (GetQuerySource(warn: false))
+			// The server is not pinged to choose the source. A source other than
+			// Server or Mobile matches no case and yields an empty list.
+			switch (GetQuerySource(false))
 			{
 				case QuerySources.Server:
 					// RequestPlus makes the query wait until the index covers writes made before
@@ -52,13 +51,13 @@ namespace Elravan.Couchbase
 
 					break;
 
-				case QuerySources.Local:
+				case QuerySources.Mobile:
 					var query = QueryBuilder.Select(
 							SelectResult.Expression(Meta.ID))
 						.From(DataSource.Database(Database))
-						.Where(CreateDocumentTypeIdFilter(DocTypes.Contact)
+						.Where(CreateDocumentTypeIdFilter(nameof(Data.Contact))
 							.And(CBLiteQueryExpression.Property(nameof(Data.Contact.CardGuid)).EqualTo(CBLiteQueryExpression.String(cardGuid.ToString())))
-							.And(CBLiteQueryExpression.Property(nameof(DorvaLix.Couchbase.Data.DocType.OwnerFirmGuid)).EqualTo(CBLiteQueryExpression.String(ownerFirmId.ToString()))))
+							.And(CBLiteQueryExpression.Property(nameof(IContact.OwnerFirmGuid)).EqualTo(CBLiteQueryExpression.String(ownerFirmId.ToString()))))
 						.OrderBy(global::Couchbase.Lite.Query.Ordering.Property(nameof(Data.Contact.ContactName)).Ascending());
 
                     // The query is disposed once its rows have been read into results.
@@ -84,7 +83,7 @@ namespace Elravan.Couchbase
 		{
 			List<IContact> results = new List<IContact>();
 
-			switch (GetQuerySource(warn: false))
+			switch (GetQuerySource(false))
 			{
 				case QuerySources.Server:
 					StringBuilder sb = new StringBuilder();
@@ -93,7 +92,7 @@ namespace Elravan.Couchbase
 					// The firm and card values are put into the statement as quoted literals,
 					// unlike the parameterised overloads above. No scan consistency is set, so the
 					// cluster's default applies.
-					sb.Append(String.Format(" WHERE {0} AND c.{1}='{2}'", CreateDocumentTypeIdFilterForServer(DocTypes.Contact,"c"), nameof(DorvaLix.Couchbase.Data.DocType.OwnerFirmGuid), options.OwnerFirmGuid));
+					sb.Append(String.Format(" WHERE {0} AND c.{1}='{2}'", CreateDocumentTypeIdFilterForServer(nameof(Data.Contact),"c"), nameof(IContact.OwnerFirmGuid), options.OwnerFirmGuid));
 
 					if(options.CardGuid != null)
                     {
@@ -110,11 +109,11 @@ namespace Elravan.Couchbase
 
 					switch (options.Ordering)
                     {
-						case ContactOrderings.Alphabetical:
+						case ContactOrderings.ByName:
 							sb.Append(" ORDER BY c." + nameof(Data.Contact.ContactName));
 							break;
 
-						case ContactOrderings.MostRecentUpdateFirst:
+						case ContactOrderings.NewestFirst:
 							// The ordering is named for recent updates but sorts by CreateDate,
 							// descending, here and in the local branch alike.
 							sb.Append(" ORDER BY c." + nameof(Data.Contact.CreateDate) + " DESC");
@@ -133,9 +132,9 @@ namespace Elravan.Couchbase
 
 					break;
 
-				case QuerySources.Local:
-					global::Couchbase.Lite.Query.IExpression predicate = CreateDocumentTypeIdFilter(DocTypes.Contact)
-						.And(CBLiteQueryExpression.Property(nameof(DorvaLix.Couchbase.Data.DocType.OwnerFirmGuid)).EqualTo(CBLiteQueryExpression.String(options.OwnerFirmGuid.ToString())));
+				case QuerySources.Mobile:
+					global::Couchbase.Lite.Query.IExpression predicate = CreateDocumentTypeIdFilter(nameof(Data.Contact))
+						.And(CBLiteQueryExpression.Property(nameof(IContact.OwnerFirmGuid)).EqualTo(CBLiteQueryExpression.String(options.OwnerFirmGuid.ToString())));
 
 					if(!String.IsNullOrWhiteSpace(options.SearchText))
 					{
@@ -156,12 +155,12 @@ namespace Elravan.Couchbase
 
 					switch (options.Ordering)
 					{
-						case ContactOrderings.Alphabetical:
+						case ContactOrderings.ByName:
 							orderings = new global::Couchbase.Lite.Query.IOrdering[]
 							{ global::Couchbase.Lite.Query.Ordering.Property(nameof(Data.Contact.ContactName)).Ascending() };
 							break;
 
-						case ContactOrderings.MostRecentUpdateFirst:
+						case ContactOrderings.NewestFirst:
 							orderings = new global::Couchbase.Lite.Query.IOrdering[]
 							{ global::Couchbase.Lite.Query.Ordering.Property(nameof(Data.Contact.CreateDate)).Descending() };
 							break;
@@ -198,16 +197,16 @@ namespace Elravan.Couchbase
 		/// <summary>
 		/// Same pattern as FindContactsAsync for notes, but the local branch applies no ordering.
 		/// </summary>
-		public async Task<IEnumerable<INote>> FindNotesAsync(Guid cardGuid, Guid ownerFirmId)
+		public async Task<IEnumerable<INote>> GetNotesForCardAsync(Guid cardGuid, Guid ownerFirmId)
 		{
 			List<Data.Note> results = new List<Data.Note>();
 
-			switch (GetQuerySource(warn: false))
+			switch (GetQuerySource(false))
 			{
 				case QuerySources.Server:
 					IQueryResult<dynamic> queryResult = await Manager.TheCluster.QueryAsync<dynamic>(
 						"SELECT meta().id as id FROM " + BucketName + " WHERE " +
-						CreateDocumentTypeIdFilterForServer(DocTypes.Note) +
+						CreateDocumentTypeIdFilterForServer(nameof(Data.Note)) +
 						" AND CardGuid=$cardGuid AND OwnerFirmGuid=$firmGuid",
 						options => options.Parameter("$cardGuid", cardGuid).Parameter("$firmGuid", ownerFirmId).ScanConsistency(QueryScanConsistency.RequestPlus));
 
@@ -221,12 +220,12 @@ namespace Elravan.Couchbase
 
 					break;
 
-				case QuerySources.Local:
+				case QuerySources.Mobile:
 					var query = QueryBuilder.Select(
 							SelectResult.Expression(Meta.ID))
 						.From(DataSource.Database(Database))
-						.Where(CreateDocumentTypeIdFilter(DocTypes.Note)
-							.And(CBLiteQueryExpression.Property(nameof(DorvaLix.Couchbase.Data.DocType.OwnerFirmGuid)).EqualTo(CBLiteQueryExpression.String(ownerFirmId.ToString())))
+						.Where(CreateDocumentTypeIdFilter(nameof(Data.Note))
+							.And(CBLiteQueryExpression.Property(nameof(IContact.OwnerFirmGuid)).EqualTo(CBLiteQueryExpression.String(ownerFirmId.ToString())))
 							.And(CBLiteQueryExpression.Property(nameof(Data.Note.CardGuid)).EqualTo(CBLiteQueryExpression.String(cardGuid.ToString()))));
 
 					using (query)
@@ -251,15 +250,15 @@ namespace Elravan.Couchbase
 		{
 			List<INote> results = new List<INote>();
 
-			switch (GetQuerySource(warn: false))
+			switch (GetQuerySource(false))
 			{
 				case QuerySources.Server:
 					// Any call that reaches the server source throws here before building a query.
 					throw new NotImplementedException("FindNotesAsync not implemented for server queries (used by Library)");
 
-				case QuerySources.Local:
-					var predicate = CreateDocumentTypeIdFilter(DocTypes.Note)
-						.And(CBLiteQueryExpression.Property(nameof(DorvaLix.Couchbase.Data.DocType.OwnerFirmGuid)).EqualTo(CBLiteQueryExpression.String(options.OwnerFirmGuid.ToString())));
+				case QuerySources.Mobile:
+					var predicate = CreateDocumentTypeIdFilter(nameof(Data.Note))
+						.And(CBLiteQueryExpression.Property(nameof(IContact.OwnerFirmGuid)).EqualTo(CBLiteQueryExpression.String(options.OwnerFirmGuid.ToString())));
 
                     if (options.CardGuid != null)
                     {

@@ -18,6 +18,12 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
+using Airport = Elravan.Couchbase.Data.Airport;
+using BusinessType = Elravan.Couchbase.Data.BusinessType;
+using City = Elravan.Couchbase.Data.City;
+using Country = Elravan.Couchbase.Data.Country;
+using NumberedObject = Elravan.Couchbase.Data.NumberedObject;
+using State = Elravan.Couchbase.Data.State;
 
 namespace Elravan.Couchbase
 {
@@ -187,7 +193,7 @@ namespace Elravan.Couchbase
 			DirectoryGroupCodes origGroupCode = groupCode;
 			// Invalid is not stored as a group code. The lookup uses the None group, and the
 			// result is relabelled as Invalid afterwards.
-			if (groupCode == DirectoryGroupCodes.Invalid) { groupCode = DirectoryGroupCodes.None; }
+			if (groupCode == DirectoryGroupCodes.Invalid) { groupCode = DirectoryGroupCodes.NotSet; }
 
 			switch (GetQuerySource())
 			{
@@ -205,7 +211,7 @@ namespace Elravan.Couchbase
 					{ dg = await GetAsync<DirectoryGroup>((string)((dynamic)docIds[0]).id).ConfigureAwait(false); }
 					break;
 
-				case QuerySources.Local:
+				case QuerySources.Mobile:
 					using (IWhere query = QueryBuilder
 						.Select(SelectResult.Expression(Meta.ID))
 						.From(DataSource.Database(Database))
@@ -274,7 +280,7 @@ namespace Elravan.Couchbase
 			// When a local database exists it is always read, even if the server is in use. The
 			// GetAsync fallback replaces the object entirely.
 			if (Database != null)
-			{ await bt.FromDocumentAsync(Database.GetDocument(bt.Id), this).ConfigureAwait(false); }
+			{ await bt.FromDocumentAsync(Database.GetDocument(bt.Id), this, null).ConfigureAwait(false); }
 			else
 			{ bt = await GetAsync<BusinessType>(bt.Id).ConfigureAwait(false); }
 
@@ -305,7 +311,7 @@ namespace Elravan.Couchbase
 					await Task.CompletedTask;
 					throw new NotImplementedException("Need to implement GetCountriesAsync for server.");
 
-				case QuerySources.Local:
+				case QuerySources.Mobile:
 					using (IOrderBy query = QueryBuilder
 						.Select(SelectResult.Expression(Meta.ID))
 						.From(DataSource.Database(Database))
@@ -370,11 +376,11 @@ namespace Elravan.Couchbase
 					await Task.CompletedTask;
 					throw new NotImplementedException("Need to implement GetStatesAsync");
 
-				case QuerySources.Local:
+				case QuerySources.Mobile:
 					IExpression expression = CreateDocumentTypeIdFilter(typeof(State).Name);
 					switch (flag)
 					{
-						case InternationalFlag.US:
+						case InternationalFlag.Domestic:
 							expression = expression.And(Expression.Property("CountryGuid").EqualTo(Expression.String(Config.DefaultCountryGuid.ToString())));
 							break;
 
@@ -430,7 +436,7 @@ namespace Elravan.Couchbase
 					await Task.CompletedTask;
 					throw new NotImplementedException("Need to implement GetStatesAsync for server");
 
-				case QuerySources.Local:
+				case QuerySources.Mobile:
 					using (IOrderBy query = QueryBuilder
 						.Select(SelectResult.Expression(Meta.ID), SelectResult.Property("RowId"))
 						.From(DataSource.Database(Database))
@@ -894,10 +900,10 @@ namespace Elravan.Couchbase
 
 			// Newspaper ads are listings in the Newspaper group with a positive AdHeight. If that
 			// group is missing, group is null and the query throws.
-			IDirectoryGroup group = await GetGroupAsync(DirectoryGroupCodes.Newspaper).ConfigureAwait(false);
+			IDirectoryGroup group = await GetGroupAsync(DirectoryGroupCodes.Newspapers).ConfigureAwait(false);
 			switch (GetQuerySource())
 			{
-				case QuerySources.Local:
+				case QuerySources.Mobile:
 					using (IWhere query = QueryBuilder
 						.Select(SelectResult.Expression(Meta.ID))
 						.From(DataSource.Database(Database))
@@ -1125,7 +1131,7 @@ namespace Elravan.Couchbase
 				using (IWhere countQuery = QueryBuilder
 					.Select(SelectResult.Expression(Function.Count(Expression.Property("RowId"))))
 					.From(DataSource.Database(Database))
-					.Where(CreateDocumentTypeIdFilter(typeof(Directory).Name).And(Expression.Property("GroupGuid").EqualTo(Expression.String(Consts.DefaultGroupGuid.ToString())))))
+					.Where(CreateDocumentTypeIdFilter(typeof(Directory).Name).And(Expression.Property("GroupGuid").EqualTo(Expression.String(API.Data.Consts.DefaultGroupGuid.ToString())))))
 				{
 					IResultSet rs = await countQuery.ExecuteAsync().ConfigureAwait(false);
 					listingCount = rs.FirstOrDefault()?.GetInt(0) ?? 0;
@@ -1254,7 +1260,7 @@ namespace Elravan.Couchbase
 
 			switch (options.GroupCode)
 			{
-				case DirectoryGroupCodes.Newspaper:
+				case DirectoryGroupCodes.Newspapers:
 					listings = await PopulateNewspapersFromSearchAsync(options, document).ConfigureAwait(false);
 					break;
 
