@@ -11,6 +11,7 @@ using Elravan.API.Security;
 using Elravan.Couchbase;
 using Elravan.Couchbase.Data;
 using Elravan.Couchbase.User;
+using UserVolume = Elravan.Couchbase.User.UserVolume;
 using System;
 using System.Linq;
 using System.Threading.Tasks;

@@ -17,7 +17,7 @@ using Xamarin.Forms;
 
 namespace Elravan.Mobile.ViewModel.Private
 {
-    public class EBookResultsListModel : Common.CollectionViewModelBase<ListingWrapper>
+    public class EBookResultsListModel : CollectionViewModelBase<ListingWrapper>
     {
         private bool _canSearchAgain;
         protected Elravan.Document.Document _doc;

@@ -1,5 +1,4 @@
 using Elravan.API.Data.User;
-using Elravan.Couchbase.Misc;
 using Elravan.Couchbase.User;
 using Elravan.Mobile.ViewModel.Private;
 

@@ -1,4 +1,3 @@
-using Elravan.Couchbase.Misc;
 using Elravan.Mobile.ViewModel;
 using Elravan.Mobile.ViewModel.Private;
 
