@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using Elravan.API.Data.User;
+using DorvaLix.Couchbase;
 using Elravan.Couchbase;
 
 namespace Elravan.Mobile

@@ -155,6 +155,26 @@ namespace Elravan.API.Data
         WebhostPa = 40,
 
         [Description("Web Site Designers")]
-        WebSiteDesigner = 41
+        WebSiteDesigner = 41,
+
+        // Groups the app (Elravan.Mobile) names: the search form, the result titles and the
+        // listing texts switch on them.
+        Country = 42,
+        [Description("Locations")]
+        Locations = 43,
+        [Description("Government")]
+        Government = 44,
+        [Description("User Defined")]
+        UserDefined = 45,
+        [Description("Community Leaders")]
+        CommunityLeaders = 46,
+        Events = 47,
+        LDS = 48,
+        Lifestyle = 49,
+        Media = 50,
+        Military = 51,
+        Other = 52,
+        Schools = 53,
+        Youth = 54
     }
 }

@@ -9,8 +9,8 @@ namespace Elravan.Mobile.Document
     public static class FormsExtensions
     {
         /// <summary>
-        /// Maps document colours to Forms colours. Green is drawn with a custom hex value rather
-        /// than Forms green, and unlisted values fall back to Color.Default.
+        /// Maps document colours to Forms colours. Selected is drawn with a custom hex value rather
+        /// than a Forms colour, and unlisted values fall back to Color.Default.
         /// </summary>
         public static Color ToFormsColor(this Colors color)
         {
@@ -18,13 +18,13 @@ namespace Elravan.Mobile.Document
             {
                 case Colors.Gray:
                     return Color.Gray;
-                case Colors.Green:
+                case Colors.Selected:
                     return Color.FromHex("#C77B3E");
                 case Colors.LightGray:
                     return Color.LightGray;
                 case Colors.Red:
                     return Color.Red;
-                case Colors.SolidLight:
+                case Colors.Important:
                     return Color.FromHex("#CCCCCC");
                 case Colors.Black:
                     return Color.Black;

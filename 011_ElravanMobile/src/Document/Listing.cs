@@ -4,6 +4,7 @@ using Elravan.API.Data;
 using Elravan.API.EBook;
 using Elravan.Document;
 using Elravan.Document.Drawing;
+using Colors = Elravan.Document.Colors;
 using Xamarin.Forms;
 using Elravan.Document.Interaction;
 using System.Threading.Tasks;
@@ -83,7 +84,7 @@ namespace Elravan.Mobile.Document
                         text.Width = _phone.Width;
                         text.Top = _phone.Top + _phone.Height;
                         text.HorizontalAlignment = HorizontalAlignments.Right;
-                        text.TextColor = Colors.SolidLight;
+                        text.TextColor = Colors.Important;
                     }
                 });
             }

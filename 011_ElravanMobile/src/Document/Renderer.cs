@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using SkiaSharp;
 using System.Runtime.InteropServices;
+using Elravan.Document;
 using Elravan.Document.Drawing;
 using Colors = Elravan.Document.Colors;
 using System.Linq;
@@ -305,7 +306,7 @@ namespace Elravan.Mobile.Document
 			}
 			catch (Exception ex)
 			{
-				Database.Current.Log.LogFailure(LogAreas.AdLogic, advertisement.Parent.CardName, ex, LogSubAreas.Drawing, dataItemID: advertisement.DataItemId);
+				Database.Current.Log.LogFailure(LogAreas.AdLogic, advertisement.Parent.CardName, ex, LogSubAreas.Drawing, dataObjectRowId: advertisement.DataItemId);
 				return false;
 			}
 

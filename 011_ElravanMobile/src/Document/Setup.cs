@@ -1,3 +1,4 @@
+using DorvaLix.Core;
 using Elravan.API.EBook;
 using Elravan.Document;
 using Elravan.Document.Drawing;

@@ -12,7 +12,7 @@ namespace Elravan.Mobile.Document
 	public class State : Elravan.Document.State
 	{
 		private bool _isSpaceAdded;
-		public State(Elravan.Document.Document document, IState item, ICountry country, Group group = null) : base(document, item, country, group)
+		public State(Elravan.Document.Document document, IState item, ICountry country, Elravan.Document.Group group = null) : base(document, item, country, group)
 		{
 		}
 

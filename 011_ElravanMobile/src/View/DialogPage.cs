@@ -36,8 +36,8 @@ namespace Elravan.Mobile.View
                 this.On<iOS>().SetModalPresentationStyle(UIModalPresentationStyle.FullScreen);
                 this.On<iOS>().SetUseSafeArea(true);
 
-                NavigationPage.SetHasBackButton(this, false);
-                NavigationPage.SetHasNavigationBar(this, false);
+                Xamarin.Forms.NavigationPage.SetHasBackButton(this, false);
+                Xamarin.Forms.NavigationPage.SetHasNavigationBar(this, false);
 
                 var nav = new Styles.Navigation();
                 Resources.MergedDictionaries.Add(nav);

@@ -49,4 +49,22 @@ namespace Elravan.API.Models.Account
             OnPropertyChanged("LastActivityDate");
         }
     }
+
+    public static class UserWrapper
+    {
+        /// <summary>
+        /// Copies a saved user's own fields (those IUserBase declares) onto the user a wrapper
+        /// shows, so the wrapper reads the saved values.
+        /// </summary>
+        public static void Copy(IUserBase source, IUserBase target)
+        {
+            if (ReferenceEquals(source, target))
+                return;
+            foreach (var property in typeof(IUserBase).GetProperties())
+            {
+                if (property.CanWrite)
+                    property.SetValue(target, property.GetValue(source));
+            }
+        }
+    }
 }

@@ -37,8 +37,8 @@ namespace Elravan.Mobile.View.Account
             else if (Device.RuntimePlatform == Device.iOS)
             {
                 // On iOS the password entries show plain text.
-                Password1.InputControl.IsPassword = false;
-                Password2.InputControl.IsPassword = false;
+                ((Entry)Password1.InputControl).IsPassword = false;
+                ((Entry)Password2.InputControl).IsPassword = false;
             }
             
             Email.InputControl.Focus();

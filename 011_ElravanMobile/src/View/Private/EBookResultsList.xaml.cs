@@ -29,7 +29,7 @@ namespace Elravan.Mobile.View.Private
 				KeyExtractor = delegate(object arg)
 				{
 					// Items that aren't ListingWrapper get a null city key.
-					BookHelpers.ListingWrapper itemGroup = arg as BookHelpers.ListingWrapper;
+					ViewModel.Private.BookHelpers.ListingWrapper itemGroup = arg as ViewModel.Private.BookHelpers.ListingWrapper;
 					return (itemGroup != null) ? itemGroup.City : null;
 				}
 			});

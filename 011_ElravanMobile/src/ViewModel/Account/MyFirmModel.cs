@@ -11,6 +11,7 @@ using Elravan.API.Security;
 using Elravan.Couchbase;
 using Elravan.Couchbase.Data;
 using Elravan.Couchbase.User;
+using User = Elravan.Couchbase.User.User;
 using UserVolume = Elravan.Couchbase.User.UserVolume;
 using System;
 using System.Linq;

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
+using Directory = System.IO.Directory;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;

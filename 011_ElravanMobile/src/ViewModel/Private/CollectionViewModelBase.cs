@@ -6,6 +6,7 @@ using Xamarin.Forms;
 using DorvaLix.Couchbase;
 using Couchbase.Lite;
 using Elravan.Couchbase;
+using Database = Elravan.Couchbase.Database;
 using DorvaLix.Xamarin.Forms.Model;
 using Xamarin.Essentials;
 

@@ -28,7 +28,7 @@ namespace Elravan.Mobile.ViewModel.Private
             IsFilterShown = true;
             // With no signed-in firm a fresh random guid is used as the owner firm. The page size
             // of 15 also sets the has-more rule in GetItems.
-            ContactOptions = new ContactSearchOptions() { UserId = Database.Current.UserId, OwnerFirmGuid = Database.Current.User?.FirmGuid ?? Guid.NewGuid(), PageSize = 15, Ordering = ContactOrderings.Alpha };
+            ContactOptions = new ContactSearchOptions() { UserId = Database.Current.UserId, OwnerFirmGuid = Database.Current.User?.FirmGuid ?? Guid.NewGuid(), PageSize = 15, Ordering = ContactOrderings.ByName };
             ContactOptions.PropertyChanged += ContactOptions_PropertyChanged;
         }
 

@@ -126,7 +126,7 @@ namespace Elravan.Mobile.ViewModel.Private
                 // Only half- and full-width ads count as advertisements. Wider ones come first,
                 // then taller ones. Other entries with ads still appear among the other listings
                 // if they are visible.
-                _ads = possibles.Where(l => l.HasAd() && (l.AdWidth == AdWidths.Half || l.AdWidth == AdWidths.Full) && !l.IsFiller())
+                _ads = possibles.Where(l => l.HasAd() && (l.AdWidth == AdWidths.Two || l.AdWidth == AdWidths.Three) && !l.IsFiller())
                                 .OrderByDescending(l => (int)l.AdWidth)
                                 .ThenByDescending(l => l.AdHeight);
 

@@ -99,11 +99,11 @@ namespace Elravan.Mobile.ViewModel.Private
 					// business-type fields are hidden.
 					switch (_selectedGroup?.GroupCode)
 					{
-						case DirectoryGroupCodes.Countries:
+						case DirectoryGroupCodes.IntlCountryCities:
 						case DirectoryGroupCodes.Country:
 							isCountries = true;
 							break;
-						case DirectoryGroupCodes.BusinessTypes:
+						case DirectoryGroupCodes.Business:
 							isBusinessTypes = true;
 							break;
 					}
@@ -226,7 +226,7 @@ namespace Elravan.Mobile.ViewModel.Private
 						options.GroupCode = (await Couchbase.Database.Current.EBook.GetGroupAsync(options.GroupGuid).ConfigureAwait(false))?.GroupCode ?? 0;
 						break;
 					case TocEntryTypes.Country:
-						options.GroupCode = DirectoryGroupCodes.Countries;
+						options.GroupCode = DirectoryGroupCodes.IntlCountryCities;
 						options.CountryGuid = SelectedTocEntry.RowId;
 						break;
 					case TocEntryTypes.State:
@@ -235,10 +235,10 @@ namespace Elravan.Mobile.ViewModel.Private
 						// Overwrites the Counties code set just above: states of the configured
 						// default country search by county, states of any other country search by
 						// country.
-						options.GroupCode = Couchbase.Database.Current.EBookCB.Config.DefaultCountryGuid == state?.CountryGuid ? DirectoryGroupCodes.Counties : DirectoryGroupCodes.Countries;
+						options.GroupCode = Couchbase.Database.Current.EBookCB.Config.DefaultCountryGuid == state?.CountryGuid ? DirectoryGroupCodes.Counties : DirectoryGroupCodes.IntlCountryCities;
 						options.StateGuid = SelectedTocEntry.RowId;
 						break;
-					case TocEntryTypes.Handset:
+					case TocEntryTypes.HandSet:
 						options.HandSetGuid = SelectedTocEntry.RowId;
 						options.HandSetName = SelectedTocEntry.DisplayName;
 						break;
@@ -266,16 +266,16 @@ namespace Elravan.Mobile.ViewModel.Private
 
 		private async Task DisplayResultsPage()
 		{
-			// Handsets and forms open as PDF and articles open as a page; every other entry, and a
+			// Hand-sets and law pages open as PDF and front-of-book pages open as a page; every other entry, and a
 			// plain search with no entry, builds search options.
 			switch (SelectedTocEntry?.EntryType)
 			{
-				case TocEntryTypes.Handset:
-				case TocEntryTypes.Form:
+				case TocEntryTypes.HandSet:
+				case TocEntryTypes.Law:
 					await FrameModel.Current.Navigation.PushAsync(new View.Private.EBookResultsPdf(SelectedTocEntry));
 					SelectedTocEntry = null;
 					break;
-				case TocEntryTypes.Article:
+				case TocEntryTypes.FrontOfBook:
 					await FrameModel.Current.Navigation.PushAsync(new View.Private.EBook(SelectedTocEntry));
 					SelectedTocEntry = null;
 					break;

@@ -172,7 +172,7 @@ namespace Elravan.Mobile.ViewModel.Private
             case DeleteResults.Success:
               Items.Remove(group);
               break;
-            case DeleteResults.SetToInactive:
+            case DeleteResults.SetInactive:
               await md.DisplayAlert(Resources.Message, "The group has one or more cards in it so it was set to inactive rather than being deleted.", "OK", "No");
               // A group set to inactive stays listed only when the search is limited to active
               // groups.

@@ -11,7 +11,7 @@ namespace Elravan.Mobile.View.Private.Editors
     {
         private readonly IList<IContact> _listToSync;
 
-        public ContactEditor(IContact contact, IList<IContact> contactListToSync = null) : base(isInput: true)
+        public ContactEditor(IContact contact, IList<IContact> contactListToSync = null) : base(isModal: true)
         {
             InitializeComponent();
 

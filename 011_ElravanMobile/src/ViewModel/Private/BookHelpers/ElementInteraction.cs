@@ -139,7 +139,7 @@ namespace Elravan.Mobile.ViewModel.Private.BookHelpers
                 case ActionTypes.AddFavorite:
                     // Without a Guid, Guid.Empty is passed and the add is reported through the
                     // result alone.
-                    if (await Database.Current.Core.AddFavorite(dataItemId ?? Guid.Empty))
+                    if (await Database.Current.Core.AddFavorite(dataItemId ?? Guid.Empty, false))
                     {
                         await App.CurrentPage.DisplayAlert("Confirmation", "Your favorite was added.", "OK");
                     }

@@ -61,7 +61,7 @@ namespace Elravan.Mobile.ViewModel.Private.BookHelpers
                     }
                     if (ads.Count > 0)
                         listings.AddRange(ads);
-                    var newspaperGroup = await Database.Current.EBook.GetGroupAsync(DirectoryGroupCodes.Newspaper);
+                    var newspaperGroup = await Database.Current.EBook.GetGroupAsync(DirectoryGroupCodes.Newspapers);
                     newspaperGroup.GroupName = Title;
                     await _doc.AddGroupAsync(newspaperGroup, listings);
                     return true;
