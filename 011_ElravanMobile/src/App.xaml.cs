@@ -22,6 +22,8 @@ namespace Elravan.Mobile
         public App ()
         {
             InitializeComponent ();
+            foreach (var styles in new ResourceDictionary [] { new Styles.Forms (), new Styles.Grid (), new Styles.Lists (), new Styles.Navigation (), new Styles.NotesContacts (), new Styles.EBook (), new Styles.Html () })
+                Resources.MergedDictionaries.Add (styles);
 
             Device.SetFlags (new [] { "SwipeView_Experimental", "Shell_UWP_Experimental" });
 
