@@ -1,9 +1,7 @@
 using System;
 using System.Globalization;
-using Xamarin.Essentials;
 using Elravan.API.EBook;
 using Elravan.Couchbase;
-using Elravan.Mobile.Properties;
 
 namespace Elravan.Mobile
 {

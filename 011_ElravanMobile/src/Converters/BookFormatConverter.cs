@@ -1,6 +1,5 @@
 using DorvaLix.Core;
 using Elravan.API.EBook;
-using Elravan.Document;
 using System;
 using System.Globalization;
 using Xamarin.Forms;

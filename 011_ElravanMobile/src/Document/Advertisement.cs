@@ -1,8 +1,6 @@
-using System;
 using System.Threading.Tasks;
 
 using Elravan.API.Data;
-using Elravan.Document;
 using Elravan.Document.Interaction;
 
 namespace Elravan.Mobile.Document

@@ -1,4 +1,3 @@
-using System.Text.RegularExpressions;
 
 using Xamarin.Forms;
 using Xamarin.Essentials;
@@ -6,7 +5,6 @@ using Xamarin.Essentials;
 using DorvaLix.Core;
 using Elravan.API.Data;
 using Elravan.Document;
-using Elravan.Document.Interaction;
 
 namespace Elravan.Mobile.Document
 {

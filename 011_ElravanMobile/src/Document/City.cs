@@ -1,14 +1,10 @@
-using System;
 using System.Text;
-using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 
-using Xamarin.Forms;
 using Xamarin.Essentials;
 
 using DorvaLix.Core;
 using Elravan.API.Data;
-using Elravan.Document;
 using Elravan.Document.Interaction;
 
 namespace Elravan.Mobile.Document

@@ -1,4 +1,3 @@
-using System.Text.RegularExpressions;
 
 using Elravan.API.Data;
 using Elravan.Document;

@@ -1,14 +1,11 @@
 using System;
-using Elravan.API.Data;
 using Elravan.API.EBook;
 using Elravan.Document;
 using Elravan.Document.Drawing;
 using Colors = Elravan.Document.Colors;
 using Xamarin.Forms;
-using Elravan.Document.Interaction;
 using Xamarin.Forms.Xaml;
 using SkiaSharp;
-using SkiaSharp.Views.Forms;
 using System.Runtime.CompilerServices;
 using Xamarin.Essentials;
 using DorvaLix.Xamarin.Forms;

@@ -1,4 +1,3 @@
-using Elravan.API.Data;
 using Elravan.Document;
 using Elravan.Document.Drawing;
 using Colors = Elravan.Document.Colors;

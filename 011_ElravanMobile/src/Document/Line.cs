@@ -1,7 +1,5 @@
-using Elravan.API.Data;
 using Elravan.API.EBook;
 using Elravan.Document;
-using Elravan.Document.Drawing;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using DorvaLix.Xamarin.Forms;

@@ -1,14 +1,11 @@
 using System;
-using Elravan.API.Data;
 using Elravan.API.EBook;
 using Elravan.Document;
-using Elravan.Document.Drawing;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System.IO;
 using System.Linq;
 using SkiaSharp;
-using SkiaSharp.Views.Forms;
 
 namespace Elravan.Mobile.Document
 {

@@ -1,13 +1,9 @@
-using Elravan.API.Data;
 using Elravan.API.EBook;
 using Elravan.Document;
-using Elravan.Document.Drawing;
 using Colors = Elravan.Document.Colors;
-using Xamarin.Forms;
 using Elravan.Document.Interaction;
 using Xamarin.Forms.Xaml;
 using SkiaSharp;
-using SkiaSharp.Views.Forms;
 
 namespace Elravan.Mobile.Document
 {

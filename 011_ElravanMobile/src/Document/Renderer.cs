@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
 using SkiaSharp;
-using System.Runtime.InteropServices;
 using Elravan.Document;
-using Elravan.Document.Drawing;
 using Colors = Elravan.Document.Colors;
-using System.Linq;
 using System.Threading.Tasks;
 using Elravan.API.Data.Tracking;
 using Elravan.Couchbase;

@@ -2,7 +2,6 @@ using DorvaLix.Core;
 using Elravan.API.EBook;
 using Elravan.Document;
 using Elravan.Document.Drawing;
-using Elravan.Mobile;
 using System;
 using System.Collections.Generic;
 using System.Text;

@@ -1,6 +1,5 @@
 using Elravan.Document;
 using SkiaSharp;
-using Xamarin.Forms;
 
 namespace Elravan.Mobile.Document
 {

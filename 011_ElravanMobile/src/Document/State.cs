@@ -1,8 +1,6 @@
-using DorvaLix.Core;
 using Elravan.API.Data;
 using Elravan.Couchbase;
 using Elravan.Document;
-using Elravan.Document.Drawing;
 using Elravan.Document.Interaction;
 using System.Threading.Tasks;
 using Xamarin.Forms;

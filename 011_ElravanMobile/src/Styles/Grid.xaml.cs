@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using Telerik.XamarinForms.DataGrid;
 
 namespace Elravan.Mobile.Styles
 {

@@ -1,7 +1,5 @@
-using System;
 using DorvaLix.Core.ViewModels;
 using DorvaLix.Xamarin.Forms.Behaviors;
-using DorvaLix.Xamarin.Forms.UI;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;

@@ -1,4 +1,3 @@
-using System;
 using DorvaLix.Core.ViewModels;
 using Xamarin.Forms;
 

@@ -6,7 +6,6 @@ using DorvaLix.Core;
 using Elravan.API.Data.Accounting;
 using Elravan.API.Models.Accounting;
 using Elravan.Couchbase.Accounting;
-using Elravan.Mobile.ViewModel.Private;
 
 using Xamarin.Forms;
 

@@ -1,7 +1,6 @@
 using Elravan.Mobile.ViewModel.Account;
 
 
-using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 

@@ -1,9 +1,7 @@
-using System;
 using Elravan.Mobile.Properties;
 using DorvaLix.Xamarin.Forms.UI;
 using Elravan.Mobile.ViewModel;
 using Elravan.Mobile.ViewModel.Init;
-using Telerik.XamarinForms.Primitives;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

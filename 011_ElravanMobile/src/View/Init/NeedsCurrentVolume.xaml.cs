@@ -4,7 +4,6 @@ using Elravan.API.Data.User;
 using Elravan.API.ServiceLayer;
 using Elravan.Couchbase;
 using Elravan.Couchbase.User;
-using Elravan.Document;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

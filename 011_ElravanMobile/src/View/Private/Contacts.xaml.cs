@@ -1,7 +1,5 @@
 using Elravan.API.Data.Communication;
-using Elravan.Mobile.Styles;
 using Elravan.Mobile.ViewModel.Private;
-using Telerik.XamarinForms.DataControls.ListView.Commands;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

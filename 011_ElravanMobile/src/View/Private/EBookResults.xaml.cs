@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using DorvaLix.Xamarin.Forms;
 using Elravan.Document;
 using Elravan.Mobile.ViewModel.Private;
 using Xamarin.Forms;

@@ -3,7 +3,6 @@ using System;
 using Elravan.Mobile.ViewModel.Private;
 using Elravan.Document;
 using Elravan.Mobile.View.Private.Controls;
-using DorvaLix.Core;
 using Elravan.API.Data.Communication;
 using Xamarin.Forms.Xaml;
 

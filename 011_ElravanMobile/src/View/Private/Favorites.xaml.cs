@@ -1,5 +1,4 @@
 using Elravan.Mobile.ViewModel.Private;
-using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

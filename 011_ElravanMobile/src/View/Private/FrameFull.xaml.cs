@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using Elravan.Mobile.View;
 using Elravan.Mobile.ViewModel.Private;
 
 namespace Elravan.Mobile.View.Private

@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Xamarin.Forms.Internals;
 
 namespace Elravan.Mobile.View.Private
 {

@@ -1,5 +1,4 @@
 using Elravan.Mobile.ViewModel.Private;
-using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

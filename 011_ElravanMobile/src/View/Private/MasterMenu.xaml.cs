@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Specialized;
 using DorvaLix.Core.ViewModels;
 using Elravan.Mobile.View.Private.Controls;

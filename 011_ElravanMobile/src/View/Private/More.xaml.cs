@@ -1,6 +1,5 @@
 using System;
 using Elravan.Mobile.ViewModel.Private;
-using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,9 +1,7 @@
 using Elravan.API.Data;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Xamarin.Forms.PlatformConfiguration;
 using System.Collections.Specialized;
-using Telerik.XamarinForms.DataControls;
 using System;
 using DorvaLix.Xamarin.Forms;
 using Elravan.Mobile.ViewModel.Private;

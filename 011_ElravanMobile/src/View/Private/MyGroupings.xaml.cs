@@ -1,7 +1,6 @@
 using Elravan.API.Data.Communication;
 using Elravan.Mobile.View.Private.Controls;
 using Elravan.Mobile.ViewModel.Private;
-using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace Elravan.Mobile.View.Private

@@ -1,10 +1,8 @@
-using DorvaLix.Core;
 using DorvaLix.Core.ViewModels;
 using Elravan.API.Data.Communication;
 using Elravan.Mobile.View.Private.Controls;
 using Elravan.Mobile.ViewModel.Private;
 using Elravan.Mobile.ViewModel.Private.BookHelpers;
-using System;
 using Telerik.XamarinForms.DataControls.ListView;
 using Telerik.XamarinForms.Primitives;
 using Xamarin.Forms;

@@ -2,7 +2,6 @@ using Elravan.API.Data.Communication;
 
 using Elravan.Mobile.ViewModel.Private;
 
-using System;
 
 using Xamarin.Forms.Xaml;
 

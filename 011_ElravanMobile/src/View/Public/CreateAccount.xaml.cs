@@ -1,7 +1,5 @@
 using System;
-using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using DorvaLix.Xamarin.Forms.UI;
 using DorvaLix.Xamarin.Forms;
 using Elravan.Mobile;
 using Elravan.API.Security;

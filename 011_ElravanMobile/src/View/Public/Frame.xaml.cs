@@ -1,4 +1,3 @@
-using Microsoft.AppCenter.Analytics;
 using Elravan.Mobile.ViewModel.Public;
 using Xamarin.Forms;
 

@@ -1,13 +1,9 @@
-using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Threading.Tasks;
 using DorvaLix.Xamarin.Forms.Model;
-using Elravan.API.Security;
 using Elravan.Couchbase;
-using Elravan.API.Models.Account;
 using Xamarin.Essentials;
-using Xamarin.Forms;
 using Elravan.Mobile.ViewModel.Private;
 
 namespace Elravan.Mobile.ViewModel.Account

@@ -1,11 +1,9 @@
 using Elravan.Couchbase;
 using Elravan.API.Data.User;
 using DorvaLix.Xamarin.Forms.Model;
-using System;
 using System.Threading.Tasks;
 using Elravan.API.Data;
 using Elravan.API.ServiceLayer;
-using Elravan.API.Models.Account;
 using Elravan.Mobile.ViewModel.Private;
 using Xamarin.Essentials;
 

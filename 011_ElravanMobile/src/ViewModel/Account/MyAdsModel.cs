@@ -1,5 +1,4 @@
 using DorvaLix.Xamarin.Forms.Model;
-using Elravan.API.Generic;
 using Elravan.Document;
 using Elravan.Couchbase;
 using Elravan.Mobile.View.Private;
@@ -7,7 +6,6 @@ using Elravan.Mobile.ViewModel.Private;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
-using Xamarin.Forms;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 

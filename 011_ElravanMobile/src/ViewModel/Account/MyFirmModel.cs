@@ -2,22 +2,18 @@ using Elravan.Mobile.View.Account;
 using Elravan.Mobile.ViewModel.OfficeStaff;
 using Elravan.Mobile.ViewModel.Private;
 using DorvaLix.Xamarin.Forms.Model;
-using Elravan.API;
 using Elravan.API.Data;
 using Elravan.API.Data.User;
 using Elravan.API.Models.Account;
-using Elravan.API.Models.OfficeStaff;
 using Elravan.API.Security;
 using Elravan.Couchbase;
 using Elravan.Couchbase.Data;
-using Elravan.Couchbase.User;
 using User = Elravan.Couchbase.User.User;
 using UserVolume = Elravan.Couchbase.User.UserVolume;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
-using Xamarin.Forms;
 using XE = Xamarin.Essentials;
 
 namespace Elravan.Mobile.ViewModel.Account

@@ -4,7 +4,6 @@ using Elravan.Mobile.View.Account;
 using Elravan.Mobile.ViewModel.Private;
 using Elravan.Couchbase;
 using Elravan.API.Data.User;
-using Elravan.API.Security;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using System;

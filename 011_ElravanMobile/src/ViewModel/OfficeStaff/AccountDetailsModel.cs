@@ -1,4 +1,3 @@
-using DorvaLix.Xamarin.Forms;
 using DorvaLix.Xamarin.Forms.Model;
 using System;
 using System.Threading.Tasks;

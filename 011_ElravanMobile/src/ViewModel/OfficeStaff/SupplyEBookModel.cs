@@ -1,13 +1,10 @@
-using DorvaLix.Xamarin.Forms;
 using DorvaLix.Xamarin.Forms.Model;
-using Elravan.Mobile.View;
 using Elravan.Mobile.ViewModel.Private;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
-using Xamarin.Forms;
 
 namespace Elravan.Mobile.ViewModel.OfficeStaff
 {

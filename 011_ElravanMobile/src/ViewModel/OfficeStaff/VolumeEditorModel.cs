@@ -3,7 +3,6 @@ using Elravan.API.Data;
 using Elravan.API.Data.User;
 using Elravan.API.Models.Account;
 using Elravan.Couchbase.User;
-using Elravan.Mobile.ViewModel.Init;
 using System;
 using System.Linq;
 using System.Threading.Tasks;

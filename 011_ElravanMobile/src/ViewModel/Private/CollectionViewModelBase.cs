@@ -5,10 +5,8 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using DorvaLix.Couchbase;
 using Couchbase.Lite;
-using Elravan.Couchbase;
 using Database = Elravan.Couchbase.Database;
 using DorvaLix.Xamarin.Forms.Model;
-using Xamarin.Essentials;
 
 namespace Elravan.Mobile.ViewModel.Private
 {

@@ -1,11 +1,9 @@
 using System;
-using System.Collections.Generic;
 using Elravan.Mobile.Properties;
 using Elravan.API.Data;
 using System.Threading.Tasks;
 using Elravan.Couchbase;
 using System.Linq;
-using Xamarin.Forms;
 using System.ComponentModel;
 using Elravan.API.Search;
 using Xamarin.Essentials;

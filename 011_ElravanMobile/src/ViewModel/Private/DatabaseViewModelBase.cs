@@ -1,10 +1,8 @@
-using DorvaLix.Core.ViewModels;
 using DorvaLix.Couchbase;
 using System;
 using System.Threading.Tasks;
 using Elravan.Couchbase;
 using System.ComponentModel;
-using Xamarin.Essentials;
 
 namespace Elravan.Mobile.ViewModel.Private
 {

@@ -1,11 +1,9 @@
 using DorvaLix.Core;
-using DorvaLix.Xamarin.Forms.Model;
 using Elravan.API.Data;
 using Elravan.API.Data.Tracking;
 using Elravan.API.EBook;
 using Elravan.Couchbase;
 using Elravan.Document;
-using Elravan.Document.Database;
 using Elravan.Mobile.Document;
 using Elravan.Mobile.ViewModel.Private.BookHelpers;
 using System;

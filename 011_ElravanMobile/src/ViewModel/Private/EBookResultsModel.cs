@@ -1,15 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Threading.Tasks;
-using System.Windows.Input;
 using DorvaLix.CMS.API;
 using DorvaLix.Xamarin.Forms.Behaviors;
 using Elravan.API.Data;
 using Elravan.API.Data.Tracking;
 using Elravan.API.EBook;
 using Elravan.Couchbase;
-using Elravan.Couchbase.User;
 using Elravan.Document;
 using Xamarin.Essentials;
 using Xamarin.Forms;

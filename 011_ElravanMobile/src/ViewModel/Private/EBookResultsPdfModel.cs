@@ -1,4 +1,3 @@
-using System;
 using System.Threading.Tasks;
 using Elravan.API.Data;
 using Elravan.API.Data.Tracking;

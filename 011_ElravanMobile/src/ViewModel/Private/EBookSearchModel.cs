@@ -3,17 +3,14 @@ using System.Collections.ObjectModel;
 using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using System.Threading.Tasks;
-using Couchbase.Lite.Query;
 using DorvaLix.Core;
 using DorvaLix.Core.DataAnnotations;
 using Elravan.API.Data;
 using Elravan.API.EBook;
-using Elravan.API.Search;
 using Elravan.Document;
 using Elravan.Mobile.Properties;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using IDataObject=Elravan.API.Data.IDataObject;
 
 namespace Elravan.Mobile.ViewModel.Private
 {

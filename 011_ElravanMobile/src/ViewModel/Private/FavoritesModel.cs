@@ -1,10 +1,8 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using Couchbase.Lite;
 using Elravan.API.Data;
 using Elravan.API.Search;
-using Elravan.Couchbase;
 using Elravan.Couchbase.EBook;
 using Elravan.Mobile.View.Private.Editors;
 using Xamarin.Essentials;

@@ -1,8 +1,6 @@
 using DorvaLix.Core.ViewModels;
-using Elravan.Couchbase;
 using System;
 using Xamarin.Forms;
-using Xamarin.Essentials;
 
 namespace Elravan.Mobile.ViewModel.Private
 {

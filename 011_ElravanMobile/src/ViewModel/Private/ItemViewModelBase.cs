@@ -3,7 +3,6 @@ using DorvaLix.Xamarin.Forms.Model;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using Xamarin.Essentials;
 
 namespace Elravan.Mobile.ViewModel.Private
 {

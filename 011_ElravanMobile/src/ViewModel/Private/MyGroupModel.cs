@@ -1,8 +1,6 @@
-using DorvaLix.Core;
 using Elravan.API.Data;
 using Elravan.API.Search;
 using Elravan.Couchbase;
-using Elravan.Mobile.View.Private;
 using Elravan.Mobile.View.Private.Editors;
 using System;
 using System.Threading.Tasks;

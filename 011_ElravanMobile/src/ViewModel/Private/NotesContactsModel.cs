@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
@@ -8,11 +7,9 @@ using DorvaLix.Xamarin.Forms.Model;
 using Elravan.API.Data;
 using Elravan.API.Data.User;
 using Elravan.Couchbase.Data;
-using Elravan.Mobile.View.Private;
 using Elravan.Mobile.View.Private.Controls;
 using Elravan.Mobile.View.Private.Editors;
 using Elravan.Mobile.ViewModel.Private.BookHelpers;
-using System.Runtime.CompilerServices;
 using Elravan.API.Search;
 using Xamarin.Forms;
 using MainThread = Xamarin.Essentials.MainThread;

@@ -1,5 +1,4 @@
 using DorvaLix.Core.ViewModels;
-using DorvaLix.Xamarin.Forms;
 using DorvaLix.Xamarin.Forms.Model;
 using Elravan.API.ServiceLayer;
 using Elravan.Mobile.Properties;

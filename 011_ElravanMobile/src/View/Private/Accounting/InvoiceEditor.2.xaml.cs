@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using DorvaLix.Xamarin.Forms.Behaviors;
 using DorvaLix.Xamarin.Forms.UI;
 using Elravan.Mobile.Effects;

@@ -1,4 +1,3 @@
-using Elravan.API;
 using Elravan.Mobile.ViewModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,10 +1,8 @@
 using System.Linq;
 using DorvaLix.Xamarin.Forms.UI;
-using Elravan.API.Data.Accounting;
 using Elravan.API.Models.Accounting;
 using Elravan.API.Search;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 using Elravan.Couchbase;
 using Elravan.Mobile.ViewModel.Private.Accounting;
 using Header = Elravan.Couchbase.Accounting.Header;

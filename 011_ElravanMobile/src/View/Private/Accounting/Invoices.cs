@@ -1,9 +1,7 @@
-using Elravan.Mobile.Styles;
 using Xamarin.Forms;
 using Elravan.Mobile.ViewModel.Private.Accounting;
 using Elravan.Mobile.View.Private.Controls;
 using Xamarin.Forms.Xaml;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using DorvaLix.CMS.API;
 
 namespace Elravan.Mobile.View.Private.Accounting

@@ -1,7 +1,6 @@
 using Elravan.Mobile.ViewModel.Private.Accounting;
 using Elravan.API.Data.Accounting;
 using System;
-using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace Elravan.Mobile.View.Private.Accounting

@@ -1,4 +1,3 @@
-using System;
 using Elravan.Mobile.ViewModel.Private.Accounting;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

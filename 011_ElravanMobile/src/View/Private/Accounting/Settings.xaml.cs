@@ -1,12 +1,8 @@
-using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System;
-using Plugin.Media;
 using Elravan.Mobile.ViewModel.Private.Accounting;
-using Elravan.API.Data.Accounting;
 using Elravan.Couchbase;
-using Xamarin.Essentials;
 using Encoding = System.Text.Encoding;
 
 namespace Elravan.Mobile.View.Private.Accounting

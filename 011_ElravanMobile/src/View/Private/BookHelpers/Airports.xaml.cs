@@ -1,5 +1,4 @@
 using System;
-using DorvaLix.Core.ViewModels;
 using Elravan.API.Data;
 using Elravan.Mobile.ViewModel.Private.BookHelpers;
 using Telerik.XamarinForms.Primitives;

@@ -1,10 +1,8 @@
 using System;
-using System.Linq;
 using DorvaLix.Xamarin.Forms.Effects;
 using Elravan.API.Data.Tracking;
 using Elravan.Document;
 using Elravan.Document.Interaction;
-using Elravan.Mobile.Document;
 using Elravan.Mobile.ViewModel.Private;
 using Elravan.Mobile.ViewModel.Private.BookHelpers;
 using SkiaSharp;

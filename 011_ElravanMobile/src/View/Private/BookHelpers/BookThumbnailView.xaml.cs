@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Elravan.Document;
 using Elravan.Mobile.Document;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

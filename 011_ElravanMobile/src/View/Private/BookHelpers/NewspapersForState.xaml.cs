@@ -1,4 +1,3 @@
-using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace Elravan.Mobile.View.Private.BookHelpers

@@ -1,4 +1,3 @@
-using Elravan.API.Data;
 
 namespace Elravan.Mobile.View.Private.BookHelpers
 {

@@ -1,6 +1,5 @@
 using DorvaLix.Core;
 
-using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace Elravan.Mobile.View.Private.Controls

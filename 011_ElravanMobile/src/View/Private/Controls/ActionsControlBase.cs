@@ -1,4 +1,3 @@
-using System;
 using Xamarin.Forms;
 using DorvaLix.Xamarin.Forms.UI;
 using DorvaLix.Xamarin.Forms.Behaviors;

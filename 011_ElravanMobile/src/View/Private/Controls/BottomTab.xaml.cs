@@ -1,8 +1,6 @@
 using System;
 using System.Threading.Tasks;
-using DorvaLix.Core;
 using DorvaLix.Core.ViewModels;
-using DorvaLix.Xamarin.Forms.UI;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,4 +1,3 @@
-using DorvaLix.Couchbase;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,8 +1,6 @@
-using System;
 using Xamarin.Forms;
 using DorvaLix.Xamarin.Forms.Behaviors;
 using Elravan.API.Data;
-using Elravan.Mobile.ViewModel.Private;
 using Elravan.Couchbase;
 
 namespace Elravan.Mobile.View.Private.Controls

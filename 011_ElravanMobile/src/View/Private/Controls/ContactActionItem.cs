@@ -1,6 +1,4 @@
-using System;
 using Elravan.API.Data;
-using DorvaLix.Xamarin.Forms;
 
 namespace Elravan.Mobile.View.Private.Controls
 {

@@ -1,4 +1,3 @@
-using Elravan.API.Data.User;
 using Elravan.Couchbase.User;
 using Elravan.Mobile.ViewModel.Private;
 

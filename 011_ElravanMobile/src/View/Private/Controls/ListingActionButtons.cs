@@ -1,8 +1,6 @@
-using System.Threading.Tasks;
 using Elravan.Document.Interaction;
 using Elravan.Mobile.ViewModel.Private.BookHelpers;
 using Xamarin.Essentials;
-using Xamarin.Forms;
 
 namespace Elravan.Mobile.View.Private.Controls
 {

@@ -1,4 +1,3 @@
-using System;
 using Elravan.API.Data.Communication;
 using Elravan.Mobile.ViewModel.Private.Controls;
 using Xamarin.Essentials;

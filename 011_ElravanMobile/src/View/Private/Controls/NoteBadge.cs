@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using DorvaLix.Core;
 using Elravan.API.Data;
 using Elravan.Couchbase.Data;
 using Telerik.XamarinForms.Primitives;

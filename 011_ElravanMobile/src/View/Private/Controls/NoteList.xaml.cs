@@ -1,4 +1,3 @@
-using Elravan.Mobile.ViewModel;
 using Elravan.Mobile.ViewModel.Private;
 
 using DorvaLix.Core;

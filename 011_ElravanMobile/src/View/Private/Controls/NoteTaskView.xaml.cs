@@ -3,11 +3,9 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Elravan.Mobile.ViewModel.Private.Controls;
-using Elravan.API.Models;
 using Elravan.Document;
 using Elravan.API.Data;
 using Elravan.Couchbase;
-using Elravan.Mobile.ViewModel.Private;
 
 [assembly: Xamarin.Forms.Internals.Preserve(AllMembers = true)]
 namespace Elravan.Mobile.View.Private.Controls

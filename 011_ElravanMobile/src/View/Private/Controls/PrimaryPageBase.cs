@@ -1,6 +1,5 @@
 using DorvaLix.Core.ViewModels;
 using Elravan.Mobile.ViewModel.Private;
-using System;
 
 namespace Elravan.Mobile.View.Private.Controls
 {

@@ -1,10 +1,7 @@
 using System;
-using Elravan.API.Data;
 using Elravan.API.Data.Accounting;
-using Elravan.API.Models;
 using Elravan.Couchbase;
 using Elravan.Mobile.ViewModel.Private.Accounting;
-using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace Elravan.Mobile.View.Private.Controls

@@ -1,15 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 using DorvaLix.Core;
 
 using Elravan.API;
 using Elravan.API.Data;
-using Elravan.Document;
 using Elravan.Mobile.ViewModel.Private.Editors;
 
-using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace Elravan.Mobile.View.Private.Editors

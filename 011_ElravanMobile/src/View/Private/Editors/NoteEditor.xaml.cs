@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Elravan.API.Data;
 using Elravan.Mobile.ViewModel.Private.Editors;
-using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace Elravan.Mobile.View.Private.Editors

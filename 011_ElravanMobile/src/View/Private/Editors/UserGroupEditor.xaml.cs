@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using DorvaLix.Xamarin.Forms.UI;
 using Elravan.API.Data;
 using Elravan.Mobile.ViewModel.Private.Editors;
 

@@ -1,10 +1,8 @@
 using System;
-using DorvaLix.Xamarin.Forms.UI;
 using Elravan.Mobile.Styles;
 using Telerik.XamarinForms.DataGrid;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Elravan.Mobile.Converters.User;
 using DorvaLix.Core.ViewModels;
 using Elravan.Mobile.ViewModel.OfficeStaff;
 

@@ -1,6 +1,5 @@
 using System;
 using Elravan.Mobile.ViewModel.OfficeStaff;
-using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace Elravan.Mobile.View.Private.OfficeStaff

@@ -1,5 +1,4 @@
 using System.Diagnostics.CodeAnalysis;
-using System.Xml.Serialization;
 using Elravan.API;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,5 +1,4 @@
 using System.Diagnostics.CodeAnalysis;
-using Telerik.XamarinForms.Primitives;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,17 +1,14 @@
 using Elravan.API.Data.Accounting;
 using Elravan.API.Generic.Accounting;
-using Elravan.Mobile.View.Private;
 using Elravan.Mobile.View.Private.Accounting;
 using Elravan.API.ServiceLayer;
 using Elravan.API.Models.Accounting;
-using DorvaLix.Couchbase;
 using System;
 using System.Threading.Tasks;
 using DorvaLix.CMS.API;
 using DorvaLix.Core;
 using DorvaLix.Xamarin.Forms.Model;
 using Xamarin.Essentials;
-using Elravan.Couchbase.Accounting;
 
 using Elravan.API.Data.User;
 

@@ -2,10 +2,8 @@ using Elravan.API.Data;
 using Elravan.API.Data.Accounting;
 using Elravan.API.Models.Accounting;
 using DorvaLix.Core.ViewModels;
-using System;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
-using Xamarin.Forms;
 
 namespace Elravan.Mobile.ViewModel.Private.Accounting
 {

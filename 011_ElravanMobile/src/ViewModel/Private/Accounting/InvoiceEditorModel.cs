@@ -7,7 +7,6 @@ using Elravan.Couchbase;
 using Elravan.Couchbase.Accounting;
 using Elravan.Mobile.View.Private;
 using Xamarin.Essentials;
-using Xamarin.Forms;
 
 namespace Elravan.Mobile.ViewModel.Private.Accounting
 {

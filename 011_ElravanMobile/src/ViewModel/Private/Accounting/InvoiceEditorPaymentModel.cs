@@ -1,4 +1,3 @@
-using System;
 using System.Threading.Tasks;
 using DorvaLix.Core.ViewModels;
 using Elravan.API.Data.Accounting;

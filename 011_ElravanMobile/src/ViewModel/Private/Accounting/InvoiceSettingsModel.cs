@@ -7,7 +7,6 @@ using Plugin.Media.Abstractions;
 using Elravan.API.Models.Accounting;
 using Elravan.Couchbase;
 using Elravan.Couchbase.Accounting;
-using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
 namespace Elravan.Mobile.ViewModel.Private.Accounting

@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
-using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using Xamarin.Forms;
 using Elravan.API.Data.Accounting;

@@ -1,11 +1,8 @@
-using System;
 using Elravan.API.Models.Accounting;
 using Elravan.API.Data.Accounting;
 using DorvaLix.Xamarin.Forms.Model;
 using Elravan.Mobile.View.Private.Accounting;
-using Elravan.API.Data.User;
 using Elravan.Couchbase.Accounting;
-using Elravan.API.Data;
 using System.Threading.Tasks;
 
 namespace Elravan.Mobile.ViewModel.Private.Accounting

@@ -1,15 +1,12 @@
 using System;
-using System.ComponentModel;
 using System.Threading.Tasks;
 using DorvaLix.Core;
 using DorvaLix.Core.DataAnnotations;
 using DorvaLix.Xamarin.Forms.Model;
-using Elravan.API.Data;
 using Elravan.API.Data.Accounting;
 using Elravan.Couchbase;
 using Elravan.Couchbase.Accounting;
 using Xamarin.Essentials;
-using Elravan.API.Data.User;
 using DorvaLix.CMS.API.Data;
 using Elravan.Mobile.View;
 using DorvaLix.Xamarin.Forms;

@@ -2,13 +2,11 @@ using DorvaLix.Core;
 using Elravan.API.Data.Accounting;
 using Elravan.API.Search;
 using Elravan.Couchbase;
-using Elravan.Mobile.View;
 using Elravan.Mobile.View.Private.Accounting;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using Elravan.API.Data;
 
 namespace Elravan.Mobile.ViewModel.Private.Accounting
 {

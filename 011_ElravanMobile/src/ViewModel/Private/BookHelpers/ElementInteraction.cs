@@ -1,4 +1,3 @@
-using DorvaLix.Core;
 using Elravan.API.Data;
 using Elravan.API.Data.Tracking;
 using Elravan.Document;

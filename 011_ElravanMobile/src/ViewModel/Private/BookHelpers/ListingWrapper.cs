@@ -3,11 +3,9 @@ using System.Linq;
 using DorvaLix.Core;
 using Elravan.API.Data;
 using Elravan.API.Data.Tracking;
-using Elravan.Document;
 using Elravan.Document.Interaction;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
-using Elravan.Mobile.View.Private.BookHelpers;
 using System.Threading.Tasks;
 using Database = Elravan.Couchbase.Database;
 

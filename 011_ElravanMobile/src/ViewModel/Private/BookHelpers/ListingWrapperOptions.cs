@@ -1,4 +1,3 @@
-using Elravan.API;
 using Elravan.API.Data;
 using Elravan.API.EBook;
 using Elravan.Couchbase.EBook;

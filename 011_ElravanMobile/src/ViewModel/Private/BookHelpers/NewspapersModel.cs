@@ -1,5 +1,4 @@
 using Elravan.API.Data;
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;

@@ -1,15 +1,11 @@
-using System;
 using System.Threading.Tasks;
-using Couchbase.KeyValue;
 using DorvaLix.Xamarin.Forms.Model;
 using Elravan.API.Data;
 using Elravan.API.Models;
 using Elravan.Couchbase;
 using Elravan.Couchbase.Data;
-using Elravan.Mobile;
 using Elravan.Mobile.View.Private.Editors;
 using Xamarin.Essentials;
-using Command = Xamarin.Forms.Command;
 
 namespace Elravan.Mobile.ViewModel.Private.Controls
 {

@@ -1,11 +1,9 @@
 using System.Threading.Tasks;
-using Couchbase.KeyValue;
 using DorvaLix.Xamarin.Forms.Model;
 using Elravan.API.Data;
 using Elravan.API.Models;
 using Elravan.Couchbase;
 using Elravan.Couchbase.EBook;
-using Command = Xamarin.Forms.Command;
 
 namespace Elravan.Mobile.ViewModel.Private.Controls
 {

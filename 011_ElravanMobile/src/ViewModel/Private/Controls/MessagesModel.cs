@@ -2,13 +2,11 @@ using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using DorvaLix.Core;
-using DorvaLix.Core.Logging;
 using DorvaLix.Core.ViewModels;
 using DorvaLix.Xamarin.Forms.Model;
 using Elravan.API.Data.Communication;
 using Elravan.API.Search;
 using Elravan.Couchbase;
-using Elravan.Document;
 using Xamarin.Essentials;
 
 namespace Elravan.Mobile.ViewModel.Private.Controls

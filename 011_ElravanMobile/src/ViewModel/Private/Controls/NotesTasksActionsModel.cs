@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using Couchbase.KeyValue;
 using DorvaLix.Xamarin.Forms.Model;
 using Elravan.API.Data;
 using Elravan.API.Models;

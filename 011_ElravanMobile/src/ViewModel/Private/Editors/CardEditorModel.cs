@@ -2,7 +2,6 @@ using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
-using DorvaLix.Core;
 using Elravan.API.Data;
 using Elravan.API.Data.User;
 using Elravan.API.Search;

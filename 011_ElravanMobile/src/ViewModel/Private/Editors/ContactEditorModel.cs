@@ -1,10 +1,8 @@
 using System.Threading.Tasks;
-using DorvaLix.Core.DataAnnotations;
 using Elravan.API.Data;
 using Elravan.Mobile.Properties;
 using System;
 using System.ComponentModel.DataAnnotations;
-using Xamarin.Forms;
 using Database = Elravan.Couchbase.Database;
 
 namespace Elravan.Mobile.ViewModel.Private.Editors

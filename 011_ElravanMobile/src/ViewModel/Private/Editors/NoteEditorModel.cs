@@ -1,10 +1,8 @@
 using System;
-using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using System.Threading.Tasks;
-using Couchbase.KeyValue;
 using DorvaLix.Core.DataAnnotations;
 using DorvaLix.Xamarin.Forms.Model;
 using Elravan.API.Data;

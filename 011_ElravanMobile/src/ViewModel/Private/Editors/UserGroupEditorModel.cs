@@ -2,14 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Threading.Tasks;
-using Couchbase.KeyValue;
 using DorvaLix.Core.DataAnnotations;
-using DorvaLix.Xamarin.Forms;
 using Elravan.API.Data;
 using Elravan.API.Exceptions;
 using Elravan.Couchbase;
 using Elravan.Couchbase.Data;
-using Xamarin.Forms;
 
 namespace Elravan.Mobile.ViewModel.Private.Editors
 {

@@ -1,7 +1,5 @@
 using DorvaLix.Core.ViewModels;
-using System;
 using System.Threading.Tasks;
-using Xamarin.Essentials;
 
 namespace Elravan.Mobile.ViewModel.Private.Tablet
 {

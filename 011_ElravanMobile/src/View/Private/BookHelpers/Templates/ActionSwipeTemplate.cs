@@ -1,4 +1,3 @@
-using System;
 using Elravan.Document.Interaction;
 using Elravan.Mobile.View.Private.Controls;
 using Elravan.Mobile.ViewModel.Private.BookHelpers;

@@ -1,4 +1,3 @@
-using Elravan.API;
 using Elravan.API.Data;
 using Elravan.Couchbase;
 using Elravan.Mobile.ViewModel.Private.BookHelpers;
