@@ -1,12 +1,10 @@
 using Elravan.API.Data;
 using Elravan.API.Data.User;
-using Elravan.Couchbase.User;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Couchbase;
 using Couchbase.Core.IO.Serializers;
-using Couchbase.Lite;
 using DorvaLix.Core;
 using DorvaLix.Couchbase;
 using Newtonsoft.Json;
@@ -101,7 +99,7 @@ namespace Elravan.Couchbase
         /// </summary>
         public string PreviousVolumeLetter => EBookPrevious == null ? string.Empty : ((char)(CurrentVolumeLetter[0] - 1)).ToString();
 
-        public static Database Current { get; set; }
+        public static new Database Current { get => (Database)DatabaseManager.Current; set => DatabaseManager.Current = value; }
         public IUserBase User => _user;
         public IUserType UserType { get; protected set; }
         public async Task SetUserAsync(IUserBase user, bool fireChanged)

@@ -1,11 +1,8 @@
-using Couchbase;
 using Couchbase.KeyValue;
 using Couchbase.Lite;
 using Couchbase.Lite.Query;
-using Couchbase.Query;
 using DorvaLix.Core;
 using DorvaLix.Couchbase;
-using Newtonsoft.Json;
 using Elravan.API.Data;
 using Elravan.API.Data.Accounting;
 using Elravan.API.Data.User;
@@ -15,7 +12,6 @@ using Elravan.Couchbase.Data;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.ExceptionServices;
 using System.Threading.Tasks;
 
 namespace Elravan.Couchbase
@@ -153,11 +149,12 @@ namespace Elravan.Couchbase
                         // returned. Otherwise the offset is PageIndex * PageSize, so PageIndex is
                         // zero-based: PageSize 20 and PageIndex 2 skip 40 rows and return rows 41
                         // to 60.
+                        IQuery paged = dbQuery;
                         if (options.PageSize > 0)
                         {
-                            _ = dbQuery.Limit(Expression.Int(options.PageSize), Expression.Int(options.PageIndex * options.PageSize));
+                            paged = dbQuery.Limit(Expression.Int(options.PageSize), Expression.Int(options.PageIndex * options.PageSize));
                         }
-                        var results = await dbQuery.ExecuteAsync().ConfigureAwait(false);
+                        var results = await paged.ExecuteAsync().ConfigureAwait(false);
                         foreach (var row in results)
                         {
                             retVal.Add(Get<Accounting.Product>(row.GetId()));
@@ -202,11 +199,12 @@ namespace Elravan.Couchbase
                         .OrderBy(Ordering.Property("InvoiceDate").Descending())
                         )
                     {
+                        IQuery paged = dbQuery;
                         if (options.PageSize > 0)
                         {
-                            _ = dbQuery.Limit(Expression.Int(options.PageSize), Expression.Int(options.PageIndex * options.PageSize));
+                            paged = dbQuery.Limit(Expression.Int(options.PageSize), Expression.Int(options.PageIndex * options.PageSize));
                         }
-                        var results = await dbQuery.ExecuteAsync().ConfigureAwait(false);
+                        var results = await paged.ExecuteAsync().ConfigureAwait(false);
                         foreach (var row in results)
                         {
                             var item = Get<Accounting.Header>(row.GetId());

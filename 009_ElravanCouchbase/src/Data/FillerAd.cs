@@ -2,7 +2,6 @@ using Couchbase.Lite;
 using DorvaLix.Couchbase;
 using Newtonsoft.Json;
 using Elravan.API.Data;
-using System;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 
@@ -63,6 +62,8 @@ namespace Elravan.Couchbase.Data
                 if(attachments != null)
                     this.Image = attachments.GetBlob("blob_/Image")?.Content;
             }
+            else
+                this.Image = doc.GetBlob(nameof(this.Image))?.Content;
         }
 
         public override MutableDocument ToDocument()

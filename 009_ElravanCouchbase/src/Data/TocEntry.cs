@@ -2,11 +2,9 @@ using Couchbase.Lite;
 using DorvaLix.Couchbase;
 using Newtonsoft.Json;
 using Elravan.API.Data;
-using Elravan.Document;
 using System;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
-using System.Linq;
 
 namespace Elravan.Couchbase.Data
 {
@@ -54,8 +52,8 @@ namespace Elravan.Couchbase.Data
 			SubName = doc.GetString("SubName");
 			DisplayOrder = doc.GetInt("DisplayOrder");
 
-			// Contents is set only when the attachment is present; otherwise it keeps its previous
-			// value.
+			// Contents comes from the attachment when there is one, else from the Contents blob
+			// that ToDocument writes.
 			if (doc.Contains("_attachments"))
             {
                 var attachments = doc.GetDictionary("_attachments");
@@ -65,6 +63,8 @@ namespace Elravan.Couchbase.Data
                     Contents = attachments.GetBlob("blob_/Contents")?.Content;
                 }
             }
+            else
+                Contents = doc.GetBlob("Contents")?.Content;
         }
 
         public override MutableDocument ToDocument()
@@ -77,7 +77,6 @@ namespace Elravan.Couchbase.Data
 			doc.SetString("SubName", SubName);
 			doc.SetInt("DisplayOrder", DisplayOrder);
 			
-			// Saved under "Contents" while loading reads the "blob_/Contents" attachment key.
 			doc.SetPDF("Contents", Contents);
 
             return doc;
