@@ -8,11 +8,8 @@ namespace Microsoft.AppCenter
 {
     public static class AppCenter
     {
-        public static bool Configured { get; private set; }
-
         public static void Start(string appSecret, params Type[] services)
         {
-            Configured = true;
             AppCenterLog.Info("AppCenter", "Started with " + string.Join(", ", services.Select(s => s.Name)));
         }
     }

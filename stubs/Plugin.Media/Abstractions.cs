@@ -5,7 +5,6 @@ namespace Plugin.Media.Abstractions
 {
     public enum MediaPickerModalPresentationStyle
     {
-        FullScreen,
         OverFullScreen
     }
 

@@ -14,7 +14,7 @@ namespace Telerik.XamarinForms.DataGrid
 
 	public enum DataGridUserGroupMode { Disabled }
 
-	public enum DataGridUserSortMode { None, Single }
+	public enum DataGridUserSortMode { Single }
 
 	public enum DataGridColumnSizeMode { Fixed, Stretch }
 
