@@ -1,17 +1,9 @@
-using Elravan.API.Data;
 using Elravan.API.EBook;
-using Elravan.Core;
 using Elravan.Document;
-using Elravan.Document.Drawing;
-using Xamarin.Forms;
+using Colors = Elravan.Document.Colors;
 using Elravan.Document.Interaction;
-using Elravan.API.Track;
-using DorvaLix.Xamarin.Forms.Controls;
-using Elravan.API.Samples;
 using Xamarin.Forms.Xaml;
-using Elravan.Document.Html;
 using SkiaSharp;
-using SkiaSharp.Views.Forms;
 
 namespace Elravan.Mobile.Document
 {

@@ -1,9 +1,8 @@
 using System;
 using System.Collections.Generic;
 using SkiaSharp;
-using System.Runtime.InteropServices;
-using Elravan.Document.Drawing;
-using System.Linq;
+using Elravan.Document;
+using Colors = Elravan.Document.Colors;
 using System.Threading.Tasks;
 using Elravan.API.Data.Tracking;
 using Elravan.Couchbase;
@@ -304,7 +303,7 @@ namespace Elravan.Mobile.Document
 			}
 			catch (Exception ex)
 			{
-				Database.Current.Log.LogFailure(LogAreas.AdLogic, advertisement.Parent.CardName, ex, LogSubAreas.Drawing, dataItemID: advertisement.DataItemId);
+				Database.Current.Log.LogFailure(LogAreas.AdLogic, advertisement.Parent.CardName, ex, LogSubAreas.Drawing, dataObjectRowId: advertisement.DataItemId);
 				return false;
 			}
 

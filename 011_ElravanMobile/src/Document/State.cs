@@ -1,8 +1,6 @@
-using DorvaLix.Core;
 using Elravan.API.Data;
 using Elravan.Couchbase;
 using Elravan.Document;
-using Elravan.Document.Drawing;
 using Elravan.Document.Interaction;
 using System.Threading.Tasks;
 using Xamarin.Forms;
@@ -12,7 +10,7 @@ namespace Elravan.Mobile.Document
 	public class State : Elravan.Document.State
 	{
 		private bool _isSpaceAdded;
-		public State(Elravan.Document.Document document, IState item, ICountry country, Group group = null) : base(document, item, country, group)
+		public State(Elravan.Document.Document document, IState item, ICountry country, Elravan.Document.Group group = null) : base(document, item, country, group)
 		{
 		}
 

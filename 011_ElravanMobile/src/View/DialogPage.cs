@@ -1,7 +1,5 @@
-using System;
 using DorvaLix.Core.ViewModels;
 using DorvaLix.Xamarin.Forms.Behaviors;
-using DorvaLix.Xamarin.Forms.UI;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
@@ -36,8 +34,8 @@ namespace Elravan.Mobile.View
                 this.On<iOS>().SetModalPresentationStyle(UIModalPresentationStyle.FullScreen);
                 this.On<iOS>().SetUseSafeArea(true);
 
-                NavigationPage.SetHasBackButton(this, false);
-                NavigationPage.SetHasNavigationBar(this, false);
+                Xamarin.Forms.NavigationPage.SetHasBackButton(this, false);
+                Xamarin.Forms.NavigationPage.SetHasNavigationBar(this, false);
 
                 var nav = new Styles.Navigation();
                 Resources.MergedDictionaries.Add(nav);

@@ -1,10 +1,8 @@
 using Elravan.Mobile.ViewModel.Account;
 
 
-using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using CMS = DorvaLix.CMS.API.Models;
 
 namespace Elravan.Mobile.View.Account
 {

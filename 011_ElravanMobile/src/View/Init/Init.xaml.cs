@@ -1,9 +1,7 @@
-using System;
 using Elravan.Mobile.Properties;
 using DorvaLix.Xamarin.Forms.UI;
 using Elravan.Mobile.ViewModel;
 using Elravan.Mobile.ViewModel.Init;
-using Telerik.XamarinForms.Primitives;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -18,8 +16,8 @@ namespace Elravan.Mobile.View.Init
         {
             InitializeComponent();
 
-            HelpText.Html = Resources.Init_HelpText;
-            OfflineLabel.Text = Resources.Offline;
+            HelpText.Html = Properties.Resources.Init_HelpText;
+            OfflineLabel.Text = Properties.Resources.Offline;
 
             NavigationPage.SetHasNavigationBar(this, true);
             NavigationPage.SetHasBackButton(this, false);

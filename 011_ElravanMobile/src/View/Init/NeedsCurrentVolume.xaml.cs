@@ -4,7 +4,6 @@ using Elravan.API.Data.User;
 using Elravan.API.ServiceLayer;
 using Elravan.Couchbase;
 using Elravan.Couchbase.User;
-using Elravan.Document;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -20,7 +19,7 @@ namespace Elravan.Mobile.View.Init
 			NavigationPage.SetHasNavigationBar(this, true);
 			NavigationPage.SetHasBackButton(this, false);
 
-			VolumeTitle.Text = Document.Document.BookTitle(Database.CurrentVolume);
+			VolumeTitle.Text = Elravan.Document.Document.BookTitle(Database.CurrentVolume);
 			VolumeMessage.Html = Properties.Resources.NeedVolume_Message;
 
 			// Copied from settings so the local user lookup in OnAppearing reads the signed-in

@@ -1,9 +1,5 @@
 using Elravan.API.Data.Communication;
-using Elravan.Mobile.Model;
-using Elravan.Mobile.Repository;
-using Elravan.Mobile.Styles;
 using Elravan.Mobile.ViewModel.Private;
-using Telerik.XamarinForms.DataControls.ListView.Commands;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -44,7 +40,7 @@ namespace Elravan.Mobile.View.Private
 
             if (displayMessages)
             {
-                Messages.DisplayMessages(MessageAreas.ContactScreen);              
+                Messages.DisplayMessages(MessageAreas.Contacts);              
             } 
         }
     }

@@ -3,7 +3,6 @@ using System;
 using Elravan.Mobile.ViewModel.Private;
 using Elravan.Document;
 using Elravan.Mobile.View.Private.Controls;
-using DorvaLix.Core;
 using Elravan.API.Data.Communication;
 using Xamarin.Forms.Xaml;
 
@@ -29,7 +28,7 @@ namespace Elravan.Mobile.View.Private
 				KeyExtractor = delegate(object arg)
 				{
 					// Items that aren't ListingWrapper get a null city key.
-					BookHelpers.ListingWrapper itemGroup = arg as BookHelpers.ListingWrapper;
+					ViewModel.Private.BookHelpers.ListingWrapper itemGroup = arg as ViewModel.Private.BookHelpers.ListingWrapper;
 					return (itemGroup != null) ? itemGroup.City : null;
 				}
 			});

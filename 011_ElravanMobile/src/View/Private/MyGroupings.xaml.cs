@@ -1,7 +1,6 @@
 using Elravan.API.Data.Communication;
 using Elravan.Mobile.View.Private.Controls;
 using Elravan.Mobile.ViewModel.Private;
-using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace Elravan.Mobile.View.Private
@@ -58,7 +57,7 @@ namespace Elravan.Mobile.View.Private
       // Messages are shown only after activation completes.
       if (displayMessages)
       {
-        Messages.DisplayMessages(MessageAreas.MyGroupings);
+        Messages.DisplayMessages(MessageAreas.Groupings);
       }
     }
 

@@ -2,7 +2,6 @@ using Elravan.API.Data.Communication;
 
 using Elravan.Mobile.ViewModel.Private;
 
-using System;
 
 using Xamarin.Forms.Xaml;
 
@@ -49,7 +48,7 @@ namespace Elravan.Mobile.View.Private
 
             if (displayMessages)
             {
-                Messages.DisplayMessages(MessageAreas.Tasks | MessageAreas.Login | MessageAreas.General);
+                Messages.DisplayMessages(MessageAreas.Tasks | MessageAreas.AppStart | MessageAreas.General);
             }
         }
 

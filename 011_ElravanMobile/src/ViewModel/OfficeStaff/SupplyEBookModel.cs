@@ -1,13 +1,10 @@
-using DorvaLix.Xamarin.Forms;
 using DorvaLix.Xamarin.Forms.Model;
-using Elravan.Mobile.View;
 using Elravan.Mobile.ViewModel.Private;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
-using Xamarin.Forms;
 
 namespace Elravan.Mobile.ViewModel.OfficeStaff
 {
@@ -18,7 +15,7 @@ namespace Elravan.Mobile.ViewModel.OfficeStaff
     public class SupplyEBookModel : Elravan.API.Models.OfficeStaff.SupplyEBookModel
     {
         public SupplyEBookModel(Guid listingId)
-            : base(listingId, Elravan.Couchbase.Database.Current.UserId, PlatformSpecific.PlatformCode, Settings.ApiUrl, new CommandCreator(), new MessageDisplay())
+            : base(listingId, Elravan.Couchbase.Database.Current.UserId, DorvaLix.Xamarin.Forms.PlatformSpecific.PlatformCode, Settings.ApiUrl, new CommandCreator(), new MessageDisplay())
         {
             // Keeps IsConnected in step with the device network state.
             Connectivity.ConnectivityChanged += Connectivity_ConnectivityChanged;

@@ -1,4 +1,3 @@
-using System;
 using System.Threading.Tasks;
 using Elravan.API.Data;
 using Elravan.API.Data.Tracking;
@@ -30,7 +29,7 @@ namespace Elravan.Mobile.ViewModel.Private
             if (Entry != null)
             {
                 await Database.Current.UpdateLastActivityDate();
-                Database.Current.Log.LogSuccess(LogAreas.Document, Entry.DisplayName, LogSubAreas.Cover,
+                Database.Current.Log.LogSuccess(LogAreas.eBook, Entry.DisplayName, LogSubAreas.Cover,
                     null, null, typeof(ITocEntry), Entry.EntryType);
             }
         }

@@ -1,10 +1,8 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using Couchbase.Lite;
 using Elravan.API.Data;
 using Elravan.API.Search;
-using Elravan.Couchbase;
 using Elravan.Couchbase.EBook;
 using Elravan.Mobile.View.Private.Editors;
 using Xamarin.Essentials;
@@ -19,7 +17,7 @@ namespace Elravan.Mobile.ViewModel.Private
 	/// </summary>
 	public class FavoritesModel : CollectionViewModelBase<Favorite>
 	{
-		public FavoritesModel() : base(Database.Current.CoreCB, nameof(Favorite))
+		public FavoritesModel() : base(Database.Current.CoreCB, new[] { nameof(Favorite) })
 		{
 			Title = "My Favorites";
 			Icon = "\uF164";

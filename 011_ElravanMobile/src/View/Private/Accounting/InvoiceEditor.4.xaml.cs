@@ -1,11 +1,9 @@
-using Elravan.API;
 using Elravan.Mobile.ViewModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace Elravan.Mobile.View.Private.Accounting
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class InvoiceEditor : DialogPage
     {
         /// <summary>

@@ -1,11 +1,7 @@
-using Elravan.Mobile.View.Controls;
-using Elravan.Mobile.Styles;
 using Xamarin.Forms;
-using DorvaLix.CMS.API.Portable.API.Accounting;
 using Elravan.Mobile.ViewModel.Private.Accounting;
 using Elravan.Mobile.View.Private.Controls;
 using Xamarin.Forms.Xaml;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using DorvaLix.CMS.API;
 
 namespace Elravan.Mobile.View.Private.Accounting
@@ -39,7 +35,7 @@ namespace Elravan.Mobile.View.Private.Accounting
         void _model_DatabaseIsOpen(object sender, System.EventArgs e)
         {
             // Messages is the control named in the XAML, sharing row 1 with the filter bar.
-            Messages.DisplayMessages(API.Data.Communication.MessageAreas.Core);
+            Messages.DisplayMessages(API.Data.Communication.MessageAreas.Invoices);
             // Unsubscribing keeps the Settings button from being added again if the event fires on
             // a later activation.
             _model.DatabaseIsOpen -= _model_DatabaseIsOpen;

@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
-using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using Xamarin.Forms;
 using Elravan.API.Data.Accounting;
@@ -24,7 +23,7 @@ namespace Elravan.Mobile.ViewModel.Private.Accounting
     public class InvoicesModel : CollectionViewModelBase<IHeaderBase>
     {
 
-        public InvoicesModel() : base(Database.Current.CoreCB, "Header" )
+        public InvoicesModel() : base(Database.Current.CoreCB, new[] { "Header" })
         {
             Title = Properties.Resources.Invoices_Title;
             Items = new ObservableCollectionExtended<IHeaderBase>();
@@ -246,7 +245,7 @@ namespace Elravan.Mobile.ViewModel.Private.Accounting
         {
             try
             {
-                 var p = new Settings();
+                 var p = new View.Private.Accounting.Settings();
 
 
                 await FrameModel.Current.Navigation.PushModalAsync(p);

@@ -3,11 +3,9 @@ using System.Linq;
 using DorvaLix.Core;
 using Elravan.API.Data;
 using Elravan.API.Data.Tracking;
-using Elravan.Document;
 using Elravan.Document.Interaction;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
-using Elravan.Mobile.View.Private.BookHelpers;
 using System.Threading.Tasks;
 using Database = Elravan.Couchbase.Database;
 
@@ -25,7 +23,7 @@ namespace Elravan.Mobile.ViewModel.Private.BookHelpers
         /// Passing a city makes the row not selectable; that option then never changes, because
         /// ChangeOption ignores requests once it is NotSelectable.
         /// </summary>
-        public ListingWrapper(IDirectory listing, bool isAdOnly, Document.Document document, ICity city = null)
+        public ListingWrapper(IDirectory listing, bool isAdOnly, Elravan.Document.Document document, ICity city = null)
         {
             Listing = listing;
             IsAdOnly = isAdOnly;
@@ -43,7 +41,7 @@ namespace Elravan.Mobile.ViewModel.Private.BookHelpers
         }
         public IDirectory Listing { get; }
         public ICity City { get; }
-        public Document.Document Document { get; }
+        public Elravan.Document.Document Document { get; }
         public bool IsAdOnly { get; }
         public ListingWrapperOptions Option
         {
@@ -78,7 +76,7 @@ namespace Elravan.Mobile.ViewModel.Private.BookHelpers
                 {
                     // This path dereferences Listing directly, unlike GetActionLogId, so it relies
                     // on a listing row.
-                    _actionLogEntryId = Database.Current.Log.LogSuccess(LogAreas.Search, Listing.ToString(), LogSubAreas.Map, Document.SearchLogEntryId, Listing.RowId);
+                    _actionLogEntryId = Database.Current.Log.LogSuccess(LogAreas.Search, Listing.ToString(), LogSubAreas.Search_ItemTapped, Document.SearchLogEntryId, Listing.RowId);
                 }
                 await ElementInteraction.DisplayActions(Listing, _actionLogEntryId.Value);
             }
@@ -117,7 +115,7 @@ namespace Elravan.Mobile.ViewModel.Private.BookHelpers
         {
             if (!_actionLogEntryId.HasValue)
             {
-                _actionLogEntryId = Database.Current.Log.LogSuccess(LogAreas.Search, ItemName, LogSubAreas.Map, Document.SearchLogEntryId, DataItemId);
+                _actionLogEntryId = Database.Current.Log.LogSuccess(LogAreas.Search, ItemName, LogSubAreas.Search_ItemTapped, Document.SearchLogEntryId, DataItemId);
             }
             return _actionLogEntryId.Value;
         }

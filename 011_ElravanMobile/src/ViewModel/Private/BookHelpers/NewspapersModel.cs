@@ -1,6 +1,4 @@
 using Elravan.API.Data;
-using Elravan.API.ViewModel.Interfaces;
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -62,7 +60,7 @@ namespace Elravan.Mobile.ViewModel.Private.BookHelpers
                     }
                     if (ads.Count > 0)
                         listings.AddRange(ads);
-                    var newspaperGroup = await Database.Current.EBook.GetGroupAsync(DirectoryGroupCodes.Newspaper);
+                    var newspaperGroup = await Database.Current.EBook.GetGroupAsync(DirectoryGroupCodes.Newspapers);
                     newspaperGroup.GroupName = Title;
                     await _doc.AddGroupAsync(newspaperGroup, listings);
                     return true;
