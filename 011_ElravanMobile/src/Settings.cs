@@ -9,7 +9,12 @@ namespace Elravan.Mobile
 {
     public static class Settings
     {
-        public static Uri ApiUrl { get { return new Uri("https://api.listings.example"); } }
+        // A setting, so a host can point the app at another back end; the default is the app's own.
+        public static Uri ApiUrl
+        {
+            get { return new Uri(Xamarin.Essentials.Preferences.Get(nameof(ApiUrl), "https://api.listings.example")); }
+            set { Xamarin.Essentials.Preferences.Set(nameof(ApiUrl), value?.OriginalString); }
+        }
 
         public static string DatabaseServerAddress = "wss://api.listings.example:4984";
 
