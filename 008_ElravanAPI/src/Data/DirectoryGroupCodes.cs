@@ -139,6 +139,42 @@ namespace Elravan.API.Data
         Advertiser = 35,
 
         [Description("Funeral Service Societies")]
-        FuneralServiceSocieties = 36
+        FuneralServiceSocieties = 36,
+
+        // Codes the data layer (Elravan.Couchbase) names: Invalid is the stand-in entry of the
+        // searchable groups, Dynamic a group added whole, and the web groups are never searched.
+        Invalid = -2,
+
+        Dynamic = 37,
+
+        [Description("US Chambers of Commerce")]
+        USChambers = 38,
+
+        WebhostCa = 39,
+
+        WebhostPa = 40,
+
+        [Description("Web Site Designers")]
+        WebSiteDesigner = 41,
+
+        // Groups the app (Elravan.Mobile) names: the search form, the result titles and the
+        // listing texts switch on them.
+        Country = 42,
+        [Description("Locations")]
+        Locations = 43,
+        [Description("Government")]
+        Government = 44,
+        [Description("User Defined")]
+        UserDefined = 45,
+        [Description("Community Leaders")]
+        CommunityLeaders = 46,
+        Events = 47,
+        LDS = 48,
+        Lifestyle = 49,
+        Media = 50,
+        Military = 51,
+        Other = 52,
+        Schools = 53,
+        Youth = 54
     }
 }

@@ -196,9 +196,9 @@ namespace Elravan.Couchbase.Data
         [JsonIgnore]
         public INumberedObject Numbering { get; set; }
 
-        public User.MarketSellerOptions MarketSellerOption { get; set; }
+        public API.Data.User.MarketSellerOptions MarketSellerOption { get; set; }
 
-        public User.MarketBuyerOptions MarketBuyerOption { get; set; }
+        public API.Data.User.MarketBuyerOptions MarketBuyerOption { get; set; }
 
         public DirectoryOptions Options { get; set; }
 
@@ -252,8 +252,8 @@ namespace Elravan.Couchbase.Data
             this.Latitude = doc.GetDouble(nameof(this.Latitude));
             this.Longitude = doc.GetDouble(nameof(this.Longitude));
             this.Options = (DirectoryOptions)doc.GetInt(nameof(this.Options));
-            this.MarketSellerOption = (User.MarketSellerOptions)doc.GetInt(nameof(this.MarketSellerOption));
-            this.MarketBuyerOption = (User.MarketBuyerOptions)doc.GetInt(nameof(this.MarketBuyerOption));
+            this.MarketSellerOption = (API.Data.User.MarketSellerOptions)doc.GetInt(nameof(this.MarketSellerOption));
+            this.MarketBuyerOption = (API.Data.User.MarketBuyerOptions)doc.GetInt(nameof(this.MarketBuyerOption));
         }
 
         /// <summary>

@@ -2,18 +2,14 @@ using System;
 using System.Text;
 using Elravan.API.Data;
 using Elravan.API.EBook;
-using Elravan.Core;
 using Elravan.Document;
 using Elravan.Document.Drawing;
+using Colors = Elravan.Document.Colors;
 using Xamarin.Forms;
 using Elravan.Document.Interaction;
 using System.Threading.Tasks;
-using Elravan.API.Track;
-using DorvaLix.Xamarin.Forms.Controls;
-using Elravan.API.Samples;
 using Xamarin.Forms.Xaml;
 using System.IO;
-using Elravan.Document.Html;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using DorvaLix.Core;
@@ -28,13 +24,13 @@ namespace Elravan.Mobile.Document
         }
 
         /// <summary>
-        /// App builds show the number unchanged. Other formats drop the first 4 characters when a
+        /// Single-column (list) builds show the number unchanged. Other formats drop the first 4 characters when a
         /// number longer than 8 starts with the parent city's area code. A null area code counts as
         /// empty, so it matches any number and the first 4 characters are dropped too.
         /// </summary>
         protected override string GetPhone(Elravan.Document.Document doc, string phone)
         {
-            if (doc.Setup.Format == BookFormats.App)
+            if (doc.Setup.Format == BookFormats.List)
                 return phone;
 
             if (!String.IsNullOrWhiteSpace(phone) && phone.Length > 8)
@@ -88,7 +84,7 @@ namespace Elravan.Mobile.Document
                         text.Width = _phone.Width;
                         text.Top = _phone.Top + _phone.Height;
                         text.HorizontalAlignment = HorizontalAlignments.Right;
-                        text.TextColor = Colors.SolidLight;
+                        text.TextColor = Colors.Important;
                     }
                 });
             }

@@ -7,7 +7,6 @@ using Elravan.Couchbase;
 using Elravan.Document;
 using Elravan.Document.Database;
 using Elravan.Mobile.Document;
-using Elravan.Mobile.Document.Element;
 using Elravan.Mobile.ViewModel.Private.BookHelpers;
 using System;
 using System.Collections.Generic;
@@ -18,7 +17,7 @@ using Xamarin.Forms;
 
 namespace Elravan.Mobile.ViewModel.Private
 {
-    public class EBookResultsListModel : Common.CollectionViewModelBase<ListingWrapper>
+    public class EBookResultsListModel : CollectionViewModelBase<ListingWrapper>
     {
         private bool _canSearchAgain;
         protected Elravan.Document.Document _doc;
@@ -108,7 +107,7 @@ namespace Elravan.Mobile.ViewModel.Private
                     _doc.Options.UseLongHeaderTitles = !Settings.IsPhone;
                     _doc.Options.NoNumbering = true;
                     _doc.Options.AdFilePath = Settings.EBookPath;
-                    _doc.SearchLogEntryId = Database.Current.Log.LogSuccess(LogAreas.Book, q, LogSubAreas.Book_Search, null, null, typeof(DocumentSearchOptions), Options);
+                    _doc.SearchLogEntryId = Database.Current.Log.LogSuccess(LogAreas.eBook, q, LogSubAreas.Search_Find, null, null, typeof(DocumentSearchOptions), Options);
                 }
                 else
                     _doc.Reset();
@@ -117,7 +116,7 @@ namespace Elravan.Mobile.ViewModel.Private
 
                 if (possibles.Count == 0)
                 {
-                    Database.Current.Log.LogFailure(Elravan.API.Data.Tracking.LogAreas.Book, "Nothing found.", null, LogSubAreas.None, _doc.SearchLogEntryId);
+                    Database.Current.Log.LogFailure(Elravan.API.Data.Tracking.LogAreas.eBook, "Nothing found.", null, LogSubAreas.NotSet, _doc.SearchLogEntryId);
                     this.BusyMessage = "Nothing found.";
                     CanSearchAgain = true;
                     return;
@@ -127,7 +126,7 @@ namespace Elravan.Mobile.ViewModel.Private
                 // Only half- and full-width ads count as advertisements. Wider ones come first,
                 // then taller ones. Other entries with ads still appear among the other listings
                 // if they are visible.
-                _ads = possibles.Where(l => l.HasAd() && (l.AdWidth == AdWidths.Half || l.AdWidth == AdWidths.Full) && !l.IsFiller())
+                _ads = possibles.Where(l => l.HasAd() && (l.AdWidth == AdWidths.Two || l.AdWidth == AdWidths.Three) && !l.IsFiller())
                                 .OrderByDescending(l => (int)l.AdWidth)
                                 .ThenByDescending(l => l.AdHeight);
 
@@ -145,13 +144,13 @@ namespace Elravan.Mobile.ViewModel.Private
             }
             catch (SearchOptionsException exO)
             {
-                Database.Current.Log.LogFailure(LogAreas.Book, "Options Error", exO, LogSubAreas.Book_Search, _doc?.SearchLogEntryId);
+                Database.Current.Log.LogFailure(LogAreas.eBook, "Options Error", exO, LogSubAreas.Search_Find, _doc?.SearchLogEntryId);
                 CanSearchAgain = true;
                 base.SetError(exO, false);
             }
             catch (Exception exD)
             {
-                Database.Current.Log.LogFailure(LogAreas.Book, "Data error", exD, LogSubAreas.Book_Search, _doc?.SearchLogEntryId);
+                Database.Current.Log.LogFailure(LogAreas.eBook, "Data error", exD, LogSubAreas.Search_Find, _doc?.SearchLogEntryId);
                 CanSearchAgain = true;
                 base.SetError(exD, false);
             }

@@ -24,7 +24,7 @@ namespace Elravan.Mobile.ViewModel.Private.Accounting
     public class InvoicesModel : CollectionViewModelBase<IHeaderBase>
     {
 
-        public InvoicesModel() : base(Database.Current.CoreCB, "Header" )
+        public InvoicesModel() : base(Database.Current.CoreCB, new[] { "Header" })
         {
             Title = Properties.Resources.Invoices_Title;
             Items = new ObservableCollectionExtended<IHeaderBase>();
@@ -246,7 +246,7 @@ namespace Elravan.Mobile.ViewModel.Private.Accounting
         {
             try
             {
-                 var p = new Settings();
+                 var p = new View.Private.Accounting.Settings();
 
 
                 await FrameModel.Current.Navigation.PushModalAsync(p);
