@@ -7,7 +7,13 @@ using Xamarin.Forms;
 
 namespace SkiaSharp.Views.Forms
 {
-	public class SKCanvasView : View
+	/// <summary>What a platform draws the view through into a surface of its own.</summary>
+	public interface ISKCanvasViewController
+	{
+		void OnPaintSurface(SKPaintSurfaceEventArgs e);
+	}
+
+	public class SKCanvasView : View, ISKCanvasViewController
 	{
 		public event EventHandler<SKPaintSurfaceEventArgs> PaintSurface;
 
@@ -32,6 +38,8 @@ namespace SkiaSharp.Views.Forms
 		{
 			PaintSurface?.Invoke(this, e);
 		}
+
+		void ISKCanvasViewController.OnPaintSurface(SKPaintSurfaceEventArgs e) => OnPaintSurface(e);
 
 		protected override void OnSizeAllocated(double width, double height)
 		{

@@ -1,7 +1,7 @@
 // Stand-in for SkiaSharp.Views.Forms' SKGLView (the SkiaSharp.Views.Forms package, whose renderers
 // need a phone's GL surface). Drawing is real, into a SkiaSharp raster surface of the view's size
 // described by a GL render target of that size; touches a platform sends through
-// ISKGLViewController reach OnTouch and Touch while EnableTouchEvents is set.
+// ISKGLViewController reach OnTouch (and a platform's own surfaces reach OnPaintSurface) and Touch while EnableTouchEvents is set.
 using System;
 using Xamarin.Forms;
 
@@ -9,6 +9,7 @@ namespace SkiaSharp.Views.Forms
 {
 	public interface ISKGLViewController
 	{
+		void OnPaintSurface(SKPaintGLSurfaceEventArgs e);
 		void OnTouch(SKTouchEventArgs e);
 	}
 
@@ -45,6 +46,8 @@ namespace SkiaSharp.Views.Forms
 		{
 			Touch?.Invoke(this, e);
 		}
+
+		void ISKGLViewController.OnPaintSurface(SKPaintGLSurfaceEventArgs e) => OnPaintSurface(e);
 
 		void ISKGLViewController.OnTouch(SKTouchEventArgs e)
 		{
