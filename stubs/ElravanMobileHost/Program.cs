@@ -35,7 +35,9 @@ namespace ElravanMobileHost
             }
             Phone.Log = Launcher.Log = Console.Out;
             Phone.Error = e => Console.WriteLine("[error] " + e);
-            var app = Start(data, server);
+            Prepare(data, server);
+            var app = new App();
+            app.SendStart();
 
             var lines = new BlockingCollection<string>();
             new Thread(() =>
@@ -62,9 +64,9 @@ namespace ElravanMobileHost
             }
         }
 
-        /// <summary>What the platform does before and at the app's start: the folders, the back-end
-        /// addresses, Forms.Init, the App and its start.</summary>
-        public static App Start(string data, string server)
+        /// <summary>What the platform does before it creates the App: Forms.Init, the app's folders
+        /// and preferences under data, and the back-end addresses when a server is given.</summary>
+        public static void Prepare(string data, string server)
         {
             data = Path.GetFullPath(data);
             Phone.Init();
@@ -77,9 +79,6 @@ namespace ElravanMobileHost
                 Settings.ApiUrl = uri;
                 Settings.DatabaseServerAddress = new UriBuilder(uri) { Scheme = uri.Scheme == "https" ? "wss" : "ws" }.Uri.ToString().TrimEnd('/');
             }
-            var app = new App();
-            app.SendStart();
-            return app;
         }
 
         static void Step()
