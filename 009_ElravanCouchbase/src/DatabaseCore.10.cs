@@ -269,9 +269,9 @@ namespace Elravan.Couchbase
                     {
                         return await GetAsync<InvoiceSettings>((string)row.id).ConfigureAwait(false);
                     }
-                    // No matching row means the firm has no settings document, which is reported
-                    // as KeyNotFoundException rather than a null result.
-                    throw new System.Collections.Generic.KeyNotFoundException($"The InvoiceSettings document with the key '{nameof(InvoiceSettings)}~{firmGuid}' cound not be found!");
+                    // No matching row means the firm has no settings document yet: null, which
+                    // the callers test for.
+                    return null;
                 case QuerySources.Mobile:
                     using (IWhere query =
                         QueryBuilder.Select(SelectResult.Expression(Meta.ID)).From(DataSource.Database(Database))
@@ -283,10 +283,10 @@ namespace Elravan.Couchbase
                             return Get<InvoiceSettings>(row.GetId());
                         }
                     }
-                    throw new System.Collections.Generic.KeyNotFoundException($"The InvoiceSettings document with the key '{nameof(InvoiceSettings)}~{firmGuid}' cound not be found!");
+                    return null;
             }
             // Reached only when GetQuerySource returns a source not handled above.
-            throw new System.Collections.Generic.KeyNotFoundException($"The InvoiceSettings document with the key '{nameof(InvoiceSettings)}~{firmGuid}' cound not be found!");
+            return null;
         }
 
         /// <summary>

@@ -2,6 +2,7 @@
 // the app's folders and back-end addresses, LoadApplication): starts FormsPlatform, creates the App
 // and starts it, then reads typed touches from standard input and prints the screen after each.
 // Start: dotnet run --project stubs/ElravanMobileHost -- --data DIR --server http://127.0.0.1:5080
+// [--offer FILE]: the picture the camera roll (Plugin.Media) hands to the app's next pick.
 using System;
 using System.Collections.Concurrent;
 using System.IO;
@@ -27,9 +28,11 @@ namespace ElravanMobileHost
                     data = args[i + 1];
                 else if (args[i] == "--server")
                     server = args[i + 1];
+                else if (args[i] == "--offer")
+                    Plugin.Media.CrossMedia.Current.OfferedFile = Path.GetFullPath(args[i + 1]);
                 else
                 {
-                    Console.Error.WriteLine("usage: ElravanMobileHost [--data DIR] [--server http://127.0.0.1:PORT] < touches");
+                    Console.Error.WriteLine("usage: ElravanMobileHost [--data DIR] [--server http://127.0.0.1:PORT] [--offer FILE] < touches");
                     return 2;
                 }
             }

@@ -231,7 +231,7 @@ namespace Elravan.Tests.Data
             Assert.Equal(new byte[] { 1, 2, 3 }, ((Directory)await db.EBook.GetListingAsync(listing.RowId)).AdImage.Image);
             Assert.Null(await db.EBook.GetListingAsync(Guid.NewGuid()));
 
-            await Assert.ThrowsAsync<System.Collections.Generic.KeyNotFoundException>(() => db.Core.GetInvoiceSettingsAsync(_firm));
+            Assert.Null(await db.Core.GetInvoiceSettingsAsync(_firm));
             Assert.True(await db.Core.SaveInvoiceSettingsAsync(new InvoiceSettings { RowId = _firm, FirmGuid = _firm, Logo = new byte[] { 9, 8 } }));
             Assert.Equal(new byte[] { 9, 8 }, (await db.Core.GetInvoiceSettingsAsync(_firm)).Logo);
         }

@@ -22,6 +22,9 @@ namespace Elravan.API.Models.Accounting
             UserId = userId;
             FirmGuid = firmGuid;
             MessageDisplay = messageDisplay;
+            // A firm with no settings yet saves a new record (SaveItem), so Save is open with no
+            // item too.
+            HasItem = true;
 
             // The command only forwards to the abstract SelectLogo, so its behaviour lives
             // entirely in the subclass.
@@ -144,27 +147,29 @@ namespace Elravan.API.Models.Accounting
             // No existing record means a first save. A new settings object is created for this
             // firm and stamped with the create user and time. An existing record gets the modify
             // stamps instead.
-            if (Item == null)
+            var item = Item;
+            if (item == null)
             {
                 //create
-                Item = new I { FirmGuid = FirmGuid, CreateDate = DateTimeOffset.Now, CreateUserId = UserId };
+                item = new I { FirmGuid = FirmGuid, CreateDate = DateTimeOffset.Now, CreateUserId = UserId };
             }
             else
             {
                 //update
-                Item.ModifyUserId = UserId;
-                Item.ModifyDate = DateTimeOffset.Now;
+                item.ModifyUserId = UserId;
+                item.ModifyDate = DateTimeOffset.Now;
             }
 
-            // Values are written onto Item before base.SaveItem runs, so the base save sees the
-            // edited values.
-            Item.RemitToAddress = RemitToAddress;
-            Item.RemitToAddressSingleLine = RemitToAddressSingleLine;
-            Item.BusinessPhone = BusinessPhone;
-            Item.BusinessFax = BusinessFax;
-            Item.CustomerMessage = CustomerMessage;
-            Item.TermsAndConditions = TermsAndConditions;
-            Item.Logo = Logo;
+            // Values are written onto the item before it becomes Item (setting Item reloads the
+            // fields from it) and before base.SaveItem runs, so the base save sees the edited values.
+            item.RemitToAddress = RemitToAddress;
+            item.RemitToAddressSingleLine = RemitToAddressSingleLine;
+            item.BusinessPhone = BusinessPhone;
+            item.BusinessFax = BusinessFax;
+            item.CustomerMessage = CustomerMessage;
+            item.TermsAndConditions = TermsAndConditions;
+            item.Logo = Logo;
+            Item = item;
 
             await base.SaveItem();
         }
