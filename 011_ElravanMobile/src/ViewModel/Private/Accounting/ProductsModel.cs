@@ -28,7 +28,7 @@ namespace Elravan.Mobile.ViewModel.Private.Accounting
         /// The firm id falls back to Guid.Empty when no firm is set, so the list can still query;
         /// adding a product refuses that case instead.
         /// </summary>
-        public ProductsModel() : base(Database.Current.CoreCB, null)
+        public ProductsModel() : base(Database.Current.CoreCB, new[] { "Product" })
         {
             Title = Properties.Resources.Products_Title;
             Items = new ObservableCollectionExtended<IProduct>();
@@ -119,6 +119,7 @@ namespace Elravan.Mobile.ViewModel.Private.Accounting
             if (!Items.Contains(e))
             {
                 Items.Add(e);
+                HasItems = true;
             }
         }
 
@@ -183,6 +184,14 @@ namespace Elravan.Mobile.ViewModel.Private.Accounting
             }
         }
 
+
+        /// <summary>
+        /// A product saved or deleted anywhere (editor, actions, sync) reloads the list from page 0.
+        /// </summary>
+        protected override void DocumentChanged(string documentId)
+        {
+            MainThread.BeginInvokeOnMainThread(async () => await GetItems());
+        }
 
         #endregion //Private Methods
 
