@@ -4,6 +4,7 @@
 // choosing one puts its text in the entry and raises SuggestionItemSelected.
 using System;
 using System.Collections;
+using System.Collections.Specialized;
 using System.Linq;
 using Telerik.XamarinForms.Input.AutoComplete;
 using Xamarin.Forms;
@@ -19,7 +20,7 @@ namespace Telerik.XamarinForms.Input
 		public static readonly BindableProperty TextSearchPathProperty =
 			BindableProperty.Create(nameof(TextSearchPath), typeof(string), typeof(RadAutoCompleteView), null, propertyChanged: (b, o, n) => ((RadAutoCompleteView)b).Filter());
 		public static readonly BindableProperty ItemsSourceProperty =
-			BindableProperty.Create(nameof(ItemsSource), typeof(IEnumerable), typeof(RadAutoCompleteView), null, propertyChanged: (b, o, n) => ((RadAutoCompleteView)b).Filter());
+			BindableProperty.Create(nameof(ItemsSource), typeof(IEnumerable), typeof(RadAutoCompleteView), null, propertyChanged: (b, o, n) => ((RadAutoCompleteView)b).OnItemsSourceChanged(o, n));
 		public static readonly BindableProperty CompletionModeProperty =
 			BindableProperty.Create(nameof(CompletionMode), typeof(CompletionMode), typeof(RadAutoCompleteView), CompletionMode.StartsWith, propertyChanged: (b, o, n) => ((RadAutoCompleteView)b).Filter());
 		public static readonly BindableProperty DisplayModeProperty =
@@ -71,6 +72,18 @@ namespace Telerik.XamarinForms.Input
 			TextChanged?.Invoke(this, new TextChangedEventArgs(oldText, newText));
 			Filter();
 		}
+
+		// Suggestions added to an observable source later (as a search comes back) are offered too.
+		void OnItemsSourceChanged(object oldSource, object newSource)
+		{
+			if (oldSource is INotifyCollectionChanged oldItems)
+				oldItems.CollectionChanged -= ItemsChanged;
+			if (newSource is INotifyCollectionChanged newItems)
+				newItems.CollectionChanged += ItemsChanged;
+			Filter();
+		}
+
+		void ItemsChanged(object sender, NotifyCollectionChangedEventArgs e) => Filter();
 
 		void Filter()
 		{

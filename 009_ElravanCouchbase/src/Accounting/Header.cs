@@ -71,14 +71,15 @@ namespace Elravan.Couchbase.Accounting
         public IPaymentList<Payment> Payments { get; }
 
         /// <summary>
-        /// The copy takes the header fields through ShallowCopyTo and rebuilds each line item with
-        /// this new header as owner. Only Amount, Quantity and Description are carried over, and
+        /// The copy takes the header fields through ShallowCopyTo, with a RowId of its own so it is
+        /// saved beside the original, and rebuilds each line item with this new header as owner. Only Amount, Quantity and Description are carried over, and
         /// payments are not copied, so the copy starts with an empty payment list.
         /// </summary>
         public IHeaderBase Copy()
         {
             var invoice = new Header();
             this.ShallowCopyTo(invoice, true);
+            invoice.RowId = Guid.NewGuid();
 
             foreach (var item in (IEnumerable<LineItem>)this.LineItems)
                 ((ICollection<LineItem>)invoice.LineItems).Add(new LineItem(invoice) { Amount = item.Amount, Quantity = item.Quantity, Description = item.Description });

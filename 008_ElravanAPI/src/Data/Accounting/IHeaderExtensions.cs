@@ -171,6 +171,7 @@ namespace Elravan.API.Data.Accounting
         {
             H header = new()
             {
+                RowId = Guid.NewGuid(),
                 CardGuid = cardGuid,
                 OwnerFirmId = firmGuid,
                 IsUserCard = isUserCard,

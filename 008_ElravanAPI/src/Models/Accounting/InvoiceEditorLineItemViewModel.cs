@@ -61,7 +61,7 @@ namespace Elravan.API.Models.Accounting
         /// </summary>
         [Display(Name = "Item Description", Prompt = "(enter the description)")]
         [StringLength(200, ErrorMessage = "Description may not exceed 200 characters")]
-        [AutoComplete(false, null, null, false, true, ErrorMessage = "Please select a product")]
+        [AutoComplete(true, null, null, false, true, ErrorMessage = "Please select a product")]
         public string Description
         {
             get => _description;
@@ -86,6 +86,7 @@ namespace Elravan.API.Models.Accounting
         /// </summary>
         [Display(Name = "Amount", Prompt = "(per item price)")]
         [DataType(DataType.Currency)]
+        [Range(0.01, double.MaxValue, ErrorMessage = "Please enter an amount")]
         public double Amount
         {
             get => _amount;
@@ -138,6 +139,12 @@ namespace Elravan.API.Models.Accounting
 
         protected override async Task SaveItem()
         {
+            // A line without a product or an amount is refused, with the reasons as ErrorMessage.
+            if (!IsValid(out var results))
+            {
+                SetError(results);
+                return;
+            }
             // The base save runs first, and only after it completes are the local values copied
             // onto the item.
             await base.SaveItem();

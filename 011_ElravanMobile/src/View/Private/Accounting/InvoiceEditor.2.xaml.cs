@@ -86,6 +86,9 @@ namespace Elravan.Mobile.View.Private.Accounting
 			var otherSection = new TableSection { Title = "Other" };
 			otherSection.Add(CreateEntryCell("Message"));
 			otherSection.Add(CreateEntryCell("TermsAndConditions"));
+			var printButton = new Button { Style = (Style)GetStaticResource("ButtonRedOutline"), Text = "Print", HorizontalOptions = LayoutOptions.Start };
+			printButton.SetBinding(Button.CommandProperty, "PrintCommand");
+			otherSection.Add(new ViewCell { View = printButton });
 			tableView.Root.Add(otherSection);
 
 			SetValue(DialogPage.DialogContentProperty, tableView);

@@ -22,7 +22,7 @@ namespace Elravan.Mobile.View.Private.Accounting
 		{
 			InitializeComponent ();
 
-			_model = new InvoiceEditorModel(invoice, invoice?.OwnerFirmId);
+			_model = new InvoiceEditorModel(invoice, invoice?.CardGuid);
 
 			BindingContext = _model;
 		}
@@ -59,7 +59,7 @@ namespace Elravan.Mobile.View.Private.Accounting
 			});
 		}
 
-		void ProductDescription_OnValueChanged(object sender, EntryValueChangedEventArgs e)
+		async void ProductDescription_OnValueChanged(object sender, EntryValueChangedEventArgs e)
 		{
 			if (sender is BindableObject v)
 			{
@@ -70,8 +70,10 @@ namespace Elravan.Mobile.View.Private.Accounting
 						// Refresh products cache
 						m.NeedProductsCommand.Execute(e.Value);
 
-						// lookup and set amount from products
-						var product = m.Products.FirstOrDefault(p => p.ProductName == val);
+						// lookup and set amount from products; the cache fills only once its search
+						// is done, so the product is looked up by a search awaited here
+						var options = new ProductOptions() { FirmGuid = Database.Current.FirmId ?? System.Guid.NewGuid(), ProductName = val };
+						var product = (await Database.Current.Core.FindProductsAsync(options)).FirstOrDefault(p => p.ProductName == val);
 						// No product name matches exactly: the amount keeps its current value.
 						if (product != null)
 						{

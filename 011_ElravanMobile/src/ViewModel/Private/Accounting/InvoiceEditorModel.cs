@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Threading.Tasks;
 using DorvaLix.Xamarin.Forms.Model;
 using Elravan.API.Data.Accounting;
@@ -6,6 +7,7 @@ using Elravan.API.Models.Accounting;
 using Elravan.Couchbase;
 using Elravan.Couchbase.Accounting;
 using Elravan.Mobile.View.Private;
+using SkiaSharp;
 using Xamarin.Essentials;
 
 namespace Elravan.Mobile.ViewModel.Private.Accounting
@@ -27,8 +29,7 @@ namespace Elravan.Mobile.ViewModel.Private.Accounting
         }
 
         /// <summary>
-        /// Starts true and is only ever cleared here, so turning back to landscape leaves the
-        /// narrow layout in place.
+        /// Starts true; a phone turned to portrait clears it and turned back sets it again.
         /// </summary>
         public bool IsWide {
             get=>_isWide;
@@ -37,19 +38,26 @@ namespace Elravan.Mobile.ViewModel.Private.Accounting
 
         public override async Task Activated(object sender = null)
         {
+            var isFirst = !IsActivated;
             await base.Activated(sender);
+            if (!isFirst)
+                return;
+            // On the first showing a new invoice for the listing is made, linked to it (CardGuid)
+            // with the firm's settings and the listing's address; a given invoice fills the fields.
+            if (Item == null && ListingId != null)
+                Item = await IHeaderExtensions.CreateInvoiceAsync<Header>(Manager, Manager.FirmId.GetValueOrDefault(), ListingId.Value);
+            else
+                OnItemChanged();
+            IsModified = false;
         }
 
         private void DeviceDisplay_MainDisplayInfoChanged(object sender, DisplayInfoChangedEventArgs e)
         {
-            // Only phones in portrait switch the wide layout off; tablets and other orientations
+            // Only phones switch the wide layout: off in portrait, on again otherwise; tablets
             // leave IsWide as it is.
             if (DeviceInfo.Idiom == DeviceIdiom.Phone)
             {
-                if (e.DisplayInfo.Orientation == DisplayOrientation.Portrait)
-                {
-                    IsWide = false;
-                }
+                IsWide = e.DisplayInfo.Orientation != DisplayOrientation.Portrait;
             }
         }
 
@@ -83,6 +91,49 @@ namespace Elravan.Mobile.ViewModel.Private.Accounting
         {
             var result = new EBookResultsPdf(await CreateTemplateAsPdf(), Item.InvoiceTypeName());
             await FrameModel.Current.Navigation.PushModalAsync(result);
+        }
+
+        /// <summary>
+        /// The invoice as it stands in the editor, on one letter-size PDF page: the firm's logo and
+        /// remit-to address (invoice settings), bill-to, line items, payments and totals.
+        /// </summary>
+        protected override async Task<byte[]> CreateTemplateAsPdf()
+        {
+            var settings = await Manager.Core.GetInvoiceSettingsAsync(Item.OwnerFirmId);
+            using (var stream = new MemoryStream())
+            {
+                using (var document = SKDocument.CreatePdf(stream))
+                using (var paint = new SKPaint { TextSize = 11, IsAntialias = true })
+                {
+                    var canvas = document.BeginPage(612, 792);
+                    float y = 50;
+                    void Line(string text, float x = 50) { canvas.DrawText(text ?? "", x, y, paint); y += 16; }
+                    using (var logo = settings?.Logo == null ? null : SKBitmap.Decode(settings.Logo))
+                        if (logo != null)
+                            canvas.DrawBitmap(logo, SKRect.Create(412, 40, 150, 150f * logo.Height / logo.Width));
+                    Line($"{Item.InvoiceTypeName()} {InvoiceNumber}  {InvoiceDate:d}");
+                    Line(settings?.RemitToAddressSingleLine);
+                    y += 16;
+                    foreach (var text in new[] { ContactName, CompanyName, Address1, Address2, $"{CityName} {StateName} {PostalCode}", PoNumber })
+                        if (!string.IsNullOrWhiteSpace(text))
+                            Line(text);
+                    y += 16;
+                    foreach (var li in LineItems)
+                    {
+                        Line(li.Description);
+                        y -= 16;
+                        Line($"{li.QuantityAmount} = {li.Total:C2}", 350);
+                    }
+                    foreach (var p in PaymentList)
+                        Line($"Payment {p.PaymentDate:d} {p.Reference}  {p.Amount:C2}");
+                    y += 16;
+                    Line($"Total {Total:C2}  Payments {Payments:C2}  Balance Due {BalanceDue:C2}");
+                    Line(Message);
+                    Line(TermsAndConditions);
+                    document.EndPage();
+                }
+                return stream.ToArray();
+            }
         }
     }
 }
