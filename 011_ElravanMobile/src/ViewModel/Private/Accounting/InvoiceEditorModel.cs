@@ -108,9 +108,9 @@ namespace Elravan.Mobile.ViewModel.Private.Accounting
                     var canvas = document.BeginPage(612, 792);
                     float y = 50;
                     void Line(string text, float x = 50) { canvas.DrawText(text ?? "", x, y, paint); y += 16; }
-                    using (var logo = settings?.Logo == null ? null : SKBitmap.Decode(settings.Logo))
+                    using (var logo = settings?.Logo == null ? null : SKImage.FromEncodedData(settings.Logo))
                         if (logo != null)
-                            canvas.DrawBitmap(logo, SKRect.Create(412, 40, 150, 150f * logo.Height / logo.Width));
+                            canvas.DrawImage(logo, SKRect.Create(412, 40, 150, 150f * logo.Height / logo.Width));
                     Line($"{Item.InvoiceTypeName()} {InvoiceNumber}  {InvoiceDate:d}");
                     Line(settings?.RemitToAddressSingleLine);
                     y += 16;
