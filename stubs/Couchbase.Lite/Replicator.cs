@@ -13,7 +13,7 @@
 //         filtered to the given channels (a document's "channels" property) when channels are
 //         given. A pulled document replaces the local one unless that has an unpushed change.
 // Blobs travel inline in the JSON: {"@type":"blob","content_type":"image/png","data":base64}.
-// A run: Connecting -> Busy (Progress = documents done / to do) -> Stopped (one-shot) or Idle
+// A run: Connecting (from Start on) -> Busy (Progress = documents done / to do) -> Stopped (one-shot) or Idle
 // (continuous: runs again every 2 s, at once after a local change). When nothing answers, the
 // status is Offline with the Error (continuous keeps retrying) or Stopped with it (one-shot); an
 // HTTP error (e.g. 401) stops it with the Error.
@@ -156,6 +156,7 @@ namespace Couchbase.Lite.Sync
 			if (Config.Continuous)
 				_dbToken = Config.Database.AddChangeListener((s, e) => _wake.Release());
 			var token = _cancel.Token;
+			SetStatus(ReplicatorActivityLevel.Connecting);
 			Task.Run(() => RunAsync(token));
 		}
 
@@ -184,7 +185,6 @@ namespace Couchbase.Lite.Sync
 
 		private async Task RunAsync(CancellationToken token)
 		{
-			SetStatus(ReplicatorActivityLevel.Connecting);
 			while (!token.IsCancellationRequested)
 			{
 				ReplicatorActivityLevel next;

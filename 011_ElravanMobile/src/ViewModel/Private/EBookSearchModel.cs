@@ -323,6 +323,11 @@ namespace Elravan.Mobile.ViewModel.Private
 			{
 				return;
 			}
+			// The volume's documents come by sync: its first pull is awaited before they are read.
+			while (Couchbase.Database.Current.EBookCB.IsReplicatorBusy)
+			{
+				await Task.Delay(100);
+			}
 			await MainThread.InvokeOnMainThreadAsync(async () =>
 			{
 				try
