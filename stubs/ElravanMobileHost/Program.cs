@@ -114,8 +114,11 @@ namespace ElravanMobileHost
                     return true;
                 case "png":
                     return SavePng(rest);
+                case "touch":
+                    var xy = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    return xy.Length == 2 && float.TryParse(xy[0], out var x) && float.TryParse(xy[1], out var y) && Touch(x, y);
                 default:
-                    Console.WriteLine("commands: tap TEXT | type FIELD TEXT | back | sleep | resume | screen | png FILE");
+                    Console.WriteLine("commands: tap TEXT | type FIELD TEXT | back | sleep | resume | screen | png FILE | touch X Y");
                     return true;
             }
         }
@@ -142,6 +145,23 @@ namespace ElravanMobileHost
                     png.SaveTo(stream);
             }
             Console.WriteLine($"[png] {file} {info.Width}x{info.Height}");
+            return true;
+        }
+
+        /// <summary>A finger on the first canvas view of the current page at X,Y (the PNG's pixels): pressed,
+        /// released, then its single-tap gesture.</summary>
+        public static bool Touch(float x, float y)
+        {
+            var view = Descendants(Screen.CurrentPage).FirstOrDefault(e => e is SKGLView || e is SKCanvasView) as View;
+            var tap = view?.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault(t => t.NumberOfTapsRequired == 1);
+            if (tap == null)
+                return false;
+            if (view is ISKGLViewController gl)
+            {
+                gl.OnTouch(new SKTouchEventArgs(SKTouchAction.Pressed, new SKPoint(x, y)));
+                gl.OnTouch(new SKTouchEventArgs(SKTouchAction.Released, new SKPoint(x, y)));
+            }
+            tap.SendTapped(view);
             return true;
         }
 

@@ -229,6 +229,11 @@ namespace FormsPlatform
                         if (span.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer link)
                             c.Tappables.Add(new Target { Names = new[] { span.Text }, Element = l, Tap = () => { link.SendTapped(l); return true; } });
                     return;
+                case Image img when img.GestureRecognizers.OfType<TapGestureRecognizer>().Any():
+                    // A tappable image shows as [image], or [its automation id].
+                    c.Line(depth, $"[{img.AutomationId ?? "image"}]");
+                    c.Tappables.Add(new Target { Names = new[] { img.AutomationId ?? "image" }, Element = img, Tap = () => Activate(img, c) });
+                    return;
                 case Button b:
                     c.Line(depth, $"[{b.Text}]" + (b.IsEnabled ? "" : " (disabled)"));
                     c.Tappables.Add(new Target { Names = new[] { b.Text, b.AutomationId }, Element = b, Tap = () => Activate(b, c) });

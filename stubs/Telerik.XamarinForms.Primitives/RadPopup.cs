@@ -1,7 +1,7 @@
 // Stand-in for Telerik UI for Xamarin's RadPopup (Telerik.XamarinForms.Primitives): opening shows
 // its content on a modal page over the current one (the outside colour as its background);
 // closing, or the page being dismissed, closes it. Attached to a view with RadPopup.Popup it
-// takes that view's binding context.
+// takes that view's binding context; unattached it does not open.
 using Xamarin.Forms;
 
 namespace Telerik.XamarinForms.Primitives
@@ -21,6 +21,7 @@ namespace Telerik.XamarinForms.Primitives
 			BindableProperty.Create(nameof(Content), typeof(View), typeof(RadPopup), null, propertyChanged: (b, o, n) => ((RadPopup)b).OnBindingContextChanged());
 
 		ContentPage _page;
+		BindableObject _target;
 
 		public static RadPopup GetPopup(BindableObject target) => (RadPopup)target.GetValue(PopupProperty);
 
@@ -40,6 +41,7 @@ namespace Telerik.XamarinForms.Primitives
 		{
 			if (newValue is RadPopup popup)
 			{
+				popup._target = target;
 				popup.BindingContext = target.BindingContext;
 				target.PropertyChanged += (s, e) =>
 				{
@@ -59,7 +61,8 @@ namespace Telerik.XamarinForms.Primitives
 		void OnIsOpenChanged(bool open)
 		{
 			var navigation = Application.Current?.MainPage?.Navigation;
-			if (navigation == null)
+			// A popup shows only once it is attached to an element of a page.
+			if (navigation == null || _target == null)
 				return;
 			if (open && _page == null)
 			{

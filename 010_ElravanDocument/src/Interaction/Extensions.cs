@@ -128,9 +128,8 @@ namespace Elravan.Document.Interaction
             info.AppendToken(city.State?.StateName, ", ");
             info.AppendToken(city.Country?.CountryName, ", ");
 
-            // The map action keys on SortName but its display text is built from city, state and
-            // country.
-            items.AddAction(ActionTypes.Map, ActionPriorities.Primary, city.SortName, info.ToString());
+            // The map action carries the city, state and country to search for.
+            items.AddAction(ActionTypes.Map, ActionPriorities.Primary, info.ToString());
 
             // item 2: airport information
             if (string.IsNullOrWhiteSpace(city.AirportNumbers) == false)

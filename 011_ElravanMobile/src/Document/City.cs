@@ -123,7 +123,7 @@ namespace Elravan.Mobile.Document
                 // The map action is offered only when at least part of the location is known.
                 if (location.Length > 0)
                 {
-                    actions.AddAction(ActionTypes.Map, ActionPriorities.Primary, city?.SortName, location.ToString());
+                    actions.AddAction(ActionTypes.Map, ActionPriorities.Primary, location.ToString());
                 }
 
                 if (!string.IsNullOrWhiteSpace(city?.AirportNumbers))

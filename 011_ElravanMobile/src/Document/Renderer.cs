@@ -18,13 +18,19 @@ namespace Elravan.Mobile.Document
 	{
 		private SKPaint _adPaint;
 		private SKPaint _adPaintSelected;
-		private bool _downloadAttempted;
+		private readonly HashSet<Guid> _downloadAttempted = new HashSet<Guid>();
 		private readonly Dictionary<Colors, SKPaint> _paints = new Dictionary<Colors, SKPaint>();
 
 		public Renderer(Elravan.Document.Document document) : base(document)
 		{ }
 
 		internal SKCanvas Canvas { get; set; }
+
+		/// <summary>
+		/// Raised on the main thread once a missing ad image has been fetched and saved, so the
+		/// view draws the page again.
+		/// </summary>
+		public event EventHandler AdImageArrived;
 
 		/// <summary>
 		/// One antialiased paint is created per color and reused for every later call with that
@@ -257,26 +263,21 @@ namespace Elravan.Mobile.Document
 					image = localAd?.Image;
 
 					//If we didn't get an img from the local database, but the attempt to download the id is missing.. try to download the image
-					if (image == null && !_downloadAttempted && localAd != null)
+					if (image == null && localAd != null && _downloadAttempted.Add(localAd.RowId))
 					{
-						_downloadAttempted = true;
 
 						//Attempt to download the image from the webserver
 						Task.Run(async () =>
 						{
-							// This runs on a background thread. The redraw in ContinueWith then
-							// draws through the same Canvas off the UI thread, after the page may
-							// have moved on.
+							// This runs on a background thread; the view is asked to redraw on the
+							// main thread once the image is saved.
 							var blob = await Database.Current.EBookCB.GetBlobFromServerAsync(localAd, nameof(DirectoryAd.Image));
 							if (blob != null)
 							{
 								localAd.Image = blob.Content;
 								Database.Current.EBookCB.Save(localAd);
+								Xamarin.Essentials.MainThread.BeginInvokeOnMainThread(() => AdImageArrived?.Invoke(this, EventArgs.Empty));
 							}
-						}).ContinueWith(_ =>
-						{
-							//And Redraw it
-							return DrawAdContent(advertisement);
 						});
 
 						// False is returned at once. The image appears only on a later draw after

@@ -31,22 +31,28 @@ namespace Elravan.Mobile.View.Private
 			{
 				_model = new EBookResultsModel(options, true, isFromMyAds);
 				BindingContext = _model;
+				AddToggle();
+			}
+		}
 
-				// The toggle button is added only when the model allows it, and goes first so it
-				// sits before the XAML page buttons.
-				if (_model.CanToggleAll)
+		/// <summary>
+		/// The toggle button is added only when the model allows it, and goes first so it sits
+		/// before the XAML page buttons.
+		/// </summary>
+		protected void AddToggle()
+		{
+			if (_model.CanToggleAll)
+			{
+				ToolbarItems.Insert(0, new ToolbarItem
 				{
-					ToolbarItems.Insert(0, new ToolbarItem
+					Text = "Toggle",
+					IconImageSource = new FontImageSource
 					{
-						Text = "Toggle",
-						IconImageSource = new FontImageSource
-						{
-							Glyph = _model.Icon,
-							FontFamily = "FontAwesome Solid"
-						},
-						Command = _model.ToggleViewAllCommand
-					});
-				}
+						Glyph = _model.Icon,
+						FontFamily = "FontAwesome Solid"
+					},
+					Command = _model.ToggleViewAllCommand
+				});
 			}
 		}
 

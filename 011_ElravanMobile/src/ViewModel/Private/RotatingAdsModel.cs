@@ -53,8 +53,8 @@ namespace Elravan.Mobile.ViewModel.Private
                     using (StreamReader reader = new StreamReader(stream))
                     {
                         List<RotatingAd> ads = JsonConvert.DeserializeObject<List<RotatingAd>>(reader.ReadToEnd());
-                        // Activating again adds the adverts a second time, since Items is not
-                        // cleared first.
+                        // Cleared first, so activating again does not add the adverts twice.
+                        Items.Clear();
                         foreach (RotatingAd ad in ads)
                         {
                             ad.Image = ImageSource.FromResource("Elravan.Mobile.Assets.EBook.CoverAds." + ad.Png);

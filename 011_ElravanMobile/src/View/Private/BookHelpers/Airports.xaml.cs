@@ -80,6 +80,7 @@ namespace Elravan.Mobile.View.Private.BookHelpers
                 await _model.Activated(null);
 
                 title.Text = _model.Title;
+                RadPopup.SetPopup(App.CurrentPage, popup);
                 popup.IsOpen = true;
             });
         }

@@ -139,10 +139,18 @@ namespace Elravan.Mobile.View.Private.BookHelpers
 
         void Model_PageChanged(object sender, EventArgs e)
         {
+            // A fetched ad image draws the page again.
+            if (_model?.Document?.Renderer is Mobile.Document.Renderer renderer)
+            {
+                renderer.AdImageArrived -= Renderer_AdImageArrived;
+                renderer.AdImageArrived += Renderer_AdImageArrived;
+            }
             ResetMeasurements();
 
             Redraw();
         }
+
+        void Renderer_AdImageArrived(object sender, EventArgs e) => Redraw();
 
         private void ResetMeasurements()
         {

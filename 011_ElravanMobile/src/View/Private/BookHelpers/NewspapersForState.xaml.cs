@@ -12,6 +12,7 @@ namespace Elravan.Mobile.View.Private.BookHelpers
         {
             _model = new Elravan.Mobile.ViewModel.Private.BookHelpers.NewspapersModel(city);
             BindingContext = _model;
+            AddToggle();
         }
     }
 }

@@ -112,6 +112,7 @@ namespace Elravan.Mobile.ViewModel.Private.BookHelpers
                             $"The link you requested ({item.Data}) could not be opened.{Environment.NewLine}{ex.Message}", "Close");
                     }
                     break;
+                case ActionTypes.Fax:
                 case ActionTypes.Phone:
                     // The casts here throw when Data is not a string, and the exception reaches
                     // the caller.

@@ -78,7 +78,7 @@ namespace Elravan.Mobile.ViewModel.Private.BookHelpers
                     // on a listing row.
                     _actionLogEntryId = Database.Current.Log.LogSuccess(LogAreas.Search, Listing.ToString(), LogSubAreas.Search_ItemTapped, Document.SearchLogEntryId, Listing.RowId);
                 }
-                await ElementInteraction.DisplayActions(Listing, _actionLogEntryId.Value);
+                await ElementInteraction.DisplayActions(Listing, _actionLogEntryId.Value, this);
             }
             catch (Exception ex)
             {
