@@ -24,9 +24,16 @@ namespace ElravanServer
 						var user = UserById(store, r.Guid("UserId"));
 						var firm = (string)user.Body["FirmGuid"];
 						var volume = r.Str("Volume");
-						var ads = store.EBooks.Select(db => db.Get($"Directory~{firm}"))
-							.Where(d => d != null && (string.IsNullOrEmpty(volume) || (string)d.Body["Volume"] == volume))
-							.Select(d => d.Copy());
+						// Each listing carries its ad's image (AdImage, base64) for proofing.
+						var ads = store.EBooks.Select(db => (db, d: db.Get($"Directory~{firm}")))
+							.Where(x => x.d != null && (string.IsNullOrEmpty(volume) || (string)x.d.Body["Volume"] == volume))
+							.Select(x =>
+							{
+								var listing = x.d.Copy();
+								var ad = x.db.Get($"DirectoryAd~{firm}")?.Body;
+								listing["AdImage"] = (ad?["_attachments"]?["blob_/Image"] ?? ad?["Image"])?["data"]?.DeepClone();
+								return listing;
+							});
 						return new JObject { ["Items"] = new JArray(ads) };
 					}
 				case "exists":

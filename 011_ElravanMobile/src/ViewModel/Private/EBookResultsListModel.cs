@@ -91,10 +91,6 @@ namespace Elravan.Mobile.ViewModel.Private
                 // is written only on the first load.
                 if (_doc == null)
                 {
-                    string q = null;
-                    if (Options != null)
-                        q = await Options?.GetQueryStringAsync(_doc, true);
-
                     _doc = new Elravan.Document.Document(Database.Current.EBookCB, new Setup(Options.Format), new ElementFactory(), null)
                     {
                         DatabaseUser = Database.Current.Core,
@@ -105,6 +101,10 @@ namespace Elravan.Mobile.ViewModel.Private
                     _doc.Options.UseLongHeaderTitles = !Settings.IsPhone;
                     _doc.Options.NoNumbering = true;
                     _doc.Options.AdFilePath = Settings.EBookPath;
+                    // The query text reads the document's database, so it is built once the document is.
+                    string q = null;
+                    if (Options != null)
+                        q = await Options?.GetQueryStringAsync(_doc, true);
                     _doc.SearchLogEntryId = Database.Current.Log.LogSuccess(LogAreas.eBook, q, LogSubAreas.Search_Find, null, null, typeof(DocumentSearchOptions), Options);
                 }
                 else
