@@ -681,6 +681,11 @@ namespace Elravan.Document
         {
             Pages.Clear();
             Elements.Clear();
+            // The elements made for groups, countries, states and cities go with the old layout.
+            _groupsAdded.Clear();
+            _countriesAdded.Clear();
+            _statesAdded.Clear();
+            _citiesAdded.Clear();
             CurrentGroup = null;
             CityNumber = 0;
         }
