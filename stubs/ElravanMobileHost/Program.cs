@@ -125,7 +125,7 @@ namespace ElravanMobileHost
 
         /// <summary>Draws the first canvas view of the current page into a surface of its size, as its
         /// renderer does, and saves it as PNG.</summary>
-        static bool SavePng(string file)
+        public static bool SavePng(string file)
         {
             var view = Descendants(Screen.CurrentPage).FirstOrDefault(e => e is SKCanvasView || e is SKGLView) as VisualElement;
             if (view == null || view.Width <= 0 || view.Height <= 0 || file.Length == 0)
