@@ -284,7 +284,7 @@ namespace Elravan.Couchbase
             WorkingCopyCB?.Close(false);
             EBookPreviousCB?.Close(false);
             // The cluster is disposed only after every child database has been closed.
-            TheCluster.Dispose();
+            TheCluster?.Dispose();
             IsReady = false;
         }
 

@@ -83,10 +83,12 @@ public partial class DatabaseCore : DatabaseBase, IDatabaseCoreBase
 	public override async Task OpenAsync(string? pathName)
 	{
 		// The replicator is started here, after the user is known, so the first sync uses the
-		// user's channels and not only the bare user id.
+		// user's channels and not only the bare user id; only when asked to start on open.
+		var startReplicator = AutoStartReplicator;
 		AutoStartReplicator = false;
 
 		await base.OpenAsync(pathName);
+		AutoStartReplicator = startReplicator;
 		if (IsDatabaseOpen)
 		{
 			var user = new User.User { RowId = Manager.UserId };
@@ -107,7 +109,8 @@ public partial class DatabaseCore : DatabaseBase, IDatabaseCoreBase
 				catch { }
 			}
 
-			RestartReplicator(true);
+			if (startReplicator)
+				RestartReplicator(true);
 			// The listener follows only this user's document id; Close removes it.
 			_userChangeListener = Database!.AddDocumentChangeListener(UserId!, DocumentChanged);
 		}

@@ -9,7 +9,7 @@ namespace Elravan.Mobile
     public static class DatabaseExtensions
 	{
 		/// <summary>
-		/// Shared by every Database instance; Suspend and DeleteUserData reset it so the next Open
+		/// Shared by every Database instance; Suspend, CloseAndStopSync and DeleteUserData reset it so the next Open
 		/// runs in full.
 		/// </summary>
 		static bool _openCalled;
@@ -45,7 +45,11 @@ namespace Elravan.Mobile
                         d.AutoStartReplicator = false;
                 }
                 else
-                    database.EBookCB.AutoStartReplicator = openEBook;
+                {
+                    // Sync is turned back on where an earlier Open(false), as DeleteUserData's, left it off.
+                    foreach (DatabaseBase d in database.Databases)
+                        d.AutoStartReplicator = d != database.EBookCB || openEBook;
+                }
 
                 await database.OpenAsync(Settings.EBookPath).ConfigureAwait(false);
 
@@ -58,7 +62,8 @@ namespace Elravan.Mobile
                 }
                 catch
                 { }
-                _openCalled = true;
+                // Nothing opens without a user (a resume while signed out), so the next Open runs in full.
+                _openCalled = database.IsReady;
 			}
 			catch
 			{
@@ -71,11 +76,16 @@ namespace Elravan.Mobile
             try
             {
                 // Any failure while closing is swallowed, so callers cannot tell whether the close
-                // worked.
+                // worked. The replicators stop first: a closed database's replicator would go on
+                // syncing it.
+                foreach (DatabaseBase d in database.Databases)
+                    d.StopReplicator(true);
                 await database.CloseAsync();
             }
             catch
             { }
+            // The next Open after signing in again opens the databases in full.
+            _openCalled = false;
         }
 
 		public static void Suspend(this Database database)
@@ -109,13 +119,9 @@ namespace Elravan.Mobile
                     if (d == database.EBook)
                         EBook_PropertyChanged(null, new System.ComponentModel.PropertyChangedEventArgs("IsDatabaseOpen"));
                     else
-                    {
-                        // Returns after the first non-e-book database, so at most one replicator
-                        // restarts per call, chosen by the order of Databases.
                         d.StartReplicator(true, false);
-                        return true;
-                    }
                 }
+                return true;
             }
             catch (Exception ex)
             {
@@ -162,8 +168,13 @@ namespace Elravan.Mobile
             database.IsReady = false;
         }
 
+        /// <summary>
+        /// An open e-book syncs again; a closed one starts syncing when it is next opened.
+        /// </summary>
         static void EBook_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
+            if (e.PropertyName == "IsDatabaseOpen" && Database.Current.EBookCB.IsDatabaseOpen)
+                Database.Current.EBookCB.StartReplicator(true, false);
         }
     }
 }

@@ -144,6 +144,10 @@ namespace FormsPlatform
                     Enable(child);
             }
             Enable(page);
+            // Its containers are on the screen too: an alert asked of the main page shows.
+            for (var e = page.Parent; e != null; e = e.Parent)
+                if (e is VisualElement v)
+                    v.IsPlatformEnabled = true;
             page.Layout(new Rectangle(0, 0, Phone.ScreenWidth, Phone.ScreenHeight));
         }
 

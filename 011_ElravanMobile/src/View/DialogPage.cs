@@ -24,8 +24,8 @@ namespace Elravan.Mobile.View
         #region Constructors
 
         /// <summary>
-        /// When isModal is false no layout is built, LayoutGrid stays null and DialogContent is
-        /// never shown.
+        /// When isModal is false no layout is built: LayoutGrid stays null and DialogContent is the
+        /// page's content, with no title bar.
         /// </summary>
         public DialogPage(bool isModal = true)
         {
@@ -98,8 +98,10 @@ namespace Elravan.Mobile.View
 
         private static void DialogContent_Changed(BindableObject bindable, object oldValue, object newValue)
         {
-            // The null check covers non-modal pages, where no grid exists.
-            if (bindable is DialogPage page && page.LayoutGrid != null)
+            // A non-modal page has no grid and shows the content alone.
+            if (bindable is DialogPage plain && plain.LayoutGrid == null)
+                plain.Content = newValue as View;
+            else if (bindable is DialogPage page)
             {
                 if (oldValue is View oldView && page.LayoutGrid.Children.Contains(oldView))
                 {

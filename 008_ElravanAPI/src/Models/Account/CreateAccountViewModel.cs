@@ -71,8 +71,7 @@ namespace Elravan.API.Models.Account
                 City = Listing.CityName;
                 State = Listing.StateName;
                 PostalCode = Listing.PostalCode;
-                // Country is filled from the listing's County member, not from a country field.
-                Country = Listing.County;
+                Country = Listing.CountryName;
             }
         }
 
@@ -292,8 +291,8 @@ namespace Elravan.API.Models.Account
                             }
                             else
                             {
-                                // Roles are appended to what is already there, so checking a free
-                                // e-mail twice adds the same roles twice.
+                                // The roles of an earlier check are replaced, not added to.
+                                UserTypes.Clear();
                                 foreach (var userType in response.Items)
                                 {
                                     UserTypes.Add(userType);
@@ -405,7 +404,7 @@ namespace Elravan.API.Models.Account
                     UserType = UserType,
                     AdminEmail = AdminEmail,
                     FirmGuid = Listing?.RowId,
-                    UserId = RequestingUser.RowId,
+                    UserId = RequestingUser?.RowId ?? Guid.Empty,
                     PlatformCode = PlatformCode,
                     VerificationType = VerificationTypes.Unverified
                 };
@@ -425,8 +424,6 @@ namespace Elravan.API.Models.Account
                     }
                 }
 
-                // The request takes RequestingUser.RowId without a null check, so this method
-                // needs a non-null RequestingUser.
                 var response = await Client.CreateAccount<GenericUser>(request);
                 switch (response.ResponseCode)
                 {
@@ -439,10 +436,10 @@ namespace Elravan.API.Models.Account
                             AccountCreated?.Invoke(this, Item);
                         }
                         break;
-                    // For GenericError IsBusy is not cleared here; CanRetry lets the user send the
-                    // request again.
+                    // CanRetry lets the user send the request again.
                     case ApiResonseCode.Error:
                         {
+                            IsBusy = false;
                             ErrorMessage = response.Message;
                             CanRetry = true;
                         }

@@ -102,8 +102,14 @@ namespace Elravan.Mobile.View.Init
 			((App)App.Current).SetMainPage();
 		}
 
-		private void SignOut_OnClicked(object sender, EventArgs e)
+		private async void SignOut_OnClicked(object sender, EventArgs e)
 		{
+			// As More's Sign out: the user and the stored id are cleared, the databases closed,
+			// then the sign-in page is shown.
+			await Database.Current.SetUserAsync(null, true);
+			Settings.UserId = Guid.Empty;
+			await Database.Current.CloseAndStopSync();
+			((App)App.Current).SetMainPage();
 		}
 	}
 }
