@@ -773,6 +773,8 @@ namespace DorvaLix.Xamarin.Forms.UI
                     }
                     else Value = ie.Value;
                 }
+                // A plain item (no IEnumItem) is itself the value the field validates.
+                else if ( ie == null ) Value = picker.SelectedItem;
 
                 OnValueChanged(picker);
             }

@@ -116,6 +116,7 @@ namespace Elravan.Tests.Jobs
             Type("enter your password", "join11");
             Type("(confirm your password)", "join11");
             Type("(select your professional role)", "Agent");
+            Assert.DoesNotContain("Please select a Professional role", Settle());
             Type("(your company administrator's email)", Agent);
             Tap("Create Account");
             Assert.False(model.IsBusy, Screen.Text());
