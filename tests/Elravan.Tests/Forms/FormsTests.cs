@@ -26,7 +26,7 @@ namespace Elravan.Tests.Forms
         {
             [Required, Display(Name = "Name", Prompt = "Your name")] public string Name { get; set; }
             [EnumList(typeof(Plan))] public Plan Plan { get; set; }
-            [Picker(true, nameof(Town.Title))] public Town Home { get; set; }
+            [Picker(true, nameof(Town.Title), nameof(Town.Title))] public Town Home { get; set; }
             [DataType(DataType.Date), Display(Prompt = "Born")] public DateTimeOffset? Born { get; set; }
             [Checkbox, Display(Name = "Agree")] public bool Agree { get; set; }
             [AutoComplete(false, nameof(Town.Title), null, false, false), Display(Prompt = "Town")] public string Near { get; set; }
