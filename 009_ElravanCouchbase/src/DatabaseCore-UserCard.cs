@@ -69,8 +69,8 @@ namespace Elravan.Couchbase
                     // returns the whole grouping.
                     break;
 
-                // Unlike the server query, the synced path orders only by the "card" join's name,
-                // so cards found only through the "ebook" join have no sort key here.
+                // Like the server query, the name comes from the "card" join, else from the "ebook"
+                // join (listings, which sort first here as their "card" name is missing).
                 case QuerySources.Mobile:
                     var selection = Select(
                         SelectResult.Expression(Expression.Property(Data.Keys.CardGuid).From("group")),
@@ -85,7 +85,7 @@ namespace Elravan.Couchbase
                         Join.LeftJoin(DataSource.Database(this.Database).As("card"))
                                 .On(Meta.ID.From("card").Like(Expression.String("UserCard~%"))
                                     .And(Expression.Property(Data.Keys.RowId).From("card").EqualTo(Expression.Property(Data.Keys.CardGuid).From("group")))),
-                        Join.LeftJoin(DataSource.Database(this.Manager.CoreCB.Database).As("ebook"))
+                        Join.LeftJoin(DataSource.Database(this.Manager.EBookCB.Database).As("ebook"))
                                 .On(Meta.ID.From("ebook").Like(Expression.String("Directory~%"))
                                     .And(Expression.Property(Data.Keys.RowId).From("ebook").EqualTo(Expression.Property(Data.Keys.CardGuid).From("group"))))
                         );
@@ -94,7 +94,8 @@ namespace Elravan.Couchbase
                     var where = joins.Where(Meta.ID.From("group").Like(Expression.String($"{Data.Keys.UserCardGrouping}~{this.Manager.User?.FirmGuid}~{options.GroupId}~%")));
                     
                     var orderBy = where.OrderBy(
-                        Ordering.Expression(Function.Upper(Expression.Property(Data.Keys.CardName).From("card"))).Ascending()
+                        Ordering.Expression(Function.Upper(Expression.Property(Data.Keys.CardName).From("card"))).Ascending(),
+                        Ordering.Expression(Function.Upper(Expression.Property(Data.Keys.CardName).From("ebook"))).Ascending()
                         );
                     
                     // A PageSize of zero or less means no paging. For example, PageSize 20 and

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 
 using Couchbase.Lite;
@@ -27,11 +28,17 @@ namespace Elravan.Couchbase
         /// <returns></returns>
         public API.Data.User.IUserCommunication LogMessage(API.Data.Communication.IMessage message, bool isRead)
         {
-            // ClearedOn is stamped with the current time only when the message is already read;
+            // The record lives in the signed-in user's own Communication list, where User reads it;
+            // ClearedOn is stamped with the current time only when the message is already read,
             // otherwise it stays null so the message still counts as uncleared.
-            var comm = new UserCommunication(this.Manager.User as Couchbase.User.User) { MessageId = message.RowId, ClearedOn = isRead ? DateTimeOffset.Now : (DateTimeOffset?)null };
-            // The record is saved before it is returned, so the caller gets the stored object.
-            this.Save(comm);
+            var user = (Couchbase.User.User)Manager.User;
+            var comm = user.Communication.FirstOrDefault(c => c.MessageId == message.RowId);
+            if (comm == null)
+                user.Communication.Add(comm = new UserCommunication(user) { MessageId = message.RowId, PresentedOn = DateTimeOffset.Now });
+            if (isRead)
+                comm.ClearedOn = DateTimeOffset.Now;
+            // The user is saved before the record is returned, so the caller gets the stored object.
+            this.Save(user);
             return comm;
         }
 
@@ -43,6 +50,7 @@ namespace Elravan.Couchbase
         public async Task<IList<IMessage>> FindMessagesAsync(MessageSearchOptions options)
         {
             var results = new List<IMessage>();
+            var user = options.UserId.HasValue ? await GetUserAsync(options.UserId.Value).ConfigureAwait(false) as Couchbase.User.User : null;
             switch (GetQuerySource())
             {
                 case QuerySources.Server:
@@ -60,7 +68,7 @@ namespace Elravan.Couchbase
                                 || (options.StartDate.HasValue && message.EndDate < options.StartDate)
                                 || (!string.IsNullOrEmpty(message.Version) && options.Version != null && message.Version != options.Version))
                                 continue;
-                            if (options.UserId.HasValue && Database.GetDocument($"{nameof(UserCommunication)}~{options.UserId}~{message.RowId}")?.GetDateOptional(nameof(UserCommunication.ClearedOn)) != null)
+                            if (user != null && user.Communication.Any(c => c.MessageId == message.RowId && c.ClearedOn != null))
                                 continue;
                             results.Add(message);
                         }

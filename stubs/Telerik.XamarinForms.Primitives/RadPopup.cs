@@ -41,9 +41,10 @@ namespace Telerik.XamarinForms.Primitives
 			if (newValue is RadPopup popup)
 			{
 				popup.BindingContext = target.BindingContext;
-				target.PropertyChanged += (s, e) =>
+				// BindingContextChanged also follows a context inherited from the parent.
+				target.BindingContextChanged += (s, e) =>
 				{
-					if (e.PropertyName == BindingContextProperty.PropertyName && GetPopup(target) == popup)
+					if (GetPopup(target) == popup)
 						popup.BindingContext = target.BindingContext;
 				};
 			}

@@ -40,7 +40,7 @@ namespace Elravan.Mobile.View.Private
 
             if (displayMessages)
             {
-                Messages.DisplayMessages(MessageAreas.Contacts);              
+                await Messages.DisplayMessages(MessageAreas.Contacts);              
             } 
         }
     }

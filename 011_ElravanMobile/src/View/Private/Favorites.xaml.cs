@@ -32,7 +32,7 @@ namespace Elravan.Mobile.View.Private
             // Runs after the await, so messages appear once loading finishes.
             if (displayMessages)
             {
-                Messages.DisplayMessages(API.Data.Communication.MessageAreas.Favorites);
+                await Messages.DisplayMessages(API.Data.Communication.MessageAreas.Favorites);
             }
         }
     }

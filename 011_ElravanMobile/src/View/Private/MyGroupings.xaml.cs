@@ -57,7 +57,7 @@ namespace Elravan.Mobile.View.Private
       // Messages are shown only after activation completes.
       if (displayMessages)
       {
-        Messages.DisplayMessages(MessageAreas.Groupings);
+        await Messages.DisplayMessages(MessageAreas.Groupings);
       }
     }
 

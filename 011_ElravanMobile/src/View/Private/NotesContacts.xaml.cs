@@ -42,7 +42,7 @@ namespace Elravan.Mobile.View.Private
 
             if (displayMessages)
             {
-                Messages.DisplayMessages(MessageAreas.NotesContacts);
+                await Messages.DisplayMessages(MessageAreas.NotesContacts);
             }
 
         }

@@ -48,7 +48,7 @@ namespace Elravan.Mobile.View.Private
 
             if (displayMessages)
             {
-                Messages.DisplayMessages(MessageAreas.Tasks | MessageAreas.AppStart | MessageAreas.General);
+                await Messages.DisplayMessages(MessageAreas.Tasks | MessageAreas.AppStart | MessageAreas.General);
             }
         }
 

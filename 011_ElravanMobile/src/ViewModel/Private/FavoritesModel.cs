@@ -49,9 +49,11 @@ namespace Elravan.Mobile.ViewModel.Private
 				foreach (var fav in favorites.OrderBy(f => f.Listing?.CardName).ThenBy(f => f.Listing?.CityName))
 				{
 					Items.Add((Favorite)fav);
-					// Each distinct group is fetched once and cached; a favourite whose group is
-					// already cached does not get Listing.Group set here.
-					if (Cache.Groups.ContainsKey(fav.Listing.GroupGuid) == false)
+					// Each distinct group is fetched once and cached; later favourites take it from the
+					// cache.
+					if (Cache.Groups.TryGetValue(fav.Listing.GroupGuid, out var cached))
+						fav.Listing.Group = cached;
+					else
 					{
 						var cgrp = await Database.Current.GetGroupAsync(fav.Listing.GroupGuid);
 						if (cgrp is IDirectoryGroup grp)

@@ -90,6 +90,13 @@ namespace Elravan.Mobile.ViewModel.Private
           Icon = "\uF005",
           Target = typeof(Favorites),
           Command = ItemCommand
+        },
+        new NavigationItem()
+        {
+          ItemName = "My Groupings",
+          Icon = "\uF5FD",
+          Target = typeof(MyGroupings),
+          Command = ItemCommand
         }
       };
       // The eBook group is added before Database_UserChanged runs, so Tools is appended after it

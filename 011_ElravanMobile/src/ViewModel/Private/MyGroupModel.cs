@@ -17,6 +17,8 @@ namespace Elravan.Mobile.ViewModel.Private
     public UserCardGroupingSearchOptions Options { get; } = 
       new UserCardGroupingSearchOptions();
 
+    public Cache Cache { get; } = new Cache(Database.Current.EBook);
+
     #region Constructor
     /// <summary>
     /// group must not be null; its name becomes the title and its RowId filters the search.
@@ -67,12 +69,13 @@ namespace Elravan.Mobile.ViewModel.Private
 
           // Get the cards for this group
           int itemCount = 0;
-          // ConfigureAwait(false) can resume the rest of this lambda off the main thread.
           var items = await Database.Current.Core
-            .FindCardsInGroupAsync(Options)
-            .ConfigureAwait(false);
+            .FindCardsInGroupAsync(Options);
           foreach (var i in items)
           {
+            // Listings get their book name, which the list shows, as the e-book's listings do
+            if (i is IDirectory listing)
+              await listing.InitializeForBookAsync(Cache);
             Items.Add(i);
             itemCount++;
           }

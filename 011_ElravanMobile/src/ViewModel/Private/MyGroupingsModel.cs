@@ -1,9 +1,11 @@
 using Elravan.API.Data;
 using Elravan.API.Search;
 using Elravan.Couchbase;
+using Elravan.Couchbase.Data;
 using Elravan.Mobile.View.Private;
 using Elravan.Mobile.View.Private.Editors;
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -16,7 +18,7 @@ namespace Elravan.Mobile.ViewModel.Private
   public class MyGroupingsModel : CollectionViewModelBase<IUserCardGroup>
   {
     #region Constructor
-    public MyGroupingsModel() : base(Database.Current.CoreCB, null)
+    public MyGroupingsModel() : base(Database.Current.CoreCB, new[] { "UserCardGroup~" })
     {
       Title = Resources.MyGroupings_Title;
 
@@ -31,7 +33,7 @@ namespace Elravan.Mobile.ViewModel.Private
 
       // Set up the commands
       AddGroupCommand = new Command(async () => await AddEditGroupCommandHandler(null));
-      // The editor gets the live Items collection, and a null group means adding a new one.
+      // A null group means adding a new one.
       EditCommand = new Command<IUserCardGroup>(
         async (g) => await AddEditGroupCommandHandler(g),
         (g) => g != null);
@@ -50,8 +52,8 @@ namespace Elravan.Mobile.ViewModel.Private
     {
       if (!IsActivated)
       {
-        // Update the date/time stamp to now (since the user is actively interacting with the app)
-        Database.Current.UpdateLastActivityDate();
+        // Follow the group documents (the base also updates the date/time stamp to now)
+        await base.DoInitNowThatDatabaseIsOpen();
 
         // Get the data
         await GetItems();
@@ -87,11 +89,8 @@ namespace Elravan.Mobile.ViewModel.Private
           }
 
           int itemCount = 0;
-          // ConfigureAwait(false) can resume the rest of this lambda off the main thread, so the
-          // Items and flag updates that follow are not guaranteed to run there.
           var items = await Database.Current.Core
-            .FindUserCardGroupsAsync(Options)
-            .ConfigureAwait(false);
+            .FindUserCardGroupsAsync(Options);
           foreach (var i in items)
           {
             Items.Add(i);
@@ -120,6 +119,31 @@ namespace Elravan.Mobile.ViewModel.Private
     }
     #endregion
 
+    #region DocumentChanged
+    /// <summary>
+    /// Groups saved, renamed, set inactive or deleted anywhere (editor, row menu, sync) update the
+    /// list; the checks run on the main thread, after the editor may have added a new group.
+    /// </summary>
+    protected override void DocumentChanged(string documentId)
+    {
+      var inDb = Database.Current.CoreCB.Get<UserCardGroup>(documentId);
+      var isDeleted = Database.Current.CoreCB.IsDeleted(documentId);
+      MainThread.BeginInvokeOnMainThread(() =>
+      {
+        var inList = Items.FirstOrDefault(g => ((UserCardGroup)g).Id == documentId);
+        var show = inDb != null && !isDeleted && inDb.OwnerFirmGuid == Options.FirmGuid
+          && (Options.IsActive == null || inDb.IsActive == Options.IsActive);
+        if (inList != null && !show)
+          Items.Remove(inList);
+        else if (inList != null)
+          Items[Items.IndexOf(inList)] = inDb;
+        else if (show)
+          Items.Add(inDb);
+        HasItems = Items.Count > 0;
+      });
+    }
+    #endregion
+
     #region AddGroupCommand
     public Command AddGroupCommand { get; }
     #endregion
@@ -128,8 +152,8 @@ namespace Elravan.Mobile.ViewModel.Private
     public Command<IUserCardGroup> EditCommand { get; }
     private async Task AddEditGroupCommandHandler(IUserCardGroup group)
     {
-      // The editor gets the live Items collection; a null group means adding a new one.
-      var page = new UserGroupEditor(group, Items);
+      // A null group means adding a new one; saved groups reach Items through DocumentChanged.
+      var page = new UserGroupEditor(group, null);
 
       // Show the editor
       await FrameModel.Current.Navigation.PushModalAsync(page);
@@ -174,9 +198,9 @@ namespace Elravan.Mobile.ViewModel.Private
               break;
             case DeleteResults.SetInactive:
               await md.DisplayAlert(Resources.Message, "The group has one or more cards in it so it was set to inactive rather than being deleted.", "OK", "No");
-              // A group set to inactive stays listed only when the search is limited to active
+              // A group set to inactive leaves the list when the search is limited to active
               // groups.
-              if (Options.IsActive != true)
+              if (Options.IsActive == true)
                 Items.Remove(group);
               break;
           }

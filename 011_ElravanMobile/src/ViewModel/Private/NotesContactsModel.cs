@@ -255,6 +255,7 @@ namespace Elravan.Mobile.ViewModel.Private
                     if (clearAll)
                     {
                         Items.Clear();
+                        Contacts.Clear();
                         // A cleared list always restarts at page 0. A load that is not cleared, as
                         // in LoadMore, continues from the stored PageIndex.
                         Options.PageIndex = 0;

@@ -1,4 +1,5 @@
 using Elravan.API.Data.Communication;
+using System.Threading.Tasks;
 using Elravan.Mobile.ViewModel.Private.Controls;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -60,24 +61,15 @@ namespace Elravan.Mobile.View.Private.Controls
 
         /// <summary>
         /// This method tells the model to load messages from the provided area on the main thread, which updates the HasMessages
-        /// boolean on the viewmodel accordingly. The loading is not awaited, so the returned value does not reflect its result.
+        /// boolean on the viewmodel accordingly.
         /// </summary>
         /// <param name="area">The area to find messages from</param>
-        /// <returns>If there are messages to display, as known when the method returns</returns>
-        public bool DisplayMessages(MessageAreas area)
+        /// <returns>If there are messages to display</returns>
+        public Task<bool> DisplayMessages(MessageAreas area)
         {
-            bool hasMessages = false;
-
-            // The load is queued on the main thread because it updates HasMessages, which drives
+            // The load runs on the main thread because it updates HasMessages, which drives
             // the overlay's IsVisible binding.
-            MainThread.BeginInvokeOnMainThread(async () =>
-            {
-                hasMessages = await _model.GetMessages(area);
-            });
-            
-            // Returns false unless the queued load finished before this line, which is rare, since
-            // BeginInvokeOnMainThread only queues the work.
-            return hasMessages;
+            return MainThread.InvokeOnMainThreadAsync(() => _model.GetMessages(area));
         }
     }
 }

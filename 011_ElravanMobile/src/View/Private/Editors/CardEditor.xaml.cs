@@ -36,14 +36,13 @@ namespace Elravan.Mobile.View.Private.Editors
         }
 
         /// <summary>
-        /// This runs each time the page is shown, so the save button is hidden again and the model
-        /// reloads its data on every return to the page.
+        /// Save is offered to the users who may change the card's groups, the only edit saved.
         /// </summary>
         protected override async void OnAppearing()
         {
             base.OnAppearing();
-            this.SaveButton.IsVisible = false;
             await _model.Activated(null);
+            this.SaveButton.IsVisible = _model.UserIsAgentOrHigher;
         }
 
         /// <summary>

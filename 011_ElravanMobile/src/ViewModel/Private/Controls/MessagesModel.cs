@@ -28,6 +28,7 @@ namespace Elravan.Mobile.ViewModel.Private.Controls
         public MessagesModel() : base(new CommandCreator())
         {
             Items = new ObservableCollectionExtended<IMessage>();
+            DismissMessageCommand = new CommandCreator().CreateCommand(DismissMessage);
         }
 
         #endregion Constructors
@@ -65,20 +66,13 @@ namespace Elravan.Mobile.ViewModel.Private.Controls
             };
 
             HasMessages = false;
+            Items.Clear();
             var results = await Database.Current.Core.FindMessagesAsync(search);
 
             if (results.Count > 0)
             {
-                // The dismiss command is created lazily, only once some message has been found.
-                if (DismissMessageCommand == null)
-                {
-                    DismissMessageCommand = new CommandCreator().CreateCommand(DismissMessage);
-                }
-
                 HasMessages = true;
 
-                // Results are appended, so calling this twice without clearing shows the same
-                // messages twice.
                 foreach (var msg in results)
                 {
                     Items.Add(msg);

@@ -3,8 +3,9 @@ using DorvaLix.Xamarin.Forms.Model;
 using Elravan.API.Data;
 using Elravan.API.Models;
 using Elravan.Couchbase;
-using Elravan.Couchbase.Data;
+using Elravan.Mobile.View.Private;
 using Elravan.Mobile.View.Private.Editors;
+using Xamarin.Forms;
 
 namespace Elravan.Mobile.ViewModel.Private.Controls
 {
@@ -28,6 +29,22 @@ namespace Elravan.Mobile.ViewModel.Private.Controls
 
         #region Methods
 
+        /// <summary>
+        /// The group's cards are viewed from its menu too.
+        /// </summary>
+        public override void PopulateActions(IUserCardGroup group, API.Data.User.IUserBase user)
+        {
+            base.PopulateActions(group, user);
+            if (group != null)
+                Actions.Insert(0, new DorvaLix.Core.ViewModels.ActionItem { Text = "View Group", Icon = "\uF06E", Command = ViewCommand, CommandParameter = group, Tag = group });
+        }
+
+        private Command<IUserCardGroup> ViewCommand => new Command<IUserCardGroup>(async g =>
+        {
+            AreActionsDisplayed = false;
+            await FrameModel.Current.Navigation.PushAsync(new MyGroup(g));
+        });
+
         protected override async Task DoEdit(IUserCardGroup group)
         {
             var model = new UserGroupEditor(group, null);
@@ -50,7 +67,8 @@ namespace Elravan.Mobile.ViewModel.Private.Controls
                 return;
             }
 
-            Database.Current.CoreCB.Delete((UserCardGroup)group);
+            // A group still holding cards is only set inactive (DeleteGroupAsync).
+            await Database.Current.Core.DeleteGroupAsync(group.RowId);
         }
 
         #endregion Methods

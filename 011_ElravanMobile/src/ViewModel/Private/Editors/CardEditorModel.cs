@@ -238,8 +238,8 @@ namespace Elravan.Mobile.ViewModel.Private.Editors
                     // Load the notes for the item
                     var notes = await Database.Current.Core.GetNotesForCardAsync(Item.RowId, firmId);
 
-                    // Load an unfiltered list of the user's groups
-                    var groups = await Database.Current.Core.FindUserCardGroupsAsync(new UserCardGroupSearchOptions(Database.Current.UserId)
+                    // Load an unfiltered list of the firm's groups
+                    var groups = await Database.Current.Core.FindUserCardGroupsAsync(new UserCardGroupSearchOptions(firmId)
                     {
                         IsActive = true
                     });
@@ -366,7 +366,7 @@ namespace Elravan.Mobile.ViewModel.Private.Editors
                     throw new API.Exceptions.UserFirmNotSetException();
 
                 // Save groupings
-                var currentGroupings = await Database.Current.Core.GetCardGroupingsAsync(Item.RowId).ConfigureAwait(false);
+                var currentGroupings = await Database.Current.Core.GetCardGroupingsAsync(Item.RowId);
 
                 foreach (var groupItem in Groups)
                 {

@@ -86,10 +86,12 @@ namespace Elravan.Mobile.ViewModel.Private.Editors
         {
             GroupName = Item?.GroupName;
             Color = Item?.Color ?? Colors.Gray;
-            // Set even for a new group so the form is shown before any group exists.
-            HasItem = true;
 
             base.OnItemChanged();
+
+            // Set even for a new group (after the base, which sets it from Item) so the form is
+            // shown and can be saved before any group exists.
+            HasItem = true;
         }
 
         /// <summary>
@@ -124,7 +126,7 @@ namespace Elravan.Mobile.ViewModel.Private.Editors
                         throw new UserFirmNotSetException();
                     }
 
-                    group = new UserCardGroup() { OwnerFirmGuid = firmId.Value, CreateDate = DateTimeOffset.Now, CreateUserId = Database.Current.UserId };
+                    group = new UserCardGroup() { RowId = Guid.NewGuid(), IsActive = true, OwnerFirmGuid = firmId.Value, CreateDate = DateTimeOffset.Now, CreateUserId = Database.Current.UserId };
                     isNew = true;
                 }
                 else
