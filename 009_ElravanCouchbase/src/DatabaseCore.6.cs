@@ -242,8 +242,8 @@ namespace Elravan.Couchbase
 		}
 
 		/// <summary>
-		/// Only local search is supported. Filters by firm, and by card when one is given, with
-		/// optional paging.
+		/// Only local search is supported. Filters by firm, and by card, status, dates, user and text
+		/// when given, with optional paging.
 		/// </summary>
 		public async Task<IEnumerable<INote>> FindNotesAsync(NoteSearchOptions options)
 		{
@@ -264,10 +264,70 @@ namespace Elravan.Couchbase
 						predicate = predicate.And(CBLiteQueryExpression.Property(nameof(Data.Note.CardGuid)).EqualTo(CBLiteQueryExpression.String(options.CardGuid.Value.ToString())));
 					}
 
+					// The status, date, user and text filters (as GetNotesAsync of DatabaseCore.8):
+					// newest note first, or each status in ascending order of its own date.
+					var noteDate = CBLiteQueryExpression.Property(nameof(Data.Note.NoteDate));
+					var completeDate = CBLiteQueryExpression.Property(nameof(Data.Note.CompleteDate));
+					var followUpDate = CBLiteQueryExpression.Property(nameof(Data.Note.FollowUpDate));
+					IOrdering ordering = Ordering.Expression(noteDate).Descending();
+					switch (options.Status)
+					{
+						case NoteStatuses.Complete:
+							// With a date range, complete notes are selected by their complete
+							// date falling in the range; without one, any complete note.
+							if (options.StartDate.HasValue || options.EndDate.HasValue)
+							{
+								if (options.StartDate.HasValue)
+									predicate = predicate.And(completeDate.GreaterThanOrEqualTo(CBLiteQueryExpression.Date(options.StartDate.Value)));
+								if (options.EndDate.HasValue)
+									predicate = predicate.And(completeDate.LessThanOrEqualTo(CBLiteQueryExpression.Date(options.EndDate.Value)));
+							}
+							else
+								predicate = predicate.And(completeDate.NotNullOrMissing());
+							ordering = Ordering.Expression(completeDate);
+							break;
+						case NoteStatuses.Open:
+							// With a date range, by note date only; without one, a task not yet
+							// complete that has a follow-up date.
+							if (options.StartDate.HasValue || options.EndDate.HasValue)
+							{
+								if (options.StartDate.HasValue)
+									predicate = predicate.And(noteDate.GreaterThanOrEqualTo(CBLiteQueryExpression.Date(options.StartDate.Value)));
+								if (options.EndDate.HasValue)
+									predicate = predicate.And(noteDate.LessThanOrEqualTo(CBLiteQueryExpression.Date(options.EndDate.Value)));
+							}
+							else
+								predicate = predicate.And(completeDate.IsNullOrMissing()).And(followUpDate.NotNullOrMissing());
+							ordering = Ordering.Expression(followUpDate);
+							break;
+						case NoteStatuses.PastDue:
+							predicate = predicate.And(completeDate.IsNullOrMissing()).And(followUpDate.LessThan(CBLiteQueryExpression.Date(DateTimeOffset.Now)));
+							ordering = Ordering.Expression(followUpDate);
+							break;
+						default:
+							// The bounds are cut to the start of their day.
+							if (options.StartDate.HasValue)
+								predicate = predicate.And(noteDate.GreaterThanOrEqualTo(CBLiteQueryExpression.Date(options.StartDate.Value.Date)));
+							if (options.EndDate.HasValue)
+								predicate = predicate.And(noteDate.LessThanOrEqualTo(CBLiteQueryExpression.Date(options.EndDate.Value.Date)));
+							break;
+					}
+
+					// A user matches either as the note's user or as its follow-up member.
+					if (options.FilterUserId.HasValue)
+						predicate = predicate.And(CBLiteQueryExpression.Property(nameof(Data.Note.NoteUserId)).EqualTo(CBLiteQueryExpression.String(options.FilterUserId.Value.ToString()))
+							.Or(CBLiteQueryExpression.Property(nameof(Data.Note.FollowUpMemberId)).EqualTo(CBLiteQueryExpression.String(options.FilterUserId.Value.ToString()))));
+
+					// The text is wrapped in asterisks so the full-text match also finds it inside
+					// longer words.
+					if (!string.IsNullOrWhiteSpace(options.SearchText))
+						predicate = predicate.And(FullTextExpression.Index(_noteFullTextIndexName).Match("*" + options.SearchText + "*"));
+
 					var query = QueryBuilder.Select(
 							SelectResult.Expression(Meta.ID))
 						.From(DataSource.Database(Database))
-						.Where(predicate);
+						.Where(predicate)
+						.OrderBy(ordering);
 
 					using (query)
 					{
@@ -275,8 +335,7 @@ namespace Elravan.Couchbase
 						if(options.PageSize > 0)
 						{
 							// Same zero-based paging as contacts: PageSize 10 and PageIndex 3 skip
-							// 30 rows. No ordering is set here, so the page boundaries follow
-							// whatever order the local engine returns.
+							// 30 rows, in the order above.
 							paged = query.Limit(CBLiteQueryExpression.Int(options.PageSize), CBLiteQueryExpression.Int(options.PageIndex * options.PageSize));
 						}
 

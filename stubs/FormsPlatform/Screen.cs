@@ -124,6 +124,9 @@ namespace FormsPlatform
                 return false;
             _shown?.SendDisappearing();
             _shown = page;
+            // The main page has its renderer too, so alerts it raises (a Shell's) are shown.
+            if (Application.Current?.MainPage is Page main)
+                main.IsPlatformEnabled = true;
             Application.Current?.MainPage?.SendAppearing();
             if (page != null)
             {

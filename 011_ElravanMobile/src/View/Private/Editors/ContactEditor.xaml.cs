@@ -1,3 +1,4 @@
+using System.Linq;
 using Elravan.API.Data;
 using Elravan.Mobile.ViewModel.Private.Editors;
 using System.Collections.Generic;
@@ -35,13 +36,13 @@ namespace Elravan.Mobile.View.Private.Editors
         }
 
         /// <summary>
-        /// Adds a saved contact to the caller's list only once; Contains uses the list's equality,
-        /// so a contact already in the list is left where it is. With no list supplied, saving
+        /// Adds a saved contact to the caller's list only once, matched by RowId, so a contact (or
+        /// its stored copy) already in the list is left where it is. With no list supplied, saving
         /// changes nothing here.
         /// </summary>
         private void _model_ItemSaved(object sender, IContact contact)
         {
-            if (_listToSync != null && !_listToSync.Contains(contact))
+            if (_listToSync != null && !_listToSync.Any(c => c.RowId == contact.RowId))
             {
                 _listToSync.Add(contact);
             }

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Collections.Generic;
 using Elravan.API.Data;
 using Elravan.Mobile.ViewModel.Private.Editors;
@@ -37,7 +38,8 @@ namespace Elravan.Mobile.View.Private.Editors
             if (_noteListToSync == null)
                 return;
             
-            if (!_noteListToSync.Contains(note))
+            // Matched by RowId: the list may already hold the stored copy of the note.
+            if (!_noteListToSync.Any(n => n.RowId == note.RowId))
             {
                 _noteListToSync.Add(note);
             }

@@ -28,6 +28,8 @@ namespace Elravan.Mobile.ViewModel.Private.Controls
 
         protected override async Task DoEdit(INote note)
         {
+            AreActionsDisplayed = false;
+
             var noteEditorModel = new NoteEditor(note, null);
             await FrameModel.Current.Navigation.PushModalAsync(noteEditorModel);
         }
@@ -38,6 +40,8 @@ namespace Elravan.Mobile.ViewModel.Private.Controls
         /// </summary>
         protected override async Task DoComplete(INote note)
         {
+            AreActionsDisplayed = false;
+
             note.MarkComplete(Database.Current.User);
 
             Database.Current.CoreCB.Save((Note)note);
@@ -67,7 +71,7 @@ namespace Elravan.Mobile.ViewModel.Private.Controls
             }
 
             // Deletion happens only on an explicit YES.
-            if (!(await new MessageDisplay().DisplayAlert("Delete Note / Task", $"Are you sure you want to the selected note?", "YES", "No") == true))
+            if (!(await new MessageDisplay().DisplayAlert("Are you sure you want to delete the selected note?", "Delete Note / Task", "YES", "No") == true))
             {
                 return;
             }

@@ -47,6 +47,8 @@ namespace Elravan.Mobile.ViewModel.Private.Controls
 
         protected override async Task DoEdit(IUserCardGroup group)
         {
+            AreActionsDisplayed = false;
+
             var model = new UserGroupEditor(group, null);
             await FrameModel.Current.Navigation.PushModalAsync(model);
         }

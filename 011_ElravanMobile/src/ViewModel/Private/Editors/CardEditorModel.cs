@@ -24,6 +24,9 @@ namespace Elravan.Mobile.ViewModel.Private.Editors
             CardId = card?.RowId;
 
             Initialize();
+
+            // The base stores the card without filling its emails, websites and ad image.
+            OnItemChanged();
         }
 
         /// <summary>

@@ -16,6 +16,9 @@ namespace Elravan.Mobile.ViewModel.Private.Editors
         public ContactEditorModel(IContact contact) : base(contact)
         {
             Title = Resources.ContactEditor_Title;
+
+            // The base stores the item without loading it into the fields.
+            OnItemChanged();
         }
 
         /// <summary>

@@ -50,6 +50,9 @@ namespace Elravan.Mobile.ViewModel.Private.Editors
             // The command is enabled only while no completion date is set; after marking complete,
             // ChangeCanExecute must be raised so the button refreshes.
             MarkCompleteCommand = new Command(DoMarkComplete, () => !CompleteDate.HasValue);
+
+            // The base stores the item without loading it into the fields.
+            OnItemChanged();
         }
 
         #endregion Constructors
@@ -199,12 +202,12 @@ namespace Elravan.Mobile.ViewModel.Private.Editors
                     {
                         Listing = Item.CreateCard<UserCard>();
                     }
+                    // The note's saved contact is preselected once the picker's list is filled;
+                    // that is not an edit.
+                    Contact = selectedContact;
+                    IsModified = false;
                 });
             }
-
-            // Runs before the queued main-thread block has set selectedContact, so the note's
-            // saved contact may not be preselected here.
-            Contact = selectedContact;
 
             // Captured after the setters above, so any later change to either date shows up at
             // save time.

@@ -40,13 +40,9 @@ namespace Elravan.Mobile.ViewModel.Private.Editors
 
             _listToSync = listToSync;
 
-            //  If we created a new group, we haven't set the data.
-            if (Item == null)
-            {
-                // The base does not load values for a null item, so defaults (empty name, gray)
-                // are set here for a new group.
-                OnItemChanged();
-            }
+            // The base does not load the item's values, so they (or, for a new group, the defaults:
+            // empty name, gray) are set here.
+            OnItemChanged();
         }
 
         #endregion Constructors
