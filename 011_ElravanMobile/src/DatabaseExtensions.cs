@@ -9,10 +9,10 @@ namespace Elravan.Mobile
     public static class DatabaseExtensions
 	{
 		/// <summary>
-		/// Shared by every Database instance; Suspend and DeleteUserData reset it so the next Open
-		/// runs in full.
+		/// The database Open last ran for in full (a new Database, as a new App makes, opens in
+		/// full); Suspend and DeleteUserData reset it so the next Open runs in full.
 		/// </summary>
-		static bool _openCalled;
+		static Database _openCalled;
 
 		public static async Task Open(this Database database, bool startReplicators = true, bool openEBook = true)
 		{
@@ -20,7 +20,7 @@ namespace Elravan.Mobile
 			{
 				// Once opened, a later call only opens the e-book databases if asked and they are
 				// closed; volume and replicator settings are left as they were.
-				if(database.IsReady || _openCalled)
+				if(database.IsReady || _openCalled == database)
 				{
                     if (openEBook && !database.EBookCB.IsDatabaseOpen)
                     {
@@ -58,7 +58,7 @@ namespace Elravan.Mobile
                 }
                 catch
                 { }
-                _openCalled = true;
+                _openCalled = database;
 			}
 			catch
 			{
@@ -89,7 +89,7 @@ namespace Elravan.Mobile
                 if (d != database.Core) //keep core replicator open
                     d.StopReplicator();
             }
-            _openCalled = false;
+            _openCalled = null;
         }
 
 		public static async Task<bool> Resume(this Database database)
@@ -158,7 +158,7 @@ namespace Elravan.Mobile
             }
 
             // Clearing both flags makes the next Open redo the full set-up.
-            _openCalled = false;
+            _openCalled = null;
             database.IsReady = false;
         }
 
