@@ -74,7 +74,13 @@ namespace Elravan.Tests.Jobs
 			Tap("Remove Favorite");
 			Tap("YES");
 			Assert.DoesNotContain("Lee Funeral Home", Screen.Text());
-			Assert.Null(Wait(Database.Current.CoreCB.GetFavorite(new Guid("30000000-0000-0000-0000-000000000001"))));
+			var lee = new Guid("30000000-0000-0000-0000-000000000001");
+			Assert.Null(Wait(Database.Current.CoreCB.GetFavorite(lee)));
+
+			// A favourite added while the list is shown appears with its card.
+			Assert.True(Wait(Database.Current.CoreCB.AddFavorite(lee, false)));
+			Settle();
+			Assert.Contains("Lee Funeral Home", Screen.Text());
 		}
 
 		[Fact]

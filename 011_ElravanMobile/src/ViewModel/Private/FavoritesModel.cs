@@ -102,25 +102,30 @@ namespace Elravan.Mobile.ViewModel.Private
 			var isInList = Items.FirstOrDefault(f => f.Id == documentId);
 			var isInDb = Database.Current.CoreCB.Get<Favorite>(documentId);
 			var isDeleted = Database.Current.CoreCB.IsDeleted(documentId);
-			MainThread.BeginInvokeOnMainThread(() => {
+			MainThread.BeginInvokeOnMainThread(async () => {
 				if (isInList != null)
 				{
 					// A favourite missing from the database or marked deleted is dropped from the
-					// list; otherwise the list entry is replaced with the stored copy.
+					// list; otherwise the list entry is replaced with the stored copy, which keeps
+					// the card shown.
 					if (isInDb == null || isDeleted)
 					{
 						Items.Remove(isInList);
 					}
 					else
 					{
+						isInDb.Listing = isInList.Listing;
 						Items[Items.IndexOf(isInList)] = isInDb;
 					}
 				}
 				else if (isInDb != null)
 				{
-					// Favourites not yet in the list are appended, not inserted in sorted order.
+					// Favourites not yet in the list are appended with their card, not inserted in
+					// sorted order.
+					isInDb.Listing = await Database.Current.GetCardAsync(isInDb.CardGuid, isInDb.IsUserCard);
 					Items.Add(isInDb);
 				}
+				HasItems = Items.Count > 0;
 			});
 		}
 	}

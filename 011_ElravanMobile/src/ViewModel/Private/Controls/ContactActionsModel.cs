@@ -56,7 +56,7 @@ namespace Elravan.Mobile.ViewModel.Private.Controls
             }
 
             // Deletion happens only on an explicit YES; a dismissed dialog cancels.
-            if (!(await new MessageDisplay().DisplayAlert("Delete Contact", $"Are you sure you want to delete {contact.ContactName}?", "YES", "No") == true))
+            if (!(await new MessageDisplay().DisplayAlert($"Are you sure you want to delete {contact.ContactName}?", "Delete Contact", "YES", "No") == true))
             {
                 return;
             }
