@@ -33,6 +33,12 @@ namespace Elravan.Mobile.View.Private.Editors
             FollowUpDate.NextView = Contact;
         }
 
+        protected override async void OnAppearing()
+        {
+            base.OnAppearing();
+            await ((NoteEditorModel)BindingContext).Activated();
+        }
+
         private void Model_ItemSaved(object sender, INote note)
         {
             if (_noteListToSync == null)

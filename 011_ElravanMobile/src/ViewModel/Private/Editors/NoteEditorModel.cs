@@ -50,9 +50,17 @@ namespace Elravan.Mobile.ViewModel.Private.Editors
             // The command is enabled only while no completion date is set; after marking complete,
             // ChangeCanExecute must be raised so the button refreshes.
             MarkCompleteCommand = new Command(DoMarkComplete, () => !CompleteDate.HasValue);
+        }
 
-            // The base stores the item without loading it into the fields.
-            OnItemChanged();
+        /// <summary>
+        /// The base stores the item without loading it into the fields (and its listing's
+        /// contacts), so the first activation, once the editor shows, loads them.
+        /// </summary>
+        public override async Task Activated(object sender = null)
+        {
+            if (!IsActivated)
+                OnItemChanged();
+            await base.Activated(sender);
         }
 
         #endregion Constructors
