@@ -122,7 +122,7 @@ namespace Elravan.Mobile.ViewModel.Private
     #region DocumentChanged
     /// <summary>
     /// Groups saved, renamed, set inactive or deleted anywhere (editor, row menu, sync) update the
-    /// list; the checks run on the main thread, after the editor may have added a new group.
+    /// list; the list is checked and changed on the main thread.
     /// </summary>
     protected override void DocumentChanged(string documentId)
     {
