@@ -124,9 +124,6 @@ namespace FormsPlatform
                 return false;
             _shown?.SendDisappearing();
             _shown = page;
-            // The main page has its renderer too, so alerts it raises (a Shell's) are shown.
-            if (Application.Current?.MainPage is Page main)
-                main.IsPlatformEnabled = true;
             Application.Current?.MainPage?.SendAppearing();
             if (page != null)
             {
@@ -147,6 +144,10 @@ namespace FormsPlatform
                     Enable(child);
             }
             Enable(page);
+            // Its containers are on the screen too: an alert asked of the main page shows.
+            for (var e = page.Parent; e != null; e = e.Parent)
+                if (e is VisualElement v)
+                    v.IsPlatformEnabled = true;
             page.Layout(new Rectangle(0, 0, Phone.ScreenWidth, Phone.ScreenHeight));
         }
 
