@@ -49,9 +49,11 @@ namespace Elravan.Mobile.ViewModel.Private
 				foreach (var fav in favorites.OrderBy(f => f.Listing?.CardName).ThenBy(f => f.Listing?.CityName))
 				{
 					Items.Add((Favorite)fav);
-					// Each distinct group is fetched once and cached; a favourite whose group is
-					// already cached does not get Listing.Group set here.
-					if (Cache.Groups.ContainsKey(fav.Listing.GroupGuid) == false)
+					// Each distinct group is fetched once and cached; later favourites take it from the
+					// cache.
+					if (Cache.Groups.TryGetValue(fav.Listing.GroupGuid, out var cached))
+						fav.Listing.Group = cached;
+					else
 					{
 						var cgrp = await Database.Current.GetGroupAsync(fav.Listing.GroupGuid);
 						if (cgrp is IDirectoryGroup grp)
@@ -100,25 +102,30 @@ namespace Elravan.Mobile.ViewModel.Private
 			var isInList = Items.FirstOrDefault(f => f.Id == documentId);
 			var isInDb = Database.Current.CoreCB.Get<Favorite>(documentId);
 			var isDeleted = Database.Current.CoreCB.IsDeleted(documentId);
-			MainThread.BeginInvokeOnMainThread(() => {
+			MainThread.BeginInvokeOnMainThread(async () => {
 				if (isInList != null)
 				{
 					// A favourite missing from the database or marked deleted is dropped from the
-					// list; otherwise the list entry is replaced with the stored copy.
+					// list; otherwise the list entry is replaced with the stored copy, which keeps
+					// the card shown.
 					if (isInDb == null || isDeleted)
 					{
 						Items.Remove(isInList);
 					}
 					else
 					{
+						isInDb.Listing = isInList.Listing;
 						Items[Items.IndexOf(isInList)] = isInDb;
 					}
 				}
 				else if (isInDb != null)
 				{
-					// Favourites not yet in the list are appended, not inserted in sorted order.
+					// Favourites not yet in the list are appended with their card, not inserted in
+					// sorted order.
+					isInDb.Listing = await Database.Current.GetCardAsync(isInDb.CardGuid, isInDb.IsUserCard);
 					Items.Add(isInDb);
 				}
+				HasItems = Items.Count > 0;
 			});
 		}
 	}

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Collections.Generic;
 using Elravan.API.Data;
 using Elravan.Mobile.ViewModel.Private.Editors;
@@ -32,12 +33,19 @@ namespace Elravan.Mobile.View.Private.Editors
             FollowUpDate.NextView = Contact;
         }
 
+        protected override async void OnAppearing()
+        {
+            base.OnAppearing();
+            await ((NoteEditorModel)BindingContext).Activated();
+        }
+
         private void Model_ItemSaved(object sender, INote note)
         {
             if (_noteListToSync == null)
                 return;
             
-            if (!_noteListToSync.Contains(note))
+            // Matched by RowId: the list may already hold the stored copy of the note.
+            if (!_noteListToSync.Any(n => n.RowId == note.RowId))
             {
                 _noteListToSync.Add(note);
             }

@@ -40,13 +40,9 @@ namespace Elravan.Mobile.ViewModel.Private.Editors
 
             _listToSync = listToSync;
 
-            //  If we created a new group, we haven't set the data.
-            if (Item == null)
-            {
-                // The base does not load values for a null item, so defaults (empty name, gray)
-                // are set here for a new group.
-                OnItemChanged();
-            }
+            // The base does not load the item's values, so they (or, for a new group, the defaults:
+            // empty name, gray) are set here.
+            OnItemChanged();
         }
 
         #endregion Constructors
@@ -86,10 +82,12 @@ namespace Elravan.Mobile.ViewModel.Private.Editors
         {
             GroupName = Item?.GroupName;
             Color = Item?.Color ?? Colors.Gray;
-            // Set even for a new group so the form is shown before any group exists.
-            HasItem = true;
 
             base.OnItemChanged();
+
+            // Set even for a new group (after the base, which sets it from Item) so the form is
+            // shown and can be saved before any group exists.
+            HasItem = true;
         }
 
         /// <summary>
@@ -124,7 +122,7 @@ namespace Elravan.Mobile.ViewModel.Private.Editors
                         throw new UserFirmNotSetException();
                     }
 
-                    group = new UserCardGroup() { OwnerFirmGuid = firmId.Value, CreateDate = DateTimeOffset.Now, CreateUserId = Database.Current.UserId };
+                    group = new UserCardGroup() { RowId = Guid.NewGuid(), IsActive = true, OwnerFirmGuid = firmId.Value, CreateDate = DateTimeOffset.Now, CreateUserId = Database.Current.UserId };
                     isNew = true;
                 }
                 else
