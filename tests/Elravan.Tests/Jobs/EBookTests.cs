@@ -130,9 +130,10 @@ namespace Elravan.Tests.Jobs
                 Touch(40, 65, action);
             Assert.Equal(new[] { "[dial] 217-555-0100", "[email] to: agent@example.com; subject: ; body: ", "[open] http://www.lee.example/",
                 "[open] geo:0,0?q=1+Main+St%0ASpringfield%2C+IL++62701" }, _log.ToString().Trim().Split(_log.NewLine));
+            // The data file has the listing among the agent's favourites already.
             Touch(40, 65, "Add to Favorites");
-            Assert.Contains("Your favorite was added.", Screen.Text());
-            AppSession.Tap("OK");
+            Assert.Contains("Your favorite was NOT added.", Screen.Text());
+            AppSession.Tap("Close");
             Touch(40, 65, "Notes");
             Assert.Equal("Lee Funeral Home", Screen.CurrentPage.Title);
             Back();
