@@ -147,6 +147,10 @@ namespace FormsPlatform
                     Enable(child);
             }
             Enable(page);
+            // Its containers are on the screen too: an alert asked of the main page shows.
+            for (var e = page.Parent; e != null; e = e.Parent)
+                if (e is VisualElement v)
+                    v.IsPlatformEnabled = true;
             page.Layout(new Rectangle(0, 0, Phone.ScreenWidth, Phone.ScreenHeight));
         }
 
@@ -231,6 +235,11 @@ namespace FormsPlatform
                     foreach (var span in l.FormattedText?.Spans ?? Enumerable.Empty<Span>())
                         if (span.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer link)
                             c.Tappables.Add(new Target { Names = new[] { span.Text }, Element = l, Tap = () => { link.SendTapped(l); return true; } });
+                    return;
+                case Image img when img.GestureRecognizers.OfType<TapGestureRecognizer>().Any():
+                    // A tappable image shows as [image], or [its automation id].
+                    c.Line(depth, $"[{img.AutomationId ?? "image"}]");
+                    c.Tappables.Add(new Target { Names = new[] { img.AutomationId ?? "image" }, Element = img, Tap = () => Activate(img, c) });
                     return;
                 case Button b:
                     c.Line(depth, $"[{b.Text}]" + (b.IsEnabled ? "" : " (disabled)"));

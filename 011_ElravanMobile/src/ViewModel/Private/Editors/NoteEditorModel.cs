@@ -52,6 +52,17 @@ namespace Elravan.Mobile.ViewModel.Private.Editors
             MarkCompleteCommand = new Command(DoMarkComplete, () => !CompleteDate.HasValue);
         }
 
+        /// <summary>
+        /// The base stores the item without loading it into the fields (and its listing's
+        /// contacts), so the first activation, once the editor shows, loads them.
+        /// </summary>
+        public override async Task Activated(object sender = null)
+        {
+            if (!IsActivated)
+                OnItemChanged();
+            await base.Activated(sender);
+        }
+
         #endregion Constructors
 
 
@@ -199,12 +210,12 @@ namespace Elravan.Mobile.ViewModel.Private.Editors
                     {
                         Listing = Item.CreateCard<UserCard>();
                     }
+                    // The note's saved contact is preselected once the picker's list is filled;
+                    // that is not an edit.
+                    Contact = selectedContact;
+                    IsModified = false;
                 });
             }
-
-            // Runs before the queued main-thread block has set selectedContact, so the note's
-            // saved contact may not be preselected here.
-            Contact = selectedContact;
 
             // Captured after the setters above, so any later change to either date shows up at
             // save time.
