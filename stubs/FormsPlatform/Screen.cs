@@ -124,9 +124,6 @@ namespace FormsPlatform
                 return false;
             _shown?.SendDisappearing();
             _shown = page;
-            // The main page has its renderer too, so its alerts (a Shell's) are shown.
-            if (Application.Current?.MainPage != null)
-                Application.Current.MainPage.IsPlatformEnabled = true;
             Application.Current?.MainPage?.SendAppearing();
             if (page != null)
             {

@@ -30,6 +30,7 @@ namespace Elravan.Mobile.ViewModel.Private
     private readonly NavigationItemGroup _ebookGroup;
     private readonly NavigationItemGroup _toolsGroup;
     private NavigationItem _invoicesItem = null;
+    private readonly Database _database = Database.Current;
 
     #region Constructor
     public FrameModel() : base(new CommandCreator())
@@ -180,10 +181,10 @@ namespace Elravan.Mobile.ViewModel.Private
 
     #region Current
     /// <summary>
-    /// Created lazily on first access; the constructor subscribes to Database.Current.UserChanged,
-    /// so the instance stays bound to that database object.
+    /// Created lazily on first access, and again for a new Database.Current (a new App in the same
+    /// process); the constructor subscribes to that database's UserChanged.
     /// </summary>
-    public static FrameModel Current => _current ?? (_current = new FrameModel());
+    public static FrameModel Current => _current != null && _current._database == Database.Current ? _current : (_current = new FrameModel());
     #endregion
 
     #region Username
