@@ -75,6 +75,7 @@ namespace Elravan.Tests.Jobs
             AppSession.Type("Amount", "61");
             AppSession.Tap("Save Changes");
             Assert.Equal((161d, 61d, 100d), (editor.Total, editor.Payments, editor.BalanceDue));
+            AppSession.Tap("(add line item)");
             AppSession.Tap("Save");
 
             var saved = (Header)Invoices(listing.RowId).Single();

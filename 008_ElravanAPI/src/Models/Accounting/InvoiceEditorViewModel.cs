@@ -593,7 +593,8 @@ namespace Elravan.API.Models.Accounting
             // editor reach the header only at save. Items added during commit are re-added here
             // without duplicates because of the clear.
             Item.LineItems.Clear();
-            foreach (var li in LineItems)
+            // A new line still open (never saved, or refused) is not stored with the invoice.
+            foreach (var li in LineItems.Where(li => !(li.IsAdding && li.IsEditing)))
                 Item.LineItems.Add((L)li.Item);
 
             Item.Payments.Clear();
