@@ -34,7 +34,7 @@ namespace ElravanServer
 						var answer = new JObject
 						{
 							["Listing"] = listing.Copy(),
-							["VolumesInCompany"] = new JArray(volumes.Select(v => v.Copy())),
+							["VolumesInCompany"] = new JArray(volumes.Select(v => Described(v.Copy(), volumes))),
 							["UsersInCompany"] = new JArray(store.Core.OfType("User").Where(u => (string)u.Body["FirmGuid"] == listingId.ToString()).Select(WithoutPassword))
 						};
 						if (method == "supply_init")
@@ -189,6 +189,20 @@ namespace ElravanServer
 
 		static System.Collections.Generic.IEnumerable<StoredDoc> Volumes(Store store, Guid listingId) =>
 			store.Core.Docs.Values.Where(d => !d.Deleted && d.Id.StartsWith($"DirectoryVolume~{listingId}~"));
+
+		/// <summary>
+		/// A firm's volume as the office-staff answers give it: with its title, book year (volume A is
+		/// 2013) and whether it is the firm's most recent.
+		/// </summary>
+		static JObject Described(JObject volume, System.Collections.Generic.List<StoredDoc> volumes)
+		{
+			var letter = (string)volume["Volume"];
+			var year = 2013 + (letter[0] - 'A');
+			volume["Title"] = $"e-RED BOOK {year}";
+			volume["BookYear"] = year;
+			volume["IsMostRecent"] = letter == volumes.Max(v => (string)v.Body["Volume"]);
+			return volume;
+		}
 
 		static Guid AgentType(Store store) =>
 			store.Core.OfType("UserType").Where(t => (((int?)t.Body["Options"] ?? 0) & 524288) != 0).Select(t => Guid.Parse((string)t.Body["RowId"])).FirstOrDefault();

@@ -144,6 +144,10 @@ namespace FormsPlatform
                     Enable(child);
             }
             Enable(page);
+            // Its containers (navigation page, shell) are on the screen too, so alerts they show appear.
+            for (var parent = page.Parent; parent != null; parent = parent.Parent)
+                if (parent is VisualElement v)
+                    v.IsPlatformEnabled = true;
             page.Layout(new Rectangle(0, 0, Phone.ScreenWidth, Phone.ScreenHeight));
         }
 

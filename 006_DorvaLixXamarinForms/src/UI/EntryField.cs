@@ -266,9 +266,10 @@ namespace DorvaLix.Xamarin.Forms.UI
                     string s = pName[i];
                     EntryViewBindingContext = thisObj;
 
-                    // DeclaredOnly means each segment must be declared on the runtime type itself.
-                    // The single-name branch below also finds inherited properties.
-                    prop = bindingContextType.GetProperty(s, ( BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly ));
+                    // A segment declared on the runtime type itself wins; else an inherited one is
+                    // taken, as the single-name branch below does.
+                    prop = bindingContextType.GetProperty(s, ( BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly ))
+                        ?? bindingContextType.GetProperty(s, ( BindingFlags.Public | BindingFlags.Instance ));
                     if ( prop == null ) break;
                     thisObj = prop.GetValue(thisObj);
                     // A null intermediate value ends the walk at that segment. prop and

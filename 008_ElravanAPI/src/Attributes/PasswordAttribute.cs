@@ -35,17 +35,22 @@ namespace Elravan.API.Attributes
         }
 
         /// <summary>
-        /// When the name carries a format placeholder, MinLength is put into slot {0}; otherwise
-        /// the name is returned as is.
+        /// When the error message carries a format placeholder, MinLength is put into slot {0};
+        /// otherwise the message is returned as is. Without one, the default message names the field.
         /// </summary>
         public override string FormatErrorMessage(string name)
         {
-            if (name.IndexOf('{') < 0)
+            if (ErrorMessage == null)
             {
-                return name;
+                return base.FormatErrorMessage(name);
             }
 
-            return string.Format(name, MinLength);
+            if (ErrorMessage.IndexOf('{') < 0)
+            {
+                return ErrorMessage;
+            }
+
+            return string.Format(ErrorMessage, MinLength);
         }
     }
 }

@@ -131,10 +131,9 @@ namespace Elravan.API.Generic
 
 
         /// <summary>
-        /// Getter-only auto-properties like this one are never assigned in this class, so they keep
-        /// their default (null or false) on every instance.
+        /// Built from CityName and StateAbbr (or StateName), as AddressFull shows it.
         /// </summary>
-        public string CityNameStateAbbr { get; }
+        public string CityNameStateAbbr { get { return ((ICard)this).CityNameStateAbbr(); } }
 
         private string _businessTypeName;
         public string BusinessTypeName { get { return _businessTypeName; } set { SetProperty(ref _businessTypeName, value); } }

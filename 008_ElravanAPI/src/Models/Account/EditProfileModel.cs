@@ -273,7 +273,12 @@ namespace Elravan.API.Models.Account
                         return;
                     }
                     var response = await client.EmailExists<UserType>(Email);
-                    // Only EmailExists is read; the response code is not checked here.
+                    // A failed check does not count as a free e-mail.
+                    if (response.ResponseCode != ApiResonseCode.OK)
+                    {
+                        ErrorMessage = "Unable to validate your new email address.";
+                        return;
+                    }
                     if(response.EmailExists)
                     {
                         if (results == null)

@@ -30,7 +30,7 @@ namespace Elravan.API.Models.OfficeStaff
       this.UserId = userId;
       this.PlatformCode = platformCode;
       this.ApiEndpoint = apiEndpoint;
-      // A fresh id per screen instance marks the add-new entry and is sent as EBookUserId on save.
+      // A fresh id per screen marks the add-new entry; sent as EBookUserId when it is chosen.
       this.AddUserId = Guid.NewGuid();
       this.MessageDisplay = messageDisplay;
       
@@ -55,7 +55,7 @@ namespace Elravan.API.Models.OfficeStaff
       { SelectedValue = false };
 
       this.RetryCommand = commandCreator.CreateCommand(async () => await this.DoRetry(),
-        () => { return !this.IsConnected && (!this.IsActivated || this.IsInVerify || this.IsInSave); });
+        () => { return !this.IsActivated || this.IsInVerify || this.IsInSave; });
       this.VerifyCommand = commandCreator.CreateCommand(async () => await this.Verify(),
         () => { return this.NeedsVerification; });
 
@@ -404,10 +404,11 @@ namespace Elravan.API.Models.OfficeStaff
         this.IsBusy = true;
         this.IsInVerify = true;
 
-        // Validation failure returns without clearing IsBusy or IsInVerify, so the busy state
-        // remains.
+        // A validation failure leaves the page as it was, so the password can be entered again.
         if (!this.Password.IsValid(out List<ValidationResult> validation))
         {
+          this.IsBusy = false;
+          this.IsInVerify = false;
           if (this.MessageDisplay != null)
             await this.MessageDisplay.DisplayAlert("Invalid Entry",
               "Please correct the following:" + Environment.NewLine +
@@ -422,6 +423,9 @@ namespace Elravan.API.Models.OfficeStaff
           this.ErrorMessage = Resources.Supply_NotConnectedMessage;
           return false;
         }
+
+        // The page binds Password.Password; NewPassword is what is sent.
+        this.NewPassword = this.Password.SecurePassword;
 
         // Used only to turn the SecureString into plain text for the request. The user name is
         // left empty.
@@ -512,8 +516,8 @@ namespace Elravan.API.Models.OfficeStaff
                 "The following error has occurred:" + Environment.NewLine +
                 this.ErrorMessage,
                 "OK", "No");
-              // IsBusy is left set here. Retry is offered instead, and RetryCommand allows it only
-              // while disconnected and IsInSave is still true.
+              // IsBusy is left set here. Retry is offered instead, and RetryCommand allows it while
+              // IsInSave is still true.
               this.CanRetry = true;
               break;
 
@@ -582,7 +586,7 @@ namespace Elravan.API.Models.OfficeStaff
         UserId = this.UserId,
         PlatformCode = this.PlatformCode,
         ListingId = this.ListingId,
-        EBookUserId = this.AddUserId,
+        EBookUserId = this.SelectedUser?.RowId ?? this.AddUserId,
         Email = mod_email,
         IsCompanyAdmin = this.IsCompanyAdmin?.Value ?? false,
         CheckFirmId = checkFirmId,
@@ -599,7 +603,7 @@ namespace Elravan.API.Models.OfficeStaff
         request.Volumes.Add(new UserVolume()
         {
           Volume = v.Volume,
-          UserId = this.UserId,
+          UserId = request.EBookUserId,
           Quantity = v.Quantity,
           IsInUse = v.IsSelected
         });

@@ -110,11 +110,10 @@ namespace Elravan.API.Models.OfficeStaff
             set
             {
                 Volume.Quantity = value;
-                // The check runs before UserCount is refreshed from the new quantity, so
-                // HasTooManyUsers is compared against the previous limit until the next check.
+                // UserCount is refreshed from the new quantity before the check runs against it.
+                UserCount = Volume.UserCount();
                 CheckUserCount();
                 OnPropertyChanged();
-                UserCount = Volume.UserCount();
             }
         }
         public IDatabaseCoreBase Database { get; }

@@ -20,6 +20,10 @@ namespace Elravan.Mobile.View.Account
 			message.SetBinding(Label.TextProperty, "GrantAccessToVolumeMessage");
 			message.SetBinding(VisualElement.IsVisibleProperty, "HasAccessToCurrentVolume", converter: (IValueConverter)Application.Current.Resources["NotBoolConverter"]);
 
+			var error = new Label { Style = (Style)Application.Current.Resources["ErrorMessage"] };
+			error.SetBinding(Label.TextProperty, "ErrorMessage");
+			error.SetBinding(VisualElement.IsVisibleProperty, "ErrorMessage", converter: (IValueConverter)Application.Current.Resources["NotIsStringEmptyConverter"]);
+
 			var users = new StackLayout { Spacing = 0 };
 			users.SetBinding(BindableLayout.ItemsSourceProperty, "VolumeModel.Items");
 			BindableLayout.SetItemTemplate(users, new DataTemplate(() =>
@@ -34,7 +38,7 @@ namespace Elravan.Mobile.View.Account
 				Content = new StackLayout
 				{
 					Padding = (Thickness)Application.Current.Resources["PagePadding"],
-					Children = { message, users, addUser }
+					Children = { error, message, users, addUser }
 				}
 			};
 		}

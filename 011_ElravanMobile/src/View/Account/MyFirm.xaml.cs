@@ -1,8 +1,10 @@
 using System;
+using System.Linq;
 using Elravan.API.Data.User;
 using Elravan.Couchbase;
 using Elravan.Mobile.View.Private.Controls;
 using Elravan.Mobile.ViewModel.Account;
+using Elravan.Mobile.ViewModel.Private;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -46,6 +48,9 @@ namespace Elravan.Mobile.View.Account
         {
             base.OnDisappearing();
             await _model.Deactivated();
+            // Gone back from (not covered by an editor): the server database the model opened closes.
+            if (!FrameModel.Current.Navigation.NavigationStack.Contains(this))
+                await _model.DisposeAsync();
         }
 
         void EmailBehavior_OnTapped(object sender, EventArgs e)

@@ -184,8 +184,9 @@ namespace Elravan.Mobile.ViewModel.Account
 
                 try
                 {
-                    // Newest entries first. Items is not cleared, so running the command again
-                    // appends the entries a second time.
+                    // Newest entries first; the list is refilled, so running the command again
+                    // does not repeat entries.
+                    Items.Clear();
                     foreach (var l in Database.Current.Log.GetLogEntries(false).OrderByDescending(l => l.LogDate))
                         Items.Add(new LogEntryModel(l));
 

@@ -47,9 +47,9 @@ namespace Elravan.Mobile.ViewModel.Account
 
         protected virtual async ValueTask DisposeAsyncCore()
         {
-            // Closes only a Database that is ready, so disposing an unopened or foreign manager
-            // does nothing.
-            if (Manager is Database db && db.IsReady)
+            // Closes only the ready Database this model opened, so disposing an unopened manager or
+            // the app's own does nothing.
+            if (Manager is Database db && db != Database.Current && db.IsReady)
                 await db.CloseAsync();
         }
 
@@ -144,23 +144,23 @@ namespace Elravan.Mobile.ViewModel.Account
             // getting the wrapper instance with the correct settings set up
             var newUser = new UserWrapper<UserVolume>(e as User);
 
+            // Listed first, so selecting it below goes through the editor's change tracking
+            VolumeModel.Items.Add(newUser);
+
             // Is the volume not at capacity?  We then auto-select the user to be on the volume.
             // The ability for the person to add the user implies that have the availability first.  So this
             // will only get used if the system default gets changed to a max in future causing a dissonance.
-            if (VolumeModel.UserCount < VolumeModel.Quantity && VolumeModel.SaveCommand.CanExecute(null))
+            if (VolumeModel.SelectedUserCount < VolumeModel.UserCount && VolumeModel.SaveCommand.CanExecute(null))
             {
                 newUser.IsSelected = true;
 
                 VolumeModel.SaveCommand.Execute(null);
             }
-
-            // Raise the changed event for the selected member
-            VolumeModel.Items.Add(newUser);
         }
 
         /// <summary>
-        /// Opens a separate server connection for this volume; the busy flag frames the open. If
-        /// opening fails, the flag is never cleared.
+        /// Opens a separate server connection for this volume; the busy flag frames the open, and is
+        /// cleared whether or not it opens.
         /// </summary>
         protected override async Task<IDatabaseManager> CreateManagerForAgentUsingServerAsync()
         {
@@ -182,10 +182,15 @@ namespace Elravan.Mobile.ViewModel.Account
                 true,
                 true){ UserId = Database.Current.UserId, PlatformCode = DorvaLix.Xamarin.Forms.PlatformSpecific.PlatformCode };
 
-            await manager.OpenForServer();
-
-            // Inform the UI that we are no longer doing work
-            MainThread.BeginInvokeOnMainThread(() => IsDatabaseBusy = false);
+            try
+            {
+                await manager.OpenForServer();
+            }
+            finally
+            {
+                // Inform the UI that we are no longer doing work
+                MainThread.BeginInvokeOnMainThread(() => IsDatabaseBusy = false);
+            }
 
             return manager;
         }

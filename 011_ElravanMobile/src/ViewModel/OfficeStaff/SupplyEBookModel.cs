@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
+using Xamarin.Forms;
 
 namespace Elravan.Mobile.ViewModel.OfficeStaff
 {
@@ -26,6 +27,24 @@ namespace Elravan.Mobile.ViewModel.OfficeStaff
         private void Connectivity_ConnectivityChanged(object sender, ConnectivityChangedEventArgs e)
         {
             IsConnected = App.IsConnected(e.NetworkAccess);
+        }
+
+        /// <summary>
+        /// Verify and Retry are offered as the steps they follow change.
+        /// </summary>
+        protected override void OnPropertyChanged(string propertyName = null)
+        {
+            base.OnPropertyChanged(propertyName);
+            switch (propertyName)
+            {
+                case nameof(NeedsVerification):
+                case nameof(IsActivated):
+                case nameof(IsInVerify):
+                case nameof(IsInSave):
+                    (VerifyCommand as Command)?.ChangeCanExecute();
+                    (RetryCommand as Command)?.ChangeCanExecute();
+                    break;
+            }
         }
 
         #endregion //Private Members

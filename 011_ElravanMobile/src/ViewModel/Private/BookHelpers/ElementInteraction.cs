@@ -1,5 +1,6 @@
 using Elravan.API.Data;
 using Elravan.API.Data.Tracking;
+using Elravan.API.Data.User;
 using Elravan.Document;
 using Elravan.Document.Interaction;
 using Elravan.Mobile.View.Account;
@@ -7,6 +8,7 @@ using Elravan.Mobile.View.Private;
 using Elravan.Mobile.View.Private.Accounting;
 using Elravan.Mobile.View.Private.BookHelpers;
 using Elravan.Mobile.View.Private.Editors;
+using Elravan.Mobile.View.Private.OfficeStaff;
 using System;
 using System.Linq;
 using System.Net;
@@ -152,7 +154,18 @@ namespace Elravan.Mobile.ViewModel.Private.BookHelpers
                         .PushModalAsync(new CardEditor(dataItemId, false));
                     break;
                 case ActionTypes.SupplyEBook:
-                    await FrameModel.Current.Navigation.PushAsync(new MyFirm(Database.Current.User as Couchbase.User.User, dataItemId));
+                    // Office staff provision the listing's account through their own pages; agents
+                    // manage the listing's firm.
+                    if (Database.Current.UserType.IsOffice())
+                    {
+                        var staffPage = await App.CurrentPage.DisplayActionSheet(item.ActionName, "Close", null, "Account Details", "Supply e-Book");
+                        if (staffPage == "Account Details")
+                            await FrameModel.Current.Navigation.PushAsync(new AccountDetails(dataItemId));
+                        else if (staffPage == "Supply e-Book")
+                            await FrameModel.Current.Navigation.PushAsync(new SupplyEBook(dataItemId));
+                    }
+                    else
+                        await FrameModel.Current.Navigation.PushAsync(new MyFirm(Database.Current.User as Couchbase.User.User, dataItemId));
                     break;
                 case ActionTypes.CreateInvoice:
                     await FrameModel.Current.Navigation.PushModalAsync(new InvoiceEditor(dataItemId));
