@@ -1,7 +1,7 @@
 // Stand-in for Telerik UI for Xamarin's RadPopup (Telerik.XamarinForms.Primitives): opening shows
 // its content on a modal page over the current one (the outside colour as its background);
 // closing, or the page being dismissed, closes it. Attached to a view with RadPopup.Popup it
-// takes that view's binding context.
+// takes that view's binding context, and its content's parents lead through it to that view.
 using Xamarin.Forms;
 
 namespace Telerik.XamarinForms.Primitives
@@ -11,7 +11,7 @@ namespace Telerik.XamarinForms.Primitives
 	public enum PopupAnimationType { Fade, FadeIn = Fade }
 
 	[ContentProperty(nameof(Content))]
-	public class RadPopup : BindableObject
+	public class RadPopup : Element
 	{
 		public static readonly BindableProperty PopupProperty =
 			BindableProperty.CreateAttached("Popup", typeof(RadPopup), typeof(RadPopup), null, propertyChanged: OnPopupAttached);
@@ -41,10 +41,13 @@ namespace Telerik.XamarinForms.Primitives
 			if (newValue is RadPopup popup)
 			{
 				popup.BindingContext = target.BindingContext;
-				target.PropertyChanged += (s, e) =>
+				popup.Parent = target as Element;
+				// BindingContextChanged also tells of a context inherited from the parent.
+				target.BindingContextChanged += (s, e) =>
 				{
-					if (e.PropertyName == BindingContextProperty.PropertyName && GetPopup(target) == popup)
+					if (GetPopup(target) == popup)
 						popup.BindingContext = target.BindingContext;
+				popup.Parent = target as Element;
 				};
 			}
 		}
@@ -64,6 +67,7 @@ namespace Telerik.XamarinForms.Primitives
 			if (open && _page == null)
 			{
 				_page = new ContentPage { BackgroundColor = OutsideBackgroundColor, Content = Content, BindingContext = BindingContext };
+				KeepContent();
 				_page.Disappearing += (s, e) => { _page = null; IsOpen = false; };
 				navigation.PushModalAsync(_page, false);
 			}
@@ -74,7 +78,14 @@ namespace Telerik.XamarinForms.Primitives
 				if (navigation.ModalStack.Count > 0 && navigation.ModalStack[navigation.ModalStack.Count - 1] == page)
 					navigation.PopModalAsync(false);
 				page.Content = null;
+				KeepContent();
 			}
+		}
+
+		void KeepContent()
+		{
+			if (Content != null)
+				Content.Parent = this;
 		}
 	}
 }

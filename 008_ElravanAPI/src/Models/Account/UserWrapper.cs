@@ -47,6 +47,8 @@ namespace Elravan.API.Models.Account
             OnPropertyChanged("Email");
             OnPropertyChanged("LastLoginDate");
             OnPropertyChanged("LastActivityDate");
+            // Views bound through User (User.WorkPhone and the like) read it again.
+            OnPropertyChanged("User");
         }
     }
 
