@@ -9,8 +9,8 @@ namespace Elravan.Mobile
     public static class DatabaseExtensions
 	{
 		/// <summary>
-		/// Shared by every Database instance; Suspend and DeleteUserData reset it so the next Open
-		/// runs in full.
+		/// Shared by every Database instance; Suspend, CloseAndStopSync and DeleteUserData reset it
+		/// so the next Open runs in full.
 		/// </summary>
 		static bool _openCalled;
 
@@ -76,6 +76,7 @@ namespace Elravan.Mobile
             }
             catch
             { }
+            _openCalled = false;
         }
 
 		public static void Suspend(this Database database)
