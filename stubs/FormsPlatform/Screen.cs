@@ -144,9 +144,9 @@ namespace FormsPlatform
                     Enable(child);
             }
             Enable(page);
-            // Its containers (navigation page, shell) are on the screen too, so alerts they show appear.
-            for (var parent = page.Parent; parent != null; parent = parent.Parent)
-                if (parent is VisualElement v)
+            // Its containers are on the screen too: an alert asked of the main page shows.
+            for (var e = page.Parent; e != null; e = e.Parent)
+                if (e is VisualElement v)
                     v.IsPlatformEnabled = true;
             page.Layout(new Rectangle(0, 0, Phone.ScreenWidth, Phone.ScreenHeight));
         }
