@@ -83,9 +83,9 @@ namespace Elravan.Tests.Jobs
         [Fact]
         public void UserWithoutTheVolumeIsHeldThenSignsOut()
         {
-            SignIn(_server, Staff, StaffPassword);
+            SignIn(_server, "novolume@example.com", "novol123");
             Assert.IsType<NeedsCurrentVolume>(Screen.CurrentPage);
-            Assert.Contains("Email: " + Staff, Screen.Text());
+            Assert.Contains("Email: novolume@example.com", Screen.Text());
             Tap("Attempt Access");
             Assert.IsType<NeedsCurrentVolume>(Screen.CurrentPage);
 
