@@ -42,12 +42,11 @@ namespace Telerik.XamarinForms.Primitives
 			{
 				popup.BindingContext = target.BindingContext;
 				popup.Parent = target as Element;
-				// BindingContextChanged also tells of a context inherited from the parent.
+				// BindingContextChanged also follows a context inherited from the parent.
 				target.BindingContextChanged += (s, e) =>
 				{
 					if (GetPopup(target) == popup)
 						popup.BindingContext = target.BindingContext;
-				popup.Parent = target as Element;
 				};
 			}
 		}
