@@ -26,20 +26,12 @@ namespace Elravan.Tests.Jobs
         static readonly Guid Firm = new Guid("30000000-0000-0000-0000-000000000001");
         readonly ServerFixture _server;
 
-        public AccountTests(ServerFixture server)
-        {
-            _server = server;
-            if (Database.Current != null)
-                AppSession.End();
-        }
+        public AccountTests(ServerFixture server) => _server = server;
 
-        // The firm's listing arrives with the e-book's sync; My Firm reads the firm from it. (After
-        // another app in this process the e-book's sync may have to be started again: issue 12.)
+        // The firm's listing arrives with the e-book's sync; My Firm reads the firm from it.
         void SignInToTheFirm()
         {
             AppSession.SignIn(_server);
-            if (!Phone.RunUntil(() => Database.Current.GetCardAsync(Firm).Result != null, 5000))
-                Database.Current.EBookCB.StartReplicator(true, true);
             Assert.True(Phone.RunUntil(() => Database.Current.GetCardAsync(Firm).Result != null, 20000));
         }
 

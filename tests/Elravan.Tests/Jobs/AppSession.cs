@@ -35,14 +35,6 @@ namespace Elravan.Tests.Jobs
             return app;
         }
 
-        /// <summary>Closes the databases of the app started before, as signing out does, so the next
-        /// app opens its own in full.</summary>
-        public static void End()
-        {
-            var closing = Mobile.DatabaseExtensions.CloseAndStopSync(Elravan.Couchbase.Database.Current);
-            Phone.RunUntil(() => closing.IsCompleted);
-        }
-
         public static void Tap(string text)
         {
             Assert.True(Screen.Tap(text), "nothing to tap: " + text + "\n" + Screen.Text());
