@@ -1,7 +1,8 @@
 // Stand-in for Telerik UI for Xamarin's RadPopup (Telerik.XamarinForms.Primitives): opening shows
 // its content on a modal page over the current one (the outside colour as its background);
 // closing, or the page being dismissed, closes it. Attached to a view with RadPopup.Popup it
-// takes that view's binding context; unattached it does not open.
+// takes that view's binding context, and its content's parents lead through it to that view;
+// unattached it does not open.
 using Xamarin.Forms;
 
 namespace Telerik.XamarinForms.Primitives
@@ -11,7 +12,7 @@ namespace Telerik.XamarinForms.Primitives
 	public enum PopupAnimationType { Fade, FadeIn = Fade }
 
 	[ContentProperty(nameof(Content))]
-	public class RadPopup : BindableObject
+	public class RadPopup : Element
 	{
 		public static readonly BindableProperty PopupProperty =
 			BindableProperty.CreateAttached("Popup", typeof(RadPopup), typeof(RadPopup), null, propertyChanged: OnPopupAttached);
@@ -43,6 +44,7 @@ namespace Telerik.XamarinForms.Primitives
 			{
 				popup._target = target;
 				popup.BindingContext = target.BindingContext;
+				popup.Parent = target as Element;
 				// BindingContextChanged also follows a context inherited from the parent.
 				target.BindingContextChanged += (s, e) =>
 				{
@@ -68,6 +70,7 @@ namespace Telerik.XamarinForms.Primitives
 			if (open && _page == null)
 			{
 				_page = new ContentPage { BackgroundColor = OutsideBackgroundColor, Content = Content, BindingContext = BindingContext };
+				KeepContent();
 				_page.Disappearing += (s, e) => { _page = null; IsOpen = false; };
 				navigation.PushModalAsync(_page, false);
 			}
@@ -78,7 +81,14 @@ namespace Telerik.XamarinForms.Primitives
 				if (navigation.ModalStack.Count > 0 && navigation.ModalStack[navigation.ModalStack.Count - 1] == page)
 					navigation.PopModalAsync(false);
 				page.Content = null;
+				KeepContent();
 			}
+		}
+
+		void KeepContent()
+		{
+			if (Content != null)
+				Content.Parent = this;
 		}
 	}
 }
