@@ -49,7 +49,7 @@ namespace Elravan.Mobile.View.Account
             base.OnDisappearing();
             await _model.Deactivated();
             // Gone back from (not covered by an editor): the server database the model opened closes.
-            if (!FrameModel.Current.Navigation.NavigationStack.Contains(this))
+            if (FrameModel.Current.Navigation?.NavigationStack.Contains(this) != true)
                 await _model.DisposeAsync();
         }
 
