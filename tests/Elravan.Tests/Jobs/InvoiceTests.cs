@@ -99,19 +99,21 @@ namespace Elravan.Tests.Jobs
             AppSession.Tap("Ok");
 
             AppSession.Tap("Capitol Chapel");
+            AppSession.Tap("Edit");
+            var editor = (InvoiceEditorModel)Screen.CurrentPage.BindingContext;
+            Assert.Equal((161d, 50d, 111d), (editor.Total, editor.Payments, editor.BalanceDue));
+            AppSession.Tap("Print");
+            Assert.Contains("Page 1 of 1", AppSession.Settle());
+            Screen.Back();
+            AppSession.Tap("Cancel");
+
+            AppSession.Tap("Capitol Chapel");
             AppSession.Tap("Copy");
             AppSession.Type("(your invoice #)", "1002");
             AppSession.Tap("Save");
             var both = Invoices(chapel);
             Assert.Equal(new[] { "1001", "1002" }, both.Select(h => h.InvoiceNumber).OrderBy(n => n));
             Assert.Equal(2, both.Select(h => h.RowId).Distinct().Count());
-
-            AppSession.Tap("Capitol Chapel");
-            AppSession.Tap("Edit");
-            AppSession.Tap("Print");
-            Assert.Contains("Page 1 of 1", AppSession.Settle());
-            Screen.Back();
-            AppSession.Tap("Cancel");
 
             AppSession.Tap("Capitol Chapel");
             AppSession.Tap("Delete");

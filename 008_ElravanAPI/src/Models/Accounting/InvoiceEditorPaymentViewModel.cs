@@ -15,6 +15,8 @@ namespace Elravan.API.Models.Accounting
         public InvoiceEditorPaymentViewModel(IInvoiceEditorModel owner, IPayment item, ICommandCreator creator) : base(item, creator)
         {
             Owner = owner;
+            // The given item fills the fields now; OnItemChanged runs by itself only on a change.
+            OnItemChanged();
         }
 
         protected IInvoiceEditorModel Owner { get; }
