@@ -276,12 +276,7 @@ namespace Elravan.Couchbase
 							// With a date range, complete notes are selected by their complete
 							// date falling in the range; without one, any complete note.
 							if (options.StartDate.HasValue || options.EndDate.HasValue)
-							{
-								if (options.StartDate.HasValue)
-									predicate = predicate.And(completeDate.GreaterThanOrEqualTo(CBLiteQueryExpression.Date(options.StartDate.Value)));
-								if (options.EndDate.HasValue)
-									predicate = predicate.And(completeDate.LessThanOrEqualTo(CBLiteQueryExpression.Date(options.EndDate.Value)));
-							}
+								predicate = Within(predicate, completeDate, options.StartDate, options.EndDate);
 							else
 								predicate = predicate.And(completeDate.NotNullOrMissing());
 							ordering = Ordering.Expression(completeDate);
@@ -290,12 +285,7 @@ namespace Elravan.Couchbase
 							// With a date range, by note date only; without one, a task not yet
 							// complete that has a follow-up date.
 							if (options.StartDate.HasValue || options.EndDate.HasValue)
-							{
-								if (options.StartDate.HasValue)
-									predicate = predicate.And(noteDate.GreaterThanOrEqualTo(CBLiteQueryExpression.Date(options.StartDate.Value)));
-								if (options.EndDate.HasValue)
-									predicate = predicate.And(noteDate.LessThanOrEqualTo(CBLiteQueryExpression.Date(options.EndDate.Value)));
-							}
+								predicate = Within(predicate, noteDate, options.StartDate, options.EndDate);
 							else
 								predicate = predicate.And(completeDate.IsNullOrMissing()).And(followUpDate.NotNullOrMissing());
 							ordering = Ordering.Expression(followUpDate);
@@ -306,10 +296,7 @@ namespace Elravan.Couchbase
 							break;
 						default:
 							// The bounds are cut to the start of their day.
-							if (options.StartDate.HasValue)
-								predicate = predicate.And(noteDate.GreaterThanOrEqualTo(CBLiteQueryExpression.Date(options.StartDate.Value.Date)));
-							if (options.EndDate.HasValue)
-								predicate = predicate.And(noteDate.LessThanOrEqualTo(CBLiteQueryExpression.Date(options.EndDate.Value.Date)));
+							predicate = Within(predicate, noteDate, options.StartDate?.Date, options.EndDate?.Date);
 							break;
 					}
 
@@ -349,6 +336,18 @@ namespace Elravan.Couchbase
 			}
 
 			return results;
+		}
+
+		/// <summary>
+		/// The predicate with the date property bounded by whichever of start and end is given.
+		/// </summary>
+		static global::Couchbase.Lite.Query.IExpression Within(global::Couchbase.Lite.Query.IExpression predicate, global::Couchbase.Lite.Query.IExpression date, DateTimeOffset? start, DateTimeOffset? end)
+		{
+			if (start.HasValue)
+				predicate = predicate.And(date.GreaterThanOrEqualTo(CBLiteQueryExpression.Date(start.Value)));
+			if (end.HasValue)
+				predicate = predicate.And(date.LessThanOrEqualTo(CBLiteQueryExpression.Date(end.Value)));
+			return predicate;
 		}
 	}
 }
