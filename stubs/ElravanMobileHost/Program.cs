@@ -100,11 +100,13 @@ namespace ElravanMobileHost
                 case "tap":
                     return Screen.Tap(rest);
                 case "type":
-                    // The field is one word or "a quoted name".
+                case "enter":
+                    // The field is one word or "a quoted name"; enter then presses the keyboard's Return/Done in it.
                     int end = rest.StartsWith("\"") ? rest.IndexOf('"', 1) : rest.IndexOf(' ');
+                    var done = command[0] == "enter";
                     if (end < 0)
-                        return Screen.Type(rest.Trim('"'), "");
-                    return Screen.Type(rest.Substring(0, end).Trim('"'), rest.Substring(end + 1).Trim());
+                        return Screen.Type(rest.Trim('"'), "", done);
+                    return Screen.Type(rest.Substring(0, end).Trim('"'), rest.Substring(end + 1).Trim(), done);
                 case "back":
                     return Screen.Back();
                 case "sleep":
@@ -121,7 +123,7 @@ namespace ElravanMobileHost
                     var xy = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
                     return xy.Length == 2 && float.TryParse(xy[0], out var x) && float.TryParse(xy[1], out var y) && Touch(x, y);
                 default:
-                    Console.WriteLine("commands: tap TEXT | type FIELD TEXT | back | sleep | resume | screen | png FILE | touch X Y");
+                    Console.WriteLine("commands: tap TEXT | type FIELD TEXT | enter FIELD TEXT | back | sleep | resume | screen | png FILE | touch X Y");
                     return true;
             }
         }

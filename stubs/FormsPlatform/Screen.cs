@@ -40,6 +40,7 @@ namespace FormsPlatform
             public readonly List<Target> Fields = new List<Target>();
             public readonly Dictionary<Element, Action> ItemTaps = new Dictionary<Element, Action>();
             public string LastLabel;
+            public Target Unnamed;
 
             public void Line(int depth, string text) => Text.Append(' ', depth * 2).AppendLine(text);
         }
@@ -212,8 +213,16 @@ namespace FormsPlatform
 
         static string Field(string name, string value) => $"[{name}: {value}]";
 
-        static void AddField(Context c, Element e, string[] names, Action<string> set) =>
-            c.Fields.Add(new Target { Names = names.Concat(new[] { e.AutomationId, c.LastLabel }).Where(n => !string.IsNullOrEmpty(n)).ToArray(), Element = e, Set = set });
+        static void AddField(Context c, Element e, string[] names, Action<string> set, string shown = null)
+        {
+            var target = new Target { Names = names.Concat(new[] { e.AutomationId, c.LastLabel }).Where(n => !string.IsNullOrEmpty(n)).ToArray(), Element = e, Set = set };
+            // A field with no name of its own is found by the value it shows, or by the text that
+            // follows it in its row (the next label, before another field).
+            c.Unnamed = target.Names.Length == 0 ? target : null;
+            if (c.Unnamed != null && !string.IsNullOrEmpty(shown))
+                target.Names = new[] { shown };
+            c.Fields.Add(target);
+        }
 
         static void Walk(Element e, int depth, Context c)
         {
@@ -228,6 +237,9 @@ namespace FormsPlatform
                         c.Line(depth, text);
                         c.Tappables.Add(new Target { Names = new[] { text }, Element = l, Tap = () => Activate(l, c) });
                         c.LastLabel = text.Trim();
+                        if (c.Unnamed != null)
+                            c.Unnamed.Names = c.Unnamed.Names.Append(c.LastLabel).ToArray();
+                        c.Unnamed = null;
                     }
                     foreach (var span in l.FormattedText?.Spans ?? Enumerable.Empty<Span>())
                         if (span.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer link)
@@ -255,12 +267,13 @@ namespace FormsPlatform
                     AddField(c, sb, new[] { sb.Placeholder }, v => sb.Text = v);
                     return;
                 case Picker p:
-                    c.Line(depth, Field(p.Title ?? c.LastLabel, p.SelectedIndex >= 0 && p.SelectedIndex < p.Items.Count ? p.Items[p.SelectedIndex] : null));
-                    AddField(c, p, new[] { p.Title }, v => p.SelectedIndex = p.Items.IndexOf(p.Items.FirstOrDefault(i => Matches(i, v, true)) ?? v));
+                    var item = p.SelectedIndex >= 0 && p.SelectedIndex < p.Items.Count ? p.Items[p.SelectedIndex] : null;
+                    c.Line(depth, Field(p.Title ?? c.LastLabel, item));
+                    AddField(c, p, new[] { p.Title }, v => p.SelectedIndex = p.Items.IndexOf(p.Items.FirstOrDefault(i => Matches(i, v, true)) ?? v), item);
                     return;
                 case DatePicker dp:
                     c.Line(depth, Field(c.LastLabel, dp.Date.ToString(dp.Format)));
-                    AddField(c, dp, new string[0], v => dp.Date = DateTime.Parse(v));
+                    AddField(c, dp, new string[0], v => dp.Date = DateTime.Parse(v), dp.Date.ToString(dp.Format));
                     return;
                 case CheckBox cb:
                     c.Line(depth, (cb.IsChecked ? "[x] " : "[ ] ") + c.LastLabel);
@@ -405,7 +418,7 @@ namespace FormsPlatform
                 selectable.SelectedItems.Add(item);
         }
 
-        /// <summary>A touch on the element: the nearest button, tap gesture or list item at or above it.</summary>
+        /// <summary>A touch on the element: the nearest button, tap gestures (all of a view's) or list item at or above it.</summary>
         static bool Activate(Element element, Context c)
         {
             for (var e = element; e != null; e = e.Parent)
@@ -417,9 +430,9 @@ namespace FormsPlatform
                     b.SendClicked();
                     return true;
                 }
-                if (e is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer tap)
+                if (e is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().ToList() is var taps && taps.Count > 0)
                 {
-                    tap.SendTapped(v);
+                    taps.ForEach(tap => tap.SendTapped(v));
                     return true;
                 }
                 if (c.ItemTaps.TryGetValue(e, out var itemTap))
@@ -460,8 +473,9 @@ namespace FormsPlatform
         }
 
         /// <summary>Types into the field found by its placeholder, label, title or automation id
-        /// (a picker takes the item shown, a check box or switch true/false). False when not found.</summary>
-        public static bool Type(string field, string text)
+        /// (a picker takes the item shown, a check box or switch true/false); with done, then presses the
+        /// keyboard's Return/Done in that entry (its Completed and ReturnCommand). False when not found.</summary>
+        public static bool Type(string field, string text, bool done = false)
         {
             if (OpenDialog != null)
                 return false;
@@ -469,6 +483,8 @@ namespace FormsPlatform
             if (target == null)
                 return false;
             target.Set(text);
+            if (done)
+                (target.Element as Entry)?.SendCompleted();
             return true;
         }
 
