@@ -9,6 +9,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
+using System.Threading;
+using System.Threading.Tasks;
 using Couchbase.Lite.Query;
 
 namespace Couchbase.Lite
@@ -168,6 +170,17 @@ namespace Couchbase.Lite
 			}
 		}
 
+		/// <summary>Raises them after the saving call has returned, as Couchbase Lite does: posted to the
+		/// caller's synchronization context (the phone's main-thread loop) when it has one, else run as a task.</summary>
+		public void NotifyLater(IReadOnlyList<string> ids)
+		{
+			var context = SynchronizationContext.Current;
+			if (context != null)
+				context.Post(_ => Notify(ids), null);
+			else
+				Task.Run(() => Notify(ids));
+		}
+
 		public static void Forget(string folder)
 		{
 			lock (Open)
@@ -212,7 +225,7 @@ namespace Couchbase.Lite
 		{
 			lock (Store)
 				Store.Put(document.Id, (Dictionary<string, object>)Values.Normalize(document.Data), false, true);
-			Store.Notify(new[] { document.Id });
+			Store.NotifyLater(new[] { document.Id });
 		}
 
 		public void Delete(Document document)
@@ -223,7 +236,7 @@ namespace Couchbase.Lite
 					throw new CouchbaseLiteException(CouchbaseLiteError.NotFound, $"Document {document.Id} not found.");
 				Store.Put(document.Id, new Dictionary<string, object>(), true, true);
 			}
-			Store.Notify(new[] { document.Id });
+			Store.NotifyLater(new[] { document.Id });
 		}
 
 		/// <summary>Closes the database and deletes its folder.</summary>
