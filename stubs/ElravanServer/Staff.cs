@@ -131,7 +131,8 @@ namespace ElravanServer
 			var firmVolume = Volumes(store, listingId).FirstOrDefault(v => (string)v.Body["Volume"] == volume)
 				?? throw new ApiFault(Codes.Error, $"The firm has no volume {volume}.");
 			var include = (r.GetValue("UsersToInclude", StringComparison.OrdinalIgnoreCase) ?? new JArray()).Select(u => ((JObject)u).Guid("RowId")).ToHashSet();
-			if (include.Count > ((int?)firmVolume.Body["Quantity"] ?? 0))
+			// The app's rule (008 IVolumeExtensions.UserCount): the firm's books serve Quantity * 2 + 1 users.
+			if (include.Count > ((int?)firmVolume.Body["Quantity"] ?? 0) * 2 + 1)
 				throw new ApiFault(Codes.Error, $"The firm has {firmVolume.Body["Quantity"]} book(s) of volume {volume}.");
 			foreach (var user in store.Core.OfType("User").Where(u => (string)u.Body["FirmGuid"] == listingId.ToString()).ToList())
 			{
