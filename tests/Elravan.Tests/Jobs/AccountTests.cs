@@ -17,7 +17,7 @@ using MyFirmModel = Elravan.Mobile.ViewModel.Account.MyFirmModel;
 namespace Elravan.Tests.Jobs
 {
     /// <summary>
-    /// Issue 15: profile, my firm, about, and the office-staff pages. The staff pages open from a
+    /// ViewProfile and EditProfile, MyFirm, About, and the OfficeStaff pages (AccountDetails, SupplyEBook). The staff pages open from a
     /// listing's Provision Account action, run here with the firm's listing id of the data file.
     /// </summary>
     [Collection("Phone")]

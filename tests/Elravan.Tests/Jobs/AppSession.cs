@@ -7,8 +7,8 @@ namespace Elravan.Tests.Jobs
 {
     /// <summary>
     /// The app as the host runs it: started on the phone stand-in in a new data folder, against the
-    /// stand-in server of the test class, driven by typed touches. Job tests share it; they run in
-    /// the "Phone" collection with an IClassFixture&lt;ServerFixture&gt;.
+    /// stand-in server of the test class, driven by typed touches. The test classes of this folder share it;
+    /// they run in the "Phone" collection with an IClassFixture&lt;ServerFixture&gt;.
     /// </summary>
     public static class AppSession
     {

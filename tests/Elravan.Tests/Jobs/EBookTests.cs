@@ -14,8 +14,8 @@ using Xunit;
 namespace Elravan.Tests.Jobs
 {
     /// <summary>
-    /// The e-book jobs on the volume the server's data file syncs to a new phone: search, contents,
-    /// list, PDF, actions on a listing and a city, rotating ads, my ads.
+    /// The e-book pages on the volume the server's data file syncs to a new phone: EBook's search,
+    /// EBookContents, EBookResultsList, EBookResultsPdf, actions on a listing and a city, rotating ads, MyAds.
     /// </summary>
     [Collection("Phone")]
     public class EBookTests : IClassFixture<ServerFixture>

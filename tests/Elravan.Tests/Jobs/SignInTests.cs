@@ -15,7 +15,7 @@ using static Elravan.Tests.Jobs.AppSession;
 
 namespace Elravan.Tests.Jobs
 {
-    /// <summary>Issue 11: sign in, password, new account, current volume, install, sign out, suspend.</summary>
+    /// <summary>LoginModel's sign-in and password request, CreateAccount, NeedsCurrentVolume, the volume install, sign out, App sleep and resume.</summary>
     [Collection("Phone")]
     public class SignInTests : IClassFixture<ServerFixture>
     {
