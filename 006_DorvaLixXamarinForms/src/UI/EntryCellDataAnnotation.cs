@@ -334,20 +334,30 @@ namespace DorvaLix.Xamarin.Forms.UI
                 ItemDisplayBinding = new Binding() { Path = "Text" }
             };
 
-            // The picker shows the item that matches the bound property's current value. If there
-            // is no match, it shows the first item, which is used as the "not set" entry.
+            // The picker shows the item that matches the bound property's value, now and whenever
+            // the bound object reports the property changed (an item loaded after the page is
+            // built). If there is no match, it shows the first item, which is used as the "not set"
+            // entry.
             if (!string.IsNullOrWhiteSpace(DataPropertyName))
             {
                 var prop = picker.BindingContext.GetType().GetRuntimeProperty(EntryViewBindingPath);
-                var val = prop?.GetValue(picker.BindingContext);
-                var item = itemsSource.Items.Find(val);
-                if (item != null)
+                void Select()
                 {
-                    picker.SelectedItem = item;
+                    var val = prop?.GetValue(picker.BindingContext);
+                    var item = itemsSource.Items.Find(val);
+                    if (item != null)
+                    {
+                        picker.SelectedItem = item;
+                    }
+                    else
+                    {
+                        picker.SelectedItem = ((IList)itemsSource.Items)[0];
+                    }
                 }
-                else
+                Select();
+                if (picker.BindingContext is INotifyPropertyChanged bound)
                 {
-                    picker.SelectedItem = ((IList)itemsSource.Items)[0];
+                    bound.PropertyChanged += (s, e) => { if (e.PropertyName == prop?.Name) Select(); };
                 }
             }
             // This handler is attached without checking _attrs, unlike the other pickers.

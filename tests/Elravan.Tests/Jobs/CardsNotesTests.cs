@@ -107,6 +107,7 @@ namespace Elravan.Tests.Jobs
 			SignedIn();
 			var listing = OpenListingNotes();
 			Tap("Add Note");
+			Assert.Contains("9 Oak Ave", Screen.Text());
 			Tap("Save");
 			Assert.Contains("Please enter some note text", Screen.Text());
 			Tap("Close");
@@ -189,6 +190,11 @@ namespace Elravan.Tests.Jobs
 			SignedIn();
 			Tap("More");
 			Tap("My Groupings");
+			Tap("Add Group");
+			Tap("Save");
+			Assert.Contains("Please enter a group name", Screen.OpenDialog?.Message);
+			Tap("Close");
+			Tap("Cancel");
 			foreach (var name in new[] { "Chapels", "Spare" })
 			{
 				Tap("Add Group");

@@ -64,8 +64,9 @@ namespace Elravan.Tests.Jobs
             AppSession.Tap("Save Changes");
             var line = editor.LineItems.Single();
             Assert.True(line.IsEditing);
-            Assert.Contains("Please select a product", line.ErrorMessage);
-            Assert.Contains("Please enter an amount", line.ErrorMessage);
+            Assert.Contains("Please select a product", Screen.OpenDialog?.Message);
+            Assert.Contains("Please enter an amount", Screen.OpenDialog?.Message);
+            AppSession.Tap("Close");
             AppSession.Type("(enter the description)", "Flow");
             AppSession.Tap("Flowers");
             AppSession.Type("(choose quantity)", "2");
@@ -74,12 +75,24 @@ namespace Elravan.Tests.Jobs
             AppSession.Type("(enter reference #)", "chk 12");
             AppSession.Type("Amount", "61");
             AppSession.Tap("Save Changes");
+            Assert.Contains("Please select the payment date", Screen.OpenDialog?.Message);
+            AppSession.Tap("Close");
+            // The host gives a date entry no Return key, so the date is set on the row.
+            editor.PaymentList.Single().PaymentDate = DateTimeOffset.Now;
+            AppSession.Tap("Save Changes");
             Assert.Equal((161d, 61d, 100d), (editor.Total, editor.Payments, editor.BalanceDue));
             AppSession.Tap("(add line item)");
+            AppSession.Tap("(add payment)");
+            AppSession.Type("(company name)", "");
+            AppSession.Tap("Save");
+            Assert.Contains("Please enter a company name", Screen.OpenDialog?.Message);
+            AppSession.Tap("Close");
+            AppSession.Type("(company name)", "Lee Funeral Home");
             AppSession.Tap("Save");
 
             var saved = (Header)Invoices(listing.RowId).Single();
             Assert.Equal(("Lee Funeral Home", 2, 80.5, 100d), (saved.CompanyName, (int)saved.LineItems.Single().Quantity, saved.LineItems.Single().Amount, saved.BalanceDue()));
+            Assert.Single(saved.Payments);
         }
 
         [Fact]
@@ -100,6 +113,7 @@ namespace Elravan.Tests.Jobs
 
             AppSession.Tap("Capitol Chapel");
             AppSession.Tap("Edit");
+            Assert.Contains("[Payment Terms: Net 30]", Screen.Text());
             var editor = (InvoiceEditorModel)Screen.CurrentPage.BindingContext;
             Assert.Equal((161d, 50d, 111d), (editor.Total, editor.Payments, editor.BalanceDue));
             AppSession.Tap("Print");
@@ -133,6 +147,8 @@ namespace Elravan.Tests.Jobs
             AppSession.Tap("Save");
             AppSession.Tap("Urn");
             AppSession.Tap("Edit");
+            Assert.Contains("[Taxable?: No - Tax-Exempt]", Screen.Text());
+            Assert.Contains("[Active: Active]", Screen.Text());
             AppSession.Type("Price", "250");
             AppSession.Tap("Save");
             var urn = Product("Urn");
@@ -153,6 +169,18 @@ namespace Elravan.Tests.Jobs
             var flowers = Product("Flowers");
             Assert.True(Database.Current.Core.IsProductInUse(flowers));
             Assert.False(Database.Current.Core.IsProductInUse(urn));
+
+            // Delete removes an unused product and offers to deactivate one in use.
+            products.Options.IsActive = products.Options.IsActiveOptions.Single(o => o.Value == true);
+            AppSession.Settle();
+            AppSession.Tap("Flowers");
+            AppSession.Tap("Delete");
+            Assert.Equal("Flowers is in use. Do you want to mark it as inactive?", Screen.OpenDialog?.Message);
+            AppSession.Tap("No");
+            AppSession.Tap("Urn");
+            AppSession.Tap("Delete");
+            AppSession.Tap("Yes");
+            Assert.Empty(Run(Database.Current.Core.FindProductsAsync(new ProductOptions { FirmGuid = Firm, ProductName = "Urn" })));
         }
 
         [Fact]

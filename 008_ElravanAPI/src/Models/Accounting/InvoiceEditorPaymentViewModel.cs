@@ -92,6 +92,12 @@ namespace Elravan.API.Models.Accounting
 
         protected override async Task SaveItem()
         {
+            // A payment without a date is refused, with the reasons as ErrorMessage.
+            if (!IsValid(out var results))
+            {
+                SetError(results);
+                return;
+            }
             await base.SaveItem();
             Item.Reference = Reference;
             Item.PaymentDate = PaymentDate;

@@ -598,7 +598,8 @@ namespace Elravan.API.Models.Accounting
                 Item.LineItems.Add((L)li.Item);
 
             Item.Payments.Clear();
-            foreach (var p in PaymentList)
+            // Nor is a new payment still open (never saved, or refused).
+            foreach (var p in PaymentList.Where(p => !(p.IsAdding && p.IsEditing)))
                 Item.Payments.Add((P)p.Item);
 
             // The modify stamp is set on every save, before the base save runs, so it is stored

@@ -8,8 +8,8 @@ using System.Windows.Input;
 namespace Elravan.API.Models.Accounting
 {
     /// <summary>
-    /// Builds the per-product action list (edit, activate or deactivate). Subclasses implement what
-    /// each action does.
+    /// Builds the per-product action list (edit, activate or deactivate, delete). Subclasses
+    /// implement what each action does.
     /// </summary>
     public abstract class ProductActionsViewModel : ActionsViewModel<IProduct>
     {
@@ -18,6 +18,7 @@ namespace Elravan.API.Models.Accounting
             EditCommand = creator.CreateCommand<IProduct>(async p => await DoEdit(p));
             DeactivateCommand = creator.CreateCommand<IProduct>(async p => await DoDeactivate(p));
             ActivateCommand= creator.CreateCommand<IProduct>(async p => await DoActivate(p));
+            DeleteCommand = creator.CreateCommand<IProduct>(async p => await DoDelete(p));
         }
 
         public ICommand EditCommand { get; }
@@ -26,11 +27,15 @@ namespace Elravan.API.Models.Accounting
 
         public ICommand ActivateCommand { get; }
 
+        public ICommand DeleteCommand { get; }
+
         protected abstract Task DoEdit(IProduct product);
 
         protected abstract Task DoDeactivate(IProduct product);
 
         protected abstract Task DoActivate(IProduct product);
+
+        protected abstract Task DoDelete(IProduct product);
 
         public override void PopulateActions(IProduct item, IUserBase user)
         {
@@ -54,6 +59,7 @@ namespace Elravan.API.Models.Accounting
             {
                 Actions.Add(new ActionItem { Text = Resources.Products_ActivateCommand, Icon = "\uF0E2", Command = ActivateCommand, CommandParameter = item, Tag = item });
             }
+            Actions.Add(new ActionItem { Text = Resources.Delete_Command, Icon = "\uF057", Command = DeleteCommand, CommandParameter = item, Tag = item, IsDestructive = true });
         }
     }
 }

@@ -3,6 +3,7 @@ using Elravan.API.Data.Accounting;
 using Elravan.API.Models.Accounting;
 using DorvaLix.Core.ViewModels;
 using System.Threading.Tasks;
+using DorvaLix.Xamarin.Forms.Model;
 using Xamarin.Essentials;
 
 namespace Elravan.Mobile.ViewModel.Private.Accounting
@@ -25,6 +26,9 @@ namespace Elravan.Mobile.ViewModel.Private.Accounting
         protected override async Task SaveItem()
         {
             await MainThread.InvokeOnMainThreadAsync(async () => { await base.SaveItem(); });
+            // A refused line stays open; its reasons are shown as the other editors show theirs.
+            if (IsEditing)
+                await new MessageDisplay().DisplayMessage(ErrorMessage, "Please Correct the Following", "Close");
         }
     }
 }

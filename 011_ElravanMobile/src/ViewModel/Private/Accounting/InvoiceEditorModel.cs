@@ -65,6 +65,11 @@ namespace Elravan.Mobile.ViewModel.Private.Accounting
         {
             try
             {
+                if (!IsValid(out var results))
+                {
+                    await MessageDisplay.DisplayValidationResults(results, "Please Correct the Following");
+                    return;
+                }
                 await base.SaveItem();
                 // Only a Header item is written to the document store; other IHeader
                 // implementations are saved by the base only.

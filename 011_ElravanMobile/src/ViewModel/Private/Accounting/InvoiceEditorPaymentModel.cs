@@ -2,6 +2,7 @@ using System.Threading.Tasks;
 using DorvaLix.Core.ViewModels;
 using Elravan.API.Data.Accounting;
 using Elravan.API.Models.Accounting;
+using DorvaLix.Xamarin.Forms.Model;
 using Xamarin.Essentials;
 
 namespace Elravan.Mobile.ViewModel.Private.Accounting
@@ -33,6 +34,9 @@ namespace Elravan.Mobile.ViewModel.Private.Accounting
             {
                 await base.SaveItem();
             });
+            // A refused payment stays open; its reasons are shown as the other editors show theirs.
+            if (IsEditing)
+                await new MessageDisplay().DisplayMessage(ErrorMessage, "Please Correct the Following", "Close");
         }
     }
 }

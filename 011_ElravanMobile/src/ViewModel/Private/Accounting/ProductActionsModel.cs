@@ -69,6 +69,14 @@ namespace Elravan.Mobile.ViewModel.Private.Accounting
             Elravan.Couchbase.Database.Current.CoreCB.Save(p);
             await Task.CompletedTask;
         }
+
+        protected override async Task DoDelete(IProduct product)
+        {
+            AreActionsDisplayed = false;
+            // The products page's model deletes it, or offers to deactivate a product in use.
+            (App.CurrentPage.BindingContext as ProductsModel)?.DeleteProductCommand.Execute(product);
+            await Task.CompletedTask;
+        }
     }
 
 

@@ -124,6 +124,8 @@ namespace Elravan.Mobile.ViewModel.Private.Accounting
             // With no item, or a null flag, a product defaults to taxable and active.
             IsTaxableOptions.SelectedValue = Item?.IsTaxable ?? true;
             IsActiveOptions.SelectedValue = Item?.IsActive ?? true;
+            OnPropertyChanged(nameof(IsTaxable));
+            OnPropertyChanged(nameof(IsActive));
             // Loading fields raises property changes that set IsModified; Activated clears it
             // afterwards.
             base.OnItemChanged();

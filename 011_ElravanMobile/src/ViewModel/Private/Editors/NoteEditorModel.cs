@@ -147,7 +147,8 @@ namespace Elravan.Mobile.ViewModel.Private.Editors
 
         public ObservableCollection<IContact> Contacts { get; } = new ObservableCollection<IContact>();
 
-        public ICard Listing { get; private set; }
+        private ICard _listing;
+        public ICard Listing { get => _listing; private set => SetProperty(ref _listing, value); }
         
         #endregion Properties
 

@@ -106,6 +106,11 @@ namespace Elravan.Mobile.ViewModel.Private.Editors
 
         protected override async Task SaveItem()
         {
+            if (!IsValid(out var results))
+            {
+                await new DorvaLix.Xamarin.Forms.Model.MessageDisplay().DisplayValidationResults(results, "Please Correct the Following");
+                return;
+            }
             // Nothing is written when the user made no change; the base save still runs.
             if (IsModified)
             {
