@@ -118,6 +118,23 @@ namespace Elravan.Tests.Jobs
             AppSession.Tap("Delete User");
             AppSession.Tap("Yes");
             Assert.DoesNotContain("Eve Ray", Screen.Text());
+            Assert.Equal(1, Model<MyFirmModel>().VolumeModel.SelectedUserCount);
+        }
+
+        [Fact]
+        public void MyFirmRefusesAUserPastTheVolumesUsers()
+        {
+            SignInToTheFirm();
+            Open("My Firm");
+            var editor = Model<MyFirmModel>().VolumeModel;
+            editor.Quantity = 0;
+            var user = new UserWrapper<UserVolume>(new User { RowId = Guid.NewGuid() });
+            editor.Items.Add(user);
+            user.IsSelected = true;
+            Assert.False(user.IsSelected);
+            Assert.Empty(user.User.Volumes);
+            Assert.Contains("[off]", AppSession.Settle());
+            Assert.Contains("Only 1 of the 2 users may have access to this volume.", Screen.Text());
         }
 
         [Fact]

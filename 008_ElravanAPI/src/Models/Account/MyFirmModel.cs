@@ -209,6 +209,13 @@ namespace Elravan.API.Models.Account
 				var volume = user.Volumes.FirstOrDefault (v => v.Volume == VolumeModel.Volume.Volume);
 
 				if (e.IsSelected) {
+					// The volume's users are a purchase limit: a switch past it is refused and turned
+					// back off, so nothing is saved.
+					if (!VolumeModel.IsValid (out var results)) {
+						SetError (results);
+						((UserWrapper<V>)sender).IsSelected = false;
+						return;
+					}
 					// A volume is added only when missing and removed only when present, so each
 					// user is saved only on a real change.
 					if (volume == null) {

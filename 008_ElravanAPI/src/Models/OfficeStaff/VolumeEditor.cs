@@ -49,6 +49,8 @@ namespace Elravan.API.Models.OfficeStaff
 
             Items = new DorvaLix.Core.ObservableCollectionExtended<UserWrapper<V>>(){TrackItemPropertyChanged=true};
             Items.ItemPropertyChanged += Items_ItemPropertyChanged;
+            // A user added or removed changes the count as much as a selection does.
+            Items.CollectionChanged += (s, e) => CheckUserCount();
         }
 
         protected ICommandCreator Creator { get; }
