@@ -61,23 +61,22 @@ namespace Elravan.Couchbase
 
 		public Guid LogSuccess(LogAreas area, string data, LogSubAreas subArea = LogSubAreas.NotSet, Guid? relatedLogId = null, Guid? dataObjectRowId = null, Type detailsType = null, object details = null, Guid? userId = null, string volume = null)
 		{
-			return LogSuccessOrFailure(area: area, data: data, subArea: subArea,
+			return LogSuccessOrFailure(isSuccess: true, area: area, data: data, subArea: subArea,
 				relatedLogId: relatedLogId, dataObjectRowId: dataObjectRowId,
 				detailsType: detailsType, details: details, userId: userId, volume: volume);
 		}
 
 		public Guid LogFailure(LogAreas area, string data, Exception error = null, LogSubAreas subArea = LogSubAreas.NotSet, Guid? relatedLogId = null, Guid? dataObjectRowId = null, Type detailsType = null, object details = null, Guid? userId = null, string volume = null)
 		{
-			return LogSuccessOrFailure(area: area, data: data, subArea: subArea,
+			return LogSuccessOrFailure(isSuccess: false, area: area, data: data, subArea: subArea,
 				relatedLogId: relatedLogId, dataObjectRowId: dataObjectRowId,
 				error:error, detailsType: detailsType, details: details, userId: userId, volume: volume);
 		}
 
 		/// <summary>
-		/// IsSuccess comes from error alone: any non-null exception marks the entry as a failure,
-		/// whatever the other arguments are.
+		/// IsSuccess comes from the caller: LogFailure stores a failure with or without an exception.
 		/// </summary>
-		private Guid LogSuccessOrFailure(LogAreas area, string data, LogSubAreas subArea, Guid? relatedLogId, Guid? dataObjectRowId, Exception error = null, Type detailsType = null, object details = null, Guid? userId = null, string volume = null)
+		private Guid LogSuccessOrFailure(bool isSuccess, LogAreas area, string data, LogSubAreas subArea, Guid? relatedLogId, Guid? dataObjectRowId, Exception error = null, Type detailsType = null, object details = null, Guid? userId = null, string volume = null)
 		{
 			LogEntry entry;
 
@@ -89,7 +88,7 @@ namespace Elravan.Couchbase
 				UserId = userId ?? Manager.UserId,
 				PlatformCode = Manager.PlatformCode,
 				LogDate = DateTimeOffset.UtcNow,
-				IsSuccess = error == null,
+				IsSuccess = isSuccess,
 				LogArea = area,
 				SubArea = subArea,
 				Data = data,

@@ -172,12 +172,14 @@ namespace Elravan.Tests.Jobs
         {
             AppSession.SignIn(_server);
             Database.Current.Log.LogFailure(LogAreas.Initialize, "sync failed", new Exception("no server"));
+            Database.Current.Log.LogFailure(LogAreas.eBook, "Nothing found.");
             Open("About");
             Assert.Contains("Data Synchronization Status", Screen.Text());
             Assert.Contains(Xamarin.Essentials.AppInfo.VersionString, Screen.Text());
             AppSession.Tap("Show Logs");
             AppSession.Tap("Show Logs");
             Assert.Single(Regex.Matches(Screen.Text(), "sync failed"));
+            Assert.Contains("Nothing found.", Screen.Text());
         }
 
         [Fact]
