@@ -25,6 +25,8 @@ namespace Elravan.Couchbase.EBook
 
         public override async Task<string> GetQueryStringAsync(Document.Document document, bool isHumanReadable = false)
         {
+            // A contents entry opens its part of the book whole: only a typed search must be specific.
+            _validateInput = !IsTOC;
             if (isHumanReadable)
                 return await base.GetQueryStringAsync(document, true).ConfigureAwait(false);
 

@@ -82,6 +82,12 @@ namespace Elravan.Tests.Jobs
             Open("Search Volume J");
             Assert.Equal("Nothing found.", ((EBookResultsModel)Screen.CurrentPage.BindingContext).BusyMessage);
             Assert.Contains("[Search Again]", Screen.Text());
+            Assert.Contains(Elravan.Couchbase.Database.Current.Log.GetLogEntries(true), l => l.Data == "USA Funeral Homes and Card Name contains Lee (or similar)");
+
+            Back();
+            AppSession.Type("name of the firm", "");
+            Open("Search Volume J");
+            Assert.Contains("Your search is not specific enough.", Screen.Text());
         }
 
         [Fact]

@@ -380,7 +380,7 @@ namespace Elravan.Mobile.ViewModel.Private
                         }
                         else if (_options != null)
                         {
-                            searchQuery = await _options.GetQueryStringAsync(_doc);
+                            searchQuery = await _options.GetQueryStringAsync(_doc, true);
                         }
 
                         // The log entry id is stored so later "Nothing found." and error entries
