@@ -118,6 +118,23 @@ namespace Elravan.Tests.Jobs
             AppSession.Tap("Delete User");
             AppSession.Tap("Yes");
             Assert.DoesNotContain("Eve Ray", Screen.Text());
+            Assert.Equal(1, Model<MyFirmModel>().VolumeModel.SelectedUserCount);
+        }
+
+        [Fact]
+        public void MyFirmRefusesAUserPastTheVolumesUsers()
+        {
+            SignInToTheFirm();
+            Open("My Firm");
+            var editor = Model<MyFirmModel>().VolumeModel;
+            editor.Quantity = 0;
+            var user = new UserWrapper<UserVolume>(new User { RowId = Guid.NewGuid() });
+            editor.Items.Add(user);
+            user.IsSelected = true;
+            Assert.False(user.IsSelected);
+            Assert.Empty(user.User.Volumes);
+            Assert.Contains("[off]", AppSession.Settle());
+            Assert.Contains("Only 1 of the 2 users may have access to this volume.", Screen.Text());
         }
 
         [Fact]
@@ -155,12 +172,14 @@ namespace Elravan.Tests.Jobs
         {
             AppSession.SignIn(_server);
             Database.Current.Log.LogFailure(LogAreas.Initialize, "sync failed", new Exception("no server"));
+            Database.Current.Log.LogFailure(LogAreas.eBook, "Nothing found.");
             Open("About");
             Assert.Contains("Data Synchronization Status", Screen.Text());
             Assert.Contains(Xamarin.Essentials.AppInfo.VersionString, Screen.Text());
             AppSession.Tap("Show Logs");
             AppSession.Tap("Show Logs");
             Assert.Single(Regex.Matches(Screen.Text(), "sync failed"));
+            Assert.Contains("Nothing found.", Screen.Text());
         }
 
         [Fact]
