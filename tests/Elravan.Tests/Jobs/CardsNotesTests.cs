@@ -107,7 +107,7 @@ namespace Elravan.Tests.Jobs
 			SignedIn();
 			var listing = OpenListingNotes();
 			Tap("Add Note");
-			Assert.Contains("9 Oak Ave", Screen.Text());
+			Assert.Contains("Capitol Chapel\n9 Oak Ave", Screen.Text());
 			Tap("Save");
 			Assert.Contains("Please enter some note text", Screen.Text());
 			Tap("Close");
@@ -160,6 +160,7 @@ namespace Elravan.Tests.Jobs
 				Tap("Contacts (New)");
 				Type("Search Text", "reed");
 				Assert.DoesNotContain("Dana Cole", Screen.Text());
+				Assert.Contains("Capitol Chapel", Screen.Text());
 				Tap("Pat Reed");
 				Tap("Call Work Phone");
 				Tap("Pat Reed");

@@ -44,7 +44,11 @@ namespace Elravan.Mobile.View.Private.Controls
             base.OnBindingContextChanged();
             if (BindingContext is IContact c && ShowCardInformation)
             {
-                Card = await Couchbase.Database.Current.GetCardAsync(c.CardGuid);
+                var card = await Couchbase.Database.Current.GetCardAsync(c.CardGuid);
+                // A listing gets its book name, which the row shows, as the e-book's listings do.
+                if (card is IDirectory directory)
+                    await directory.InitializeForBookAsync(new Cache(Couchbase.Database.Current.EBook));
+                Card = card;
             }
         }
 

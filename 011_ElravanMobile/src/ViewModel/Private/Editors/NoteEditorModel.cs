@@ -185,6 +185,9 @@ namespace Elravan.Mobile.ViewModel.Private.Editors
                 // Unlike the call above, this await has no ConfigureAwait(false), but the rest of
                 // the method may still resume off the UI thread after the first await.
                 var listing = await Database.Current.GetCardAsync(Item.CardGuid, Item.IsUserCard);
+                // A listing gets its book name, which the header shows, as the e-book's listings do.
+                if (listing is IDirectory directory)
+                    await directory.InitializeForBookAsync(new Cache(Database.Current.EBook));
 
                 // Contacts is bound to the picker, so it is filled on the main thread; this block
                 // runs later than the code that follows it.
