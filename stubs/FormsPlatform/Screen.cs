@@ -31,6 +31,7 @@ namespace FormsPlatform
             public Element Element;
             public Func<bool> Tap;
             public Action<string> Set;
+            public string[] Row = new string[0];
         }
 
         class Context
@@ -216,10 +217,10 @@ namespace FormsPlatform
         static void AddField(Context c, Element e, string[] names, Action<string> set, string shown = null)
         {
             var target = new Target { Names = names.Concat(new[] { e.AutomationId, c.LastLabel }).Where(n => !string.IsNullOrEmpty(n)).ToArray(), Element = e, Set = set };
-            // A field with no name of its own is found by the value it shows, or by the text that
-            // follows it in its row (the next label, before another field).
-            c.Unnamed = target.Names.Length == 0 ? target : null;
-            if (c.Unnamed != null && !string.IsNullOrEmpty(shown))
+            // A field with no name of its own is found by the value it shows, or, after every name, by
+            // the text that follows it in its row (the next label, before another field).
+            c.Unnamed = names.Append(e.AutomationId).All(string.IsNullOrEmpty) ? target : null;
+            if (target.Names.Length == 0 && !string.IsNullOrEmpty(shown))
                 target.Names = new[] { shown };
             c.Fields.Add(target);
         }
@@ -238,7 +239,7 @@ namespace FormsPlatform
                         c.Tappables.Add(new Target { Names = new[] { text }, Element = l, Tap = () => Activate(l, c) });
                         c.LastLabel = text.Trim();
                         if (c.Unnamed != null)
-                            c.Unnamed.Names = c.Unnamed.Names.Append(c.LastLabel).ToArray();
+                            c.Unnamed.Row = new[] { c.LastLabel };
                         c.Unnamed = null;
                     }
                     foreach (var span in l.FormattedText?.Spans ?? Enumerable.Empty<Span>())
@@ -451,7 +452,8 @@ namespace FormsPlatform
 
         static IEnumerable<Target> Find(List<Target> targets, string wanted) =>
             targets.Where(t => t.Names.Any(n => Matches(n, wanted, true)))
-                .Concat(targets.Where(t => t.Names.Any(n => Matches(n, wanted, false))));
+                .Concat(targets.Where(t => t.Names.Any(n => Matches(n, wanted, false))))
+                .Concat(targets.Where(t => t.Row.Any(n => Matches(n, wanted, true))));
 
         /// <summary>The first element showing the text (exact, else containing it), or null.</summary>
         public static Element Find(string text) => Find(Collect().Tappables, text).Select(t => t.Element).FirstOrDefault(e => e != null);
