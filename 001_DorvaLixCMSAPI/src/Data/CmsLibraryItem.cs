@@ -31,6 +31,7 @@ namespace DorvaLix.CMS.API.Data
         public CmsLibraryItem(CmsLibrary owner)
             : base(owner)
         {
+            Library = owner;
             _categories = new CmsLibraryCategoryList(owner);
             // The child list is created without a parent, so its Parent and ParentId stay null.
             _items = new CmsLibraryItemList(owner);
@@ -42,7 +43,7 @@ namespace DorvaLix.CMS.API.Data
         #region Properties
 
         /// <summary>
-        /// Get-only and never set in the shown constructor, so it stays null unless set elsewhere.
+        /// Get-only and set from the owner passed to the constructor.
         /// </summary>
         [JsonIgnore()]
         public CmsLibrary Library { get; }
