@@ -106,8 +106,7 @@ namespace DorvaLix.CMS.API.Data
             // Now Move the requested item up or down
             if (item != null)
             {
-                // An item not in this list gives -1; that returns null when moving up and swaps
-                // with index 0 when moving down.
+                // An item not in this list gives -1; that returns null in either direction.
                 int tmpPos = this.IndexOf(item);
 
                 // Bail out now if that is not possible
@@ -116,7 +115,7 @@ namespace DorvaLix.CMS.API.Data
                     return null;
                 }
 
-                if (!up && tmpPos >= Count - 1)
+                if (!up && (tmpPos < 0 || tmpPos >= Count - 1))
                 {
                     return null;
                 }
