@@ -194,7 +194,7 @@ namespace DorvaLix.Core
                     }
                     // end.Month - 2 lands on the first month of the previous quarter, for example
                     // Dec 31 gives October 1.
-                    start = new DateTime(end.Year, end.Month - 2, 1);
+                    start = new DateTimeOffset(end.Year, end.Month - 2, 1, 0, 0, 0, seedDate.Offset);
                     break;
                 case CalendarTimePeriods.Today:
                     start = new DateTimeOffset(seedDate.Year, seedDate.Month, seedDate.Day, 0, 0, 0, seedDate.Offset);
@@ -211,45 +211,19 @@ namespace DorvaLix.Core
                 case CalendarTimePeriods.ThisWeekToDate:
                 case CalendarTimePeriods.LastWeek:
                     end = seedDate;
-                    start = seedDate;
-                    // sow is the day before weekStartsOn; Monday is not listed, so it keeps the
-                    // Sunday default, which is the day before Monday.
-                    var sow = DayOfWeek.Sunday;
-                    switch (weekStartsOn)
-                    {
-                        case DayOfWeek.Tuesday:
-                            sow = DayOfWeek.Monday;
-                            break;
-                        case DayOfWeek.Wednesday:
-                            sow = DayOfWeek.Tuesday;
-                            break;
-                        case DayOfWeek.Thursday:
-                            sow = DayOfWeek.Wednesday;
-                            break;
-                        case DayOfWeek.Friday:
-                            sow = DayOfWeek.Thursday;
-                            break;
-                        case DayOfWeek.Saturday:
-                            sow = DayOfWeek.Friday;
-                            break;
-                        case DayOfWeek.Sunday:
-                            sow = DayOfWeek.Saturday;
-                            break;
-                    }
-                    // Stepping back until the day before the week start puts start on that day,
-                    // with seedDate's time of day kept.
-                    while (start.DayOfWeek != sow)
+                    start = new DateTimeOffset(seedDate.Year, seedDate.Month, seedDate.Day, 0, 0, 0, seedDate.Offset);
+                    // Stepping back until the week start puts start on that day, at midnight.
+                    while (start.DayOfWeek != weekStartsOn)
                     {
                         start = start.AddDays(-1);
                     }
 
                     if (timePeriod == CalendarTimePeriods.LastWeek)
                     {
-                        // For LastWeek the range ends on the day before start and begins six days
-                        // earlier, so it spans seven calendar days, still at seedDate's time of
-                        // day.
-                        end = start.AddDays(-1);
-                        start = end.AddDays(-6);
+                        // For LastWeek the range ends one millisecond before start and begins seven
+                        // days before start, so it spans seven calendar days.
+                        end = start.AddMilliseconds(-1);
+                        start = start.AddDays(-7);
                     }
                     break;
                 case CalendarTimePeriods.LastMonth:
