@@ -11,9 +11,9 @@ namespace DorvaLix.Core
         /// </summary>
         public static string ToFriendlyString(this DateTimeOffset dto)
         { 
-            // dto.DateTime drops the offset, so the clock time is compared against the local
+            // dto.LocalDateTime converts to local time, so the clock time is compared against the local
             // DateTime.Now.
-            return ToFriendlyString(dto.DateTime);           
+            return ToFriendlyString(dto.LocalDateTime);           
         }
 
 
