@@ -166,7 +166,7 @@ namespace DorvaLix.Core
 		{
 			StringBuilder sb = new StringBuilder();
 
-			string[] types = e.ToString().Replace(" ", "").Split(delimiter);
+			string[] types = e.ToString().Replace(" ", "").Split(',');
 
 			Type enumType = e.GetType();
 			var enumUnderlyingType = Enum.GetUnderlyingType(enumType);
@@ -179,7 +179,7 @@ namespace DorvaLix.Core
 				{
 					if (type.Equals(names[i]))
 					{
-						sb.AppendToken(Convert.ChangeType(values.GetValue(i), enumUnderlyingType).ToString(), ',');
+						sb.AppendToken(Convert.ChangeType(values.GetValue(i), enumUnderlyingType).ToString(), delimiter);
 						break;
 					}
 				}
