@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -167,7 +168,7 @@ namespace DorvaLix.Core
 					// Values that parse as numbers are written unquoted. Text such as "007"
 					// becomes 7, and the parse uses the current culture.
 					if (double.TryParse(output, out var tempDouble))
-						sw.Write(tempDouble);
+						sw.Write(tempDouble.ToString(CultureInfo.InvariantCulture));
 					else
 						sw.Write("\"" + output.Replace("\"", "\"\"") + "\"");
 				}
