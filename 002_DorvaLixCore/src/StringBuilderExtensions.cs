@@ -65,19 +65,21 @@ namespace DorvaLix.Core
 		/// <param name="Separator"></param>
 		public static void AppendTokenForCSV(this StringBuilder sb, string Token, string Separator)
 		{
-			// A blank token still adds a separator so that column positions are kept, unless it is
-			// the first column.
+			// A blank token still adds a separator so that column positions are kept; in the first
+			// column an empty quoted field is written instead.
 			if (string.IsNullOrWhiteSpace(Token))
 			{
 				if (sb.Length > 0)
 					sb.Append(Separator);
+				else
+					sb.Append("\"\"");
 				return;
 			}
-			// Only commas and quotes trigger quoting. Embedded quotes are not doubled, and other
+			// Only commas and quotes trigger quoting. Embedded quotes are doubled, and other
 			// separators are not checked.
 			if ((Token.Contains(",")) ||
 				(Token.Contains("\"")))
-				Token = string.Format("\"{0}\"", Token);
+				Token = string.Format("\"{0}\"", Token.Replace("\"", "\"\""));
 			sb.AppendToken(Token, Separator);
 		}
 
