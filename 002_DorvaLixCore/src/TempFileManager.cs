@@ -103,9 +103,10 @@ namespace DorvaLix.Core
 			if(Extension[0] != '.')
 				Extension = "." + Extension;
 
-			// The next number is one above the highest numeric suffix already on disk for this
-			// prefix and extension. For example, an existing RALVIFEN000000000000004.tmp yields 5.
-			var files = Directory.GetFiles(TempFolderName, Prefix + "*" + Extension);
+			// The next number is one above the highest numeric suffix already on disk or already
+			// issued for this prefix. For example, an existing RALVIFEN000000000000004.tmp yields 5.
+			var files = Directory.GetFiles(TempFolderName, Prefix + "*" + Extension)
+				.Concat(_files.Where(f => f.EndsWith(Extension, StringComparison.OrdinalIgnoreCase)));
 			var maxVal = 0;
 			foreach(string existingFileName in files)
 			{
