@@ -70,8 +70,8 @@ namespace DorvaLix.Core
 		{
 			if (IsRunning)
 				return;
-			Thread.Start();
 			IsRunning = true;
+			Thread.Start();
 			Log?.WriteLine(ThreadName + " Thread Started.", LogEntryTypes.Information);
 		}
 
@@ -115,9 +115,9 @@ namespace DorvaLix.Core
 				{
 					Log?.WriteException(ex);
 				}
-				// Restarting with due time 0 checks again at once. Scheduled times are matched to
-				// the minute, so one scheduled minute can trigger several runs.
-				_timer.Change(0, MillisecondsToWaitBetweenTimeChecks);
+				// Restarting waits a full interval before the next check. Scheduled times are matched to
+				// the minute, so the wait keeps one scheduled minute from triggering repeated runs.
+				_timer.Change(MillisecondsToWaitBetweenTimeChecks, MillisecondsToWaitBetweenTimeChecks);
 			}
 		}
 
