@@ -241,7 +241,7 @@ namespace DorvaLix.Couchbase
 					Replicator.RemoveChangeListener(_replicatorToken);
 					Replicator.Dispose();
 					Replicator = null;
-					if (IsClosePending) { CloseDatabase(); }
+					if (IsClosePending) { IsClosePending = false; CloseDatabase(); }
 					return;
 				}
 				// A replicator that is not busy is only stopped and kept, so StartReplicator can
@@ -396,12 +396,12 @@ namespace DorvaLix.Couchbase
 				if (Manager.UseServer && Bucket != null)
 				{	
 					// Blocks the caller on the ping; Task.Run keeps the await off the caller's
-					// synchronization context. A non-empty report id counts as reachable.
+					// synchronization context. Any service endpoint reporting Ok counts as reachable.
 					IPingReport rpt = Task.Run<IPingReport>(() =>
 					{
 						return Bucket.PingAsync(ServiceType.KeyValue, ServiceType.Analytics);
 					}).Result;
-					return !string.IsNullOrWhiteSpace(rpt.Id);
+					return rpt.Services != null && rpt.Services.Values.SelectMany(s => s).Any(e => e.State == ServiceState.Ok);
 				}
 				return false;
 			}
@@ -412,7 +412,7 @@ namespace DorvaLix.Couchbase
 			if (Manager.UseServer && Bucket != null)
 			{
 				IPingReport rpt = await Bucket.PingAsync(ServiceType.KeyValue, ServiceType.Analytics).ConfigureAwait(false);
-				return !string.IsNullOrWhiteSpace(rpt.Id);
+				return rpt.Services != null && rpt.Services.Values.SelectMany(s => s).Any(e => e.State == ServiceState.Ok);
 			}
 			return false;
 		}
@@ -665,7 +665,7 @@ namespace DorvaLix.Couchbase
 			GatewayDocument gatewayDoc = JsonConvert.DeserializeObject<GatewayDocument>(contentString);
 
 			// A null blob sends an empty body with no content type.
-			ByteArrayContent content = new ByteArrayContent(blob?.Content);
+			ByteArrayContent content = new ByteArrayContent(blob?.Content ?? new byte[0]);
 			if (blob != null)
 			{
 				content.Headers.ContentType = new MediaTypeHeaderValue(blob.ContentType);

@@ -120,9 +120,22 @@ namespace Couchbase.Diagnostics
 		Management,
 	}
 
+	public enum ServiceState
+	{
+		Ok,
+		Timeout,
+		Error,
+	}
+
+	public interface IEndpointDiagnostics
+	{
+		ServiceState? State { get; }
+	}
+
 	public interface IPingReport
 	{
 		string Id { get; }
+		IDictionary<string, IEnumerable<IEndpointDiagnostics>> Services { get; }
 	}
 }
 
