@@ -186,14 +186,28 @@ namespace DorvaLix.Couchbase
 					// Just ignore because this means we're on an older server.
 				}
 
-				// Ping wont work with prior 6.5.
-				if (ServerVersion >= 6.5)
-					await TheCluster.WaitUntilReadyAsync(TimeSpan.FromSeconds(1)).ConfigureAwait(false);
+				try
+				{
+					// Ping wont work with prior 6.5.
+					if (ServerVersion >= 6.5)
+						await TheCluster.WaitUntilReadyAsync(TimeSpan.FromSeconds(1)).ConfigureAwait(false);
 
-				// Each database opens against the cluster only after it has connected and, on
-				// newer servers, passed the readiness wait.
-				foreach (var db in Databases)
-					await db.OpenForServerAsync().ConfigureAwait(false);
+					// Each database opens against the cluster only after it has connected and, on
+					// newer servers, passed the readiness wait.
+					foreach (var db in Databases)
+						await db.OpenForServerAsync().ConfigureAwait(false);
+				}
+				catch
+				{
+					if (UseMobile)
+					{
+						foreach (var db in Databases)
+							db.Close(false);
+					}
+
+					await TheCluster.DisposeAsync().ConfigureAwait(false);
+					throw;
+				}
 			}
 
 			IsReady = true;
