@@ -87,7 +87,7 @@ namespace DorvaLix.Document.Html
                     var tag = AddNodes(reader, node, openTagStack);
                     // If the returned close tag is not for this level's tag, keep unwinding so the
                     // matching ancestor handles it.
-                    if (tag != openTagStack.Pop()) {
+                    if (!string.Equals(tag, openTagStack.Pop(), StringComparison.CurrentCultureIgnoreCase)) {
                         // when we pop out, we need to verify that we have called the correct version of ourselves...
                         return tag;
                     }
