@@ -46,7 +46,7 @@ namespace DorvaLix.Document.Html
                 if (_styles == null && Attributes != null && Attributes.TryGetValue("style", out style)) {
                     _styles = new Dictionary<string, string>();
                     foreach (var s in style.Split(';')) {
-                        var keyValue = s.Split(':');
+                        var keyValue = s.Split(new[] { ':' }, 2);
                         if (keyValue.Length >= 2) {
                             _styles.Add(keyValue[0].Trim(), keyValue[1].Trim());
                         }
