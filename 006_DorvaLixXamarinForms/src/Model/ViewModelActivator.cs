@@ -39,7 +39,7 @@ namespace DorvaLix.Xamarin.Forms.Model;
 
 		protected virtual async void Source_PropertyChanged(object sender, PropertyChangedEventArgs e)
 		{
-			if (!e.PropertyName.Equals(PropertyName)) return;
+			if (!string.Equals(e.PropertyName, PropertyName)) return;
 
 			BindableObject bo = null;
 
