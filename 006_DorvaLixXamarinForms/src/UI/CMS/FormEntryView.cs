@@ -77,6 +77,11 @@ namespace DorvaLix.Xamarin.Forms.UI.CMS
 									// a non-blank ClassId to tell list switches from the single
 									// checkbox, so a blank item is handled as a single checkbox.
 									var check = new Switch() { BindingContext = field, ClassId = value };
+									var stored = field.Value as string;
+									if (stored != null)
+									{
+										check.IsToggled = Array.IndexOf(stored.Split('~'), value) >= 0;
+									}
 									check.Toggled += Switch_Toggled;
 
 									// Count - 1 is the row added just above, so each switch and
@@ -103,6 +108,25 @@ namespace DorvaLix.Xamarin.Forms.UI.CMS
 						var dateTimeStack = new StackLayout() { Orientation = StackOrientation.Horizontal };
 						var dateTime = new global::Xamarin.Forms.DatePicker() { BindingContext = field };
 						var dateTimeTime = new global::Xamarin.Forms.TimePicker() { BindingContext = field };
+						if (field.Value is DateTime)
+						{
+							var current = (DateTime)field.Value;
+							dateTime.Date = current.Date;
+							dateTimeTime.Time = current.TimeOfDay;
+						}
+						dateTime.DateSelected += (s, e) =>
+						{
+							field.Value = dateTime.Date + dateTimeTime.Time;
+							field.Validate();
+						};
+						dateTimeTime.PropertyChanged += (s, e) =>
+						{
+							if (e.PropertyName == global::Xamarin.Forms.TimePicker.TimeProperty.PropertyName)
+							{
+								field.Value = dateTime.Date + dateTimeTime.Time;
+								field.Validate();
+							}
+						};
 
 						dateTimeStack.Children.Add(dateTime);
 						dateTimeStack.Children.Add(dateTimeTime);
