@@ -1,5 +1,6 @@
 using DorvaLix.Xamarin.Forms.Behaviors;
 using System;
+using System.Globalization;
 using Xamarin.Forms;
 
 namespace DorvaLix.Xamarin.Forms.UI
@@ -8,7 +9,8 @@ namespace DorvaLix.Xamarin.Forms.UI
     {
         public static readonly BindableProperty SelectedDateProperty = BindableProperty.Create("SelectedDate", typeof(DateTimeOffset?), typeof(DateEntry), null, BindingMode.OneWay,
             propertyChanged: (bindable, oldValue, newValue) => ((DateEntry)bindable).DoSelectedDateChanged());
-        public static readonly BindableProperty PlaceholderProperty = BindableProperty.Create("Placeholder", typeof(string), typeof(DateEntry), null, BindingMode.OneWay);
+        public static readonly BindableProperty PlaceholderProperty = BindableProperty.Create("Placeholder", typeof(string), typeof(DateEntry), null, BindingMode.OneWay,
+            propertyChanged: (bindable, oldValue, newValue) => ((DateEntry)bindable).DateInput.Placeholder = (string)newValue);
         public static readonly BindableProperty DialogTitleProperty = BindableProperty.Create("DialogTitle", typeof(string), typeof(DateEntry), null, BindingMode.OneWay);
 
         private bool _inTextChanged = false;
@@ -51,7 +53,7 @@ namespace DorvaLix.Xamarin.Forms.UI
         {
             get { return (string)GetValue(PlaceholderProperty); }
             // Also written straight to the entry; a value set by binding skips this setter and
-            // will not reach the entry.
+            // reaches the entry through the property-changed callback.
             set { SetValue(PlaceholderProperty, value); DateInput.Placeholder = value; }
         }
 
@@ -83,7 +85,7 @@ namespace DorvaLix.Xamarin.Forms.UI
             else
             {
                 // Always formatted as month/day/year, whatever the current culture.
-                DateInput.Text = SelectedDate.Value.ToString("MM/dd/yyyy");
+                DateInput.Text = SelectedDate.Value.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
             }
             SelectedDateChanged?.Invoke(this, EventArgs.Empty);
         }
@@ -113,9 +115,9 @@ namespace DorvaLix.Xamarin.Forms.UI
 
         private void DateInput_Completed(object sender, EventArgs e)
         {
-            // Parsing follows the current culture, so the formatted MM/dd/yyyy text may parse
-            // differently on other cultures; unparsable text clears the date.
-            if (DateTime.TryParse(DateInput.Text, out var dt))
+            // Parsing uses the invariant culture, so the formatted MM/dd/yyyy text parses the
+            // same on every culture; unparsable text clears the date.
+            if (DateTime.TryParse(DateInput.Text, CultureInfo.InvariantCulture, DateTimeStyles.None, out var dt))
             {
                 SelectedDate = dt;
             }
