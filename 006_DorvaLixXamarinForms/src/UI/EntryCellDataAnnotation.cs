@@ -86,25 +86,29 @@ namespace DorvaLix.Xamarin.Forms.UI
             {
                 var target = BindingContext;
                 var path = DataPropertyName.Split('.');
+                var depth = 0;
                 foreach (var item in path)
                 {
+                    depth++;
                     // EntryViewBindingContext is set before each segment is resolved, so when the
                     // loop finishes it holds the object that owns the last property. For
                     // "Address.City" it ends as the Address instance, and City becomes the binding
                     // path.
                     EntryViewBindingContext = target;
-                    // Each segment is looked up only among properties declared on the current
-                    // object's own type, so a segment inherited from a base class resolves to null
-                    // and stops the walk.
-                    prop = bindingContextType.GetProperty(item, BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly);
+                    // Each segment is looked up among the public instance properties of the current
+                    // object's type, including those inherited from a base class.
+                    prop = bindingContextType.GetProperty(item, BindingFlags.Instance | BindingFlags.Public);
                     // An unknown segment leaves prop null, and the check after the loop returns
                     // without building any control.
                     if (prop == null) break;
                     target = prop.GetValue(target, null);
-                    // A null intermediate value stops the walk while prop still holds the last
-                    // property found. The control is then built against that property on the owner
-                    // reached so far.
-                    if (target == null) break;
+                    // A null intermediate value stops the walk and clears prop, so no control is
+                    // built. A null value on the last segment keeps prop.
+                    if (target == null)
+                    {
+                        if (depth < path.Length) prop = null;
+                        break;
+                    }
                     bindingContextType = target.GetType();
                 }
             }
@@ -381,7 +385,7 @@ namespace DorvaLix.Xamarin.Forms.UI
                     // Each check box binds to the item's selection field, so ticking it changes
                     // the list item. Value still refers to the whole list.
                     check.SetBinding(CheckBox.IsCheckedProperty, msa.IsSelectedField, BindingMode.TwoWay);
-                    check.CheckedChanged += Checkbox_IsCheckedChanged;
+                    check.CheckedChanged += (s, e) => OnValueChanged(s as CheckBox, false);
                     itemLayout.Children.Add(check);
                     var label = new Label() { StyleClass = new[] { "CheckText" } };
                     label.SetBinding(Label.TextProperty, msa.ItemTextField, BindingMode.Default);
@@ -526,6 +530,10 @@ namespace DorvaLix.Xamarin.Forms.UI
                         // nothing is written back.
                         Value = item.Value;
                     }
+                }
+                else
+                {
+                    Value = picker.SelectedItem;
                 }
                 OnValueChanged(picker);
             }

@@ -525,7 +525,7 @@ namespace DorvaLix.Xamarin.Forms.UI
                 // IsSelectedField and ItemTextField are paths resolved against each list item, not
                 // against the field's binding context.
                 checkBox.SetBinding(CheckBox.IsCheckedProperty, msa.IsSelectedField, BindingMode.TwoWay);
-                checkBox.CheckedChanged += Checkbox_IsCheckedChanged;
+                checkBox.CheckedChanged += (s, e) => OnValueChanged(s as CheckBox, false);
                 stack.Children.Add(checkBox);
 
                 var label = new Label() { StyleClass = new[] { "CheckText" } };
@@ -829,8 +829,6 @@ namespace DorvaLix.Xamarin.Forms.UI
 
         void Checkbox_IsCheckedChanged(object sender, CheckedChangedEventArgs e)
         {
-            // For multi-select check boxes, Value becomes the single check state rather than the
-            // list.
             Value = e.Value;
             OnValueChanged(sender as CheckBox, false);
         }
