@@ -11,9 +11,14 @@ namespace DorvaLix.Xamarin.Forms.UI
     /// </summary>
     public class GradientBackgroundView : Grid
 	{
-		public static readonly BindableProperty GradientTypeProperty = BindableProperty.Create( "GradientType", typeof( GradientTypes ), typeof( GradientBackgroundView ), GradientTypes.Diagonal );
-		public static readonly BindableProperty StartColorProperty   = BindableProperty.Create( "StartColor",   typeof( Color ),          typeof( GradientBackgroundView ), Color.White );
-		public static readonly BindableProperty EndColorProperty     = BindableProperty.Create( "EndColor",     typeof( Color ),          typeof( GradientBackgroundView ), Color.Black );
+		public static readonly BindableProperty GradientTypeProperty = BindableProperty.Create( "GradientType", typeof( GradientTypes ), typeof( GradientBackgroundView ), GradientTypes.Diagonal, propertyChanged: OnGradientPropertyChanged );
+		public static readonly BindableProperty StartColorProperty   = BindableProperty.Create( "StartColor",   typeof( Color ),          typeof( GradientBackgroundView ), Color.White, propertyChanged: OnGradientPropertyChanged );
+		public static readonly BindableProperty EndColorProperty     = BindableProperty.Create( "EndColor",     typeof( Color ),          typeof( GradientBackgroundView ), Color.Black, propertyChanged: OnGradientPropertyChanged );
+
+		private static void OnGradientPropertyChanged( BindableObject bindable, object oldValue, object newValue )
+		{
+			( (GradientBackgroundView) bindable )._bk?.InvalidateSurface();
+		}
 
 		private readonly SKCanvasView     _bk;
 		private readonly ContentPresenter _content;
@@ -56,8 +61,8 @@ namespace DorvaLix.Xamarin.Forms.UI
 		public GradientTypes GradientType
 		{
 			get { return (GradientTypes) GetValue( GradientTypeProperty ); }
-			// Only repaints when set through this property; SetValue on GradientTypeProperty from
-			// a binding or style skips the invalidate.
+			// Repaints on change; SetValue on GradientTypeProperty from a binding or style also
+			// invalidates through the property-changed callback.
 			set
 			{
 				var oldValue = GradientType;
