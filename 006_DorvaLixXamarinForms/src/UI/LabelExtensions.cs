@@ -41,12 +41,19 @@ namespace DorvaLix.Xamarin.Forms.UI
 					label.FormattedText.Spans.Add( new Span { Text = builder.ToString() } );
 					builder.Clear();
 
-					// E.g. "tel:555" shows "555"; no space is added after it before the next word.
+					// E.g. "tel:555" shows "555"; the next ordinary word is given a leading space.
 					label.FormattedText.Spans.Add( new Span { ForegroundColor = Color.Blue, Text = word.Substring( 4 ) } );
 				}
 				else
 				{
-					builder.AppendToken( word, ' ' );
+					if( builder.Length == 0 && label.FormattedText.Spans.Count > 0 )
+					{
+						builder.Append( ' ' ).Append( word );
+					}
+					else
+					{
+						builder.AppendToken( word, ' ' );
+					}
 				}
 			}
 
