@@ -56,7 +56,8 @@ namespace DorvaLix.Xamarin.Forms.UI {
 
         protected virtual void CreateCells() {
             _cells.Clear();
-            // A null ItemsSource or ItemTemplate throws here.
+            // A null ItemsSource or ItemTemplate leaves no cells.
+            if (ItemsSource != null && ItemTemplate != null)
             foreach (var i in ItemsSource) {
                 var v = (View)ItemTemplate.CreateContent();
                 if (v != null)
@@ -65,6 +66,10 @@ namespace DorvaLix.Xamarin.Forms.UI {
                 // the items.
                 _cells.Add(v);
             }
+            _width = _height = -1;
+            ColumnDefinitions.Clear();
+            if (Width > 0 && Height > 0)
+                ForceLayout();
         }
 
         private List<View> _cells = new List<View>();
@@ -88,8 +93,8 @@ namespace DorvaLix.Xamarin.Forms.UI {
                 }
             }
             if (numberOfColumns < 1) numberOfColumns = 1;
-            // Cells are placed only when the column count changes, so items created after the last
-            // layout at the same count are not shown until that count changes.
+            // Cells are placed only when the column count changes; CreateCells clears the columns so
+            // new items are placed on the next layout.
             if (numberOfColumns == ColumnDefinitions.Count) return;
             // Ceiling division, e.g. 7 cells in 3 columns gives 3 rows.
             var numberOfRows = _cells.Count / numberOfColumns;
