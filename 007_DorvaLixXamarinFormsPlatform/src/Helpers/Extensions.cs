@@ -8,8 +8,8 @@ namespace DorvaLix.Xamarin.Forms.Platform.Helpers
         public static float DPtoPixels(this float value)
         {
             DisplayMetrics metrics = Application.Context.Resources.DisplayMetrics;
-            // This divides by density, turning pixels into dp. At density 3, 12 becomes 4.
-            return value / metrics.Density;
+            // This multiplies by density, turning dp into pixels. At density 3, 4 becomes 12.
+            return value * metrics.Density;
         }
     }
 }
