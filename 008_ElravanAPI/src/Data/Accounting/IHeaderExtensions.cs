@@ -43,12 +43,19 @@ namespace Elravan.API.Data.Accounting
         }
 
         /// <summary>
-        /// The cast only works when the header actually implements IHeader&lt;ILineItem,
-        /// IPayment&gt;; otherwise it throws InvalidCastException.
+        /// The item and payment types are resolved at run time from the IHeader&lt;I, P&gt;
+        /// interface the header actually implements.
         /// </summary>
         public static double BalanceDue(this IHeaderBase header)
         {
-            return ((IHeader<ILineItem, IPayment>)header).BalanceDue();
+            return TypedBalanceDue((dynamic)header);
+        }
+
+        private static double TypedBalanceDue<I, P>(IHeader<I, P> header)
+            where I : ILineItem
+            where P : IPayment
+        {
+            return header.BalanceDue();
         }
 
         public static bool HasPayments<I, P>(this IHeader<I, P> header) where I : ILineItem where P : IPayment
