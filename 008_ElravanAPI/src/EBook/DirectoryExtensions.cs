@@ -213,7 +213,7 @@ namespace Elravan.API.EBook
 				{
 					case DirectoryGroupCodes.Cemeteries:
 						cache.Builder.Append((directory.StateName ?? directory.CountryName).PadRight(50));
-						cache.Builder.Append(directory.CityName.PadRight(100));
+						cache.Builder.Append((directory.CityName ?? "").PadRight(100));
 						break;
 
 					case DirectoryGroupCodes.InsuranceCommissions:
@@ -222,7 +222,7 @@ namespace Elravan.API.EBook
 						break;
 
 					case DirectoryGroupCodes.Newspapers:
-						cache.Builder.Append(directory.StateName.PadRight(50));
+						cache.Builder.Append((directory.StateName ?? directory.CountryName).PadRight(50));
 
 						if (directory.Numbering != null)
 						{
