@@ -251,6 +251,7 @@ namespace Elravan.API.Generic
                 StateName = card.StateName,
                 StateAbbr = card.StateAbbr,
                 PostalCode = card.PostalCode,
+                County = card.County,
                 CountryGuid = card.CountryGuid,
                 CountryName = card.CountryName,
                 ContactName = card.ContactName,
@@ -270,6 +271,7 @@ namespace Elravan.API.Generic
                 Latitude = card.Latitude,
                 Longitude = card.Longitude,
                 MarketSellerOption = card.MarketSellerOption,
+                MarketBuyerOption = card.MarketBuyerOption,
                 Options = card.Options,
             };
         }
