@@ -118,9 +118,9 @@ namespace Elravan.API.Models.Accounting
             // The list is cleared before the lookup is awaited, so it stays empty while the search
             // runs and if it throws.
             Products.Clear();
-            // ConfigureAwait(false) lets the rest of the method run off the caller's context, so
-            // the bound collection can change on a background thread.
-            var products = await Manager.Core.FindProductsAsync(options).ConfigureAwait(false);
+            // The await resumes on the caller's context, so the bound collection changes on the
+            // thread that owns it.
+            var products = await Manager.Core.FindProductsAsync(options);
             Products.AddRange(products);
             await Task.CompletedTask;
         }
