@@ -261,7 +261,7 @@ namespace Elravan.API.Models.Accounting
         {
             // With no Item, this looks up a null card GUID as a non-user card; a null result shows
             // the message below.
-            var card = await Manager.GetCardAsync(Item?.CardGuid, Item?.IsUserCard ?? false).ConfigureAwait(false);
+            var card = await Manager.GetCardAsync(Item?.CardGuid, Item?.IsUserCard ?? false);
             if (card == null)
             {
                 await MessageDisplay.DisplayMessage("The e-RED BOOK Listing could not be located.");
