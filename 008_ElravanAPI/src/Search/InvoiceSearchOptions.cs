@@ -156,9 +156,9 @@ namespace Elravan.API.Search
             State = null;
             City = null;
             ListingId = null;
-            StateNames.Clear();
-            CityNames.Clear();
-            CompanyNames.Clear();
+            StateNames?.Clear();
+            CityNames?.Clear();
+            CompanyNames?.Clear();
             TotalAmount = 0.0;
             BalanceDue = 0.0;
         }
