@@ -33,7 +33,7 @@ namespace Elravan.Couchbase
                     // The header id is rebuilt as "Header~" + owner firm + "~" + document number,
                     // so a header is joined only when one of its parties matches both the card and
                     // the firm.
-                    string qry = $"SELECT h. FROM `{this.Manager.CoreCB.BucketName}` AS c" +
+                    string qry = $"SELECT c.{Keys.CardGuid} AS CardGuid FROM `{this.Manager.CoreCB.BucketName}` AS c" +
                         $"\r\n\t\t\t\t\t\t LEFT JOIN `{this.Manager.CoreCB.BucketName}` AS h ON meta(h).id = ('Header~' || c.OwnerFirmId || '~' || c.{Keys.DocumentNumber}) AND ANY p IN h.{Keys.Address}.{Keys.Parties}" +
                         $"\r\n\t\t\t\t\t\t SATISFIES (p.{Keys.CardGuid} = $cardGuid AND p.{Keys.OwnerFirmId} = $firmGuid) END" +
                         $"\r\n\t\t\t\t\t\t WHERE meta(c).id LIKE 'Contact~%' AND meta(h).id LIKE 'Header~%' AND c.{Keys.CardGuid} = $cardGuid AND c.{Keys.OwnerFirmId} = $firmGuid" +
