@@ -132,7 +132,7 @@ namespace Elravan.Couchbase
                     if (options.Name != null)
                     {
                         where = where.And(Function.Upper(Expression.Property(Keys.Name)).Like(
-                            Expression.String("%" + options.Name + "%")));
+                            Expression.String("%" + options.Name.ToUpperInvariant() + "%")));
                     }
 
                     var query = Select(SelectResult.Expression(Meta.ID), SelectResult.All()).From(DataSource.Database(this.Database)).Where(where);
