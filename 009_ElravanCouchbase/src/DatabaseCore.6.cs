@@ -295,8 +295,8 @@ namespace Elravan.Couchbase
 							ordering = Ordering.Expression(followUpDate);
 							break;
 						default:
-							// The bounds are cut to the start of their day.
-							predicate = Within(predicate, noteDate, options.StartDate?.Date, options.EndDate?.Date);
+							// The bounds are taken as whole days, so the end day's notes are included.
+							predicate = Within(predicate, noteDate, options.StartDate?.Date, options.EndDate?.Date.AddDays(1).AddMilliseconds(-1));
 							break;
 					}
 

@@ -159,13 +159,13 @@ namespace Elravan.Couchbase
                             break;
 
                         default:
-                            // Only in this case are the bounds cut to the start of their day. A
-                            // 14:30 end date therefore becomes 00:00 of the same day.
+                            // Only in this case are the bounds taken as whole days. A 14:30 end
+                            // date therefore includes every note of that day.
                             if (options.StartDate.HasValue)
                                 where = where.And(Expression.Property(NoteDataObjectMetadata.NoteDatePropertyName).GreaterThanOrEqualTo(Expression.Date(options.StartDate.Value.Date)));
 
                             if (options.EndDate.HasValue)
-                                where = where.And(Expression.Property(NoteDataObjectMetadata.NoteDatePropertyName).LessThanOrEqualTo(Expression.Date(options.EndDate.Value.Date)));
+                                where = where.And(Expression.Property(NoteDataObjectMetadata.NoteDatePropertyName).LessThan(Expression.Date(options.EndDate.Value.Date.AddDays(1))));
 
                             break;
                     }
