@@ -137,7 +137,7 @@ namespace Elravan.Couchbase
             {
                 // The server query filters on masterId, and the local query filters on the
                 // ListingId property.
-                var rslt = await Manager.TheCluster.QueryAsync<object>($"SELECT objectType, rowId, title FROM `{BucketName}` WHERE {CreateDocumentTypeIdFilterForServer(nameof(DirectoryVolume))} AND masterId = '{listingId}' ORDER BY title ASC");
+                var rslt = await Manager.TheCluster.QueryAsync<DirectoryVolume>($"SELECT objectType, rowId, title FROM `{BucketName}` WHERE {CreateDocumentTypeIdFilterForServer(nameof(DirectoryVolume))} AND masterId = '{listingId}' ORDER BY title ASC");
                 rslt.CheckQueryResult();
 
                 await foreach (DirectoryVolume doc in rslt.Rows)
