@@ -696,7 +696,8 @@ namespace Elravan.Couchbase
 						ErrorMessage = $"Listing's ad not saved (id={image.Id})";
 					}
 
-					await SaveBlobToServerAsync(image.Id, new Blob("image/png", img), nameof(DirectoryAd.Image)).ConfigureAwait(false);
+					if (img != null)
+					{ await SaveBlobToServerAsync(image.Id, new Blob("image/png", img), nameof(DirectoryAd.Image)).ConfigureAwait(false); }
 				}
 			}
 			else
@@ -1020,7 +1021,7 @@ namespace Elravan.Couchbase
 
 						// A new group starts whenever the section changes. Non-adjacent entries of
 						// one section end up in separate groups.
-						if (!object.Equals(section, te.Section))
+						if (currentGroup == null || !object.Equals(section, te.Section))
 						{
 							currentGroup = new TocEntryGroup() { Name = te.Section };
 							groups.Add(currentGroup);
@@ -1043,7 +1044,7 @@ namespace Elravan.Couchbase
 						{
 							TocEntry te = new TocEntry();
 							te.FromDocument(Database.GetDocument(row.GetId()), this);
-							if (!object.Equals(section, te.Section))
+							if (currentGroup == null || !object.Equals(section, te.Section))
 							{
 								currentGroup = new TocEntryGroup() { Name = te.Section };
 								groups.Add(currentGroup);
