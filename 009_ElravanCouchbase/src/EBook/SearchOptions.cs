@@ -369,8 +369,8 @@ namespace Elravan.Couchbase.EBook
                 }
             }
 
-            // c.StateGuid is read without a null check on c, unlike the loop above.
-            foreach (var stateGuid in cities.Where(c => c.StateGuid != null).Select(c => c.StateGuid.Value).Distinct())
+            // c.StateGuid is read with a null check on c, like the loop above.
+            foreach (var stateGuid in cities.Where(c => c?.StateGuid != null).Select(c => c.StateGuid.Value).Distinct())
             {
                 var ads = await database.GetNewspaperAdsForStateAsync(stateGuid).ConfigureAwait(false);
 
