@@ -13,10 +13,12 @@ namespace Elravan.Couchbase.Serializers
             serializer.Serialize(writer, value);
         }
         /// <summary>
-        /// Unlike DirectoryConverter, no null-token check is made before loading the object.
+        /// Like DirectoryConverter, a null token is checked before loading the object.
         /// </summary>
         public override IBookVolume ReadJson(JsonReader reader, Type objectType, IBookVolume existingValue, bool hasExistingValue, JsonSerializer serializer)
         {
+            if (reader.TokenType == JsonToken.Null)
+                return null;
             JObject jObject = JObject.Load(reader);
             return jObject?.ToObject<BookVolume>();
         }
