@@ -12,10 +12,12 @@ namespace Elravan.Couchbase.Serializers
             serializer.Serialize(writer, value);
         }
         /// <summary>
-        /// Always builds the concrete Territory type, with no null-token check.
+        /// Always builds the concrete Territory type; a null token yields null.
         /// </summary>
         public override ITerritory ReadJson(JsonReader reader, Type objectType, ITerritory existingValue, bool hasExistingValue, JsonSerializer serializer)
         {
+            if (reader.TokenType == JsonToken.Null)
+                return null;
             JObject jObject = JObject.Load(reader);
             return jObject?.ToObject<Elravan.Couchbase.User.Territory>();
         }
