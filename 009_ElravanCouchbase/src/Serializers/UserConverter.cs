@@ -12,10 +12,12 @@ namespace Elravan.Couchbase.Serializers
             serializer.Serialize(writer, value);
         }
         /// <summary>
-        /// Always builds the concrete User type, with no null-token check.
+        /// Builds the concrete User type, or returns null for a null token.
         /// </summary>
         public override IUserBase ReadJson(JsonReader reader, Type objectType, IUserBase existingValue, bool hasExistingValue, JsonSerializer serializer)
         {
+            if (reader.TokenType == JsonToken.Null)
+                return null;
             JObject jObject = JObject.Load(reader);
             return jObject?.ToObject<Elravan.Couchbase.User.User>();
         }
