@@ -120,14 +120,14 @@ namespace Elravan.Couchbase
 		}
 
 		/// <summary>
-		/// Returns the user only when the password matches the stored one; a match can stamp the
-		/// login date.
+		/// Returns the user only when the password matches the stored one (a user with none never
+		/// matches); a match can stamp the login date.
 		/// </summary>
 		public async Task<IUserBase> GetUserAsync(string usernameOrEmail, SecureString password, bool UpdateLastLoginDate = true)
 		{
 			if (!(await this.GetUserAsync(usernameOrEmail).ConfigureAwait(false) is Elravan.Couchbase.User.User user))
 				return null;
-			if (new NetworkCredential(string.Empty, user.GetPassword()).Password != new NetworkCredential(string.Empty, password).Password)
+			if (string.IsNullOrWhiteSpace(user.Password) || new NetworkCredential(string.Empty, user.GetPassword()).Password != new NetworkCredential(string.Empty, password).Password)
 				return null;
 			if (UpdateLastLoginDate)
 			{

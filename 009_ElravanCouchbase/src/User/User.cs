@@ -334,7 +334,7 @@ namespace Elravan.Couchbase.User
             //return a new network credential so getting the password int he clear is seamless
             string pw = Password;
             if (string.IsNullOrWhiteSpace(pw))
-                pw = Encrypt.EncryptString("welcome");
+                return new System.Security.SecureString();
             return new System.Net.NetworkCredential(string.Empty, Encrypt.DecryptString(pw)).SecurePassword;
         }
 
