@@ -478,7 +478,7 @@ namespace Elravan.Document
 
 			// The listing's height changes when it hides its ad reference, so positions are worked
 			// out again.
-			if(this.Elements[elementIndex] is Listing listing && listing.HideAdReference())
+			if(ElementToMoveBelow is Listing listing && listing.HideAdReference())
 			{
 				float top = 0;
 				foreach(IDataElement cur in this.Elements)
