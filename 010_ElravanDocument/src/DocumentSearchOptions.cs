@@ -417,7 +417,7 @@ namespace Elravan.Document
                     }
                     else
                     {
-                        where.AppendToken( this.GetInClause( $"{tc}StateGuid", states ), WhereAnd );
+                        where.AppendToken( this.GetInClause( stateGuidField, states ), WhereAnd );
                     }
                 }
             }
