@@ -154,7 +154,7 @@ namespace Elravan.Document.Drawing
 			var width = this.StringWidth;
 			while (width > this.Width) {
 				// The font shrinks one point at a time until the text is no wider than the box.
-				this.Font = this.Setup.GetFontVariant(this.Font, this.Font.Size -= 1);
+				this.Font = this.Setup.GetFontVariant(this.Font, this.Font.Size - 1);
 				width = this.StringWidth;
 			}
 			this._height = this.ActualHeight;
