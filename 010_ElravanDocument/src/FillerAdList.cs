@@ -39,6 +39,9 @@ namespace Elravan.Document
 					return;
 			}
 
+			if (this.Count > 0)
+				return;
+
 			// if no ads are <= requestedHeight then grab whatever we can
 			foreach (IFillerAd ad in adsFound.Where(fa => fa.Height > requestedHeight).OrderBy(fa => fa.Height))
 			{
