@@ -371,7 +371,7 @@ namespace Elravan.Document
 					tb.Top = tbFax.Top;
 					// The ALT phone sits on the same line as FAX, 16 units after the end of the
 					// fax text.
-					tb.Left = tbFax.StringWidth + 16;
+					tb.Left = tbFax.Left + tbFax.StringWidth + 16;
 				}
 			}
 
