@@ -958,7 +958,7 @@ namespace Elravan.Document
                                 // a gap of 150 + 10 moving it 160.
                                 this.Columns[i].Left -= (Owner.Setup.ColumnWidth + Owner.Setup.ColumnGap);
                             }
-                            this.Columns[singleAdColIndex].Left = Owner.Setup.LeftMargin;
+                            this.Columns[singleAdColIndex].Left = Columns[Columns.Count - 1].Left + (Owner.Setup.ColumnWidth + Owner.Setup.ColumnGap);
                         }
                         else { 
                             // On odd pages the last column goes to the left margin and every other
