@@ -20,7 +20,7 @@ namespace Elravan.Mobile
         /// <summary>
         /// Builds the error panel shown by templated views: the error message and a retry button.
         /// </summary>
-        View CreateErrorTemplate()
+        Xamarin.Forms.View CreateErrorTemplate()
         {
             var layout = new StackLayout { Spacing = 0 };
             // The panel is hidden unless the parent's ErrorMessage converts to true through
