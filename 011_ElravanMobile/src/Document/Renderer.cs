@@ -219,9 +219,9 @@ namespace Elravan.Mobile.Document
 				Canvas.DrawText(line, x, y, paint);
 				y += lineHeight;
 
-				// This test compares y with itself plus the height, so with a positive height it
-				// never ends the loop and every line is drawn.
-				if (y > y + spec.Height)
+				// The loop ends once the next line would start below the bottom of the box, so
+				// lines that do not fit are not drawn.
+				if (y > spec.Top + spec.Height)
 				{
 					break;
 				}
