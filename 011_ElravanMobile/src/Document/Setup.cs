@@ -224,6 +224,7 @@ namespace Elravan.Mobile.Document
 							AddBrokenLine(lineSofar.ToString(), ref brokenText, width, font, breakCharacter, keepBlankLines);
 							checkSofar.Clear();
 							lineSofar.Clear();
+							checkSofar.AppendToken(checkPiece, breakCharacter);
 						}
 
 						lineSofar.AppendToken(checkPiece, breakCharacter);
@@ -261,9 +262,8 @@ namespace Elravan.Mobile.Document
 							lastBreakPoint = i;
 						}
 					}
-					// The last remainder is added only when more than one character is left, so a
-					// single trailing character is dropped.
-					if (lastBreakPoint < thisLine.Length - 1)
+					// The last remainder is added whenever any characters are left.
+					if (lastBreakPoint < thisLine.Length)
 					{
 						lines.Add(thisLine.Substring(lastBreakPoint));
 					}
