@@ -10,7 +10,7 @@ namespace Elravan.Mobile.View.Private.Accounting
     /// </summary>
     [XamlCompilation(XamlCompilationOptions.Compile)]
     [XamlFilePath("View\\Private\\Accounting\\InvoiceEditor.xaml")]
-    public class InvoiceEditor : DialogPage
+    public partial class InvoiceEditor : DialogPage
     {
     }
 }
