@@ -38,6 +38,7 @@ namespace Elravan.Mobile.View.Private.BookHelpers
         float _scale;
         const float _max_scale_factor = 3.0f;
         float _pageWidth;
+        int _targetWidth;
         float _pageHeight;
         float _viewHeight;
         bool _scaleAccepted;
@@ -171,15 +172,16 @@ namespace Elravan.Mobile.View.Private.BookHelpers
         {
             try
             {
-                // The render target width differing from the stored page width means the surface
+                // The render target width differing from the stored target width means the surface
                 // was resized, so all zoom and pan state is dropped.
-                if (e.BackendRenderTarget.Width != _pageWidth)
+                if (e.BackendRenderTarget.Width != _targetWidth)
                 {
                     ResetMeasurements();
                 }
 
                 if (_model?.Document != null && Math.Abs(_scale) < float.Epsilon)
                 {
+                    _targetWidth = e.BackendRenderTarget.Width;
                     if (Device.RuntimePlatform == "iOS")
                     {
                         // On iOS a target width under 10 is taken as a density factor and
@@ -322,10 +324,10 @@ namespace Elravan.Mobile.View.Private.BookHelpers
 
                     if (!_wasSwipeDetected)
                     {
-                        // Pan offsets are multiplied by the base scale to turn view units into
+                        // Pan offsets are multiplied by the pixel density to turn view units into
                         // surface pixels.
-                        var x = (float)e.TotalX * _scale;
-                        var y = (float)e.TotalY * _scale;
+                        var x = (float)e.TotalX * _pageWidth / (float)Width;
+                        var y = (float)e.TotalY * _pageWidth / (float)Width;
 
                         var panMatrix = SKMatrix.CreateTranslation(x, y);
                         SKMatrix.Concat(ref _matrix, ref panMatrix, ref _startPanMatrix);
