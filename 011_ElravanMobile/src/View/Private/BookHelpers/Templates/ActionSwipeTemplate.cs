@@ -15,8 +15,8 @@ namespace Elravan.Mobile.View.Private.BookHelpers.Templates
         {
             MainThread.BeginInvokeOnMainThread(async () =>
             {
-                // ConfigureAwait(false) means CreateButton may run off the main thread.
-                var actions = await wrapper.GetActionsAsync().ConfigureAwait(false);
+                // Awaiting without ConfigureAwait(false) keeps CreateButton on the main thread.
+                var actions = await wrapper.GetActionsAsync();
                 if(actions != null)
                 {
                     foreach (var action in actions.Actions(ActionPriorities.Primary))
