@@ -67,10 +67,10 @@ namespace Elravan.Mobile.View.Private.Controls
                 var top = new BoxView() { HeightRequest = 1, BackgroundColor = (Color)Application.Current.Resources["LightGray"] };
 
                 // No buttons means no columns for the separator to span, so the whole footer is
-                // hidden. IsVisible is never set back to true here, so a later context with
-                // buttons stays hidden.
+                // hidden. IsVisible is set back to true when a later context brings buttons.
                 if (this.ColumnDefinitions.Count > 0)
                 {
+                    this.IsVisible = true;
                     this.Children.Add(top, 0, 0);
                     Grid.SetColumnSpan(top, this.ColumnDefinitions.Count);
                 }
