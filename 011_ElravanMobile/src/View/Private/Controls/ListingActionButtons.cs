@@ -16,7 +16,7 @@ namespace Elravan.Mobile.View.Private.Controls
             MainThread.BeginInvokeOnMainThread(async () =>
                                                {
                                                    ActionItemList wrapperActions = await wrapper.GetActionsAsync()
-                                                                                                .ConfigureAwait(false);
+                                                                                                .ConfigureAwait(true);
                                                    // A null action list adds no buttons at all, not
                                                    // even More.
                                                    if (wrapperActions != null)
