@@ -91,7 +91,7 @@ namespace Elravan.Mobile.View.Private.Controls
         /// </summary>
         private void SetIcon()
         {
-            // If no branch matches, the badge keeps whatever visibility and icon it had before.
+            // If no branch matches, the badge is hidden.
             if (_note?.IsComplete() == true)
             {
                 IsVisible = true;
@@ -112,6 +112,10 @@ namespace Elravan.Mobile.View.Private.Controls
                 BackgroundColor = (Color)Application.Current.Resources["Yellow"];
                 _text.Text = "\uF129";
                 Date = _note.FollowUpDate;
+            }
+            else
+            {
+                IsVisible = false;
             }
         }
     }
