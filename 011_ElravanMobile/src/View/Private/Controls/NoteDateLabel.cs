@@ -151,7 +151,7 @@ namespace Elravan.Mobile.View.Private.Controls
             else
             {
                 // Order matters: complete wins over overdue, and overdue wins over plain
-                // follow-up. If none match, the previous colour, icon, name and date stay.
+                // follow-up. If none match, the label is hidden and its name and date cleared.
                 if (_note.IsComplete())
                 {
                     IsVisible = true;
@@ -175,6 +175,12 @@ namespace Elravan.Mobile.View.Private.Controls
                     Icon = "\uF071";
                     ByName = _note.FollowUpUsername;
                     Date = _note.FollowUpDate;
+                }
+                else
+                {
+                    IsVisible = false;
+                    ByName = null;
+                    Date = null;
                 }
 
 
