@@ -62,7 +62,9 @@ namespace Elravan.Mobile.View.Private.Editors
         {
             if (_model?.IsModified ?? false)
             {
-                return false;
+                // Leaves through Cancel, which asks before the edits are lost.
+                _model.CancelCommand.Execute(null);
+                return true;
             }
             return base.OnBackButtonPressed();
         }
