@@ -52,9 +52,12 @@ namespace Elravan.Mobile.ViewModel.Account
 
                 await base.GetItems(clearAll, insertNotAppend);
 
-                // With no ads the busy state stays set and no page is opened.
+                // With no ads the busy state is cleared and no page is opened.
                 if (Items.Count == 0)
+                {
+                    MainThread.BeginInvokeOnMainThread(() => IsBusy = false);
                     return;
+                }
 
                 // Builds a search from the fetched listings, so the eBook shows exactly this
                 // user's ads under a fixed handset name.
