@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using DorvaLix.Xamarin.Forms.Model;
 using Elravan.API.Data.Accounting;
@@ -24,7 +25,7 @@ namespace Elravan.Mobile.ViewModel.Private.Accounting
         {
             ListingId = listingId;
             IsModal = true;
-            // The handler stays attached for the life of this model; nothing here detaches it.
+            // The handler stays attached until the editor closes.
             DeviceDisplay.MainDisplayInfoChanged += DeviceDisplay_MainDisplayInfoChanged;
         }
 
@@ -79,6 +80,7 @@ namespace Elravan.Mobile.ViewModel.Private.Accounting
                 }
                 // Navigation back happens only when both saves succeed; on failure the error is
                 // shown and the editor stays open.
+                DeviceDisplay.MainDisplayInfoChanged -= DeviceDisplay_MainDisplayInfoChanged;
                 await this.DoNavigateBack();
             }
             catch (Exception ex)
@@ -90,6 +92,9 @@ namespace Elravan.Mobile.ViewModel.Private.Accounting
         protected override async Task DoCancel()
         {
             await this.DoNavigateBack();
+            // "Stay Here" keeps the editor open, and with it the handler.
+            if (!FrameModel.Current.Navigation.ModalStack.Any(p => p.BindingContext == this))
+                DeviceDisplay.MainDisplayInfoChanged -= DeviceDisplay_MainDisplayInfoChanged;
         }
 
         protected override async Task DoPrint()
