@@ -223,7 +223,8 @@ namespace Elravan.Mobile.ViewModel.Private.Accounting
             catch (Exception ex)
             {
 
-                // After an exception IsBusy keeps the value it had when the error occurred.
+                // After an exception IsBusy is cleared before the error is shown.
+                IsBusy = false;
                 await md.DisplayError(ex);
                 
             }

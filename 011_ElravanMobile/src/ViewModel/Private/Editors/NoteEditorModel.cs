@@ -331,6 +331,7 @@ namespace Elravan.Mobile.ViewModel.Private.Editors
             }
             catch (Exception exc)
             {
+                IsBusy = false;
                 await new MessageDisplay().DisplayError(exc);
             }
         }
