@@ -112,7 +112,7 @@ namespace Elravan.Mobile.ViewModel.Private
         }
         catch (Exception e)
         {
-          // IsBusy is not reset here, so a failure leaves it true.
+          IsBusy = false;
           SetError(e);
         }
       });

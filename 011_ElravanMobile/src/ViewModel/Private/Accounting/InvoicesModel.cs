@@ -199,7 +199,7 @@ namespace Elravan.Mobile.ViewModel.Private.Accounting
                 }
                 catch (Exception ex)
                 {
-                    // On failure IsBusy is left as it was when the error was thrown.
+                    IsBusy = false;
                     SetError(ex , false);
                 }
             });

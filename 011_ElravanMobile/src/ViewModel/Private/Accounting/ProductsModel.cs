@@ -233,8 +233,8 @@ namespace Elravan.Mobile.ViewModel.Private.Accounting
                 }
                 catch (Exception ex)
                 {
-                    // On failure IsBusy stays true and IsActivated stays false, so the next
-                    // activation retries the load.
+                    // On failure IsActivated stays false, so the next activation retries the load.
+                    IsBusy = false;
                     SetError(ex, false);
                 }
             });
