@@ -27,11 +27,12 @@ namespace Elravan.Mobile.ViewModel.Private.BookHelpers
                 // Keeps numbering on because each listing gets its Numbering below.
                 _doc.Options.NoNumbering = false;
                 // Title and BusyMessage are set on the main thread while this work goes on in the
-                // background, so the group name read below may still be empty.
+                // background, so the group name below uses the locally built title.
+                var title = "Newspapers for " + _city?.Name + (_city?.State == null ? "" : ", " + (_doc.Options.UseLongHeaderTitles ? _city.State.StateName : _city.State.StateAbbr));
                 MainThread.BeginInvokeOnMainThread(() =>
                 {
-                    Title = "Newspapers for " + _city?.Name + (_city?.State == null ? "" : ", " + (_doc.Options.UseLongHeaderTitles ? _city.State.StateName : _city.State.StateAbbr));
-                    BusyMessage = "Getting " + Title + "...";
+                    Title = title;
+                    BusyMessage = "Getting " + title + "...";
                 });
                 // A city without a state, or no city, yields false and an empty document.
                 if (_city?.StateGuid.HasValue == true)
@@ -61,7 +62,7 @@ namespace Elravan.Mobile.ViewModel.Private.BookHelpers
                     if (ads.Count > 0)
                         listings.AddRange(ads);
                     var newspaperGroup = await Database.Current.EBook.GetGroupAsync(DirectoryGroupCodes.Newspapers);
-                    newspaperGroup.GroupName = Title;
+                    newspaperGroup.GroupName = title;
                     await _doc.AddGroupAsync(newspaperGroup, listings);
                     return true;
                 }
