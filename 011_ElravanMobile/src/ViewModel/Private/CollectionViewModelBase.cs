@@ -46,7 +46,7 @@ namespace Elravan.Mobile.ViewModel.Private
             {
                 DatabaseNeeded.PropertyChanged -= Database_PropertyChanged;
             }
-            if (_documentTypeFilter != null)
+            if (_isDatabaseAttached)
             {
                 // The listener token is only removed while the database is open.
                 if (DatabaseNeeded?.IsDatabaseOpen ?? false)
