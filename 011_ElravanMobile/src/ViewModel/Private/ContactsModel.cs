@@ -32,6 +32,8 @@ namespace Elravan.Mobile.ViewModel.Private
 
         public ContactSearchOptions ContactOptions { get; }
 
+        private int loadVersion;
+
         protected override bool CanEditContact(IContact contact)
         {
             if (contact == null) return false;
@@ -47,6 +49,7 @@ namespace Elravan.Mobile.ViewModel.Private
             try
             {
                 IsBusy = true;
+                int version = clearAll ? ++loadVersion : loadVersion;
                 if (clearAll)
                 {
                     Contacts.Clear();
@@ -54,7 +57,9 @@ namespace Elravan.Mobile.ViewModel.Private
                 }
 
                 int itemCount = 0;
-                foreach (IContact con in await Database.Current.Core.FindContactsAsync(ContactOptions))
+                var found = await Database.Current.Core.FindContactsAsync(ContactOptions);
+                if (version != loadVersion) return;
+                foreach (IContact con in found)
                 {
                     Contacts.Add(con);
                     itemCount++;
@@ -71,7 +76,7 @@ namespace Elravan.Mobile.ViewModel.Private
             }
             catch (Exception e)
             {
-                // IsBusy is not reset on this path.
+                IsBusy = false;
                 SetError(e);
             }
         }
