@@ -306,7 +306,7 @@ namespace Elravan.Mobile.ViewModel.Private
         {
             // Cancels first so the running populate or generate stops and Activated returns early
             // after its cancellation check.
-            _doc.Cancellation.Cancel();
+            _doc?.Cancellation.Cancel();
             await FrameModel.Current.Navigation.PopAsync();
         }
 
