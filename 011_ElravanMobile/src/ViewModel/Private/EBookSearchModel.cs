@@ -366,8 +366,8 @@ namespace Elravan.Mobile.ViewModel.Private
 				}
 				catch (Exception ex)
 				{
-					// After an error the model stays busy and IsActivated stays false.
-					IsBusy = true;
+					// After an error the busy indicator is cleared and IsActivated stays false.
+					IsBusy = false;
 					SetError(ex);
 				}
 			});
