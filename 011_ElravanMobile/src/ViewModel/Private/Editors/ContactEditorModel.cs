@@ -216,12 +216,13 @@ namespace Elravan.Mobile.ViewModel.Private.Editors
                 Database.Current.CoreCB.Save(Item as Couchbase.Data.Contact);
 
                 await base.SaveItem();
-                // IsBusy is only cleared on success; on failure the error is shown and the busy
-                // state stays as it was.
+                // IsBusy is cleared here on success; on failure it is cleared before the error is
+                // shown.
                 IsBusy = false;
             }
             catch (Exception e)
             {
+                IsBusy = false;
                 await cb.DisplayError(e);
             }
         }
