@@ -304,6 +304,7 @@ namespace Elravan.Mobile.ViewModel.Private
                 }
                 catch (Exception exc)
                 {
+                    IsBusy = false;
                     SetError(exc);
                 }
             });
@@ -331,9 +332,6 @@ namespace Elravan.Mobile.ViewModel.Private
             switch (idParts[0])
             {
                 case "Note":
-                    // see if we're showing it in the current list
-                    INote noteInList = Items.FirstOrDefault(n => n.RowId == rowId);
-
                     // The note is read from the database on the calling thread. Only the
                     // collection changes are posted to the main thread, because the bound list
                     // must change there.
@@ -344,6 +342,9 @@ namespace Elravan.Mobile.ViewModel.Private
 
                     MainThread.BeginInvokeOnMainThread(() =>
                     {
+                        // see if we're showing it in the current list
+                        INote noteInList = Items.FirstOrDefault(n => n.RowId == rowId);
+
                         // Rows are matched by RowId rather than by reference. The database returns
                         // a new object on each Get, so the stored copy replaces the old one in
                         // place and keeps its position.
@@ -363,8 +364,8 @@ namespace Elravan.Mobile.ViewModel.Private
                         else
                         {
                             // A note not yet shown is appended at the end, whatever the current
-                            // sort order or filter.
-                            if (noteInDb != null)
+                            // sort order or filter. In listing mode only this listing's notes are.
+                            if (noteInDb != null && (Wrapper == null || noteInDb.CardGuid == Wrapper.DataItemId))
                             {
                                 // may be new to the list
                                 Items.Add(noteInDb);
@@ -375,13 +376,13 @@ namespace Elravan.Mobile.ViewModel.Private
                 case "Contact":
                     // This follows the same RowId matching and replace-or-remove rules as notes,
                     // applied to Contacts.
-                    IContact contactInList = Contacts.FirstOrDefault(n => n.RowId == rowId);
-
                     Contact contactInDb = Couchbase.Database.Current.CoreCB.Get<Contact>(documentId);
                     bool contactIsDeleted = Couchbase.Database.Current.CoreCB.IsDeleted(documentId);
 
                     MainThread.BeginInvokeOnMainThread(() =>
                     {
+                        IContact contactInList = Contacts.FirstOrDefault(n => n.RowId == rowId);
+
                         if (contactInList != null)
                         {
                             if (contactInDb == null || contactIsDeleted)
@@ -395,7 +396,7 @@ namespace Elravan.Mobile.ViewModel.Private
                                 Contacts[Contacts.IndexOf(contactInList)] = contactInDb;
                             }
                         }
-                        else if (contactInDb != null)
+                        else if (contactInDb != null && Wrapper != null && contactInDb.CardGuid == Wrapper.DataItemId)
                         {
                             // may be new to the list
                             Contacts.Add(contactInDb);
