@@ -13,6 +13,7 @@ namespace Elravan.Tests.Core
         [InlineData(CalendarTimePeriods.ThisQuarter, "2024-11-03", "2024-10-01", "2024-12-31")]
         [InlineData(CalendarTimePeriods.LastMonth, "2024-01-20", "2023-12-01", "2023-12-31")]
         [InlineData(CalendarTimePeriods.Yesterday, "2024-03-01", "2024-02-29", "2024-02-29")]
+        [InlineData(CalendarTimePeriods.LastWeek, "2024-05-22", "2024-05-13", "2024-05-19")]
         public void CalendarPeriodsSpanTheirWholeDays(CalendarTimePeriods period, string seed, string start, string end)
         {
             var range = Calendar.GetDateRange(new DateTimeOffset(DateTime.Parse(seed), TimeSpan.Zero), period);

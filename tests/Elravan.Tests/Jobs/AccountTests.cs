@@ -206,6 +206,7 @@ namespace Elravan.Tests.Jobs
             Assert.Contains("Springfield, IL  62701", Screen.Text());
             Fill("Select a User", "NONE OF THESE - ADD SOMEONE NEW", "User's Email Address", "cy@example.com",
                 "User's First Name", "Cy", "User's Last Name", "Fox", "Select the volume(s)", "true");
+            Assert.DoesNotContain("Please select at least one volume.", Screen.Text());
             AppSession.Tap("Save Changes and Provide");
             Fill("Please enter your password", "cy12", "Please confirm your password", "cy12");
             AppSession.Tap("Grant Instant Access");

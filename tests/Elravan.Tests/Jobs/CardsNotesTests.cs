@@ -68,7 +68,13 @@ namespace Elravan.Tests.Jobs
 			Tap("View Listing");
 			Assert.IsType<Mobile.View.Private.Editors.CardEditor>(Screen.CurrentPage);
 			Assert.Contains("217-555-0199", Screen.Text());
+			// Back with unsaved edits asks first, and staying keeps the editor.
+			Model<CardEditorModel>().IsModified = true;
+			Screen.Back();
+			Tap("Stay Here");
+			Assert.IsType<Mobile.View.Private.Editors.CardEditor>(Screen.CurrentPage);
 			Tap("Cancel");
+			Tap("Leave and Lose Changes");
 
 			Tap("Lee Funeral Home");
 			Tap("Remove Favorite");
@@ -270,6 +276,7 @@ namespace Elravan.Tests.Jobs
 			Assert.Equal(new[] { "late lilies", "open roses" }, Find(o => o.Status = NoteStatuses.Open));
 			Assert.Equal(new[] { "late lilies" }, Find(o => o.Status = NoteStatuses.PastDue));
 			Assert.Equal(new[] { "late lilies", "open roses", "done zinnias" }, Find(o => o.StartDate = now.AddDays(-5)));
+			Assert.Equal(new[] { "late lilies" }, Find(o => { o.StartDate = now.AddDays(-1); o.EndDate = now.AddDays(-1); }));
 			Assert.Equal(new[] { "open roses" }, Find(o => o.SearchText = "roses"));
 			Assert.Empty(Find(o => o.FilterUserId = Guid.NewGuid()));
 			Assert.Equal(new[] { "done zinnias", "old note" }, Find(o => { o.PageSize = 2; o.PageIndex = 1; }));

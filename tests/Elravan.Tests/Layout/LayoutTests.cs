@@ -135,7 +135,13 @@ namespace Elravan.Tests.Layout
             var (doc, state, city) = NewDocument();
             var item = NewListing(city, "Oak Chapel");
             item.Website = "www.oak.com";
+            item.Fax = "555-0199";
+            item.AltPhone = "555-0100";
             var listing = await doc.AddListingAsync(item, doc.ElementFactory.CreateCity(city));
+            // ALT follows the FAX text on its line, 16 units after it.
+            var fax = listing.DrawingElements.OfType<Elravan.Document.Drawing.TextBox>().Single(t => t.Text.StartsWith("FAX "));
+            var alt = listing.DrawingElements.OfType<Elravan.Document.Drawing.TextBox>().Single(t => t.Text.StartsWith("ALT "));
+            Assert.Equal(fax.Left + fax.StringWidth + 16, alt.Left);
 
             var actions = await listing.GetActionsAsync(doc);
 
@@ -147,6 +153,19 @@ namespace Elravan.Tests.Layout
             state.StateAssn = "Call (512) 555-0100 Fax (512) 555-0199 www.tfda.org";
             var stateActions = await doc.ElementFactory.CreateState(state, doc.Cache.Countries.Values.Single()).GetActionsAsync(doc);
             Assert.Equal("Send Fax to 512-555-0199", stateActions.Single(a => a.ActionType == ActionTypes.Phone).ActionName);
+        }
+
+        [Theory]
+        [InlineData("aaa aaa aaa aaa aaa", "aaa aaa", 0f)]
+        [InlineData("x aa/abcde", "abcd", -0.01f)]
+        public void AppSetupWrapsTextWithoutLosingCharacters(string text, string fits, float slack)
+        {
+            FormsPlatform.Phone.Init();
+            var setup = new Elravan.Mobile.Document.Setup(Elravan.API.EBook.BookFormats.Print);
+
+            var lines = setup.BreakText(text, setup.CalculateStringWidth(fits, setup.Font) + slack, setup.Font);
+
+            Assert.Equal(text.Replace(" ", ""), string.Concat(lines).Replace(" ", ""));
         }
 
         [Fact]
