@@ -264,7 +264,7 @@ namespace Elravan.Couchbase
 						predicate = predicate.And(CBLiteQueryExpression.Property(nameof(Data.Note.CardGuid)).EqualTo(CBLiteQueryExpression.String(options.CardGuid.Value.ToString())));
 					}
 
-					// The status, date, user and text filters (as GetNotesAsync of DatabaseCore.8):
+					// The status, date, user and text filters (as GetNotesAsync of DatabaseCore-NoteSearch):
 					// newest note first, or each status in ascending order of its own date.
 					var noteDate = CBLiteQueryExpression.Property(nameof(Data.Note.NoteDate));
 					var completeDate = CBLiteQueryExpression.Property(nameof(Data.Note.CompleteDate));
