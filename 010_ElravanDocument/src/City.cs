@@ -618,14 +618,14 @@ namespace Elravan.Document
         public static bool operator > ( City a, City b )
         {
             string aString = a == null ? "ZZZZZZZZZZ" : a.PageHeaderSort;
-            string bSring  = b == null ? "ZZZZZZZZZZ" : b.PageHeaderSort;
-            return String.Compare( aString, bSring ) > 0;
+            string bString  = b == null ? "ZZZZZZZZZZ" : b.PageHeaderSort;
+            return String.Compare( aString, bString ) > 0;
         }
         public static bool operator < ( City a, City b )
         {
             string aString = a == null ? "ZZZZZZZZZZ" : a.PageHeaderSort;
-            string bSring  = b == null ? "ZZZZZZZZZZ" : b.PageHeaderSort;
-            return String.Compare( aString, bSring ) < 0;
+            string bString  = b == null ? "ZZZZZZZZZZ" : b.PageHeaderSort;
+            return String.Compare( aString, bString ) < 0;
         }
 
         public override string ToString()

@@ -113,7 +113,7 @@ namespace Elravan.Document
 
 		public abstract float CalculateStringWidth(string text, IFont font);
 
-		public abstract float CalculateStringHeight(string text, float width, IFont font, TextBox? textox = null);
+		public abstract float CalculateStringHeight(string text, float width, IFont font, TextBox? textBox = null);
 
 		public abstract List<string> BreakText(string text, float width, IFont font, bool keepBlankLines = false, bool wrapEvenIfNoSpaces = false);
 	}

@@ -1518,14 +1518,14 @@ namespace Elravan.Document
 
                     if (lastCity != null)
                     {
-                        bool todoBadName = true;
-                        bool todoBadBoth = true;
+                        bool appendLastText = true;
+                        bool appendLastLabel = true;
 
                         if (firstCity != null)
                         {
                             if (lastCity.PageHeaderText.Equals(firstCity.PageHeaderText))
                             {
-                                todoBadName = false;
+                                appendLastText = false;
                             }
 
                             // A failure comparing labels is raised again with both cities' header
@@ -1534,7 +1534,7 @@ namespace Elravan.Document
                             {
                                 if (lastCity.PageHeaderLabel.Equals(firstCity.PageHeaderLabel))
                                 {
-                                    todoBadBoth = false;
+                                    appendLastLabel = false;
                                 }
                             }
                             catch
@@ -1551,12 +1551,12 @@ namespace Elravan.Document
                             }
                         }
 
-                        if (todoBadName)
+                        if (appendLastText)
                         {
                             strLabel.AppendToken(lastCity.PageHeaderText, " - ");
                         }
 
-                        if (todoBadBoth)
+                        if (appendLastLabel)
                         {
                             strTitle.AppendToken(lastCity.PageHeaderLabel, " - ");
                         }

@@ -31,7 +31,7 @@ namespace DorvaLix.Xamarin.Forms.UI
 			defaultValue: 0f,
 			propertyChanged: (b,o,n) => ((ShapeView)b).Invalidate());
 
-		public static readonly BindableProperty BorderThicknessPropertry = BindableProperty.Create(
+		public static readonly BindableProperty BorderThicknessProperty = BindableProperty.Create(
 			nameof(BorderThickness),
 			typeof(Thickness),
 			typeof(ShapeView),
@@ -90,8 +90,8 @@ namespace DorvaLix.Xamarin.Forms.UI
 
 		public Thickness BorderThickness
 		{
-			get { return (Thickness)GetValue (BorderThicknessPropertry); }
-			set { SetValue (BorderThicknessPropertry, value); }
+			get { return (Thickness)GetValue (BorderThicknessProperty); }
+			set { SetValue (BorderThicknessProperty, value); }
 		}
 
 		public Color BorderColor

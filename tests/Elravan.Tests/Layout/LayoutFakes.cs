@@ -89,7 +89,7 @@ namespace Elravan.Tests.Layout
         public override IFont FontIcon => _font;
         public override IFont GetFontVariant(IFont fontBase, double size) => _font;
         public override float CalculateStringWidth(string text, IFont font) => (text ?? "").Length * 5f;
-        public override float CalculateStringHeight(string text, float width, IFont font, TextBox textox = null) =>
+        public override float CalculateStringHeight(string text, float width, IFont font, TextBox textBox = null) =>
             BreakText(text, width, font).Count * 12f;
 
         public override List<string> BreakText(string text, float width, IFont font, bool keepBlankLines = false, bool wrapEvenIfNoSpaces = false)

@@ -27,7 +27,7 @@ namespace Elravan.Mobile.View.Account
 			var users = new StackLayout { Spacing = 0 };
 			users.SetBinding(BindableLayout.ItemsSourceProperty, "VolumeModel.Items");
 			BindableLayout.SetItemTemplate(users, new DataTemplate(() =>
-				new @__Xamarin_Forms_Xaml_DataTemplate { root = this, parentValues = new object[] { this } }.LoadDataTemplate()));
+				new UserRowTemplate { root = this, parentValues = new object[] { this } }.LoadDataTemplate()));
 
 			var addUser = new Button { Text = "Add User", Style = (Style)Application.Current.Resources["ButtonGreenOutline"] };
 			addUser.SetBinding(Button.CommandProperty, "AddUserCommand");
@@ -43,7 +43,7 @@ namespace Elravan.Mobile.View.Account
 			};
 		}
 
-		private sealed partial class @__Xamarin_Forms_Xaml_DataTemplate
+		private sealed partial class UserRowTemplate
 		{
 			/// <summary>The page whose handlers and binding context the row uses.</summary>
 			internal MyFirm root;

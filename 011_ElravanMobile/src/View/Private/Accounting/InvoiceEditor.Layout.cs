@@ -95,7 +95,7 @@ namespace Elravan.Mobile.View.Private.Accounting
 		}
 
 		/// <summary>The line-item row template (InvoiceEditor.xaml.generated.cs).</summary>
-		private object LoadLineItemTemplate() => new cy { root = this }.LoadDataTemplate();
+		private object LoadLineItemTemplate() => new LineItemTemplate { root = this }.LoadDataTemplate();
 
 		/// <summary>The payment row template (InvoiceEditorPayment.xaml).</summary>
 		private object LoadPaymentTemplate() => new InvoiceEditorPayment();

@@ -4,7 +4,7 @@ using DorvaLix.Xamarin.Forms.UI;
 
 namespace Elravan.Mobile.View.Private.Accounting {
 	public partial class InvoiceEditor : DialogPage {
-		private sealed partial class cy {
+		private sealed partial class LineItemTemplate {
 			/// <summary>The page whose handlers and named scope the row uses.</summary>
 			internal InvoiceEditor root;
 

@@ -81,9 +81,9 @@ namespace Elravan.Mobile.View.Private.BookHelpers
             BackgroundColor = Color.White;
             EnableTouchEvents = true;
 
-            var dtapper = new TapGestureRecognizer() { NumberOfTapsRequired = 2 };
-            dtapper.Tapped += DoubleTap_Tapped;
-            GestureRecognizers.Add(dtapper);
+            var doubleTapper = new TapGestureRecognizer() { NumberOfTapsRequired = 2 };
+            doubleTapper.Tapped += DoubleTap_Tapped;
+            GestureRecognizers.Add(doubleTapper);
 
             var tapper = new TapGestureRecognizer();
             tapper.Tapped += Tap_Tapped;
@@ -93,9 +93,9 @@ namespace Elravan.Mobile.View.Private.BookHelpers
             pincher.PinchUpdated += Pinch_PinchUpdated;
             GestureRecognizers.Add(pincher);
 
-            var playner = new PanGestureRecognizer();
-            playner.PanUpdated += Pan_PanUpdated;
-            GestureRecognizers.Add(playner);
+            var panner = new PanGestureRecognizer();
+            panner.PanUpdated += Pan_PanUpdated;
+            GestureRecognizers.Add(panner);
 
             if (Device.RuntimePlatform == "UWP")
             {

@@ -138,7 +138,7 @@ namespace Elravan.Mobile.View.Private.Editors
 			emails.SetBinding(StackLayoutView.ItemsSourceProperty, "Emails");
 			emails.SetBinding(StackLayoutView.ItemTappedCommandProperty, "EmailCommand");
 			emails.SetBinding(VisualElement.IsVisibleProperty, "HasEmail");
-			emails.SetValue(StackLayoutView.ItemTemplateProperty, FirstTextTemplate);
+			emails.SetValue(StackLayoutView.ItemTemplateProperty, EmailTemplate);
 			contactGrid.Children.Add(emails);
 
 			var websiteIcon = CreateIcon("\uF0C1", 4);
@@ -152,7 +152,7 @@ namespace Elravan.Mobile.View.Private.Editors
 			websites.SetBinding(StackLayoutView.ItemsSourceProperty, "Websites");
 			websites.SetBinding(StackLayoutView.ItemTappedCommandProperty, "WebsiteCommand");
 			websites.SetBinding(VisualElement.IsVisibleProperty, "HasWebsite");
-			websites.SetValue(StackLayoutView.ItemTemplateProperty, SecondTextTemplate);
+			websites.SetValue(StackLayoutView.ItemTemplateProperty, WebsiteTemplate);
 			contactGrid.Children.Add(websites);
 
 			var notesIcon = CreateIcon("\uF249", 5);

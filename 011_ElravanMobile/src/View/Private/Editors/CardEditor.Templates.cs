@@ -11,9 +11,9 @@ namespace Elravan.Mobile.View.Private.Editors
 		/// Each property read builds a new template, so the two text templates are separate
 		/// instances with the same layout.
 		/// </summary>
-		internal DataTemplate FirstTextTemplate => CreateTextTemplate();
+		internal DataTemplate EmailTemplate => CreateTextTemplate();
 
-		internal DataTemplate SecondTextTemplate => CreateTextTemplate();
+		internal DataTemplate WebsiteTemplate => CreateTextTemplate();
 
 		internal DataTemplate ContactTemplate => new DataTemplate(() => new ContactView());
 
