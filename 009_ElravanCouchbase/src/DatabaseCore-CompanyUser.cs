@@ -33,7 +33,7 @@ namespace Elravan.Couchbase
                     users.Add(await GetUserAsync((Guid)doc.id));
                 }
             }
-            else if (companyId == ((Database)Manager).User?.FirmGuid)
+            else if (companyId == Manager.User?.FirmGuid)
             {
                 // The local database is queried only when companyId equals the signed-in user's
                 // FirmGuid. Any other company, or no signed-in user, returns an empty list.

@@ -24,7 +24,7 @@ namespace Elravan.Couchbase
 			var groupings = new List<IUserCardGrouping>();
 			// Fails before any query runs when there is no user or the user has no firm, so
 			// groupings of another firm are never read.
-			var firmId = ( (Database)Manager ).User?.FirmGuid ?? throw new UserFirmNotSetException();
+			var firmId = Manager.User?.FirmGuid ?? throw new UserFirmNotSetException();
 
 			switch( GetQuerySource() )
 			{

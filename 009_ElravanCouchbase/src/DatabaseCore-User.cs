@@ -199,7 +199,7 @@ namespace Elravan.Couchbase
 			if (firmIdOverride != null)
 			{
 				// An override firm must resolve to a card, otherwise no user is created.
-				card = await ((Database)Manager).GetCardAsync(firmIdOverride, false).ConfigureAwait(false);
+				card = await Manager.GetCardAsync(firmIdOverride, false).ConfigureAwait(false);
 				if (card == null)
 					return null;
 				var types = await GetUserTypesAsync().ConfigureAwait(false);

@@ -404,7 +404,7 @@ public partial class DatabaseCore : DatabaseBase, IDatabaseCoreBase
 	{
 		if (!isUser)
 		{
-			return await ((Database)Manager).EBook.GetListingAsync(rowId).ConfigureAwait(false);
+			return await Manager.EBook.GetListingAsync(rowId).ConfigureAwait(false);
 		}
 
 		return await GetAsync<UserCard>(new UserCard { RowId = rowId }.Id).ConfigureAwait(false);
@@ -429,7 +429,7 @@ public partial class DatabaseCore : DatabaseBase, IDatabaseCoreBase
 		}
 
 		// Groupings are keyed by firm, so a user without a firm cannot delete a group.
-		var firmGuid = ((Database)Manager).User?.FirmGuid ?? throw new UserFirmNotSetException();
+		var firmGuid = Manager.User?.FirmGuid ?? throw new UserFirmNotSetException();
 		int listingCount = 0;
 		switch (GetQuerySource(false))
 		{

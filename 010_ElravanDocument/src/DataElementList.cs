@@ -17,7 +17,7 @@ namespace Elravan.Document
         {
             get
             {
-                var result = (float)0;
+                var result = 0f;
                 foreach (var d in this)
                     if (d.Top + d.Height > result)
                         result = d.Top + d.Height;
@@ -29,7 +29,7 @@ namespace Elravan.Document
         {
             get
             {
-                var result = (float)0;
+                var result = 0f;
                 foreach (var d in this)
                     if (d.Top + d.HeightNoPadding > result)
                         result = d.Top + d.HeightNoPadding;

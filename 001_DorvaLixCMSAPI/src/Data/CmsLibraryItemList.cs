@@ -125,9 +125,8 @@ namespace DorvaLix.CMS.API.Data
 
                 // Swap the display orders
                 var neigh = this[neighborPos];
-                var tmp = neigh;
 
-                tmp.DisplayOrder = tmp.DisplayOrder + (up ? 1 : -1);
+                neigh.DisplayOrder = neigh.DisplayOrder + (up ? 1 : -1);
                 item.DisplayOrder = item.DisplayOrder + (up ? -1 : 1);
 
                 // Swap the items

@@ -98,7 +98,7 @@ namespace DorvaLix.Document.Html
                 if (ContainsBlock)
                     return null;
 
-                var sb = new StringBuilder((string)null);
+                var sb = new StringBuilder();
                 foreach (var node in Nodes) {
                     var text = node as HtmlTextElement;
 
