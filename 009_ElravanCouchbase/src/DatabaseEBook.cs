@@ -726,9 +726,9 @@ namespace Elravan.Couchbase
 				{
 					foreach (Result row in query.Execute())
 					{
-						// Bit 32 of Options marks a filler listing. Those are dropped only when
+						// The Filler bit (32) of Options marks a filler listing. Those are dropped only when
 						// includeFillers is false.
-						if (includeFillers || ((row.GetInt("Options") & 32) != 32))
+						if (includeFillers || ((row.GetInt("Options") & (int)DirectoryOptions.Filler) != (int)DirectoryOptions.Filler))
 						{
 							Directory dir = new Directory();
 							dir.FromDocument(Database.GetDocument(row.GetId()), this);

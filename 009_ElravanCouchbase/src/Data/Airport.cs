@@ -13,7 +13,7 @@ namespace Elravan.Couchbase.Data
 			: base("Airport")
 		{ }
 
-		[StringLength(50)]
+		[StringLength(Length50)]
 		public string AirportName { get; set; }
 
 		[StringLength(3)]

@@ -17,13 +17,13 @@ namespace Elravan.Couchbase.Data
 		{
 		}
 
-		[StringLength(50)]
+		[StringLength(Length50)]
 		public string Name { get; set; }
 
-		[StringLength(50)]
+		[StringLength(Length50)]
 		public string BookName { get; set; }
 
-		[StringLength(30)]
+		[StringLength(Length30)]
 		public string BookSubName { get; set; }
 
 		[JsonIgnore]

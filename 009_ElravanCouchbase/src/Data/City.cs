@@ -16,7 +16,7 @@ namespace Elravan.Couchbase.Data
 			: base("City")
 		{ }
 
-		[StringLength(50)]
+		[StringLength(Length50)]
 		[Required(AllowEmptyStrings = false, ErrorMessage = "Please enter a city name.")]
 		public string Name { get; set; }
 
@@ -24,10 +24,10 @@ namespace Elravan.Couchbase.Data
 
 		public Guid? StateGuid { get; set; }
 
-		[StringLength(50)]
+		[StringLength(Length50)]
 		public string County { get; set; }
 
-		[StringLength(20)]
+		[StringLength(Length20)]
 		public string PostalCode { get; set; }
 
 		[StringLength(10)]

@@ -52,21 +52,21 @@ namespace Elravan.Couchbase.Data
 		/// <summary>
 		/// An empty name fails validation because MinimumLength is 1.
 		/// </summary>
-		[StringLength(125, MinimumLength = 1)]
+		[StringLength(Length125, MinimumLength = 1)]
 		public string ContactName
 		{
 			get { return _contactName; }
 			set { SetProperty(ref _contactName, value); }
 		}
 
-		[StringLength(100)]
+		[StringLength(Length100)]
 		public string Title
 		{
 			get { return _title; }
 			set { SetProperty(ref _title, value); }
 		}
 
-		[StringLength(20)]
+		[StringLength(Length20)]
 		[DataType(DataType.PhoneNumber)]
 		public string Phone
 		{
@@ -74,7 +74,7 @@ namespace Elravan.Couchbase.Data
 			set { SetProperty(ref _phone, value); }
 		}
 
-		[StringLength(20)]
+		[StringLength(Length20)]
 		[DataType(DataType.PhoneNumber)]
 		public string MobilePhone
 		{
@@ -82,7 +82,7 @@ namespace Elravan.Couchbase.Data
 			set { SetProperty(ref _mobilePhone, value); }
 		}
 
-		[StringLength(20)]
+		[StringLength(Length20)]
 		[DataType(DataType.PhoneNumber)]
 		public string OtherPhone
 		{
@@ -90,7 +90,7 @@ namespace Elravan.Couchbase.Data
 			set { SetProperty(ref _otherPhone, value); }
 		}
 
-		[StringLength(20)]
+		[StringLength(Length20)]
 		[DataType(DataType.PhoneNumber)]
 		public string Fax
 		{
@@ -98,7 +98,7 @@ namespace Elravan.Couchbase.Data
 			set { SetProperty(ref _fax, value); }
 		}
 
-		[StringLength(255)]
+		[StringLength(Length255)]
 		[DataType(DataType.EmailAddress)]
 		public string Email
 		{
@@ -113,7 +113,7 @@ namespace Elravan.Couchbase.Data
 			set { SetProperty(ref _notes, value); }
 		}
 
-		[StringLength(5)]
+		[StringLength(Length5)]
 		public string Volume { get; set; }
 
 		/// <summary>

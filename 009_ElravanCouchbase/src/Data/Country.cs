@@ -12,7 +12,7 @@ namespace Elravan.Couchbase.Data
 		{ }
 
 		[Required(AllowEmptyStrings = false, ErrorMessage ="country name is required")]
-		[StringLength(50)]
+		[StringLength(Length50)]
 		public string CountryName { get; set; }
 
 		[Required(AllowEmptyStrings = false, ErrorMessage = "Country abbreviation is required.")]

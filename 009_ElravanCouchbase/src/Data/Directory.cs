@@ -58,18 +58,18 @@ namespace Elravan.Couchbase.Data
         [StringLength(200)]
         public string CardName { get; set; }
 
-        [StringLength(5)]
+        [StringLength(Length5)]
         public string Volume { get; set; }
 
-        [StringLength(100)]
+        [StringLength(Length100)]
         public string Address1 { get; set; }
 
-        [StringLength(100)]
+        [StringLength(Length100)]
         public string Address2 { get; set; }
 
         public Guid? CityGuid { get; set; }
 
-        [StringLength(50)]
+        [StringLength(Length50)]
         public string CityName { get; set; }
 
         [NotMapped]
@@ -78,21 +78,21 @@ namespace Elravan.Couchbase.Data
 
         public virtual Guid? StateGuid { get; set; }
 
-        [StringLength(50)]
+        [StringLength(Length50)]
         public virtual string StateName { get; set; }
 
-        [StringLength(5)]
+        [StringLength(Length5)]
         public string StateAbbr { get; set; }
 
-        [StringLength(20)]
+        [StringLength(Length20)]
         public string PostalCode { get; set; }
 
-        [StringLength(100)]
+        [StringLength(Length100)]
         public string County { get; set; }
 
         public Guid? CountryGuid { get; set; }
 
-        [StringLength(50)]
+        [StringLength(Length50)]
         public string CountryName { get; set; }
 
         /// <summary>
@@ -111,26 +111,26 @@ namespace Elravan.Couchbase.Data
         [JsonIgnore]
         public virtual string CompanyNameAddress => ((IDirectory)this).CompanyNameAddress();
 
-        [StringLength(100)]
+        [StringLength(Length100)]
         public virtual string ContactName { get; set; }
 
-        [StringLength(30)]
+        [StringLength(Length30)]
         public virtual string Phone { get; set; }
 
-        [StringLength(30)]
+        [StringLength(Length30)]
         public virtual string AltPhone { get; set; }
 
-        [StringLength(30)]
+        [StringLength(Length30)]
         public virtual string MobilePhone { get; set; }
 
-        [StringLength(30)]
+        [StringLength(Length30)]
         public virtual string Fax { get; set; }
 
-        [StringLength(100)]
+        [StringLength(Length100)]
         [EmailAddress]
         public virtual string Email { get; set; }
 
-        [StringLength(100)]
+        [StringLength(Length100)]
         [Url]
         public virtual string Website { get; set; }
 
@@ -138,18 +138,18 @@ namespace Elravan.Couchbase.Data
 
         public Guid? ServingCityGuid { get; set; }
 
-        [StringLength(100)]
+        [StringLength(Length100)]
         public string ServingCityName { get; set; }
 
         public Guid? BusinessTypeGuid { get; set; }
 
-        [StringLength(100)]
+        [StringLength(Length100)]
         public string BusinessTypeName { get; set; }
 
-        [StringLength(100)]
+        [StringLength(Length100)]
         public string SpecialRequirements { get; set; }
 
-        [StringLength(50)]
+        [StringLength(Length50)]
         public string ConsulateCountry { get; set; }
 
         /// <summary>

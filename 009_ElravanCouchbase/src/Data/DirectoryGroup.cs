@@ -17,10 +17,10 @@ namespace Elravan.Couchbase.Data
         }
 
         [Required(AllowEmptyStrings =false, ErrorMessage = "Group name is required.")]
-        [StringLength(100)]
+        [StringLength(Length100)]
         public string GroupName { get; set; }
 
-        [StringLength(100)]
+        [StringLength(Length100)]
         public string BookName { get; set; }
 
         [EnumDataType(typeof(DirectoryGroupCodes))]
