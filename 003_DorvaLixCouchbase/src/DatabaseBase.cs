@@ -401,18 +401,21 @@ namespace DorvaLix.Couchbase
 					{
 						return Bucket.PingAsync(ServiceType.KeyValue, ServiceType.Analytics);
 					}).Result;
-					return rpt.Services != null && rpt.Services.Values.SelectMany(s => s).Any(e => e.State == ServiceState.Ok);
+					return IsAnyServiceOk(rpt);
 				}
 				return false;
 			}
 		}
+
+		static bool IsAnyServiceOk(IPingReport rpt) =>
+			rpt.Services != null && rpt.Services.Values.SelectMany(s => s).Any(e => e.State == ServiceState.Ok);
 
 		public async Task<bool> IsServerAvailableAsync()
 		{
 			if (Manager.UseServer && Bucket != null)
 			{
 				IPingReport rpt = await Bucket.PingAsync(ServiceType.KeyValue, ServiceType.Analytics).ConfigureAwait(false);
-				return rpt.Services != null && rpt.Services.Values.SelectMany(s => s).Any(e => e.State == ServiceState.Ok);
+				return IsAnyServiceOk(rpt);
 			}
 			return false;
 		}
