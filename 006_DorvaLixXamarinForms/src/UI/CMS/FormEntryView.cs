@@ -114,18 +114,16 @@ namespace DorvaLix.Xamarin.Forms.UI.CMS
 							dateTime.Date = current.Date;
 							dateTimeTime.Time = current.TimeOfDay;
 						}
-						dateTime.DateSelected += (s, e) =>
+						void StoreDateTime()
 						{
 							field.Value = dateTime.Date + dateTimeTime.Time;
 							field.Validate();
-						};
+						}
+						dateTime.DateSelected += (s, e) => StoreDateTime();
 						dateTimeTime.PropertyChanged += (s, e) =>
 						{
 							if (e.PropertyName == global::Xamarin.Forms.TimePicker.TimeProperty.PropertyName)
-							{
-								field.Value = dateTime.Date + dateTimeTime.Time;
-								field.Validate();
-							}
+								StoreDateTime();
 						};
 
 						dateTimeStack.Children.Add(dateTime);
