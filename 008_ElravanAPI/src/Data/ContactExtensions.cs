@@ -5,11 +5,11 @@ namespace Elravan.API.Data
     public static class ContactExtensions
     {
         /// <summary>
-        /// Always allows the edit; the user is not checked.
+        /// Only the owner firm, or the user who created the contact, may edit it.
         /// </summary>
         public static bool CanEdit(this IContact contact, IUserBase user)
         {
-            return true;
+            return user != null && (contact.OwnerFirmGuid == user.FirmGuid || contact.CreateUserId == user.RowId);
         }
     }
 }

@@ -101,11 +101,11 @@ namespace Elravan.API.Data
 			return (note.CompleteDate ?? note.FollowUpDate ?? note.NoteDate).ToLocalTime().ToString("d");
 		}
 		/// <summary>
-		/// Always allows the edit; the user is not checked.
+		/// Only the owner firm, or the user who wrote the note, may edit it.
 		/// </summary>
 		public static bool CanEdit(this INote note, IUserBase user)
 		{
-			return true;
+			return user != null && (note.OwnerFirmGuid == user.FirmGuid || note.NoteUserId == user.RowId);
 		}
 		public static string CreatedDateAndName(this INote note)
 		{

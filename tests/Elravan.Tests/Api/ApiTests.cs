@@ -91,6 +91,17 @@ namespace Elravan.Tests.Api
         }
 
         [Fact]
+        public void ContactsAndNotesAreEditedOnlyByTheirFirmOrAuthor()
+        {
+            var user = Elravan.Tests.Layout.Fake.Of<IUserBase>(new { RowId = Guid.NewGuid(), FirmGuid = (Guid?)Guid.NewGuid() });
+            IContact Contact(Guid firm, Guid creator) => Elravan.Tests.Layout.Fake.Of<IContact>(new { OwnerFirmGuid = firm, CreateUserId = creator });
+            INote Note(Guid firm, Guid writer) => Elravan.Tests.Layout.Fake.Of<INote>(new { OwnerFirmGuid = firm, NoteUserId = writer });
+
+            Assert.Equal(new[] { true, true, false }, new[] { Contact(user.FirmGuid.Value, Guid.NewGuid()), Contact(Guid.NewGuid(), user.RowId), Contact(Guid.NewGuid(), Guid.NewGuid()) }.Select(c => c.CanEdit(user)));
+            Assert.Equal(new[] { true, true, false }, new[] { Note(user.FirmGuid.Value, Guid.NewGuid()), Note(Guid.NewGuid(), user.RowId), Note(Guid.NewGuid(), Guid.NewGuid()) }.Select(n => n.CanEdit(user)));
+        }
+
+        [Fact]
         public void SearchOptionFilters()
         {
             var products = new ProductOptions();
