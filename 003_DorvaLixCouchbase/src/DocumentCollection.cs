@@ -104,13 +104,11 @@ namespace DorvaLix.Couchbase
 
 		public virtual void AddItems(IEnumerable<T> items)
 		{
-			// Blocks reentrant changes while the batch is added.
-			using (BlockReentrancy())
+			// Each Add raises its own change event; BlockReentrancy would make Add throw here
+			// whenever two or more handlers listen.
+			foreach (var item in items)
 			{
-				foreach (var item in items)
-				{
-					Add(item);
-				}
+				Add(item);
 			}
 		}
 

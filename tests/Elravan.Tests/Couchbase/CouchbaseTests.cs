@@ -99,7 +99,11 @@ namespace Elravan.Tests.Couchbase
             var db = await OpenAsync();
             var items = Enumerable.Range(0, 3).Select(i => new Item { RowId = Guid.NewGuid(), Name = "n" + i }).ToArray();
             var list = new DocumentCollection<Item>();
+            var changes = 0;
+            list.CollectionChanged += (s, e) => changes++;
+            list.CollectionChanged += (s, e) => { };
             list.AddItems(items);
+            Assert.Equal(3, changes);
             list.Save(db);
             list.Remove(items[1]);
             list.Save(db);
