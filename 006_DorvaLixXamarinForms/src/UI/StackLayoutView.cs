@@ -139,12 +139,14 @@ namespace DorvaLix.Xamarin.Forms.UI
 			View view;
 
 			var content = ItemTemplate.CreateContent ();
-			// A ViewCell is unwrapped to its View, and its own Tapped event is used instead of a
-			// gesture.
+			// A ViewCell is unwrapped to its View. Outside a list the cell never raises Tapped, so
+			// its View gets the same tap gesture as a plain View.
 			if (content is ViewCell viewCell)
 			{
 				view = viewCell.View;
-				viewCell.Tapped += Item_Tapped;
+				var cellTapGestureRecognizer = new TapGestureRecognizer ();
+				cellTapGestureRecognizer.Tapped += Item_Tapped;
+				view.GestureRecognizers.Add (cellTapGestureRecognizer);
 			}
 			else if (content is View content2)
 			{

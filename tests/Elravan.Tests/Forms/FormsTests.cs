@@ -114,6 +114,14 @@ namespace Elravan.Tests.Forms
             items[1] = "y";
             items.RemoveAt(0);
             Assert.Equal("y,c,a", Shown());
+
+            var cells = Show(new StackLayoutView
+            {
+                ItemTemplate = new DataTemplate(() => { var l = new Label(); l.SetBinding(Label.TextProperty, "."); return new ViewCell { View = l }; }),
+                ItemsSource = new[] { "Pick me" }
+            });
+            Assert.True(Screen.Tap("Pick me"));
+            Assert.Equal("Pick me", cells.SelectedItem);
         }
 
         [Fact]
