@@ -42,6 +42,8 @@ namespace DorvaLix.Xamarin.Forms.UI
         readonly Label _label;
         readonly Label _vld;
         IEnumerable<ValidationAttribute> _attrs;
+        // The list last taken from the bound property, so a new context replaces it.
+        IList _contextItems;
 
 
         /// <summary>
@@ -364,9 +366,9 @@ namespace DorvaLix.Xamarin.Forms.UI
                     else if ( dta is MultiSelectAttribute msa )
                     {
                         // An ItemsSource set explicitly on the field takes precedence. Otherwise
-                        // the bound property's own value is used as the list, and it must
-                        // implement IList or it becomes null.
-                        if ( ItemsSource == null ) ItemsSource = prop.GetValue(EntryViewBindingContext) as IList;
+                        // the bound property's own value is used as the list, taken again from
+                        // each new context, and it must implement IList or it becomes null.
+                        if ( ItemsSource == null || ItemsSource == _contextItems ) ItemsSource = _contextItems = prop.GetValue(EntryViewBindingContext) as IList;
                         // For multi-select the list itself is the value validated and reported,
                         // because the checkboxes change items inside it.
                         Value = ItemsSource;
@@ -374,7 +376,7 @@ namespace DorvaLix.Xamarin.Forms.UI
                     }
                     else if ( dta is AutoCompleteAttribute aca )
                     {
-                        if ( ItemsSource == null ) ItemsSource = prop.GetValue(EntryViewBindingContext) as IList;
+                        if ( ItemsSource == null || ItemsSource == _contextItems ) ItemsSource = _contextItems = prop.GetValue(EntryViewBindingContext) as IList;
                         inputControl = CreateAutoComplete(prompt, aca);
                     }
                     else if ( dta is CheckboxAttribute ca )
