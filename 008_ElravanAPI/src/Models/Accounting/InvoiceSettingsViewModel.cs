@@ -135,6 +135,8 @@ namespace Elravan.API.Models.Accounting
             CustomerMessage = Item?.CustomerMessage;
             TermsAndConditions = Item?.TermsAndConditions;
             Logo = Item?.Logo;
+            PaymentsAccepted = Item?.PaymentsAccepted ?? default;
+            DefaultTerms = Item?.DefaultTerms ?? default;
 
             // Cleared after the copies above, so the values just loaded from Item become the
             // unmodified baseline.
@@ -169,6 +171,8 @@ namespace Elravan.API.Models.Accounting
             item.CustomerMessage = CustomerMessage;
             item.TermsAndConditions = TermsAndConditions;
             item.Logo = Logo;
+            item.PaymentsAccepted = PaymentsAccepted;
+            item.DefaultTerms = DefaultTerms;
             Item = item;
 
             await base.SaveItem();
