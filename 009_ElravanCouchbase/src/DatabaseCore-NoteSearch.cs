@@ -58,9 +58,10 @@ namespace Elravan.Couchbase
                             break;
 
                         case NoteStatuses.AllOverdue:
-                            // Overdue means not complete and a follow-up date before today, with
-                            // today written as a MM/dd/yyyy string into the query.
-                            query.Append(string.Format(" AND n.{0} IS NULL AND n.{1} < '{2:MM/dd/yyyy}'", CoreConstants.CompleteDatePropertyName, CoreConstants.FollowUpDatePropertyName, DateTimeOffset.Now));
+                            // Overdue means not complete and a follow-up date before now, with
+                            // now written in the stored ISO-8601 UTC form so the text compares in
+                            // date order.
+                            query.Append(string.Format(" AND n.{0} IS NULL AND n.{1} < '{2:yyyy-MM-dd'T'HH':'mm':'ss.fff'Z'}'", CoreConstants.CompleteDatePropertyName, CoreConstants.FollowUpDatePropertyName, DateTimeOffset.UtcNow));
                             break;
                     }
 
