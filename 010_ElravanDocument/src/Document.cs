@@ -106,10 +106,14 @@ namespace Elravan.Document
                             country.Buddy = state;
                     }
                 }
-                // A country with no state that has visible listings is removed again. The true
-                // return value does not reflect this.
+                // A country with no state that has visible listings is removed again, and
+                // forgotten so a later call adds it again. The true return value does not reflect
+                // this.
                 if (!stateAdded)
+                {
                     Elements.Remove(country);
+                    _countriesAdded.Remove(coreCountry.RowId);
+                }
             }
             else
             {
@@ -140,7 +144,10 @@ namespace Elravan.Document
                     }
                 }
                 if (!stateAdded)
+                {
                     Elements.Remove(country);
+                    _countriesAdded.Remove(coreCountry.RowId);
+                }
             }
             return true;
         }
@@ -181,10 +188,11 @@ namespace Elravan.Document
                 }
              }
             // The state was added before its cities were checked. It is taken out when none
-            // qualify, and the caller gets null.
+            // qualify, and forgotten so a later call adds it again; the caller gets null.
             if (!cityAdded)
             { 
                 Elements.Remove(state);
+                _statesAdded.Remove(coreState.RowId);
                 return null;
             }
             return state;

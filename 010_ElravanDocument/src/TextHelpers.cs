@@ -14,7 +14,7 @@ namespace Elravan.Document
 				var words = text.Split(new char[] { ' ' });
 				// The pattern is tried on one space-separated word at a time, so an address split
 				// across a space is never found.
-				var regex = new Regex(@".*(\b[A-Z0-9._%+-]+@[A-Z0-9.-]+\.[A-Z]{2,4}\b).*", RegexOptions.IgnoreCase);
+				var regex = new Regex(@".*?(\b[A-Z0-9._%+-]+@[A-Z0-9.-]+\.[A-Z]{2,4}\b).*", RegexOptions.IgnoreCase);
 
 
 				foreach (var word in words)

@@ -48,6 +48,8 @@ namespace Elravan.Tests.Layout
             var listings = Enumerable.Range(1, 40).Select(i => NewListing(city, $"Home {i:00}")).ToArray();
             listings[1].AdWidth = listings[2].AdWidth = AdWidths.Two;
             listings[1].AdHeight = listings[2].AdHeight = 9f;
+            // A state that first had no city gets its heading when it is added again.
+            Assert.Null(await doc.AddStateAsync(state, null, new Directory[0]));
             await doc.AddStateAsync(state, null, listings);
             var selected = doc.Elements.OfType<Listing>().Single(l => l.DataItem.CardName == "Home 05");
             selected.IsSelected = true;
@@ -150,9 +152,10 @@ namespace Elravan.Tests.Layout
             Assert.Equal("www.oak.com", actions.First(a => a.ActionType == ActionTypes.Website).Data);
             Assert.StartsWith("1 Main St", (string)actions.Single(a => a.ActionType == ActionTypes.Map).Data);
 
-            state.StateAssn = "Call (512) 555-0100 Fax (512) 555-0199 www.tfda.org";
+            state.StateAssn = "Call (512) 555-0100 Fax (512) 555-0199 www.tfda.org mail:front.desk@tfda.org";
             var stateActions = await doc.ElementFactory.CreateState(state, doc.Cache.Countries.Values.Single()).GetActionsAsync(doc);
             Assert.Equal("Send Fax to 512-555-0199", stateActions.Single(a => a.ActionType == ActionTypes.Phone).ActionName);
+            Assert.Equal("front.desk@tfda.org", stateActions.Single(a => a.ActionType == ActionTypes.Email).Data);
         }
 
         [Theory]
