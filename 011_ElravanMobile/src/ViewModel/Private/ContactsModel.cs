@@ -106,9 +106,8 @@ namespace Elravan.Mobile.ViewModel.Private
         {
             string[] elements = documentId.Split(new char[] { '~' });
             Guid rowId = Guid.Parse(elements[1]);
-            IContact contactInList = Contacts.FirstOrDefault((n) => n.RowId == rowId);
-            // Database reads are made on the calling thread, and only the collection edit is moved
-            // to the main thread.
+            // Database reads are made on the calling thread; the collection is searched and
+            // edited on the main thread.
             Couchbase.Data.Contact contactInDb = Database.Current.CoreCB.Get<Couchbase.Data.Contact>(documentId);
             bool isDeleted = Database.Current.CoreCB.IsDeleted(documentId);
 
@@ -116,6 +115,7 @@ namespace Elravan.Mobile.ViewModel.Private
             (
                 () =>
                 {
+                    IContact contactInList = Contacts.FirstOrDefault((n) => n.RowId == rowId);
                     if (contactInList != null)
                     {
                         if (contactInDb == null || isDeleted)

@@ -97,12 +97,12 @@ namespace Elravan.Mobile.ViewModel.Private
 
 		protected override void DocumentChanged(string documentId)
 		{
-			// The lookups run on the calling thread, and only the list changes are marshalled to
+			// The database lookups run on the calling thread; the list is searched and changed on
 			// the main thread.
-			var isInList = Items.FirstOrDefault(f => f.Id == documentId);
 			var isInDb = Database.Current.CoreCB.Get<Favorite>(documentId);
 			var isDeleted = Database.Current.CoreCB.IsDeleted(documentId);
 			MainThread.BeginInvokeOnMainThread(async () => {
+				var isInList = Items.FirstOrDefault(f => f.Id == documentId);
 				if (isInList != null)
 				{
 					// A favourite missing from the database or marked deleted is dropped from the

@@ -211,13 +211,13 @@ namespace Elravan.Mobile.ViewModel.Private.Accounting
             // here.
             var parts = documentId.Split('~');
             var rowId = Guid.Parse(parts[1]);
-            var headerInList = Items.FirstOrDefault(h => h.RowId == rowId);
-            // The document is read off the main thread; only the list update is marshalled to it.
+            // The document is read off the main thread; the list is searched and updated on it.
             var headerInDb = Database.Current.CoreCB.Get<Elravan.Couchbase.Accounting.Header>( documentId );
             var isDeleted =  Database.Current.CoreCB.IsDeleted( documentId );
 
             Xamarin.Essentials.MainThread.BeginInvokeOnMainThread(() =>
             {                
+                var headerInList = Items.FirstOrDefault(h => h.RowId == rowId);
 
                 if (headerInList != null)
                 {
