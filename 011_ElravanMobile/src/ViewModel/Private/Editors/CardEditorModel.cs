@@ -341,12 +341,11 @@ namespace Elravan.Mobile.ViewModel.Private.Editors
                 if (!string.IsNullOrWhiteSpace(dir.AdWebsites))
                     foreach (var website in dir.AdWebsites.Split('~'))
                         if (!Websites.Contains(website)) Websites.Add(website);
-
-                // HasEmail and HasWebsite are only updated for directory listings; for other cards
-                // they keep their previous values.
-                HasEmail = Emails.Count > 0;
-                HasWebsite = Websites.Count > 0;
             }
+
+            // Every card, directory listing or not, shows its email and website actions.
+            HasEmail = Emails.Count > 0;
+            HasWebsite = Websites.Count > 0;
 
             // Filling the collections from the item is not a user edit.
             IsModified = false;
