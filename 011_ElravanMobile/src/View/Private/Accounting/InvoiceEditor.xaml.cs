@@ -12,7 +12,7 @@ namespace Elravan.Mobile.View.Private.Accounting
 	public partial class InvoiceEditor : DialogPage
 	{
 		/// <summary>
-		/// View model created once per page and set as the binding context; both constructors must
+		/// View model created once per page and set as the binding context; each constructor must
 		/// assign it before OnAppearing calls Activated.
 		/// </summary>
 		readonly InvoiceEditorModel _model;
