@@ -214,6 +214,22 @@ namespace DorvaLix.Core
             base.RemoveItem(index);
         }
 
+        protected override void ClearItems()
+        {
+            // Clear does not go through RemoveItem, so the handlers are detached here as well.
+            if (TrackItemPropertyChanged)
+            {
+                foreach (T item in this)
+                {
+                    var notify = item as INotifyPropertyChanged;
+                    if (notify != null)
+                        notify.PropertyChanged -= Item_PropertyChanged;
+                }
+            }
+
+            base.ClearItems();
+        }
+
         // Suppress these events so we don't double fire the event operations
         protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
         {

@@ -35,6 +35,21 @@ namespace Elravan.Tests.Core
         }
 
         [Fact]
+        public void TrackedItemsStopReportingOnceClearedFromTheList()
+        {
+            var item = new BindableBase();
+            var list = new ObservableCollectionExtended<BindableBase> { TrackItemPropertyChanged = true };
+            var reports = 0;
+            list.ItemPropertyChanged += (s, e) => reports++;
+            list.Add(item);
+            item.IsBusy = true;
+            list.Clear();
+            item.IsBusy = false;
+
+            Assert.Equal(1, reports);
+        }
+
+        [Fact]
         public void ShortGuidEncodesToTwentyTwoUrlSafeCharactersAndBack()
         {
             var guid = Guid.NewGuid();
