@@ -216,18 +216,12 @@ namespace DorvaLix.Core
 
         protected override void ClearItems()
         {
-            // Clear does not go through RemoveItem, so the handlers are detached here as well.
-            if (TrackItemPropertyChanged)
-            {
-                foreach (T item in this)
-                {
-                    var notify = item as INotifyPropertyChanged;
-                    if (notify != null)
-                        notify.PropertyChanged -= Item_PropertyChanged;
-                }
-            }
-
+            // Clear does not go through RemoveItem. Turning tracking off for the clear detaches
+            // every item's handler through the setter, and the empty list then tracks as before.
+            var track = TrackItemPropertyChanged;
+            TrackItemPropertyChanged = false;
             base.ClearItems();
+            TrackItemPropertyChanged = track;
         }
 
         // Suppress these events so we don't double fire the event operations

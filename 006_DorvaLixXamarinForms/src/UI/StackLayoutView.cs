@@ -140,15 +140,10 @@ namespace DorvaLix.Xamarin.Forms.UI
 
 			var content = ItemTemplate.CreateContent ();
 			// A ViewCell is unwrapped to its View. Outside a list the cell never raises Tapped, so
-			// its View gets the same tap gesture as a plain View.
+			// its View gets the same tap gesture as a plain View below.
 			if (content is ViewCell viewCell)
-			{
-				view = viewCell.View;
-				var cellTapGestureRecognizer = new TapGestureRecognizer ();
-				cellTapGestureRecognizer.Tapped += Item_Tapped;
-				view.GestureRecognizers.Add (cellTapGestureRecognizer);
-			}
-			else if (content is View content2)
+				content = viewCell.View;
+			if (content is View content2)
 			{
 				view = content2;
 				var tapGestureRecognizer = new TapGestureRecognizer ();
