@@ -149,8 +149,10 @@ namespace Elravan.Mobile
 
             foreach (DatabaseBase d in database.Databases)
             {
-                // The e-book is kept, and a database whose replicator is busy is skipped and left
-                // open.
+                // The e-book is kept. Databases already open may still be syncing, so their
+                // replicators stop first and none is skipped as busy.
+                if (d != database.EBook)
+                    d.StopReplicator(true);
                 if (d != database.EBook && !d.IsReplicatorBusy)
                 {
                     try
