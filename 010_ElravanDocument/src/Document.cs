@@ -87,7 +87,7 @@ namespace Elravan.Document
                 else
                 {
                     var stateList = new List<IState>();
-                    foreach (var stateId in listings.Where((IDirectory l) => l.StateGuid != null).Select((l) => l.StateGuid).Distinct())
+                    foreach (var stateId in listings.Where((IDirectory l) => l.StateGuid != null && l.CountryGuid.Equals(coreCountry.RowId)).Select((l) => l.StateGuid).Distinct())
                     {
                         var state = await Cache.States.GetAsync(stateId).ConfigureAwait(false);
                         stateList.Add(state);
@@ -124,8 +124,7 @@ namespace Elravan.Document
                 else
                 {
                     var cityList = new List<ICity>();
-                    // Only listings of this country count here, unlike the state branch above,
-                    // which takes every listing that has a state.
+                    // Only listings of this country count here, as in the state branch above.
                     foreach (var cityID in listings.Where((IDirectory l) => l.CityGuid != null && l.CountryGuid.Equals(coreCountry.RowId)).Select((l) => l.CityGuid).Distinct())
                     {
                         var city = await Cache.Cities.GetAsync(cityID).ConfigureAwait(false);

@@ -129,6 +129,15 @@ namespace Elravan.Tests.Layout
 
             Assert.Single(doc.Elements.OfType<State>());
             Assert.Equal(2, doc.Elements.OfType<Airport>().Count());
+
+            // A country with states takes only its own listings' states.
+            var (home, _, austin) = NewDocument();
+            var canada = Fake.Of<ICountry>(new { RowId = Guid.NewGuid(), CountryName = "Canada", CanHaveStates = true });
+            home.Cache.Countries[canada.RowId] = canada;
+            var abroad = NewListing(austin, "Abroad");
+            (abroad.StateGuid, abroad.CountryGuid) = (null, canada.RowId);
+            await home.AddCountryAsync(canada, null, new[] { NewListing(austin, "Home"), abroad });
+            Assert.Empty(home.Elements.OfType<State>());
         }
 
         [Fact]
