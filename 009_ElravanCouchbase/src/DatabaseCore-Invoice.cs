@@ -25,8 +25,8 @@ namespace Elravan.Couchbase
         #region Posting
 
         /// <summary>
-        /// Reports whether any header document exists for the product's owner firm. The server path
-        /// is not supported and throws.
+        /// Reports whether a header document of the product's owner firm has a line item that
+        /// carries the product's name. The server path is not supported and throws.
         /// </summary>
         public bool IsProductInUse(IProduct product)
         {
@@ -41,7 +41,9 @@ namespace Elravan.Couchbase
                     using (var query = Select(SelectResult.Expression(Function.Count(Expression.Property(Keys.RowId)))
                         .As("Count"))
                         .From(DataSource.Database(this.Database))
-                        .Where(CreateDocumentTypeIdFilter("Header").And(Expression.Property("OwnerFirmId").EqualTo(Expression.String(product.OwnerFirmId.ToString())))))
+                        .Where(CreateDocumentTypeIdFilter("Header").And(Expression.Property("OwnerFirmId").EqualTo(Expression.String(product.OwnerFirmId.ToString())))
+                            .And(ArrayExpression.Any(ArrayExpression.Variable("li")).In(Expression.Property("LineItems"))
+                                .Satisfies(ArrayExpression.Variable("li.Description").EqualTo(Expression.String(product.ProductName))))))
                     {
                         foreach(var row in query.Execute())
                         {
@@ -97,9 +99,9 @@ namespace Elravan.Couchbase
 
                     if (options.Name != null)
                     {
-                        // The search text is converted to upper case but the stored Name is not,
-                        // so names are matched against the upper-case form as stored.
-                        qry += $" AND p.Name LIKE '%' || UPPER($Name) || '%'" +
+                        // Both the stored Name and the search text are upper-cased, so the match
+                        // ignores case.
+                        qry += $" AND UPPER(p.Name) LIKE '%' || UPPER($Name) || '%'" +
         $"\r\n\t UNION" +
         $"\r\n\t SELECT * FROM {this.Manager.EBookCB.BucketName} p" +
         $"\r\n\t\t WHERE meta().id LIKE '{API.Data.Accounting.Product.IdPrefix}%'";
@@ -112,7 +114,7 @@ namespace Elravan.Couchbase
                             qry += $" AND p.FirmId = $FirmId";
                         }
                         qry  +=
-        $"\r\n\t\t AND p.Name LIKE '%' || UPPER($Name) || '%'";
+        $"\r\n\t\t AND UPPER(p.Name) LIKE '%' || UPPER($Name) || '%'";
                         // $Name is bound once and used in both halves of the UNION.
                         qryOptions = qryOptions.Parameter("$Name", options.Name);
                     }
