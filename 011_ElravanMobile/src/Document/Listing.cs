@@ -22,9 +22,9 @@ namespace Elravan.Mobile.Document
         }
 
         /// <summary>
-        /// Single-column (list) builds show the number unchanged. Other formats drop the first 4 characters when a
-        /// number longer than 8 starts with the parent city's area code. A null area code counts as
-        /// empty, so it matches any number and the first 4 characters are dropped too.
+        /// Single-column (list) builds show the number unchanged. Other formats drop the parent city's
+        /// area code and the separator after it when a number longer than 8 starts with that code.
+        /// A city without an area code leaves the number whole.
         /// </summary>
         protected override string GetPhone(Elravan.Document.Document doc, string phone)
         {
@@ -36,8 +36,8 @@ namespace Elravan.Mobile.Document
                 ICity city = this.Parent?.DataItem as ICity;
                 if (city != null)
                 {
-                    if (phone.StartsWith(city.AreaCode ?? String.Empty))
-                        return phone.Substring(4);
+                    if (!String.IsNullOrEmpty(city.AreaCode) && phone.StartsWith(city.AreaCode))
+                        return phone.Substring(city.AreaCode.Length + 1);
                 }
             }
             return phone;

@@ -154,6 +154,15 @@ namespace Elravan.Tests.Layout
             var alt = listing.DrawingElements.OfType<Elravan.Document.Drawing.TextBox>().Single(t => t.Text.StartsWith("ALT "));
             Assert.Equal(fax.Left + fax.StringWidth + 16, alt.Left);
 
+            // The app's listing keeps the whole number when its city has no area code.
+            FormsPlatform.Phone.Init();
+            var app = new Document(null, new Elravan.Mobile.Document.Setup(Elravan.API.EBook.BookFormats.Print), new Elravan.Mobile.Document.ElementFactory(), doc.Cache);
+            var noCode = Fake.Of<ICity>(new { RowId = Guid.NewGuid(), Name = "Bastrop", SortName = "Bastrop", StateGuid = (Guid?)state.RowId, CountryGuid = city.CountryGuid, State = state, Country = city.Country });
+            var far = NewListing(noCode, "Far Chapel");
+            far.Phone = "217-555-0111";
+            var shown = await app.AddListingAsync(far, app.ElementFactory.CreateCity(noCode));
+            Assert.Contains(shown.DrawingElements.OfType<Elravan.Document.Drawing.TextBox>(), t => t.Text.Contains("217-555-0111"));
+
             var actions = await listing.GetActionsAsync(doc);
 
             Assert.Equal("Oak Chapel", actions.ElementTitle);
