@@ -274,9 +274,13 @@ namespace DorvaLix.Xamarin.Forms.UI
                         ?? bindingContextType.GetProperty(s, ( BindingFlags.Public | BindingFlags.Instance ));
                     if ( prop == null ) break;
                     thisObj = prop.GetValue(thisObj);
-                    // A null intermediate value ends the walk at that segment. prop and
-                    // EntryViewBindingContext then refer to that segment and its owner.
-                    if ( thisObj == null ) break;
+                    // A null intermediate value ends the walk with the last member unresolved, so
+                    // the field gets no input control rather than one bound to that segment.
+                    if ( thisObj == null )
+                    {
+                        if ( i < pName.Length - 1 ) prop = null;
+                        break;
+                    }
                     bindingContextType = thisObj.GetType();
                 }
             }

@@ -80,6 +80,8 @@ namespace Elravan.Tests.Forms
             Assert.False(field.IsValid);
             Assert.True(field.ValidationLabel.IsVisible);
             Assert.Contains("Name", field.ValidationLabel.Text);
+            // A dotted path through a null object gives no control bound to that object.
+            Assert.Null(new EntryField { DataPropertyName = "Home.Title", BindingContext = new Signup() }.InputControl);
         }
 
         [Fact]
