@@ -138,9 +138,8 @@ namespace DorvaLix.Xamarin.Forms.UI
 					}
 					else
 					{
-						// Relative or malformed src makes the Uri constructor throw, since BaseUrl
-						// is not applied here.
-						source.Source = ImageSource.FromUri( new Uri( image.Src ) );
+						// A relative src is joined onto BaseUrl, as links are.
+						source.Source = ImageSource.FromUri( GetUri( image.Src ) );
 					}
 
 					_children.Add( source );
@@ -432,9 +431,11 @@ namespace DorvaLix.Xamarin.Forms.UI
 
 			if( element.Styles != null )
 			{
-				// Overwrites the TextColor set above whenever Styles is non-null, even if no color
-				// style exists.
-				label.TextColor           = ColorFromHtmlStyle( element, "color" );
+				// A color style replaces the TextColor set above; without one TextColor stays.
+				if( element.Styles.ContainsKey( "color" ) )
+				{
+					label.TextColor       = ColorFromHtmlStyle( element, "color" );
+				}
 				label.BackgroundColor     = ColorFromHtmlStyle( element, "background-color" );
 			}
 

@@ -137,6 +137,11 @@ namespace Elravan.Tests.Forms
             Assert.Single(paragraph.FormattedText.Spans.Single(s => s.Text == "write").GestureRecognizers);
             var item = (StackLayout)view.Children[1];
             Assert.Equal(new[] { "●", "First" }, item.Children.Cast<Label>().Select(l => l.Text));
+
+            // A style without a color keeps TextColor, and a relative image source is joined onto BaseUrl.
+            var styled = new HtmlTextView { TextColor = Color.Red, BaseUrl = "http://example.test/", Html = "<p style=\"font-weight:bold\">Plain</p><img src=\"logo.png\">" };
+            Assert.Equal(Color.Red, ((Label)styled.Children[0]).TextColor);
+            Assert.Equal(new Uri("http://example.test/logo.png"), ((UriImageSource)((Image)styled.Children[1]).Source).Uri);
         }
 
         [Fact]
