@@ -1186,6 +1186,8 @@ namespace Elravan.Couchbase
 			Couchbase.EBook.SearchOptions couchOptions = options as Couchbase.EBook.SearchOptions
 				?? throw new ArgumentException("Options are not for Couchbase.");
 			List<IDirectory> listings = new List<IDirectory>();
+			// Without a document (console output) the listings are prepared through a cache of their own.
+			Cache cache = document?.Cache ?? new Cache(this);
 			using (IWhere query = QueryBuilder
 				.Select(SelectResult.Expression(Meta.ID))
 				.From(DataSource.Database(Database))
@@ -1198,17 +1200,17 @@ namespace Elravan.Couchbase
 				{
 					foreach (Result row in query.Execute())
 					{
-						if (document.Cancellation.IsCancellationRequested) { break; }
+						if (document?.Cancellation.IsCancellationRequested == true) { break; }
 						Directory listing = new Directory();
 						listing.FromDocument(Database.GetDocument(row.GetId()), this);
 						if (listing.IsVisibleInBook())
 						{
-							await listing.InitializeForBookAsync(document.Cache).ConfigureAwait(false);
+							await listing.InitializeForBookAsync(cache).ConfigureAwait(false);
 							listings.Add(listing);
 						}
 					}
 				});
-				if (document.Cancellation.IsCancellationRequested) { return null; }
+				if (document?.Cancellation.IsCancellationRequested == true) { return null; }
 			}
 			// Some options need a second filtering pass over the listings already collected.
 			if (couchOptions.NeedsSecondPass)
@@ -1219,7 +1221,9 @@ namespace Elravan.Couchbase
 		public async Task<List<IDirectory>> PopulateNewspapersFromSearchAsync(DocumentSearchOptions options, Document.Document document)
 		{
 			List<IDirectory> listings = new List<IDirectory>();
-			foreach (State state in await GetStatesAsync(InternationalFlag.All, options.StateName, document.Cache))
+			// Without a document (console output) the listings are prepared through a cache of their own.
+			Cache cache = document?.Cache ?? new Cache(this);
+			foreach (State state in await GetStatesAsync(InternationalFlag.All, options.StateName, cache))
 			{
 				foreach (NumberedObject np in state.Newspapers)
 				{
@@ -1252,7 +1256,7 @@ namespace Elravan.Couchbase
 												listing.StateName = state.StateName;
 												listing.StateAbbr = state.StateAbbr;
 											}
-											await listing.InitializeForBookAsync(document.Cache).ConfigureAwait(false);
+											await listing.InitializeForBookAsync(cache).ConfigureAwait(false);
 											listings.Add(listing);
 										}
 									}

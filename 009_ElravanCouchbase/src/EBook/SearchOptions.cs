@@ -177,7 +177,7 @@ namespace Elravan.Couchbase.EBook
             {
                 // Matching cities are limited to the states found above. If no state was given,
                 // states is null.
-                var cities = await database.GetCitiesAsync(CityName, document.Cache, states).ConfigureAwait(false);
+                var cities = await database.GetCitiesAsync(CityName, document?.Cache, states).ConfigureAwait(false);
 
                 if (GroupCode == DirectoryGroupCodes.Newspapers)
                 {
@@ -209,7 +209,7 @@ namespace Elravan.Couchbase.EBook
                 {
                     where = where.And(Function.Lower(Expression.Property("Phone")).Like(Expression.String(p + "%")));
 
-                    var cities = (await database.GetCitiesByAreaCodeAsync(p, document.Cache).ConfigureAwait(false)).ToArray();
+                    var cities = (await database.GetCitiesByAreaCodeAsync(p, document?.Cache).ConfigureAwait(false)).ToArray();
                     // An area code with no known cities adds no city filter, since an empty IN
                     // list would match nothing.
                     if(cities.Length!=0)
@@ -246,7 +246,7 @@ namespace Elravan.Couchbase.EBook
                         {
                             var closePostalCode = result.GetString("PostalCode");
 
-                            var innerCities = await database.GetCitiesByZipCodeAsync(closePostalCode, document.Cache).ConfigureAwait(false);
+                            var innerCities = await database.GetCitiesByZipCodeAsync(closePostalCode, document?.Cache).ConfigureAwait(false);
                             cities.AddRange(innerCities);
                         }
                     }

@@ -165,6 +165,8 @@ namespace Elravan.Tests.Data
             var options = new SearchOptions(db.UserId) { GroupCode = DirectoryGroupCodes.Cemeteries, StateGuid = state.RowId };
             Assert.True(await eb.PopulateDocumentFromSearchAsync(options, doc));
             Assert.Equal(new[] { "Oak Hill", "Pine Rest" }, doc.Elements.OfType<Elravan.Document.Listing>().Select(l => l.DataItem.CardName).OrderBy(n => n));
+            // Without a document the listings found are only written out.
+            Assert.True(await eb.PopulateDocumentFromSearchAsync(new SearchOptions(db.UserId) { GroupCode = DirectoryGroupCodes.Crematories }, null));
 
             options = new SearchOptions(db.UserId) { GroupCode = DirectoryGroupCodes.Crematories, StateGuid = Guid.NewGuid() };
             Assert.False(await eb.PopulateDocumentFromSearchAsync(options, new Elravan.Document.Document(eb, new Layout.TestSetup(), null, new Cache(eb))));
