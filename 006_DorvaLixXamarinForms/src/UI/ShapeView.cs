@@ -130,15 +130,13 @@ namespace DorvaLix.Xamarin.Forms.UI
 		
 		private void Background_PaintSurface (object sender, SKPaintSurfaceEventArgs e)
 		{
-			// When nothing would be drawn the paint returns before Clear, so the surface keeps
-			// whatever it last showed.
+			var canvas = e.Surface.Canvas;
+			// Clearing first stops the previous shape from showing through when a property
+			// changes, also when nothing is drawn now.
+			canvas.Clear ();
 			if (ShapeType == ShapeViewTypes.NotSet) return;
 			if (BorderThickness.IsEmpty() && (FillColor == Color.Transparent)) return;
 
-			var canvas = e.Surface.Canvas;
-			// Clearing first stops the previous shape from showing through when a property
-			// changes.
-			canvas.Clear ();
 			var rect = e.Info.Rect;
 
 			using (var paint = new SKPaint
@@ -207,13 +205,12 @@ namespace DorvaLix.Xamarin.Forms.UI
 						using (var clip = new SKPath())
 						{
 							// Uneven thickness: the border is the shape filled in BorderColor,
-							// clipped to the shape inset by each side. Example: a 100 by 50 rect
-							// with Left 10 and Right 0 gives an inset rect from x 10 to 100.
+							// clipped to leave out the shape inset by each side. Example: a 100 by
+							// 50 rect with Left 10 and Right 0 gives an inset rect from x 10 to 100.
 							var r = new SKRect(rect.Left + (float)BorderThickness.Left,
 								rect.Top + (float)BorderThickness.Top,
 								rect.Right - (float)BorderThickness.Right,
 								rect.Bottom - (float)BorderThickness.Bottom);
-							// Triangles add nothing here, so the clip path is empty.
 							switch (ShapeType)
 							{
 								case ShapeViewTypes.Rectangle:
@@ -225,9 +222,21 @@ namespace DorvaLix.Xamarin.Forms.UI
 								case ShapeViewTypes.Circle:
 									clip.AddCircle(r.MidX, r.MidY, r.Width / 2);
 									break;
+								case ShapeViewTypes.TrianglePointUp:
+									clip.AddPoly(new SKPoint[] { new SKPoint(r.Left, r.Bottom), new SKPoint(r.MidX, r.Top), new SKPoint(r.Right, r.Bottom) });
+									break;
+								case ShapeViewTypes.TrianglePointDown:
+									clip.AddPoly(new SKPoint[] { new SKPoint(r.Left, r.Top), new SKPoint(r.MidX, r.Bottom), new SKPoint(r.Right, r.Top) });
+									break;
+								case ShapeViewTypes.TrianglePointRight:
+									clip.AddPoly(new SKPoint[] {new SKPoint(r.Left,r.Top), new SKPoint(r.Right,r.MidY), new SKPoint(r.Left, r.Bottom) });
+									break;
+								case ShapeViewTypes.TrianglePointLeft:
+									clip.AddPoly(new SKPoint[] {new SKPoint(r.Left,r.MidY), new SKPoint(r.Right,r.Top), new SKPoint(r.Right, r.Bottom) });
+									break;
 							}
 							// The clip is never restored on this canvas after drawing.
-							e.Surface.Canvas.ClipPath(clip);
+							e.Surface.Canvas.ClipPath(clip, SKClipOperation.Difference);
 							e.Surface.Canvas.DrawPath(path,paint);
 						}
 					}
