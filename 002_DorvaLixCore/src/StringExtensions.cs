@@ -8,15 +8,16 @@ namespace DorvaLix.Core
 	public static class StringExtensions
 	{
 		/// <summary>
-		/// Each pair must contain the name-value separator, or indexing throws. A duplicate name
-		/// throws from Add. Any text after a second separator is dropped.
+		/// Empty pairs, as after a trailing pair separator, are skipped. Each other pair must contain
+		/// the name-value separator, or indexing throws. A duplicate name throws from Add. Any text
+		/// after a second separator is dropped.
 		/// </summary>
 		public static Dictionary<string,string> ToDictionary( this string s, char PairSeparator, char NameValueSeparator )
 		{
 			var dict = new Dictionary<string,string>();
 			if (string.IsNullOrEmpty(s))
 				return dict;
-			var pairs = s.Split( new char[] { PairSeparator } );
+			var pairs = s.Split( new char[] { PairSeparator }, StringSplitOptions.RemoveEmptyEntries );
 			foreach( var p in pairs )
 			{
 				var nameValue = p.Split( new char[] { NameValueSeparator });
