@@ -152,9 +152,8 @@ namespace Elravan.Mobile
                 // The e-book is kept. Databases already open may still be syncing, so their
                 // replicators stop first and none is skipped as busy.
                 if (d != database.EBook)
-                    d.StopReplicator(true);
-                if (d != database.EBook && !d.IsReplicatorBusy)
                 {
+                    d.StopReplicator(true);
                     try
                     {
                         d.Close(true);
