@@ -222,17 +222,10 @@ namespace DorvaLix.Xamarin.Forms.UI
 								case ShapeViewTypes.Circle:
 									clip.AddCircle(r.MidX, r.MidY, r.Width / 2);
 									break;
-								case ShapeViewTypes.TrianglePointUp:
-									clip.AddPoly(new SKPoint[] { new SKPoint(r.Left, r.Bottom), new SKPoint(r.MidX, r.Top), new SKPoint(r.Right, r.Bottom) });
-									break;
-								case ShapeViewTypes.TrianglePointDown:
-									clip.AddPoly(new SKPoint[] { new SKPoint(r.Left, r.Top), new SKPoint(r.MidX, r.Bottom), new SKPoint(r.Right, r.Top) });
-									break;
-								case ShapeViewTypes.TrianglePointRight:
-									clip.AddPoly(new SKPoint[] {new SKPoint(r.Left,r.Top), new SKPoint(r.Right,r.MidY), new SKPoint(r.Left, r.Bottom) });
-									break;
-								case ShapeViewTypes.TrianglePointLeft:
-									clip.AddPoly(new SKPoint[] {new SKPoint(r.Left,r.MidY), new SKPoint(r.Right,r.Top), new SKPoint(r.Right, r.Bottom) });
+								default:
+									// Triangles: the shape's own path, scaled from rect onto r.
+									float sx = r.Width / rect.Width, sy = r.Height / rect.Height;
+									path.Transform(SKMatrix.CreateScaleTranslation(sx, sy, r.Left - rect.Left * sx, r.Top - rect.Top * sy), clip);
 									break;
 							}
 							// The clip is never restored on this canvas after drawing.
